@@ -1,0 +1,40 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+    [ActionCategory("Foriero")]
+    [Tooltip("Audio Resource Loader.")]
+    public class ResourceLoadAudioAction : FsmStateAction
+    {
+        [RequiredField]
+        [UIHint(UIHint.Variable)]
+        public FsmOwnerDefault gameObject;
+
+        [Tooltip("Resource Path")]
+        [RequiredField]
+        public FsmString id;
+
+        public override void Reset()
+        {
+            id = new FsmString { UseVariable = false };
+        }
+
+        public override void OnEnter()
+        {
+            GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
+            // id is a Resources path with no extension. A missing asset is only logged, and the
+            // old clip stays.
+            AudioClip go1 = Resources.Load(id.Value, typeof(AudioClip)) as AudioClip;
+
+            if(go1 != null)
+            {
+                // A missing AudioSource throws here. The action never calls Finish.
+                go.GetComponent<AudioSource>().clip = go1;
+            }
+            else
+            {
+                Debug.Log("NOT FOUND RESOURCE AUDIO : " + id);
+            }
+        }
+    }
+}

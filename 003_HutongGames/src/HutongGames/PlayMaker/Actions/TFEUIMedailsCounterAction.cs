@@ -1,0 +1,87 @@
+using static TFE;
+using TMPro;
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+    /// <summary>
+    /// Counts a TextMeshPro label up from fromInt by addInt in steps every countTimeSteps seconds,
+    /// then optionally stores the final value.
+    /// </summary>
+    [ActionCategory("TFE")]
+    public class TFEUIMedailsCounterAction : FsmStateAction
+    {
+        [RequiredField]
+        public TextMeshProUGUI tmp;
+        [RequiredField]
+        public FsmInt fromInt;
+        [RequiredField]
+        public FsmInt addInt;
+        [RequiredField]
+        public FsmInt multiplier;
+        [RequiredField]
+        public FsmFloat countTime;
+        [RequiredField]
+        public FsmFloat countTimeSteps;
+        [UIHint(UIHint.Variable)]
+        public FsmInt storeValue;
+        public FsmEvent finished;
+
+        int countDiff;
+        float t;
+        int v;
+        public override void Reset()
+        {
+            tmp = null;
+            fromInt = null;
+            addInt = null;
+            // Assigning an int uses the implicit FsmInt conversion, giving a default multiplier of
+            // 1.
+            multiplier = 1;
+            countTime = null;
+            countTimeSteps = null;
+            storeValue = new FsmInt { UseVariable = true };
+            finished = null;
+            countDiff = 0;
+            t = 0f;
+            v = 0;
+        }
+        public override void OnEnter()
+        {
+            v = fromInt.Value;
+            t = countTimeSteps.Value;
+            // Number of ticks over the whole count, e.g. countTime 2 and countTimeSteps 0.1 gives
+            // 20.
+            float counts = countTime.Value / countTimeSteps.Value;
+            // Step per tick, at least 1; e.g. addInt 100 over 2 seconds in 20 ticks gives floor(50
+            // / 20) = 2.
+            countDiff = Mathf.Clamp(Mathf.FloorToInt(((float)addInt.Value / countTime.Value) / counts), 1, int.MaxValue);
+        }
+        public override void OnUpdate()
+        {
+            t -= Time.deltaTime;
+            // Loops so a long frame still applies every tick it covered.
+            while (t <= 0f)
+            {
+                v += countDiff;
+                // Caps the value at fromInt plus addInt times multiplier.
+                v = Mathf.Clamp(v, fromInt.Value, fromInt.Value + (addInt.Value * multiplier.Value));
+                t += countTimeSteps.Value;
+                tmp.text = v.ToString();
+                // Finishing is tested against fromInt plus addInt alone, without the multiplier.
+                if (v >= fromInt.Value + addInt.Value)
+                {
+                    if (!storeValue.IsNone)
+                    {
+                        storeValue.Value = v;
+                    }
+                    Finish();
+                    break;
+                }
+            }
+        }
+        public override void OnExit()
+        {
+        }
+    }
+}

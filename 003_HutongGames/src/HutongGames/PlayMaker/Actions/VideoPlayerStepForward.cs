@@ -1,0 +1,49 @@
+using UnityEngine;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+
+namespace HutongGames.PlayMaker.Actions
+{
+    [ActionCategory(ActionCategory.Video)]
+    [Tooltip("Advances the current time by one frame immediately of a VideoPlayer.")]
+    public class VideoPlayerStepForward : FsmStateAction
+    {
+        [RequiredField]
+        [Tooltip("The GameObject with as VideoPlayer component.")]
+        [CheckForComponent(typeof(UnityEngine.Video.VideoPlayer))]
+        public FsmOwnerDefault gameObject;
+
+        private GameObject go;
+        private UnityEngine.Video.VideoPlayer _vp;
+
+        public override void Reset()
+        {
+            gameObject = null;
+        }
+
+        public override void OnEnter()
+        {
+            GetVideoPlayer ();
+
+            // Steps one frame on entry. Finish is called only in the branch where no player is
+            // found, so with a player present the action stays active.
+            if( _vp != null )
+            {
+                _vp.StepForward();
+            }
+            else
+            {
+                Finish();
+            }
+        }
+
+        void GetVideoPlayer()
+        {
+            go = Fsm.GetOwnerDefaultTarget( gameObject );
+            if( go != null )
+            {
+                _vp = go.GetComponent<UnityEngine.Video.VideoPlayer>();
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class PoolSaverParent : MonoBehaviour
+{
+    /// <summary>
+    /// Rehomes direct children that carry PoolSaverChild before they are destroyed along with this
+    /// object.
+    /// </summary>
+    void OnDestroy()
+    {
+        foreach (Transform t in transform)
+        {
+            PoolSaverChild p = t.GetComponent<PoolSaverChild>();
+
+            if (p != null)
+            {
+                p.OnParentAboutToBeDestroyed();
+            }
+        }
+    }
+}

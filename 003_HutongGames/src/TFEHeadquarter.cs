@@ -1,0 +1,20 @@
+using JetBrains.Annotations;
+using UnityEngine;
+
+/// <summary>
+/// Empty behaviour kept as a scene component.
+/// </summary>
+[UsedImplicitly]
+public class TFEHeadquarter : MonoBehaviour
+{
+    
+    void Start()
+    {
+
+    }
+    
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Button handlers for the quit dialog.
+/// </summary>
+public class TFEMainQuitUI : MonoBehaviour
+{
+    public void OnYesClick()
+    {
+        
+    }
+
+    public void OnNoClick()
+    {
+        
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using TMPro;
+
+
+public class TFEMainUI : MonoBehaviour
+{
+    /// <summary>
+    /// None is the first value and so the default.
+    /// </summary>
+    public enum State
+    {
+        None,
+        MainButtons,
+        PlayerButtons,
+        GameName,
+        Difficulty,
+        Mode,
+        Load,
+        Delete,
+        Settings
+    }
+}

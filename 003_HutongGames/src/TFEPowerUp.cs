@@ -1,0 +1,19 @@
+using SRDebugger;
+using UnityEngine;
+using SRDebugger.Services;
+
+/// <summary>
+/// No behaviour; the component only marks an object.
+/// </summary>
+public class TFEPowerUp : MonoBehaviour
+{
+	// Start is called before the first frame update
+	void Start()
+	{		
+	}
+
+	// Update is called once per frame
+	void Update()
+	{
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using BehaviorDesigner.Runtime;
+
+/// <summary>
+/// Unity still calls the empty Start and Update on each instance of this component, even though
+/// they do nothing.
+/// </summary>
+public class TFEPowerUpAction : MonoBehaviour {
+
+    void Start() {
+
+
+    }
+
+
+    void Update() {
+
+    }
+}
