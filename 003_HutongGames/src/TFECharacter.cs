@@ -1,5 +1,5 @@
 using UnityEngine;
-using Lang;
+using static Lang;
 
 public class TFECharacter : MonoBehaviour, ISBProMouth
 {

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using WelraNo.Settings;
 using System.Collections.Generic;
-using TFE;
+using static TFE;
 
 /// <summary>
 /// Debug overrides for progress and inventory; the static properties forward to the shared

@@ -1,6 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using Lang;
+using static Lang;
 using WelraNo.Settings;
 
 /// <summary>

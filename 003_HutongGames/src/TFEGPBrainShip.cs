@@ -5,7 +5,7 @@ using PathologicalGames;
 using SRF;
 using SRF.Components;
 using System;
-using TFE;
+using static TFE;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TFE;
+using static TFE;
 using UnityEngine;
 
 /// <summary>

@@ -12,7 +12,7 @@ using PlayMaker;
 using Spine.Unity;
 using SRF.Components;
 using Tayx.Graphy.Advanced;
-using TFE;
+using static TFE;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Serialization;

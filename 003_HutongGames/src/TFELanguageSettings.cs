@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using Lang;
+using static Lang;
 using WelraNo.Settings;
 
 [SettingsManager]

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 using DG.Tweening;
-using Lang;
+using static Lang;
 using WelraNo.Settings;
 
 [SettingsManager]

@@ -5,9 +5,9 @@ using UnityEngine.Assertions;
 using WelraNo.Extensions.Unity.MonoBehaviour;
 using WelraNo.Extensions.Unity.GameObject;
 using WelraNo.Settings;
-using Lang;
+using static Lang;
 using Events;
-using TFE;
+using static TFE;
 
 /// <summary>
 /// Shop price table with one entry for each power-up type.

@@ -833,8 +833,7 @@ public static partial class TFE
 
                     if (mines == null)
                     {
-                        // This key is lowercase, unlike the others in this class.
-                        mines = PlayerManager.player.GetInt("mines", 1);
+                        mines = PlayerManager.player.GetInt("MINES", 1);
                     }
 
                     return mines.Value;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 using SRF.Components;
-using TFE;
+using static TFE;
 
 namespace HutongGames.PlayMaker.Actions {
 	/// <summary>

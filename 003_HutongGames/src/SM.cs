@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Sound manager: effects and music played through AudioSources on one object that lives across
+/// scenes. Effect clips load from Resources/Audio/FX/id, music from Resources/Audio/Music/group/id;
+/// each music group has one source, so new music in a group replaces the old.
+/// </summary>
+public static class SM
+{
+    public enum Provider
+    {
+        Undefined,
+        Default
+    }
+
+    private static GameObject go;
+    private static readonly List<AudioSource> fxSources = new List<AudioSource>();
+    private static readonly Dictionary<string, AudioSource> musicSources = new Dictionary<string, AudioSource>();
+
+    private static GameObject root
+    {
+        get
+        {
+            if (go == null)
+            {
+                go = new GameObject("SM");
+                Object.DontDestroyOnLoad(go);
+                fxSources.Clear();
+                musicSources.Clear();
+            }
+
+            return go;
+        }
+    }
+
+    public static void PlayFX(string id, float volume = 1f, string group = "", float pan = 0f)
+    {
+        var clip = Resources.Load<AudioClip>("Audio/FX/" + id);
+        if (clip == null)
+        {
+            Debug.LogWarning("SM | FX not found : " + id);
+            return;
+        }
+
+        var source = fxSources.Find(s => !s.isPlaying);
+        if (source == null)
+        {
+            source = root.AddComponent<AudioSource>();
+            fxSources.Add(source);
+        }
+
+        source.clip = clip;
+        source.volume = volume;
+        source.panStereo = pan;
+        source.loop = false;
+        source.Play();
+    }
+
+    public static void PlayMusic(string group, string id, bool loop)
+    {
+        var clip = Resources.Load<AudioClip>("Audio/Music/" + group + "/" + id);
+        if (clip == null)
+        {
+            Debug.LogWarning("SM | Music not found : " + group + "/" + id);
+            return;
+        }
+
+        AudioSource source;
+        if (!musicSources.TryGetValue(group, out source) || source == null)
+        {
+            source = root.AddComponent<AudioSource>();
+            musicSources[group] = source;
+        }
+
+        source.clip = clip;
+        source.loop = loop;
+        source.Play();
+    }
+
+    public static void StopAllMusic()
+    {
+        foreach (var source in musicSources.Values)
+        {
+            if (source != null) source.Stop();
+        }
+    }
+}
