@@ -1,12 +1,37 @@
-// The engine's part, and no more.
+// The engine's part, and no more: starts the game's assembly, runs the frame loop and hands typed characters to it.
 using System;
+using System.Collections.Concurrent;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
 
 public static class Program
 {
     public static int Main(string[] args)
     {
-        string line;
-        while ((line = Console.In.ReadLine()) != null) { }
+        Assembly game = Assembly.Load("TFE");
+        EngineHost.Reset();
+        EngineHost.Boot(game, null);
+
+        var typed = new ConcurrentQueue<char>();
+        bool ended = false;
+        var reader = new Thread(() =>
+        {
+            int c;
+            while ((c = Console.In.Read()) != -1) typed.Enqueue((char)c);
+            ended = true;
+        }) { IsBackground = true };
+        reader.Start();
+
+        // One frame a character; a live keyboard gets frames at the engine's pace.
+        while (!Application.isQuitting)
+        {
+            if (typed.TryDequeue(out char ch)) EngineHost.TypeText(ch.ToString());
+            else if (ended) break;
+            EngineHost.Tick(1f / 60f);
+            if (!Console.IsInputRedirected) Thread.Sleep(16);
+        }
+        EngineHost.Tick(1f / 60f);
         return 0;
     }
 }

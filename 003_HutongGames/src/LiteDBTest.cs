@@ -1,7 +1,6 @@
 using System;
 using LiteDB;
 using System.Diagnostics;
-using Cysharp.Threading.Tasks;
 using UnityEngine;
 using System.Threading.Tasks;
 

@@ -1,7 +1,4 @@
-using TMPro;
-using DG.Tweening;
 using UnityEngine;
-using UnityEngine.UI;
 
 
 /// <summary>

@@ -1,6 +1,4 @@
-using SRDebugger;
 using UnityEngine;
-using SRDebugger.Services;
 
 /// <summary>
 /// No behaviour; the component only marks an object.

@@ -1,0 +1,59 @@
+// Stand-in for the engine's UnityEngine.Application, Screen and QualitySettings: facts about the running program.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+
+    public static partial class Application
+    {
+        // The folder that TFE_PERSISTENT_DATA_PATH names, else one under the temp folder.
+        public static string persistentDataPath
+        {
+            get
+            {
+                string dir = Environment.GetEnvironmentVariable("TFE_PERSISTENT_DATA_PATH");
+                if (string.IsNullOrEmpty(dir)) dir = Path.Combine(Path.GetTempPath(), "TFE-persistent");
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isMobilePlatform { get { return false; } }
+        public static string version { get { return "1.0"; } }
+        public static string productName { get { return "TFE"; } }
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static bool isQuitting { get; internal set; }
+
+        public static void Quit() { Quit(0); }
+        public static void Quit(int exitCode)
+        {
+            if (isQuitting) return;
+            isQuitting = true;
+            foreach (MonoBehaviour mb in World.Running()) World.Call(mb, "OnApplicationQuit");
+        }
+    }
+
+    public static partial class Screen
+    {
+        public static int width { get; internal set; } = 1920;
+        public static int height { get; internal set; } = 1080;
+        public static float dpi { get { return 96f; } }
+        public static bool fullScreen { get; set; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+    }
+
+    public static partial class QualitySettings
+    {
+        static int level;
+        public static int GetQualityLevel() { return level; }
+        public static void SetQualityLevel(int index) { level = index; }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
+    }
+}

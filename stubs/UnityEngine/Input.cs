@@ -1,0 +1,72 @@
+// Stand-in for the engine's UnityEngine.Input: keys, typed characters and mouse as the host fed them this frame.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static partial class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> pressing = new HashSet<KeyCode>(), releasing = new HashSet<KeyCode>(), typedLast = new HashSet<KeyCode>();
+        static string typing = "";
+        static Vector3 nextMouse;
+        static bool nextButton;
+        static float scroll;
+
+        public static string inputString { get; private set; } = "";
+        public static Vector3 mousePosition { get; private set; }
+        public static bool anyKey { get { return held.Count > 0; } }
+        public static bool anyKeyDown { get { return down.Count > 0; } }
+        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+        public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
+        public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? scroll : 0f; }
+
+        internal static void Reset()
+        {
+            held.Clear(); down.Clear(); up.Clear(); pressing.Clear(); releasing.Clear(); typedLast.Clear();
+            typing = inputString = "";
+            mousePosition = nextMouse = Vector3.zero;
+            nextButton = false;
+        }
+
+        internal static void Press(KeyCode key) { pressing.Add(key); releasing.Remove(key); }
+        internal static void Release(KeyCode key) { releasing.Add(key); }
+        internal static void Type(string characters) { typing += characters; }
+        internal static void Mouse(Vector3 position, bool button)
+        {
+            nextMouse = position;
+            nextButton = button;
+        }
+
+        // Start of a frame: what the host fed since the last frame becomes this frame's state.
+        internal static void BeginFrame()
+        {
+            down.Clear(); up.Clear();
+            foreach (KeyCode k in typedLast) if (!pressing.Contains(k) && held.Remove(k)) up.Add(k);
+            typedLast.Clear();
+            bool wasButton = held.Contains(KeyCode.Mouse0);
+            if (nextButton && !wasButton) pressing.Add(KeyCode.Mouse0);
+            if (!nextButton && wasButton) releasing.Add(KeyCode.Mouse0);
+            foreach (KeyCode k in releasing) if (held.Remove(k)) up.Add(k);
+            foreach (KeyCode k in pressing) if (held.Add(k)) down.Add(k);
+            pressing.Clear(); releasing.Clear();
+            foreach (KeyCode k in typing.Select(KeyOf).Where(k => k != KeyCode.None))
+                if (typedLast.Add(k)) { held.Add(k); down.Add(k); up.Remove(k); }
+            inputString = typing;
+            typing = "";
+            mousePosition = nextMouse;
+        }
+
+        internal static KeyCode KeyOf(char c)
+        {
+            if (c >= 'A' && c <= 'Z') c = char.ToLowerInvariant(c);
+            if (c == '\n' || c == '\r') return KeyCode.Return;
+            if (c < 128 && System.Enum.IsDefined(typeof(KeyCode), (int)c)) return (KeyCode)c;
+            return KeyCode.None;
+        }
+    }
+}

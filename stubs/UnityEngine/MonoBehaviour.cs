@@ -1,0 +1,27 @@
+// Stand-in for the engine's UnityEngine.MonoBehaviour: the base of the game's scripts; coroutines and Invoke.
+using System.Collections;
+
+namespace UnityEngine
+{
+    public partial class MonoBehaviour : Behaviour
+    {
+        internal bool awoken, started, onEnableCalled;
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return Scheduler.Start(this, routine); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value) { return Scheduler.Start(this, (IEnumerator)World.CallNamed(this, methodName, value), methodName); }
+        public void StopCoroutine(IEnumerator routine) { Scheduler.Stop(this, routine); }
+        public void StopCoroutine(Coroutine routine) { Scheduler.Stop(routine); }
+        public void StopCoroutine(string methodName) { Scheduler.StopNamed(this, methodName); }
+        public void StopAllCoroutines() { Scheduler.StopAll(this); }
+
+        public void Invoke(string methodName, float time) { Scheduler.Invoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { Scheduler.Invoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
+        public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
+        public bool IsInvoking() { return Scheduler.IsInvoking(this, null); }
+        public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
+
+        public static void print(object message) { Debug.Log(message); }
+    }
+}
