@@ -8,7 +8,8 @@ namespace DG.Tweening
     public delegate void TweenCallback();
     public delegate void TweenCallback<in T>(T value);
     public delegate T DOGetter<out T>();
-    public delegate void DOSetter<in T>(T value);
+    // The setter gives back the value it set, so that the game's `x => (v = x)` (a parenthesised assignment) converts.
+    public delegate T DOSetter<T>(T value);
 
     public enum Ease { Linear, InOutSine, OutQuad, InCubic, OutCubic, InQuart, OutQuart, InBack, OutBack }
 
