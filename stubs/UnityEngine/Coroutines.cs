@@ -72,7 +72,13 @@ namespace UnityEngine
         public float progress { get { return isDone ? 1f : 0f; } }
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        Action<AsyncOperation> onCompleted;
+        // A handler added after the operation ended is called at once.
+        public event Action<AsyncOperation> completed
+        {
+            add { if (isDone) value(this); else onCompleted += value; }
+            remove { onCompleted -= value; }
+        }
+        internal void Complete() { isDone = true; onCompleted?.Invoke(this); onCompleted = null; }
     }
 }

@@ -49,12 +49,13 @@ namespace UnityEngine
             Resources.Register(path, asset);
         }
 
-        // Makes a hierarchy built in code a prefab asset: out of the scene, no life cycle, copied by Instantiate.
-        public static GameObject Prefab(GameObject go)
+        // Builds a prefab asset in code: every object made inside build is out of the scene (no life cycle,
+        // not found by Find) until Instantiate copies it.
+        public static GameObject Prefab(Func<GameObject> build)
         {
-            go.transform.SetParent(null, false);
-            go.isAsset = true;
-            return go;
+            World.buildingAssets++;
+            try { return build(); }
+            finally { World.buildingAssets--; }
         }
 
         // The engine's start: BeforeSceneLoad methods, the first scene, then AfterSceneLoad methods.

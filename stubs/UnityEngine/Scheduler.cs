@@ -45,7 +45,7 @@ namespace UnityEngine
                 if (!moved)
                 {
                     co.stack.Pop();
-                    if (co.stack.Count == 0) Finish(co);
+                    if (co.stack.Count == 0) { Finish(co); ResumeWaiting(co); }
                     continue;
                 }
                 object y = top.Current;
@@ -56,6 +56,12 @@ namespace UnityEngine
                 co.waitingOn = y;
                 return;
             }
+        }
+
+        // A coroutine that waited on one that just ended goes on in the same frame.
+        static void ResumeWaiting(Coroutine ended)
+        {
+            foreach (Coroutine co in running.Where(c => c.waitingOn == ended && Time.frameCount >= c.resumeFrame).ToArray()) Step(co);
         }
 
         static void Finish(Coroutine co) { co.done = true; running.Remove(co); names.Remove(co); }

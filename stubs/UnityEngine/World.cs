@@ -15,7 +15,8 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static void Register(GameObject go) { objects.Add(go); }
+        internal static int buildingAssets;
+        internal static void Register(GameObject go) { objects.Add(go); go.isAsset = buildingAssets > 0; }
         internal static void RegisterAsset(Object asset) { assets.Add(asset); }
         internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(g => !g.destroyed && !g.transform.root.gameObject.isAsset).ToArray(); }
         internal static IEnumerable<GameObject> Roots() { return LiveObjects().Where(g => g.transform.parent == null); }
