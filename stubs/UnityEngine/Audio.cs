@@ -25,8 +25,8 @@ namespace UnityEngine
         public bool playOnAwake = true;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
 
-        private bool playing, paused;
-        private float startTime, pausedAt, oneShotsEnd = float.NegativeInfinity;
+        [System.NonSerialized] private bool playing, paused;
+        [System.NonSerialized] private float startTime, pausedAt, oneShotsEnd = float.NegativeInfinity;
 
         // Seconds into the clip; it stands still while paused.
         public float time

@@ -1,6 +1,6 @@
 // Stand-in for the engine's ParticleSystem with the main and colour-over-lifetime modules, MinMaxGradient and
 // Gradient. Nothing is emitted or drawn: a system "plays" for its main.duration in game time (for ever when
-// main.loop), from Play or, with main.playOnAwake, from when its object becomes active, until Stop.
+// main.loop), from Play or, with main.playOnAwake, from when it is made, until Stop.
 namespace UnityEngine
 {
     public struct GradientColorKey
@@ -48,8 +48,9 @@ namespace UnityEngine
         private float durationValue = 5f;
         private bool loopValue;
         private bool playOnAwakeValue = true;
-        private bool playing;
-        private float startTime;
+        // Not copied by Instantiate: a copy starts afresh when it is made.
+        [System.NonSerialized] private bool played, stopped;
+        [System.NonSerialized] private float startTime = Time.time;
 
         public struct MainModule
         {
@@ -72,15 +73,19 @@ namespace UnityEngine
         public MainModule main { get { return new MainModule { ps = this }; } }
         public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule { ps = this }; } }
 
-        public bool isPlaying { get { return playing && (loopValue || Time.time - startTime < durationValue); } }
+        public bool isPlaying
+        {
+            get { return !stopped && (played || playOnAwakeValue) && (loopValue || Time.time - startTime < durationValue); }
+        }
 
         public void Play()
         {
-            playing = true;
+            played = true;
+            stopped = false;
             startTime = Time.time;
         }
 
-        public void Stop() { playing = false; }
+        public void Stop() { stopped = true; }
 
         public bool IsAlive() { return IsAlive(true); }
 
@@ -89,11 +94,6 @@ namespace UnityEngine
             if (!withChildren) return isPlaying;
             foreach (var ps in GetComponentsInChildren<ParticleSystem>()) if (ps.isPlaying) return true;
             return false;
-        }
-
-        private void OnEnable()
-        {
-            if (playOnAwakeValue) Play();
         }
     }
 }
