@@ -62,10 +62,21 @@ namespace UnityEngine
             return go;
         }
 
+        // The game's fields as the engine serializes them; a stand-in's own fields are all its state.
         internal static bool IsSerialized(FieldInfo f)
         {
             if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
-            return f.IsPublic || f.IsDefined(typeof(SerializeField), true) || f.DeclaringType.Assembly == typeof(Object).Assembly;
+            if (f.DeclaringType.Assembly == typeof(Object).Assembly) return true;
+            return (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType, true);
+        }
+
+        static bool Serializable(Type t, bool container)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (container && t.IsArray && t.GetArrayRank() == 1) return Serializable(t.GetElementType(), false);
+            if (container && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0], false);
+            if (t.IsArray || t.IsInterface || t.IsAbstract || t.IsPointer) return false;
+            return t.Assembly == typeof(Object).Assembly || t.IsSerializable && t.Namespace?.StartsWith("System") != true;
         }
 
         internal static void CopyFields(object from, object to, Dictionary<object, object> map)
@@ -79,7 +90,7 @@ namespace UnityEngine
         {
             if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum) return value;
             if (value is Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
-            if (depth > 10) return value;
+            if (depth > 32) return value;
             if (value is Array a)
             {
                 Array copy = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
@@ -93,9 +104,16 @@ namespace UnityEngine
                 foreach (object item in (IList)value) list.Add(Copy(item, map, depth + 1));
                 return list;
             }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            {
+                var dict = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry e in (IDictionary)value) dict[Copy(e.Key, map, depth + 1)] = Copy(e.Value, map, depth + 1);
+                return dict;
+            }
             if (type.IsValueType || !(type.IsSerializable || type.Assembly == typeof(Object).Assembly) || type.Namespace?.StartsWith("System") == true) return value;
             if (map.TryGetValue(value, out object done)) return done;
-            object clone = Activator.CreateInstance(type, true);
+            object clone = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             map[value] = clone;
             CopyFields(value, clone, map);
             return clone;

@@ -186,7 +186,14 @@ namespace UnityEngine
                 if (Runs(go))
                     foreach (Component c in go.components)
                         if (c is MonoBehaviour mb && mb.enabledValue && !mb.destroyed) list.Add(mb);
-            return list;
+            return list.OrderBy(mb => OrderOf(mb.GetType())).ToList();
+        }
+
+        // [DefaultExecutionOrder] puts a script before (negative) or after (positive) the others.
+        static int OrderOf(Type type)
+        {
+            var a = (DefaultExecutionOrder)Attribute.GetCustomAttribute(type, typeof(DefaultExecutionOrder), true);
+            return a != null ? a.order : 0;
         }
 
         internal static void StartNew(List<MonoBehaviour> running)
@@ -228,7 +235,8 @@ namespace UnityEngine
 
         internal static object CallNamed(MonoBehaviour target, string name, object arg)
         {
-            return arg == null && FindMethod(target.GetType(), name, 0) != null ? Call(target, name) : Call(target, name, arg);
+            bool one = FindMethod(target.GetType(), name, 1) != null;
+            return (arg != null || FindMethod(target.GetType(), name, 0) == null) && one ? Call(target, name, arg) : Call(target, name);
         }
 
         internal static bool Message(MonoBehaviour target, string name, object arg)
