@@ -634,7 +634,9 @@ public static partial class TFE
         BattleShip,
         Carrier,
         Frigate,
-        Boss
+        Boss,
+        Drone,
+        Mothership
     }
 
     public enum EnemyTurretType

@@ -1,13 +1,10 @@
-using WelraNo.MPUIKIT;
 using WelraNo.Settings;
-using MoreMountains.Feedbacks;
 using SRF.Components;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using WelraNo.Director.Contants;
 using DG.Tweening;
 
 /// <summary>

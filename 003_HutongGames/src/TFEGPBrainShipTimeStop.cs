@@ -7,7 +7,6 @@ using DG.Tweening;
 using WelraNo.Settings;
 using SRF;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// Time-stop power-up: slows ships, background and waves by multiplier for effectDuration seconds,

@@ -90,7 +90,7 @@ public class TFEGPCapsule : TFEGPObject
         if (byPlayer)
         {
             TFE.gamePlay.data.energy += capsuleType == CapsuleType.UNDEFINED ? score * 2 : score;
-            TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.scoreIconCode + " +" + (capsuleType == CapsuleType.UNDEFINED ? score * 2 : score).ToString(), Color.white, transform.position, angle: 45, delay: 1);
+            TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.scoreIconCode + " +" + (capsuleType == CapsuleType.UNDEFINED ? score * 2 : score).ToString(), Color.white, transform.position, directionAngle: 45, strength: 1);
             ConsumeCapsule();
         }
         TFEGP.Instance.activeCapsules.Remove(this);
@@ -132,19 +132,19 @@ public class TFEGPCapsule : TFEGPObject
                 {
                     TFE.gamePlay.PowerUps[TFE.PowerUpTypes.AtomBomb].count++;
                     TFEGPUI.Instance.uiLeft.SetAtomBombState(TFEGPUILeft.ActivePowerUpState.NEW_CHARGE);
-                    TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.atomBombIconCode + " +1", Color.green, transform.position, angle: 135, delay: 1.5f);
+                    TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.atomBombIconCode + " +1", Color.green, transform.position, directionAngle: 135, strength: 1.5f);
                 }
                 else if (x <= 0.66f && TFE.gamePlay.PowerUps[TFE.PowerUpTypes.Laser].count < 3)
                 {
                     TFE.gamePlay.PowerUps[TFE.PowerUpTypes.Laser].count++;
                     TFEGPUI.Instance.uiLeft.SetLaserState(TFEGPUILeft.ActivePowerUpState.NEW_CHARGE);
-                    TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.laserIconCode + " +1", Color.green, transform.position, angle: 135, delay: 1.5f);
+                    TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.laserIconCode + " +1", Color.green, transform.position, directionAngle: 135, strength: 1.5f);
                 }
                 else if (TFE.gamePlay.PowerUps[TFE.PowerUpTypes.TimeStop].count < 3)
                 {
                     TFE.gamePlay.PowerUps[TFE.PowerUpTypes.TimeStop].count++;
                     TFEGPUI.Instance.uiLeft.SetTimeStopState(TFEGPUILeft.ActivePowerUpState.NEW_CHARGE);
-                    TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.timeStopIconCode + " +1", Color.green, transform.position, angle: 135, delay: 1.5f);
+                    TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.timeStopIconCode + " +1", Color.green, transform.position, directionAngle: 135, strength: 1.5f);
                 }
                 break;
         }

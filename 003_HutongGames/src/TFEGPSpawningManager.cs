@@ -1,17 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Base.Util;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using DG.Tweening;
 using WelraNo.Settings;
 using PathologicalGames;
-using PM;
-using PlayMaker;
 using Spine.Unity;
 using SRF.Components;
-using Tayx.Graphy.Advanced;
 using static TFE;
 using UnityEngine;
 using UnityEngine.AI;
@@ -605,7 +601,7 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         // A socket override picks the Droid or UFO turret set regardless of the ship's own type.
         if (turret.overrideTurretType)
         {
-            if (turret.turretTypeOverride == TurretTypeOverride.Droid)
+            if (turret.turretTypeOverride == EnemyType.Droid)
             {
                  turretGunToSpawn = TurretToSpawnDroid(turret, turretType, ship);
             }
@@ -1030,7 +1026,7 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         }
     }
     
-    public void SpawnBSRocket(bool left)
+    public void SpawnBSRocket(bool left = true)
     {
         Transform rocketPrefab = this.prefabSettings.FindPrefabItem("rocket", "").prefab.transform;
         Transform rocketObject = PoolManager.Pools["BSProjectiles"].Spawn(rocketPrefab);

@@ -318,4 +318,8 @@ public class TFESpineAnimation : MonoBehaviour, TFEPropagator.ITFEPropagator < T
 	public void EventB ()
 	{
 	}
+
+	public void EventB ( int arg )
+	{
+	}
 }

@@ -50,7 +50,7 @@ public class TestSpawning : MonoBehaviour
 
     public void SpawnShip()
     {
-        var type = isUFOToggle.isOn ? EnemyType.UFO : EnemyType.Standard;
+        var type = isUFOToggle.isOn ? EnemyType.UFO : EnemyType.Droid;
         var subType = (EnemySubType)subTypeDP.value;
         var skin = (EnemySkin)skinDP.value;
         var movement = (EnemyMovement)movementDP.value;

@@ -1,6 +1,5 @@
 using Cysharp.Threading.Tasks;
 using WelraNo.Extensions;
-using WelraNo.IntegratorTool;
 using MoreLinq;
 using Newtonsoft.Json;
 using Spine;

@@ -73,20 +73,20 @@ namespace HutongGames.PlayMaker.Actions {
                 if (startingPositionGO.Value == null) {
                     // With no starting position, the sorting order is fixed at -10 and
                     // orderInLayer is ignored.
-                    ship.ShootProjectile(isUFO.Value ? global::TFE.Universe.UFO : global::TFE.Universe.SPACE, projectileToShoot, animationData, null, -10);
+                    ship.ShootProjectile(isUFO.Value ? global::TFE.Universe.UFOs : global::TFE.Universe.Droids, projectileToShoot, animationData, null, -10);
 
                 } else {
                     // Relative ordering adds orderInLayer to the sorting order of the first child
                     // MeshRenderer. For example, 5 + 2 gives 7.
-                    ship.ShootProjectile(isUFO.Value ? global::TFE.Universe.UFO : global::TFE.Universe.SPACE, projectileToShoot, animationData, null, orderRelativeToShip.Value ? ship.GetComponentInChildren<MeshRenderer>().sortingOrder + orderInLayer.Value : orderInLayer.Value, startingPositionGO.Value.transform);
+                    ship.ShootProjectile(isUFO.Value ? global::TFE.Universe.UFOs : global::TFE.Universe.Droids, projectileToShoot, animationData, null, orderRelativeToShip.Value ? ship.GetComponentInChildren<MeshRenderer>().sortingOrder + orderInLayer.Value : orderInLayer.Value, startingPositionGO.Value.transform);
 
                 }
 
             } else {
                 if (startingPositionGO.Value == null) {
-                    ship.ShootProjectile(isUFO.Value ? global::TFE.Universe.UFO : global::TFE.Universe.SPACE, projectileToShoot, animationData, projectileId.Value, -10);
+                    ship.ShootProjectile(isUFO.Value ? global::TFE.Universe.UFOs : global::TFE.Universe.Droids, projectileToShoot, animationData, projectileId.Value, -10);
                 } else {
-                    ship.ShootProjectile(isUFO.Value ? global::TFE.Universe.UFO : global::TFE.Universe.SPACE, projectileToShoot, animationData, projectileId.Value, orderRelativeToShip.Value ? ship.GetComponentInChildren<MeshRenderer>().sortingOrder + orderInLayer.Value : orderInLayer.Value, startingPositionGO.Value.transform);
+                    ship.ShootProjectile(isUFO.Value ? global::TFE.Universe.UFOs : global::TFE.Universe.Droids, projectileToShoot, animationData, projectileId.Value, orderRelativeToShip.Value ? ship.GetComponentInChildren<MeshRenderer>().sortingOrder + orderInLayer.Value : orderInLayer.Value, startingPositionGO.Value.transform);
 
                 }
             }
