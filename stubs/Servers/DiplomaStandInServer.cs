@@ -43,9 +43,9 @@ namespace StandIns
             foreach (var part in body.Split(boundary))
             {
                 int headersEnd = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                int n = part.IndexOf("name=\"", StringComparison.Ordinal);
+                int n = part.IndexOf(" name=", StringComparison.Ordinal);
                 if (headersEnd < 0 || n < 0 || n > headersEnd) continue;
-                string name = part.Substring(n + 6, part.IndexOf('"', n + 6) - n - 6);
+                string name = part.Substring(n + 6, headersEnd - n - 6).Split(';', '\r')[0].Trim('"');
                 string value = part.Substring(headersEnd + 4);
                 form[name] = value.EndsWith("\r\n") ? value.Substring(0, value.Length - 2) : value;
             }
