@@ -11,6 +11,9 @@ public static class Program
     {
         Assembly game = Assembly.Load("TFE");
         EngineHost.Reset();
+        // The web services the game contacts, as stand-ins on this machine; the settings point the game at them.
+        var wordPress = new StandIns.WordPressStandInServer();
+        WPServerSettings.instance.localServer = wordPress.url;
         EngineHost.Boot(game, null);
 
         var typed = new ConcurrentQueue<char>();

@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using StandIns;
+using WelraNo.Backend;
+using Xunit;
+
+namespace TFE.Tests
+{
+    public class DictionaryDownloadTests : ServerTest
+    {
+        readonly string served = Path.Combine(Path.GetTempPath(), "tfe-served-" + Guid.NewGuid().ToString("N"));
+        readonly FileStandInServer server;
+        readonly byte[] dictionary = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources/TFE/Dictionaries/en.bytes"));
+
+        public DictionaryDownloadTests()
+        {
+            Directory.CreateDirectory(served);
+            File.WriteAllBytes(Path.Combine(served, "en.bytes"), dictionary);
+            server = new FileStandInServer(served);
+        }
+
+        public override void Dispose()
+        {
+            server.Dispose();
+            Directory.Delete(served, true);
+            base.Dispose();
+        }
+
+        byte[] Load(string serverSideHash = null)
+        {
+            byte[] result = null;
+            string saved = null;
+            new Downloader("TFE_DICTIONARY").LoadBytesFromDiscOrDownload("en.bytes", server.url + "en.bytes", b => result = b, null, serverSideHash, saved: p => saved = p);
+            Until(() => saved != null);
+            return result;
+        }
+
+        [Fact]
+        public void DownloadsOnceThenReadsTheDiscCopyAndDownloadsAgainWhenItsMD5IsWrong()
+        {
+            string copy = Path.Combine(DataPath, "TFE_DICTIONARY_en.bytes");
+
+            Assert.Equal(dictionary, Load());
+            Assert.Equal(dictionary, File.ReadAllBytes(copy));
+            Assert.Equal(dictionary, Load());
+            Assert.Equal(1, server.downloads);
+
+            File.WriteAllBytes(copy, new byte[] { 1, 2, 3 });
+            string md5 = new System.Net.Http.HttpClient().GetStringAsync(server.url + "en.bytes.md5").Result;
+            Assert.Equal(dictionary, Load(md5));
+            Assert.Equal(2, server.downloads);
+            Assert.Equal(dictionary, File.ReadAllBytes(copy));
+        }
+
+        [Fact]
+        public void AnEmptyFileIdOrUrlGivesNoBytesAndAsksNoServer()
+        {
+            var downloader = new Downloader("TFE_DICTIONARY");
+            foreach (var (fileId, url) in new[] { ("", server.url + "en.bytes"), ("en.bytes", null) })
+            {
+                byte[] result = { 0 };
+                float progress = 0;
+                Assert.Null(downloader.LoadBytesFromDiscOrDownload(fileId, url, b => result = b, p => progress = p));
+                Assert.Null(result);
+                Assert.Equal(1f, progress);
+            }
+            Assert.Equal(0, server.downloads);
+        }
+    }
+}
