@@ -1,6 +1,6 @@
 // Stand-in for spine-unity's SkeletonAnimation and the interfaces the game looks Spine components up by:
 // it builds the Skeleton and AnimationState from its SkeletonDataAsset and advances the state with game time.
-// Drawing is left out.
+// Drawing is left out; the MeshRenderer it requires stands there.
 using System;
 using Spine;
 using UnityEngine;
@@ -23,6 +23,8 @@ namespace Spine.Unity
         Spine.AnimationState AnimationState { get; }
     }
 
+    /// <summary>Drawn by the MeshRenderer beside it, whose sorting order and bounds the game reads.</summary>
+    [RequireComponent(typeof(MeshRenderer), typeof(MeshFilter))]
     public class SkeletonAnimation : MonoBehaviour, ISkeletonComponent, ISkeletonAnimation, IAnimationStateComponent
     {
         public SkeletonDataAsset skeletonDataAsset;

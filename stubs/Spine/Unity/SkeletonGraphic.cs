@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Spine.Unity
 {
-    public class SkeletonGraphic : MonoBehaviour, ISkeletonComponent, ISkeletonAnimation, IAnimationStateComponent
+    public class SkeletonGraphic : UnityEngine.UI.MaskableGraphic, ISkeletonComponent, ISkeletonAnimation, IAnimationStateComponent
     {
         public SkeletonDataAsset skeletonDataAsset;
         [NonSerialized] Skeleton skeleton;
