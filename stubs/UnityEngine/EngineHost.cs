@@ -91,5 +91,7 @@ namespace UnityEngine
         // The characters form Input.inputString of the next frame, and their keys are down in it.
         public static void TypeText(string characters) { Input.Type(characters); }
         public static void SetMouse(Vector3 position, bool leftButton) { Input.Mouse(position, leftButton); }
+        // Turns the mouse wheel for the next frame (one notch is 0.1, as Input.GetAxis("Mouse ScrollWheel") gives it).
+        public static void ScrollMouse(float delta) { Input.Scroll(delta); }
     }
 }

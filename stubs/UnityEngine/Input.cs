@@ -11,7 +11,8 @@ namespace UnityEngine
         static string typing = "";
         static Vector3 nextMouse;
         static bool nextButton;
-        static float scroll;
+        static float scroll, nextScroll;
+        static Vector3 mouseDelta;
 
         public static string inputString { get; private set; } = "";
         public static Vector3 mousePosition { get; private set; }
@@ -23,19 +24,31 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
-        public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? scroll : 0f; }
+        // The mouse axes as the engine's default input settings give them: motion this frame times 0.1.
+        public static float GetAxis(string axisName)
+        {
+            switch (axisName)
+            {
+                case "Mouse X": return mouseDelta.x * 0.1f;
+                case "Mouse Y": return mouseDelta.y * 0.1f;
+                case "Mouse ScrollWheel": return scroll;
+                default: return 0f;
+            }
+        }
 
         internal static void Reset()
         {
             held.Clear(); down.Clear(); up.Clear(); pressing.Clear(); releasing.Clear(); typedLast.Clear();
             typing = inputString = "";
-            mousePosition = nextMouse = Vector3.zero;
+            mousePosition = nextMouse = mouseDelta = Vector3.zero;
+            scroll = nextScroll = 0f;
             nextButton = false;
         }
 
         internal static void Press(KeyCode key) { pressing.Add(key); releasing.Remove(key); }
         internal static void Release(KeyCode key) { releasing.Add(key); }
         internal static void Type(string characters) { typing += characters; }
+        internal static void Scroll(float delta) { nextScroll += delta; }
         internal static void Mouse(Vector3 position, bool button)
         {
             nextMouse = position;
@@ -58,7 +71,10 @@ namespace UnityEngine
                 if (typedLast.Add(k)) { held.Add(k); down.Add(k); up.Remove(k); }
             inputString = typing;
             typing = "";
+            mouseDelta = nextMouse - mousePosition;
             mousePosition = nextMouse;
+            scroll = nextScroll;
+            nextScroll = 0f;
         }
 
         internal static KeyCode KeyOf(char c)

@@ -63,6 +63,37 @@ namespace UnityEngine
 
         internal static void Reset() { touching.Clear(); }
 
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity); }
+        // The nearest enabled collider whose world box the ray enters within maxDistance.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default(RaycastHit);
+            bool found = false;
+            foreach (Collider c in World.LiveObjects().Where(World.Runs).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled))
+            {
+                float t = Enter(ray, c.bounds);
+                if (t < 0f || t > maxDistance || (found && t >= hitInfo.distance)) continue;
+                hitInfo = new RaycastHit { collider = c, distance = t, point = ray.GetPoint(t) };
+                found = true;
+            }
+            return found;
+        }
+
+        static float Enter(Ray ray, Bounds b)
+        {
+            float near = 0f, far = float.MaxValue;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = ray.origin[i], d = ray.direction[i], lo = b.min[i], hi = b.max[i];
+                if (Mathf.Abs(d) < 1e-8f) { if (o < lo || o > hi) return -1f; continue; }
+                float t1 = (lo - o) / d, t2 = (hi - o) / d;
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+                if (near > far) return -1f;
+            }
+            return near;
+        }
+
         // One physics step: bodies move by their velocity, then triggers that began, go on or ended are told.
         internal static void Step()
         {
