@@ -44,8 +44,8 @@ namespace Spine
         public float TrackTime { get; set; }
         /// <summary>Track time at which a non-looping track clears itself.</summary>
         public float TrackEnd { get; set; } = float.MaxValue;
-        public float AnimationStart { get; set; }
-        public float AnimationEnd { get; set; }
+        public float AnimationStart { get; internal set; }
+        public float AnimationEnd { get; internal set; }
         public float TimeScale { get; set; } = 1;
         public float Alpha { get; set; } = 1;
         public float MixDuration { get; set; }
@@ -101,13 +101,15 @@ namespace Spine
         public AnimationState(AnimationStateData data) { Data = data; }
 
         public AnimationStateData Data { get; }
-        /// <summary>The current entry of each track by index; null where a track is empty.</summary>
-        public List<TrackEntry> Tracks { get; } = new List<TrackEntry>();
+        readonly List<TrackEntry> tracks = new List<TrackEntry>();
+
+        /// <summary>The current entry of each track by index; null where a track is empty. A copy, so the game may change tracks while it walks them.</summary>
+        public TrackEntry[] Tracks => tracks.ToArray();
 
         public event TrackEntryDelegate Start, End, Complete;
         public event TrackEntryEventDelegate Event;
 
-        public TrackEntry GetCurrent(int trackIndex) { return trackIndex < Tracks.Count ? Tracks[trackIndex] : null; }
+        public TrackEntry GetCurrent(int trackIndex) { return trackIndex < tracks.Count ? tracks[trackIndex] : null; }
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop) { return SetAnimation(trackIndex, Find(animationName), loop); }
 
@@ -121,7 +123,7 @@ namespace Spine
                 current.Next = null;
                 if (current.nextTrackLast == -1)
                 {
-                    Tracks[trackIndex] = current.mixingFrom;
+                    tracks[trackIndex] = current.mixingFrom;
                     QueueEnd(current);
                     current = current.mixingFrom;
                 }
@@ -177,14 +179,14 @@ namespace Spine
         {
             bool was = draining;
             draining = true;
-            for (int i = 0; i < Tracks.Count; i++) ClearTrack(i);
-            Tracks.Clear();
+            for (int i = 0; i < tracks.Count; i++) ClearTrack(i);
+            tracks.Clear();
             draining = was;
             Drain();
         }
 
         /// <summary>Ends the track's entry and those it mixes from; drops its queue.</summary>
-        public void ClearTrack(int trackIndex)
+        void ClearTrack(int trackIndex)
         {
             var current = GetCurrent(trackIndex);
             if (current == null) return;
@@ -192,16 +194,16 @@ namespace Spine
             current.Next = null;
             for (var from = current.mixingFrom; from != null; from = from.mixingFrom) QueueEnd(from);
             current.mixingFrom = null;
-            Tracks[trackIndex] = null;
+            tracks[trackIndex] = null;
             Drain();
         }
 
         /// <summary>Advances every track by delta scaled by each entry's TimeScale: delays count down, queued entries take over, finished tracks clear.</summary>
         public void Update(float delta)
         {
-            for (int i = 0; i < Tracks.Count; i++)
+            for (int i = 0; i < tracks.Count; i++)
             {
-                var current = Tracks[i];
+                var current = tracks[i];
                 if (current == null) continue;
                 current.animationLast = current.nextAnimationLast;
                 current.trackLast = current.nextTrackLast;
@@ -229,7 +231,7 @@ namespace Spine
                 }
                 else if (current.trackLast >= current.TrackEnd && current.mixingFrom == null)
                 {
-                    Tracks[i] = null;
+                    tracks[i] = null;
                     QueueEnd(current);
                     continue;
                 }
@@ -246,7 +248,7 @@ namespace Spine
         /// <summary>Raises the timed events and completions that the last Update passed over.</summary>
         internal void Apply()
         {
-            foreach (var current in Tracks)
+            foreach (var current in tracks)
             {
                 if (current == null || current.delay > 0) continue;
                 for (var to = current; to.mixingFrom != null; to = to.mixingFrom)
@@ -310,7 +312,7 @@ namespace Spine
         void SetCurrent(int index, TrackEntry current)
         {
             var from = Expand(index);
-            Tracks[index] = current;
+            tracks[index] = current;
             if (from != null)
             {
                 current.mixingFrom = from;
@@ -331,8 +333,8 @@ namespace Spine
 
         TrackEntry Expand(int index)
         {
-            while (Tracks.Count <= index) Tracks.Add(null);
-            return Tracks[index];
+            while (tracks.Count <= index) tracks.Add(null);
+            return tracks[index];
         }
 
         Animation Find(string animationName)
