@@ -12,6 +12,7 @@ namespace UnityEngine
         public static void Reset()
         {
             SceneManager.inFrame = false;
+            World.deferWake = 0;
             World.DestroyAll(false);
             Scheduler.Reset();
             SceneManager.Reset();

@@ -90,7 +90,10 @@ namespace UnityEngine.SceneManagement
             if (old.IsValid() && old.name != "") sceneUnloaded?.Invoke(old);
             active = new Scene(name, IndexOf(name));
             Time.LevelLoaded();
-            scenes[IndexOf(name)].Value?.Invoke();
+            World.deferWake++;
+            try { scenes[IndexOf(name)].Value?.Invoke(); }
+            finally { World.deferWake--; }
+            World.WakeAll();
             activeSceneChanged?.Invoke(old, active);
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }

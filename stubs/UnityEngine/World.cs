@@ -66,8 +66,19 @@ namespace UnityEngine
             return c;
         }
 
+        // While a scene is built, Awake and OnEnable wait until all its objects exist, as in a loaded scene.
+        internal static int deferWake;
+
+        internal static void WakeAll()
+        {
+            foreach (GameObject go in objects.ToArray())
+                foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
+                    if (!mb.destroyed && Runs(go)) Wake(mb);
+        }
+
         static void Wake(MonoBehaviour mb)
         {
+            if (deferWake > 0) return;
             if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
             if (!mb.destroyed && mb.enabledValue && !mb.onEnableCalled && Runs(mb.gameObject)) { mb.onEnableCalled = true; Call(mb, "OnEnable"); }
         }

@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace TFE.Tests
+{
+    // J24: the empty scene components can be added and run frames without effect.
+    public class EmptyComponentTests : EngineTest
+    {
+        [Fact]
+        public void EmptySceneComponentsAddAndRun()
+        {
+            Type[] empty = { typeof(TFEMain), typeof(TFEGame), typeof(TFEHeadquarter), typeof(TFEMedails), typeof(TFEShop), typeof(TFETraining), typeof(EmptyTest), typeof(CustomDefineTester) };
+            var go = new GameObject("Scene", empty);
+            Frames(2);
+
+            Assert.Equal(empty.Length, go.GetComponents<MonoBehaviour>().Length);
+            Assert.True(go.activeInHierarchy);
+        }
+    }
+}
