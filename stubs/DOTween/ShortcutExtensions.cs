@@ -25,6 +25,16 @@ namespace DG.Tweening
             return DOScale(target, new Vector3(endValue, endValue, endValue), duration);
         }
 
+        public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
+        {
+            return DOTween.To(() => target.color, c => target.color = c, endValue, duration).SetTarget(target);
+        }
+
+        public static Tweener DOColor(this Material target, Color endValue, int propertyID, float duration)
+        {
+            return DOTween.To(() => target.GetColor(propertyID), c => { target.SetColor(propertyID, c); return c; }, endValue, duration).SetTarget(target);
+        }
+
         /// <summary>Kills every tween whose target is this component.</summary>
         public static void DOKill(this Component target) { TweenRunner.Kill(target); }
 

@@ -17,7 +17,7 @@ namespace UnityEngine
         }
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         private readonly Dictionary<int, object> properties = new Dictionary<int, object>();
 
