@@ -14,6 +14,8 @@ public static class Program
         // The web services the game contacts, as stand-ins on this machine; the settings point the game at them.
         var wordPress = new StandIns.WordPressStandInServer();
         WPServerSettings.instance.localServer = wordPress.url;
+        var diploma = new StandIns.DiplomaStandInServer();
+        Environment.SetEnvironmentVariable("UNITY_WEB_HOSTS", "diploma-service.example=" + diploma.url);
         EngineHost.Boot(game, null);
 
         var typed = new ConcurrentQueue<char>();
