@@ -67,7 +67,7 @@ namespace UnityEngine
             RunInitMethods(assembly, RuntimeInitializeLoadType.AfterSceneLoad);
         }
 
-        // One frame of the player loop.
+        // One frame of the player loop (what was destroyed between frames, e.g. in a scene's Awake, ends before Start).
         public static void Tick(float deltaTime = 1f / 60f)
         {
             SceneManager.inFrame = true;
@@ -75,6 +75,7 @@ namespace UnityEngine
             {
                 Time.Advance(deltaTime);
                 Input.BeginFrame();
+                World.DestroyDue();
                 World.StartNew(World.Running());
                 Physics.Step();
                 World.CallEach(World.Running(), "Update");
