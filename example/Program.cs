@@ -16,6 +16,8 @@ public static class Program
         WPServerSettings.instance.localServer = wordPress.url;
         var diploma = new StandIns.DiplomaStandInServer();
         Environment.SetEnvironmentVariable("UNITY_WEB_HOSTS", "diploma-service.example=" + diploma.url);
+        var dictionaries = new StandIns.FileStandInServer(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "TFE", "Dictionaries"));
+        TFEDictionarySettings.instance.url = dictionaries.url;
         EngineHost.Boot(game, null);
 
         var typed = new ConcurrentQueue<char>();
