@@ -5,7 +5,8 @@ using UnityEngine;
 namespace WelraNo.Extensions
 {
     /// <summary>
-    /// Conversions the game calls on colours, volumes, enums and characters.
+    /// Conversions and lookups the game calls on colours, volumes, enums, characters, objects and
+    /// rect sizes.
     /// </summary>
     public static class WelraNoExtensions
     {
@@ -44,6 +45,34 @@ namespace WelraNo.Extensions
         public static string DumpCharType(this char c)
         {
             return char.GetUnicodeCategory(c).ToString();
+        }
+
+        public static Color A(this Color color, float alpha)
+        {
+            return new Color(color.r, color.g, color.b, alpha);
+        }
+
+        public static T GetInterfaceComponent<T>(this GameObject go) where T : class
+        {
+            return go.GetComponent<T>();
+        }
+
+        /// <summary>
+        /// Looks on the object, then in its children, then in its parents.
+        /// </summary>
+        public static T GetComponentUltimate<T>(this GameObject go) where T : class
+        {
+            return go.GetComponent<T>() ?? go.GetComponentInChildren<T>() ?? go.GetComponentInParent<T>();
+        }
+
+        public static Vector2 GetSize(this RectTransform rt)
+        {
+            return rt.rect.size;
+        }
+
+        public static void SetSize(this RectTransform rt, Vector2 size)
+        {
+            rt.sizeDelta = size;
         }
     }
 }
