@@ -28,16 +28,16 @@ namespace UnityEngine
         {
             get
             {
-                float m12 = 2 * (y * z - w * x), m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y);
-                float m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z), m00 = 1 - 2 * (y * y + z * z), m20 = 2 * (x * z - w * y);
-                float ex = (float)Math.Asin(Mathf.Clamp(-m12, -1f, 1f)), ey, ez;
-                if (Math.Abs(m12) < 0.99999f) { ey = (float)Math.Atan2(m02, m22); ez = (float)Math.Atan2(m10, m11); }
-                else { ey = (float)Math.Atan2(-m20, m00); ez = 0f; }
+                double m12 = 2.0 * (y * z - w * x), m02 = 2.0 * (x * z + w * y), m22 = 1 - 2.0 * (x * x + y * y);
+                double m10 = 2.0 * (x * y + w * z), m11 = 1 - 2.0 * (x * x + z * z), m00 = 1 - 2.0 * (y * y + z * z), m20 = 2.0 * (x * z - w * y);
+                double cx = Math.Sqrt(m10 * m10 + m11 * m11), ex = Math.Atan2(-m12, cx), ey, ez;
+                if (cx > 1e-6) { ey = Math.Atan2(m02, m22); ez = Math.Atan2(m10, m11); }
+                else { ey = Math.Atan2(-m20, m00); ez = 0.0; }
                 return new Vector3(Deg(ex), Deg(ey), Deg(ez));
             }
             set { this = Euler(value); }
         }
-        static float Deg(float rad) { float d = rad * Mathf.Rad2Deg % 360f; return d < 0f ? d + 360f : d; }
+        static float Deg(double rad) { float d = (float)(rad * 180.0 / Math.PI % 360.0); return d < 0f ? d + 360f : d + 0f; }
 
         public Quaternion normalized
         {
