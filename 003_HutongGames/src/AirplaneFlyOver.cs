@@ -1,9 +1,7 @@
 using System;
 using DG.Tweening;
-using Febucci.UI;
 using WelraNo;
 using WelraNo.Extensions;
-using WelraNo.Tutorials;
 using TMPro;
 using UniRx;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using WelraNo.Tutorials;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// How a scene to go to is named; LoadScene goes there. Undefined loads nothing.
 /// </summary>
-public static class SceneSettings {
+public static partial class SceneSettings {
     public enum LoadEnum {
         Undefined,
         Name

@@ -6,7 +6,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using WelraNo.Extensions;
 using System.IO;
-using SceneSettings;
+using static SceneSettings;
 
 namespace WelraNo.xNode.SceneManager {
     /// <summary>
@@ -16,7 +16,7 @@ namespace WelraNo.xNode.SceneManager {
         [Serializable] public class Empty { }
 
         public List<SceneReferenceItem> exits;
-        public Empty enter;
+        [Input] public Empty enter;
         [HideInInspector]
         public SceneItem sceneItem;
 

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace WelraNo.Extensions
+{
+    /// <summary>
+    /// Colour helpers the fades and pulses call.
+    /// </summary>
+    public static class ColorExtensions
+    {
+        /// <summary>
+        /// The same colour with another alpha.
+        /// </summary>
+        public static Color Alfa(this Color color, float alpha)
+        {
+            return new Color(color.r, color.g, color.b, alpha);
+        }
+    }
+}
