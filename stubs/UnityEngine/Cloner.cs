@@ -27,12 +27,12 @@ namespace UnityEngine
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject root = Build(source, map);
             foreach (var pair in map.ToArray())
-                if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
+                if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
             root.name = source.name + "(Clone)";
             Transform rt = root.transform;
             if (parent != null) rt.SetParent(parent, false);
             if (position.HasValue) { rt.position = position.Value; rt.rotation = rotation.Value; }
-            else if (parent != null && worldSpace) { rt.position = source.transform.position; rt.rotation = source.transform.rotation; }
+            else if (parent == null ? source.transform.parent != null : worldSpace) { rt.position = source.transform.position; rt.rotation = source.transform.rotation; }
             root.activeSelfValue = source.activeSelf;
             World.ActiveChanged(root, false);
             return map[original] as Object;

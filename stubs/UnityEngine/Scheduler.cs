@@ -19,7 +19,7 @@ namespace UnityEngine
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string name = null)
         {
             if (routine == null) { Debug.LogError("Coroutine routine is null"); return null; }
-            if (!owner.gameObject.activeInHierarchy)
+            if (!World.Runs(owner.gameObject))
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
@@ -85,7 +85,7 @@ namespace UnityEngine
             foreach (Coroutine co in running.ToArray())
             {
                 if (co.done) continue;
-                if (!co.owner || !co.owner.gameObject.activeInHierarchy) { Finish(co); continue; }
+                if (!co.owner || !World.Runs(co.owner.gameObject)) { Finish(co); continue; }
                 if (Ready(co)) Step(co);
             }
             foreach (Invocation inv in invokes.ToArray())
@@ -101,7 +101,7 @@ namespace UnityEngine
         internal static void RunEndOfFrame()
         {
             foreach (Coroutine co in running.Where(c => c.waitingOn is WaitForEndOfFrame).ToArray())
-                if (!co.done && co.owner && co.owner.gameObject.activeInHierarchy) Step(co);
+                if (!co.done && co.owner && World.Runs(co.owner.gameObject)) Step(co);
         }
 
         internal static void Stop(MonoBehaviour owner, IEnumerator routine)
