@@ -57,11 +57,14 @@ public class TFEGPShip : TFEGPObject
     }
 
     /// <summary>
-    /// Moves the ship along z from the spawning point to the point where its movement starts.
+    /// Moves the ship along z from the spawning point to the point where its movement starts. The
+    /// agent is off meanwhile, so the tween alone moves the ship, and steers it from there on.
     /// </summary>
     public void EnterScreen(float zMovementStartingPoint, float enteringScreenTime)
     {
-        transform.DOMove(new Vector3(transform.position.x, transform.position.y, zMovementStartingPoint), enteringScreenTime);
+        navMeshAgent.enabled = false;
+        transform.DOMove(new Vector3(transform.position.x, transform.position.y, zMovementStartingPoint), enteringScreenTime)
+            .OnComplete(() => navMeshAgent.enabled = true);
     }
 
     /// <summary>

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
-using WelraNo.Extensions.Unity.MonoBehaviour;
-using WelraNo.Extensions.Unity.GameObject;
 using WelraNo.Settings;
 using static Lang;
-using Events;
 using static TFE;
 
 /// <summary>

@@ -15,7 +15,7 @@ namespace UnityEngine
         public readonly float min, max;
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    public sealed class HideInInspector : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

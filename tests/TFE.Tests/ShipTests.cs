@@ -1,0 +1,140 @@
+extern alias game;
+using System.Collections.Generic;
+using PathologicalGames;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Events;
+using WelraNo.Settings;
+using Xunit;
+using static game::TFE;
+
+namespace TFE.Tests
+{
+    public class ShipTests : EngineTest
+    {
+        static T Make<T>(string name, Transform parent = null) where T : Component
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
+
+        static PlayMakerFSM Fsm(Component owner) { return owner.gameObject.AddComponent<PlayMakerFSM>(); }
+
+        static MeshRenderer Renderer() { return Make<MeshRenderer>("Renderer"); }
+
+        static void Prefab(string id, string category, System.Func<GameObject> build)
+        {
+            Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = id, category = category, prefab = EngineHost.Prefab(build) });
+        }
+
+        static TFEGPBrainShipProjectile Rocket()
+        {
+            var rocket = Make<TFEGPBrainShipProjectile>("Rocket");
+            rocket.projectileType = TFEGPBrainShipProjectile.ProjectileType.Rocket;
+            rocket.baseSpeed = 20;
+            rocket.speedCurve = AnimationCurve.Linear(0, 1, 1, 1);
+            rocket.collisionDistance = 0.95f;
+            return rocket;
+        }
+
+        // The mission scene's parts that a typed word goes through: the mission, the player's ship
+        // with its rocket launchers, the HUD, the spawning manager, the effects and the pools.
+        static void BuildMission()
+        {
+            Make<Camera>("Main Camera").tag = "MainCamera";
+            foreach (var pool in new[] { "Ships", "BSProjectiles", "VFX", "TargetLines", "Collectables", "Turrets" })
+                PoolManager.Pools.Create(pool);
+
+            Prefab("rocket", "", () => Rocket().gameObject);
+            Prefab("explosion", "vfx_explosions", () => Make<Rigidbody>("Explosion").gameObject);
+            Prefab("target_line", "bs_projectiles", () => { var l = Make<TFEGPTargetLine>("TargetLine"); l.lineRenderer = l.gameObject.AddComponent<LineRenderer>(); return l.gameObject; });
+            Prefab("gp_text", "collectables", () => Fsm(Make<Transform>("Text")).gameObject);
+
+            var bs = Make<TFEGPBrainShip>("BrainShip");
+            bs.mainFSM = Fsm(bs); bs.hullFSM = Fsm(Make<Transform>("Hull")); bs.rocketLauncherFSM = Fsm(Make<Transform>("Launcher"));
+            bs.engineParticleUtilities = Make<TFEGPParticleUtilities>("Engine");
+            bs.cannonT = Make<Transform>("Cannon", bs.transform);
+            bs.leftRocketLauncherT = Make<Transform>("LeftLauncher", bs.transform);
+            bs.rightRocketLauncherT = Make<Transform>("RightLauncher", bs.transform);
+            bs.leftRocket = Rocket();
+            bs.rightRocket = Rocket();
+
+            var ui = Make<TFEGPUI>("UI");
+            ui.uiLeft = Make<TFEGPUILeft>("Left", ui.transform);
+            ui.uiLeft.shotsFSM = Fsm(ui.uiLeft);
+
+            var gp = Make<TFEGP>("GamePlay");
+            gp.ui = ui;
+            gp.activeShips = new List<TFEGPShip>();
+            gp.timeRestrainedShips = new List<TFEGPShip>();
+            gp.activeCapsules = new List<TFEGPCapsule>();
+            gp.activeProjectiles = new List<TFEGPProjectile>();
+
+            Make<TFEGPSpawningManager>("Spawning").screenRatioRef = 1;
+
+            var vfx = Make<TFEGPVfx>("Vfx");
+            vfx.damageFeedbackMR = Renderer();
+            vfx.nukeExplosionFeedbackMR = Renderer();
+            vfx.laserExplosionFeedbackMR = Renderer();
+            vfx.timeStopFeedbackMR = Renderer();
+        }
+
+        // A ship with one part whose word has the given length.
+        static GameObject ShipPrefab(int wordLength)
+        {
+            return EngineHost.Prefab(() =>
+            {
+                var ship = Make<TFEGPShip>("Ship");
+                ship.fsm = Fsm(ship);
+                ship.navMeshAgent = ship.gameObject.AddComponent<NavMeshAgent>();
+                ship.OnDestroyed = new UnityEvent();
+
+                var part = Make<TFEGPObjectPart>("Part", ship.transform);
+                part.OnDestroyedUE = new UnityEvent();
+                var word = Make<TFEGPWord>("Word", part.transform);
+                word.length = wordLength;
+                word.initialState = WordState.Active;
+                word.tmp = Make<TMPro.TextMeshPro>("Text", word.transform);
+                word.tmpBackground = Make<SpriteRenderer>("Background", word.transform);
+                word.backgroundRect = Make<RectTransform>("BackgroundRect", word.transform);
+                word.startingPointRect = Make<RectTransform>("StartingPoint", word.transform);
+                word.partPositionT = Make<Transform>("PartPosition", part.transform);
+                word.wordPositionT = Make<Transform>("WordPosition", part.transform);
+                part.word = word;
+
+                ship.layersRef = new List<TFEGPObject.Layer> { new TFEGPObject.Layer { parts = new List<TFEGPObjectPart> { part } } };
+                return ship.gameObject;
+            });
+        }
+
+        [Fact]
+        public void TypingAShipsWordDestroysTheShip()
+        {
+            EngineHost.Boot(typeof(TFEGPShip).Assembly, null);
+            NewGame("Pilot", Difficulty.Easy, Mode.ARC);
+            BuildMission();
+            Frames(2);
+
+            var ship = PoolManager.Pools["Ships"].Spawn(ShipPrefab(4)).GetComponent<TFEGPShip>();
+            SRF.Components.SRSingleton<TFEGP>.Instance.activeShips.Add(ship);
+            var destroyed = new List<TFEGPShip>();
+            ship.OnShipDestroyed = destroyed.Add;
+            var word = ship.GetComponentInChildren<TFEGPWord>();
+            // The word comes from the dictionary on a worker thread, so frames wait for it in real time.
+            for (int i = 0; i < 500 && word.wordLength == 0; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
+            ship.InitializeLayers();
+            Frames(90);
+            Assert.Equal(4, word.word.Length);
+
+            EngineHost.TypeText(word.word.ToLower());
+            Frames(120);
+
+            Assert.Equal(new[] { ship }, destroyed);
+            Assert.True(ship.destroyedByPlayer);
+            Assert.Empty(SRF.Components.SRSingleton<TFEGP>.Instance.activeShips);
+            Assert.Equal(4, gamePlay.data.energy);
+            Assert.False(PoolManager.Pools["Ships"].IsSpawned(ship.transform));
+        }
+    }
+}
