@@ -88,6 +88,7 @@ namespace HutongGames.PlayMaker
     public class FsmEnum : NamedVariable
     {
         public Enum Value { get; set; }
+        public static implicit operator FsmEnum(Enum value) { return new FsmEnum { Value = value }; }
     }
 
     [Serializable]
