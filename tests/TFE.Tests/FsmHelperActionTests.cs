@@ -1,0 +1,102 @@
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using Xunit;
+
+namespace TFE.Tests
+{
+    // J21: the small PlayMaker actions the scenes chain: waits, GUI events, sprite animation, 3D text.
+    public class FsmHelperActionTests : EngineTest
+    {
+        static T Made<T>() where T : FsmStateAction, new()
+        {
+            var action = new T();
+            action.Reset();
+            return action;
+        }
+
+        [Fact]
+        public void SenderWakesTheListenerAfterTheWait()
+        {
+            var wait = Made<WaitForFramesAction>();
+            wait.frames = 3;
+            var send = Made<GUIEventSender>();
+            send.id = "start";
+            var sender = new GameObject("Sender").AddComponent<PlayMakerFSM>();
+            sender.AddState("Wait", wait);
+            sender.AddState("Send", send);
+            sender.AddTransition("Wait", "FINISHED", "Send");
+
+            var listen = Made<GUIEventListener>();
+            listen.id = "start";
+            var text = Made<Text3DAction>();
+            text.contentString = "GO";
+            var label = new GameObject("Label", typeof(TextMesh));
+            var listener = label.AddComponent<PlayMakerFSM>();
+            listener.AddState("Listen", listen);
+            listener.AddState("Show", text);
+            listener.AddTransition("Listen", "FINISHED", "Show");
+
+            Frames(2);
+            Assert.Equal("Listen", listener.ActiveStateName);
+            Frames(3);
+            Assert.Equal("Show", listener.ActiveStateName);
+            Assert.Equal("<color=white>GO</color>", label.GetComponent<TextMesh>().text);
+        }
+
+        [Fact]
+        public void ListenerMatchesByRegexAndTimesOut()
+        {
+            var listen = Made<GUIEventListener>();
+            listen.regex = true;
+            listen.id = "^level[0-9]$";
+            listen.trueEvent = new FsmEvent("MATCH");
+            listen.falseEvent = new FsmEvent("OTHER");
+            listen.timeout = 1f;
+            listen.timeoutEvent = new FsmEvent("LATE");
+            var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+            fsm.AddState("Listen", listen);
+            fsm.AddState("Match");
+            fsm.AddState("Other");
+            fsm.AddState("Late");
+            fsm.AddGlobalTransition("MATCH", "Match");
+            fsm.AddGlobalTransition("OTHER", "Other");
+            fsm.AddGlobalTransition("LATE", "Late");
+            fsm.AddTransition("Other", "AGAIN", "Listen");
+            Frames(1);
+
+            GUIEventListener.CallEvent("level12");
+            Assert.Equal("Other", fsm.ActiveStateName);
+            fsm.SendEvent("AGAIN");
+            GUIEventListener.CallEvent("level3");
+            Assert.Equal("Match", fsm.ActiveStateName);
+
+            fsm.SendEvent("OTHER");
+            fsm.SendEvent("AGAIN");
+            Frames(70);
+            Assert.Equal("Late", fsm.ActiveStateName);
+        }
+
+        [Fact]
+        public void AnimateSpriteActionPlaysToTheEnd()
+        {
+            var go = new GameObject("Narrator");
+            var sprite = go.AddComponent<AnimateSprite>();
+            sprite.frames = new[] { new Sprite(), new Sprite(), new Sprite() };
+            sprite.framesPerSecond = 10;
+            var play = Made<AnimateSpriteAction>();
+            play.OnComplete = new FsmEvent("DONE");
+            var fsm = go.AddComponent<PlayMakerFSM>();
+            fsm.AddState("Play", play);
+            fsm.AddState("Done");
+            fsm.AddTransition("Play", "DONE", "Done");
+
+            Frames(1, 0.15f);
+            Assert.Equal("Play", fsm.ActiveStateName);
+            Assert.Same(sprite.frames[1], go.GetComponent<SpriteRenderer>().sprite);
+            Frames(2, 0.15f);
+            Assert.Equal("Done", fsm.ActiveStateName);
+            Assert.Same(sprite.frames[2], go.GetComponent<SpriteRenderer>().sprite);
+        }
+    }
+}
