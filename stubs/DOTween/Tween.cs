@@ -17,7 +17,7 @@ namespace DG.Tweening
     {
         internal float duration, delay, position;
         internal Ease ease = Ease.OutQuad;
-        internal bool ignoreTimeScale, started, active = true;
+        internal bool ignoreTimeScale, started, active = true, playing = true;
         internal object target;
         internal TweenCallback onStart, onUpdate, onComplete;
 
@@ -34,6 +34,7 @@ namespace DG.Tweening
         {
             if (target is UnityEngine.Object o && o == null) active = false;
             if (!active) return false;
+            if (!playing) return true;
             if (delay > 0f) { delay -= dt; if (delay > 0f) return true; dt = -delay; delay = 0f; }
             if (!started) { started = true; Startup(); onStart?.Invoke(); if (!active) return false; }
             position = Mathf.Min(position + dt, duration);
