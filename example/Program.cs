@@ -18,7 +18,8 @@ public static class Program
         Environment.SetEnvironmentVariable("UNITY_WEB_HOSTS", "diploma-service.example=" + diploma.url);
         var dictionaries = new StandIns.FileStandInServer(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "TFE", "Dictionaries"));
         TFEDictionarySettings.instance.url = dictionaries.url;
-        EngineHost.Boot(game, null);
+        EngineHost.RegisterScene("Typing", TypingScene.Build);
+        EngineHost.Boot(game, "Typing");
 
         var typed = new ConcurrentQueue<char>();
         bool ended = false;

@@ -1,0 +1,60 @@
+// A mission scene's objects for typing, built in code as the scene and its prefabs would hold them (art is
+// blank): camera, brain ship, the gameplay and spawning managers, the target line pool, and enemy words
+// that come after the mission's start. What the screen would show of the words is written out.
+using System;
+using System.Collections;
+using PathologicalGames;
+using TMPro;
+using UnityEngine;
+using WelraNo.Settings;
+
+public static class TypingScene
+{
+    public static void Build()
+    {
+        new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+        new GameObject("BrainShip", typeof(TFEGPBrainShip)).GetComponent<TFEGPBrainShip>().enabled = false;
+        var targetLine = EngineHost.Prefab(() =>
+        {
+            var go = new GameObject("TargetLine", typeof(LineRenderer), typeof(TFEGPTargetLine));
+            go.GetComponent<TFEGPTargetLine>().lineRenderer = go.GetComponent<LineRenderer>();
+            return go;
+        });
+        Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = "target_line", category = "bs_projectiles", prefab = targetLine });
+        PoolManager.Pools.Create("TargetLines");
+        var gp = new GameObject("GP", typeof(TFEGP), typeof(TFEGPSpawningManager)).GetComponent<TFEGP>();
+        TFE.Words.OnWordFocused = w => Console.WriteLine("typing " + w.word + " : " + w.word.Substring(0, w.charIndex));
+        gp.StartCoroutine(Spawn());
+    }
+
+    // Three words after the mission's start; a finished word leaves and a new one comes.
+    static IEnumerator Spawn()
+    {
+        yield return null;
+        for (int length = 3; length <= 5; length++) Word(length);
+    }
+
+    static void Word(int length)
+    {
+        var go = new GameObject("Word");
+        go.SetActive(false);
+        var word = go.AddComponent<TFEGPWord>();
+        word.initialState = TFE.WordState.Active;
+        word.length = length;
+        word.tmp = new GameObject("Text").AddComponent<TextMeshPro>();
+        word.tmpBackground = new GameObject("Background").AddComponent<SpriteRenderer>();
+        word.backgroundRect = new GameObject("BackgroundRect").AddComponent<RectTransform>();
+        word.startingPointRect = new GameObject("StartingPoint").AddComponent<RectTransform>();
+        word.partPositionT = new GameObject("Part").transform;
+        word.wordPositionT = new GameObject("WordPosition").transform;
+        string text = "";
+        word.OnWordReady = () => Console.WriteLine("word : " + (text = word.word));
+        word.OnDone = () =>
+        {
+            Console.WriteLine("done : " + text);
+            UnityEngine.Object.Destroy(go);
+            Word(length);
+        };
+        go.SetActive(true);
+    }
+}

@@ -1,0 +1,119 @@
+extern alias game;
+using System.Linq;
+using System.Threading;
+using PathologicalGames;
+using TMPro;
+using UnityEngine;
+using WelraNo.Settings;
+using Xunit;
+using Game = game::TFE;
+
+namespace TFE.Tests
+{
+    public class TypingTests : EngineTest
+    {
+        TFEGP gp;
+
+        // The mission scene's part for typing: camera, brain ship, gameplay and spawning managers,
+        // the target line prefab and its pool.
+        void BuildScene()
+        {
+            BootTests.BootGame();
+            Game.gamePlay = new Game.GamePlay();
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            new GameObject("BrainShip", typeof(TFEGPBrainShip)).GetComponent<TFEGPBrainShip>().enabled = false;
+            var targetLine = EngineHost.Prefab(() =>
+            {
+                var go = new GameObject("TargetLine", typeof(LineRenderer), typeof(TFEGPTargetLine));
+                go.GetComponent<TFEGPTargetLine>().lineRenderer = go.GetComponent<LineRenderer>();
+                return go;
+            });
+            Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = "target_line", category = "bs_projectiles", prefab = targetLine });
+            PoolManager.Pools.Create("TargetLines");
+            gp = new GameObject("GP", typeof(TFEGP), typeof(TFEGPSpawningManager)).GetComponent<TFEGP>();
+            Frames(1);
+            gp.startCinematicCompleted = true;
+        }
+
+        // A word as the enemy prefabs hold it; the dictionary's answer is then replaced by text.
+        static TFEGPWord Word(string text)
+        {
+            var go = new GameObject("Word");
+            go.SetActive(false);
+            var word = go.AddComponent<TFEGPWord>();
+            word.initialState = Game.WordState.Active;
+            word.length = text.Length;
+            word.tmp = new GameObject("Text").AddComponent<TextMeshPro>();
+            word.tmpBackground = new GameObject("Background").AddComponent<SpriteRenderer>();
+            word.backgroundRect = new GameObject("BackgroundRect").AddComponent<RectTransform>();
+            word.startingPointRect = new GameObject("StartingPoint").AddComponent<RectTransform>();
+            word.partPositionT = new GameObject("Part").transform;
+            word.wordPositionT = new GameObject("WordPosition").transform;
+            go.SetActive(true);
+            for (int i = 0; i < 500 && word.word == ""; i++) { Frames(1); Thread.Sleep(5); }
+            word.word = word.tmp.text = text;
+            return word;
+        }
+
+        static void Type(string text)
+        {
+            EngineHost.TypeText(text);
+            Frames(1);
+        }
+
+        static void Press(KeyCode key)
+        {
+            EngineHost.PressKey(key);
+            Frames(1);
+            EngineHost.ReleaseKey(key);
+            Frames(1);
+        }
+
+        static string LastFX()
+        {
+            return GameObject.Find("SM").GetComponents<AudioSource>().First().clip.name;
+        }
+
+        [Fact]
+        public void TypedKeysRewriteWordsSharingALetterUntilOneIsDone()
+        {
+            BuildScene();
+            var cat = Word("CAT");
+            var car = Word("CAR");
+
+            Type("c");
+            Assert.Equal(Game.WordState.Rewrite, cat.state);
+            Assert.Equal(Game.WordState.Rewrite, car.state);
+            Type("a");
+            Assert.Equal(2, car.charIndex);
+            Type("t");
+            Assert.Equal(Game.WordState.Done, cat.state);
+            Assert.Equal(Game.WordState.Active, car.state);
+            Assert.Equal(0, car.charIndex);
+
+            Type("x");
+            Assert.Equal("KEY_WRONG", LastFX());
+        }
+
+        [Fact]
+        public void EscapeAndBackspaceResetTheRewriteAndAPausedGameDropsKeys()
+        {
+            BuildScene();
+            var dog = Word("DOG");
+
+            Type("do");
+            Press(KeyCode.Backspace);
+            Assert.Equal(Game.WordState.Active, dog.state);
+            Assert.Equal(0, dog.charIndex);
+
+            Type("d");
+            Press(KeyCode.Escape);
+            Assert.Equal(Game.WordState.Active, dog.state);
+            Assert.False(gp.paused);
+
+            gp.paused = true;
+            Type("d");
+            Assert.Equal(Game.WordState.Active, dog.state);
+        }
+    }
+}

@@ -1,0 +1,58 @@
+extern alias game;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
+using LiteDB;
+using UniRx;
+using Xunit;
+using Game = game::TFE;
+
+namespace TFE.Tests
+{
+    public class WordsTests : EngineTest
+    {
+        // Asks as a word on screen does: the answer comes back on the main thread, in a frame.
+        static string Word(int length)
+        {
+            string word = null;
+            Game.Dictionary.GetWord(length).ToObservable().Subscribe(s => word = s);
+            for (int i = 0; i < 500 && word == null; i++) { Frames(1); Thread.Sleep(5); }
+            return word;
+        }
+
+        [Fact]
+        public void ArcadeDrawsDictionaryWordsOfEachLengthAndTheCacheFills()
+        {
+            BootTests.BootGame();
+            Game.player.Mode = Game.Mode.ARC;
+
+            var cache = (ConcurrentDictionary<int, ConcurrentQueue<string>>)typeof(Game.Dictionary).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            for (int i = 0; i < 3000 && Enumerable.Range(1, 19).Any(n => cache[n].Count < 20); i++) Thread.Sleep(10);
+            Assert.All(Enumerable.Range(1, 19), n => Assert.Equal(20, cache[n].Count));
+
+            var bytes = System.IO.File.ReadAllBytes(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources/TFE/Dictionaries/en.bytes"));
+            using (var db = new LiteRepository(new System.IO.MemoryStream(bytes)))
+            {
+                foreach (int n in new[] { 1, 7, 20 })
+                {
+                    string word = Word(n);
+                    Assert.Equal(n, word.Length);
+                    Assert.True(db.Query<BsonDocument>("words").Where("$.Text = @0", word).Exists(), word);
+                }
+            }
+        }
+
+        [Fact]
+        public void EduBuildsWordsFromTheMissionsCharset()
+        {
+            BootTests.BootGame();
+            Game.player.Mode = Game.Mode.EDU;
+            Game.player.Universe = Game.Universe.Droids;
+            Game.player.Mission = 2;
+
+            Assert.Matches(new Regex("^[fjdksl]{20}$"), Word(20));
+        }
+    }
+}
