@@ -81,6 +81,7 @@ namespace UnityEngine
                 World.CallEach(World.Running(), "Update");
                 Scheduler.RunFrame();
                 World.CallEach(World.Running(), "LateUpdate");
+                World.CallGui(Input.Events());
                 Scheduler.RunEndOfFrame();
                 World.DestroyDue();
             }

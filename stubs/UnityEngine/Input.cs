@@ -77,6 +77,21 @@ namespace UnityEngine
             nextScroll = 0f;
         }
 
+        // This frame's key and mouse events, in the order the engine's GUI hands them to OnGUI.
+        internal static System.Collections.Generic.List<Event> Events()
+        {
+            var events = new System.Collections.Generic.List<Event>();
+            var gui = new Vector2(mousePosition.x, Screen.height - mousePosition.y);
+            foreach (char c in inputString) events.Add(new Event { type = EventType.KeyDown, keyCode = KeyOf(c), character = c, mousePosition = gui });
+            foreach (KeyCode k in down.Where(k => k < KeyCode.Mouse0 && !typedLast.Contains(k)))
+                events.Add(new Event { type = EventType.KeyDown, keyCode = k, mousePosition = gui });
+            foreach (KeyCode k in up.Where(k => k < KeyCode.Mouse0)) events.Add(new Event { type = EventType.KeyUp, keyCode = k, mousePosition = gui });
+            if (down.Contains(KeyCode.Mouse0)) events.Add(new Event { type = EventType.MouseDown, mousePosition = gui });
+            if (up.Contains(KeyCode.Mouse0)) events.Add(new Event { type = EventType.MouseUp, mousePosition = gui });
+            if (scroll != 0f) events.Add(new Event { type = EventType.ScrollWheel, mousePosition = gui });
+            return events;
+        }
+
         internal static KeyCode KeyOf(char c)
         {
             if (c >= 'A' && c <= 'Z') c = char.ToLowerInvariant(c);

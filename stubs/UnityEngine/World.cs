@@ -224,6 +224,21 @@ namespace UnityEngine
                 if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) Call(mb, message);
         }
 
+        // After the frame is drawn OnGUI hears a Layout event, this frame's input events, then Repaint.
+        internal static void CallGui(List<Event> input)
+        {
+            var events = new List<Event> { new Event { type = EventType.Layout } };
+            events.AddRange(input);
+            events.Add(new Event { type = EventType.Repaint });
+            foreach (Event e in events)
+            {
+                Event.current = e;
+                foreach (MonoBehaviour mb in Running())
+                    if (mb.started && mb.isActiveAndEnabled && FindMethod(mb.GetType(), "OnGUI") != null) Call(mb, "OnGUI");
+            }
+            Event.current = null;
+        }
+
         internal static MethodInfo FindMethod(Type type, string name, int parameters = 0)
         {
             string key = type.FullName + ":" + name + ":" + parameters;
