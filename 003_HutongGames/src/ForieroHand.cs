@@ -1,7 +1,6 @@
 using UnityEngine;
 using Spine;
 using Spine.Unity;
-using static Foriero.RandomGenerator;
 using static WelraNo.Spine.SpineExtensions;
 
 
@@ -77,7 +76,7 @@ public class ForieroHand : MonoBehaviour, ForieroSettings.IForieroHand
         // call.
         ISkeletonComponent iSkeletonComponent = null;
 
-        GetSpineInterfaces(this, out iAnimationState, out iSkeletonAnimation, out iSkeletonComponent);
+        this.GetSpineInterfaces(out iAnimationState, out iSkeletonAnimation, out iSkeletonComponent);
 
         singleton = this;
     }

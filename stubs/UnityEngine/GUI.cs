@@ -12,7 +12,7 @@ namespace UnityEngine
 
     public class Font : Object { }
 
-    public class Event
+    public partial class Event
     {
         public static Event current { get; set; }
 
