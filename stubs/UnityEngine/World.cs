@@ -136,7 +136,6 @@ namespace UnityEngine
             switch (obj)
             {
                 case GameObject go:
-                    if (Runs(go)) Deactivate(go);
                     DestroyTree(go);
                     go.transform.Detach();
                     break;
@@ -162,13 +161,14 @@ namespace UnityEngine
             }
         }
 
+        // The parent ends first; a child that its OnDestroy moves elsewhere lives on.
         static void DestroyTree(GameObject go)
         {
-            foreach (Transform child in go.transform.Cast<Transform>().ToArray()) DestroyTree(child.gameObject);
             foreach (Component c in go.components.ToArray())
             {
                 if (c is MonoBehaviour mb)
                 {
+                    Sleep(mb);
                     if (mb.awoken) Call(mb, "OnDestroy");
                     Scheduler.StopAll(mb);
                     Scheduler.CancelInvoke(mb, null);
@@ -177,6 +177,7 @@ namespace UnityEngine
             }
             go.destroyed = true;
             objects.Remove(go);
+            foreach (Transform child in go.transform.Cast<Transform>().ToArray()) DestroyTree(child.gameObject);
         }
 
         internal static void DestroyAll(bool keepKept)
