@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using WelraNo.Extensions;
 using WelraNo.Spine;
-using WelraNo.Timer;
-using WelraNo.Util;
 using JetBrains.Annotations;
 using MoreLinq.Extensions;
 using Spine;

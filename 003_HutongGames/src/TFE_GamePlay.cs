@@ -557,7 +557,7 @@ public static partial class TFE
         /// <summary>
         /// Folds mission results into the profile: power-up counts, energy bonuses from the three
         /// active power-ups, leftover lives, and the medal for the current mission. It then saves.
-        /// The medal index is Mission-1, clamped to 0..24, so mission 0 writes slot 0.
+        /// The medal index is the mission number, clamped to 0..24.
         /// </summary>
         public void Add(GamePlay gp)
         {
@@ -572,7 +572,7 @@ public static partial class TFE
             gp.data.energy += gp.PowerUps[PowerUpTypes.Laser].Bonus;
             gp.data.energy += gp.PowerUps[PowerUpTypes.TimeStop].Bonus;
             data.Lives += gp.lives;
-            Medails[Mathf.Clamp(Mission-1, 0, 24)] = gp.medail;
+            Medails[Mathf.Clamp(Mission, 0, 24)] = gp.medail;
             data.Add(gp.data);
             
             Save();

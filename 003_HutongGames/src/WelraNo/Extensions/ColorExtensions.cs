@@ -12,7 +12,12 @@ namespace WelraNo.Extensions
         /// </summary>
         public static Color Alfa(this Color color, float alpha)
         {
-            return new Color(color.r, color.g, color.b, alpha);
+            return color.A(alpha);
+        }
+
+        public static Color SetAlpha(this Color color, float alpha)
+        {
+            return color.A(alpha);
         }
     }
 }

@@ -1,4 +1,4 @@
-using WelraNo.Publishing;
+using WelraNo;
 using UnityEngine;
 
 namespace HutongGames.PlayMaker.Actions
