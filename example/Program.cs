@@ -7,6 +7,8 @@ using UnityEngine;
 
 public static class Program
 {
+    static bool ended;
+
     public static int Main(string[] args)
     {
         Assembly game = Assembly.Load("TFE");
@@ -22,12 +24,11 @@ public static class Program
         EngineHost.Boot(game, "Typing");
 
         var typed = new ConcurrentQueue<char>();
-        bool ended = false;
         var reader = new Thread(() =>
         {
             int c;
             while ((c = Console.In.Read()) != -1) typed.Enqueue((char)c);
-            ended = true;
+            Volatile.Write(ref ended, true);
         }) { IsBackground = true };
         reader.Start();
 
@@ -35,7 +36,7 @@ public static class Program
         while (!Application.isQuitting)
         {
             if (typed.TryDequeue(out char ch)) EngineHost.TypeText(ch.ToString());
-            else if (ended) break;
+            else if (Volatile.Read(ref ended)) break;
             EngineHost.Tick(1f / 60f);
             if (!Console.IsInputRedirected) Thread.Sleep(16);
         }
