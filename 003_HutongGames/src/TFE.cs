@@ -293,16 +293,13 @@ public static partial class TFE
             {
                 if (TFEDebugSettings.debug) Debug.Log("TFE | DB : Initialing Cache");
                 
-                // The charset is captured once, when the filler task starts. If the player's mode
-                // changes later, this task keeps using the old value.
-                var anagram = Anagram();
-                
                 Task.Run(async () =>
                 {
                     while (true)
                     {
                         if (_initialized)
                         {
+                            var anagram = Anagram();
                             for (int i = 1; i < 20; i++)
                             {
                                 if (cache.ContainsKey(i))

@@ -44,6 +44,8 @@ namespace TFE.Tests
             }
         }
 
+        // After a switch to EDU, the words the cache held for arcade play are used up first; then the
+        // filler and a length it does not cache both give words of the mission's charset.
         [Fact]
         public void EduBuildsWordsFromTheMissionsCharset()
         {
@@ -51,7 +53,10 @@ namespace TFE.Tests
             Game.player.Mode = Game.Mode.EDU;
             Game.player.Universe = Game.Universe.Droids;
             Game.player.Mission = 2;
+            Thread.Sleep(500);
+            for (int i = 0; i < 20; i++) Word(5);
 
+            Assert.Matches(new Regex("^[fjdksl]{5}$"), Word(5));
             Assert.Matches(new Regex("^[fjdksl]{20}$"), Word(20));
         }
     }
