@@ -10,21 +10,21 @@ namespace HutongGames.PlayMaker
 {
     public class FsmState
     {
-        internal FsmState(string name, FsmStateAction[] actions, Dictionary<string, string> transitions)
+        internal FsmState(string name, FsmStateAction[] actions)
         {
             Name = name;
             Actions = actions;
-            this.transitions = transitions;
         }
-        public string Name { get; }
-        public FsmStateAction[] Actions { get; }
-        internal readonly Dictionary<string, string> transitions;
+        public string Name { get; private set; }
+        public FsmStateAction[] Actions { get; internal set; }
+        internal Dictionary<string, string> transitions = new Dictionary<string, string>();
     }
 
     [Serializable]
     public class Fsm
     {
-        // Instantiate copies the fields an FSM's data lives in and leaves out the run-time ones.
+        // Instantiate copies the fields an FSM's data lives in (its actions excepted: PlayMakerFSM copies those) and leaves out the
+        // run-time ones.
         internal Dictionary<string, FsmState> states = new Dictionary<string, FsmState>();
         internal Dictionary<string, string> globalTransitions = new Dictionary<string, string>();
         internal string startState;
@@ -67,6 +67,17 @@ namespace HutongGames.PlayMaker
             foreach (var state in states.Values)
                 foreach (var action in state.Actions) Prepare(action);
             if (startState != null) Enter(states[startState]);
+        }
+
+        // A disabled FSM leaves its state; enabled again, it starts over from the start state.
+        internal void Stop()
+        {
+            if (!started) return;
+            started = false;
+            FsmState leaving = active;
+            active = null;
+            entries++;
+            if (leaving != null) foreach (var action in leaving.Actions) action.OnExit();
         }
 
         internal void Update()

@@ -1,4 +1,5 @@
-// Stand-in for PlayMaker's PlayMakerFSM component: hosts one Fsm, starts it, runs it each frame and takes events by name.
+// Stand-in for PlayMaker's PlayMakerFSM component: hosts one Fsm, starts it, runs it each frame and takes events by name; disabled,
+// it stops, and it starts over when it runs again.
 // Graphs are editor data, so the host builds them in code: AddState (the first added is the start state unless StartState says
 // otherwise), AddTransition, AddGlobalTransition; variables come from FsmVariables.GetFsmX(name).
 using System;
@@ -10,7 +11,7 @@ using UnityEngine;
 
 public class PlayMakerFSM : MonoBehaviour
 {
-    static readonly ConditionalWeakTable<Dictionary<string, FsmState>, PlayMakerFSM> builders = new ConditionalWeakTable<Dictionary<string, FsmState>, PlayMakerFSM>();
+    static readonly ConditionalWeakTable<FsmStateAction, PlayMakerFSM> builders = new ConditionalWeakTable<FsmStateAction, PlayMakerFSM>();
     Fsm fsm = new Fsm();
 
     public PlayMakerFSM() { fsm.owner = this; }
@@ -24,8 +25,8 @@ public class PlayMakerFSM : MonoBehaviour
 
     public FsmState AddState(string name, params FsmStateAction[] actions)
     {
-        Own().states.Add(name, new FsmState(name, actions, new Dictionary<string, string>()));
-        builders.AddOrUpdate(fsm.states, this);
+        Own().states.Add(name, new FsmState(name, actions));
+        foreach (var action in actions) builders.AddOrUpdate(action, this);
         if (fsm.startState == null) fsm.startState = name;
         return fsm.states[name];
     }
@@ -44,25 +45,29 @@ public class PlayMakerFSM : MonoBehaviour
 
     void Update() { Own().Update(); }
 
-    // Instantiate copies the graph's data, but the states stay those of the FSM it came from; before its first use the copy takes
-    // its own actions, as the engine would rebuild them from their saved fields: variables of the FSM become the copy's
-    // variables of the same name, and objects in the source's hierarchy become their counterparts in the copy.
+    void OnDisable() { Own().Stop(); }
+
+    // Instantiate copies the graph's data but not the actions (objects of the game's own types), so the copy's states still hold
+    // the actions of the FSM it came from; before its first use the copy takes its own, as the engine would rebuild them from their
+    // saved fields: variables of the FSM become the copy's variables of the same name, and objects in the source's hierarchy their
+    // counterparts in the copy.
     Fsm Own()
     {
         if (fsm.owner == this) return fsm;
         fsm.owner = this;
-        if (!builders.TryGetValue(fsm.states, out PlayMakerFSM source)) return fsm;
+        FsmStateAction first = fsm.states.Values.SelectMany(s => s.Actions).FirstOrDefault();
+        if (first == null || !builders.TryGetValue(first, out PlayMakerFSM source) || source == this) return fsm;
         var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance) { [source] = this, [source.fsm] = fsm };
         foreach (NamedVariable v in source.fsm.Variables.variables)
             map[v] = fsm.Variables.variables.First(c => c.Name == v.Name && c.GetType() == v.GetType());
         Transform from = source.transform, to = transform;
         while (from.parent != null && to.parent != null) { from = from.parent; to = to.parent; }
         Pair(from, to, map);
-        var states = new Dictionary<string, FsmState>();
         foreach (FsmState state in fsm.states.Values)
-            states[state.Name] = new FsmState(state.Name, state.Actions.Select(a => Copy(a, map)).ToArray(), state.transitions);
-        fsm.states = states;
-        builders.AddOrUpdate(states, this);
+        {
+            state.Actions = state.Actions.Select(a => Copy(a, map)).ToArray();
+            foreach (var action in state.Actions) builders.AddOrUpdate(action, this);
+        }
         return fsm;
     }
 
