@@ -46,7 +46,9 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go) go.transform.root.gameObject.keptOnLoad = true;
+            if (!go) return;
+            if (go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+            else go.keptOnLoad = true;
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
