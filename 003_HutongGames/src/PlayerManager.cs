@@ -93,9 +93,6 @@ public static class PlayerManager
         public int GetInt(string key, int defaultValue = 0) { return Get(integers, key, defaultValue); }
         public void SetInt(string key, int value) { integers[key] = value; Write(); }
 
-        public float GetFloat(string key, float defaultValue = 0f) { return Get(floats, key, defaultValue); }
-        public void SetFloat(string key, float value) { floats[key] = value; Write(); }
-
         public string GetString(string key, string defaultValue = "") { return Get(strings, key, defaultValue); }
         public void SetString(string key, string value) { strings[key] = value; Write(); }
 
