@@ -43,6 +43,8 @@ namespace TFE.Tests
         static void BuildMission()
         {
             Make<Camera>("Main Camera").tag = "MainCamera";
+            // The settings asset outlives a test, so its prefab list starts empty here.
+            Settings<PrefabSettings>.instance.items.Clear();
             foreach (var pool in new[] { "Ships", "BSProjectiles", "VFX", "TargetLines", "Collectables", "Turrets" })
                 PoolManager.Pools.Create(pool);
 
