@@ -170,6 +170,27 @@ namespace TFE.Tests
         }
 
         [Fact]
+        public void BlinkStaysOnAndOffForItsTimes()
+        {
+            var blink = Make<BlinkObject>("Light");
+            blink.timeONMIN = blink.timeONMAX = 2;
+            blink.timeOFFMIN = blink.timeOFFMAX = 1;
+            Frames(1);
+            bool on = blink.gameObject.activeSelf;
+
+            float first = Until(blink.gameObject, !on), second = Until(blink.gameObject, on);
+            Assert.InRange(first, on ? 1.9f : 0.9f, on ? 2.1f : 1.1f);
+            Assert.InRange(second, on ? 0.9f : 1.9f, on ? 1.1f : 2.1f);
+        }
+
+        static float Until(GameObject go, bool active)
+        {
+            float t = 0;
+            for (; go.activeSelf != active && t < 5; t += 0.05f) Frames(1, 0.05f);
+            return t;
+        }
+
+        [Fact]
         public void KeyCodeLogWritesEachKeyTyped()
         {
             Make<KeyCodeLog>("Log").logOSLanguage = false;
