@@ -17,6 +17,8 @@ namespace SRF.Components
             }
         }
 
+        public static bool HasInstance { get { return Instance != null; } }
+
         protected virtual void Awake() { instance = this as T; }
     }
 }
