@@ -21,7 +21,12 @@ public static class Program
         var dictionaries = new StandIns.FileStandInServer(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "TFE", "Dictionaries"));
         TFEDictionarySettings.instance.url = dictionaries.url;
         EngineHost.RegisterScene("Typing", TypingScene.Build);
-        EngineHost.Boot(game, "Typing");
+        EngineHost.RegisterScene("Mission", MissionScene.Build);
+        string scene = args.Length > 0 ? args[0] : "Mission";
+        // A new pilot who picked the first mission on the headquarters map.
+        if (scene == "Mission") { TFE.NewGame("Pilot", TFE.Difficulty.Easy, TFE.Mode.ARC); TFE.player.Mission = 1; }
+        EngineHost.Boot(game, scene);
+        var report = new MissionReport();
 
         var typed = new ConcurrentQueue<char>();
         var reader = new Thread(() =>
@@ -38,7 +43,8 @@ public static class Program
             if (typed.TryDequeue(out char ch)) EngineHost.TypeText(ch.ToString());
             else if (Volatile.Read(ref ended)) break;
             EngineHost.Tick(1f / 60f);
-            if (!Console.IsInputRedirected) Thread.Sleep(16);
+            if (scene == "Mission") report.Frame();
+            if (!Console.IsInputRedirected || scene == "Mission") Thread.Sleep(16);
         }
         EngineHost.Tick(1f / 60f);
         return 0;

@@ -50,6 +50,7 @@ namespace UnityEngine
                 }
                 object y = top.Current;
                 co.resumeFrame = Time.frameCount + 1;
+                if (y is CustomYieldInstruction) { co.waitingOn = y; return; }
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
                 if (y is Coroutine other && other.done) continue;
                 if (y is WaitForSeconds w) co.waitUntil = Time.time + w.seconds;
@@ -75,6 +76,7 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time >= co.waitUntil;
                 case Coroutine other: return other.done;
                 case AsyncOperation op: return op.isDone;
+                case CustomYieldInstruction wait: return !wait.keepWaiting;
                 default: return true;
             }
         }
