@@ -3,6 +3,10 @@
 // the spawning manager with the ship movement trees, background, effects, pools and prefabs, and the three zone colliders
 // in front of the player. The state machines the scene's designer drew are reduced to what the game's classes rely on:
 // the TV plays the mission's end by telling TFEGP the mission is completed.
+// The tests compile this file too, where the name TFE stands for the game's static class through the alias game.
+#if TESTS
+extern alias game;
+#endif
 using System;
 using System.Collections.Generic;
 using BehaviorDesigner.Runtime;
@@ -15,6 +19,10 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Events;
 using WelraNo.Settings;
+#if TESTS
+namespace TFE.Tests {
+using TFE = game::TFE;
+#endif
 
 public static class MissionScene
 {
@@ -224,13 +232,16 @@ public static class MissionScene
         }
     }
 
-    // The TV's mission-end animation hands the result to the mission manager.
+    // The TV's mission-end animation hands the result to the mission manager once it has played (a frame here).
     class CompleteMission : FsmStateAction
     {
-        public override void OnEnter()
+        public override void OnUpdate()
         {
             SRSingleton<TFEGP>.Instance.MissionCompleted();
             Finish();
         }
     }
 }
+#if TESTS
+}
+#endif

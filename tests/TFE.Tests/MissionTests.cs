@@ -1,0 +1,143 @@
+extern alias game;
+using System.Linq;
+using SRF.Components;
+using UnityEngine;
+using Xunit;
+using static game::TFE;
+
+namespace TFE.Tests
+{
+    // J7: a mission plays from the start through the game's classes, on the example's scene (example/MissionScene.cs).
+    public class MissionTests : EngineTest
+    {
+        static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }
+
+        // A new pilot on mission 1 with the given fighters in the wave (mission 1 adds one black ship).
+        static void StartMission(int fighters, float timeBetweenShips = 1)
+        {
+            EngineHost.Boot(typeof(TFEGP).Assembly, null);
+            NewGame("Pilot", Difficulty.Easy, Mode.ARC);
+            player.Mission = 1;
+            MissionScene.Build(MissionScene.Mission(fighters, timeBetweenShips));
+            Frames(2);
+        }
+
+        // Frames until the condition holds; words come from the dictionary on a worker thread, so this waits in real time too.
+        static void Until(System.Func<bool> condition, int frames = 3000)
+        {
+            for (int i = 0; i < frames && !condition(); i++) { Frames(1); if (i % 10 == 0) System.Threading.Thread.Sleep(1); }
+            Assert.True(condition(), "lives " + gamePlay.lives + ", mission " + gamePlay.mission + ", spawned " + Gp.totalShipsSpawned + ", destroyed " + Gp.totalShipsDestroyed);
+        }
+
+        static TFEGPWord ShownWord() { return Words.words.FirstOrDefault(w => !string.IsNullOrEmpty(w.word) && w.gameObject.activeInHierarchy); }
+
+        static void TypeShownWords(int ships)
+        {
+            for (int i = 0; i < ships; i++)
+            {
+                Until(() => ShownWord() != null && ShownWord().GetComponentInParent<TFEGPShip>().inArea1);
+                EngineHost.TypeText(ShownWord().word.ToLower());
+                Frames(5);
+            }
+        }
+
+        [Fact]
+        public void AWaveSpawnsShipsCarryingDictionaryWords()
+        {
+            StartMission(2);
+            Until(() => Gp.activeShips.Count == 3 && Gp.activeShips.All(s => s.GetComponentInChildren<TFEGPWord>().word.Length == 4));
+            Assert.All(Gp.activeShips, s => Assert.Matches("^[A-Z]{4}$", s.GetComponentInChildren<TFEGPWord>().word));
+            Assert.Equal(3, Gp.totalShipsSpawned);
+        }
+
+        [Fact]
+        public void TypingAShipsWordDestroysItAndAddsItsScoreToEnergy()
+        {
+            StartMission(1, 30);
+            Until(() => Gp.activeShips.Count > 0 && Gp.activeShips[0].inArea1 && ShownWord() != null);
+            var ship = Gp.activeShips[0];
+            EngineHost.TypeText(ShownWord().word.ToLower());
+            Until(() => !Gp.activeShips.Contains(ship), 200);
+            Assert.True(ship.destroyedByPlayer);
+            Assert.Equal(4, gamePlay.data.energy);
+            Assert.Equal(10, gamePlay.lives);
+        }
+
+        [Fact]
+        public void AShipThatReachesThePlayerCostsALifeALetter()
+        {
+            StartMission(1, 30);
+            Until(() => gamePlay.lives < 10);
+            Assert.Equal(6, gamePlay.lives);
+            Assert.Single(Gp.activeShips);
+        }
+
+        [Fact]
+        public void TheLastShipDestroyedCompletesTheMissionAndSavesProgressAndMedal()
+        {
+            StartMission(1);
+            TypeShownWords(2);
+            Until(() => gamePlay.mission == GamePlay.Mission.Completed, 300);
+            Assert.Equal(2, player.Mission);
+            Assert.Equal(Medails.Medail.Gold, player.Medails[1]);
+            Assert.Equal(8, player.data.Energy);
+            Assert.Equal(2, PlayerManager.player.GetInt("MISSION", 0));
+        }
+
+        [Fact]
+        public void LosingEveryLifeFailsTheMission()
+        {
+            StartMission(3, 30);
+            Until(() => gamePlay.mission == GamePlay.Mission.Failed);
+            Assert.Equal(0, gamePlay.lives);
+            Assert.True(Gp.paused);
+            Assert.Equal(1, player.Mission);
+        }
+
+        [Fact]
+        public void EscapePausesAndResumes()
+        {
+            StartMission(1, 30);
+            Until(() => Gp.activeShips.Count > 0 && Gp.activeShips[0].navMeshAgent.enabled);
+            EngineHost.PressKey(KeyCode.Escape);
+            Frames(60);
+            EngineHost.ReleaseKey(KeyCode.Escape);
+            var ship = Gp.activeShips[0].transform;
+            Vector3 at = ship.position;
+            Frames(60);
+            Assert.True(Gp.paused);
+            Assert.Equal(at, ship.position);
+            EngineHost.PressKey(KeyCode.Escape);
+            Frames(60);
+            Assert.False(Gp.paused);
+            Assert.NotEqual(at, ship.position);
+        }
+
+        [Fact]
+        public void LivesFollowTheHullLevel()
+        {
+            NewGame("Pilot", Difficulty.Easy, Mode.ARC);
+            gamePlay.Init();
+            Assert.Equal(10, gamePlay.maxLives);
+            player.PowerUps[PowerUpTypes.Hull].level = PowerUpLevel.Seven;
+            gamePlay.Init();
+            Assert.Equal(25, gamePlay.lives);
+        }
+
+        [Fact]
+        public void ZonesTellTheShipWhereItIsAndTheBoundaryRemovesItWithoutScore()
+        {
+            StartMission(1, 30);
+            Until(() => Gp.activeShips.Count > 0);
+            var ship = Gp.activeShips[0];
+            Until(() => ship.currentZone == TFEZone.Zones.Zone3);
+            Assert.True(ship.inArea1);
+            new GameObject("Boundary", typeof(TFEGPBoundaries), typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
+            GameObject.Find("Boundary").transform.position = ship.transform.position;
+            Frames(2);
+            Assert.DoesNotContain(ship, Gp.activeShips);
+            Assert.False(ship.destroyedByPlayer);
+            Assert.Equal(0, gamePlay.data.energy);
+        }
+    }
+}
