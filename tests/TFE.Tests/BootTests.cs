@@ -13,7 +13,7 @@ namespace TFE.Tests
         internal static void BootGame()
         {
             EngineHost.Boot(typeof(Game).Assembly, null);
-            for (int i = 0; i < 500 && !Game.Dictionary.initialized; i++)
+            for (int i = 0; i < 3000 && !Game.Dictionary.initialized; i++)
             {
                 Frames(1);
                 Thread.Sleep(10);

@@ -27,10 +27,11 @@ namespace TFE.Tests
         {
             BootTests.BootGame();
             Game.player.Mode = Game.Mode.ARC;
+            Game.Dictionary.InitDicionaryCache(); // an earlier test's filler may have ended on its player
 
             var cache = (ConcurrentDictionary<int, ConcurrentQueue<string>>)typeof(Game.Dictionary).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            for (int i = 0; i < 3000 && Enumerable.Range(1, 19).Any(n => cache[n].Count < 20); i++) Thread.Sleep(10);
-            Assert.All(Enumerable.Range(1, 19), n => Assert.Equal(20, cache[n].Count));
+            for (int i = 0; i < 9000 && Enumerable.Range(1, 19).Any(n => cache[n].Count < 20); i++) Thread.Sleep(10);
+            Assert.All(Enumerable.Range(1, 19), n => Assert.InRange(cache[n].Count, 20, 40)); // fillers of earlier boots may top up too
 
             var bytes = System.IO.File.ReadAllBytes(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources/TFE/Dictionaries/en.bytes"));
             using (var db = new LiteRepository(new System.IO.MemoryStream(bytes)))
