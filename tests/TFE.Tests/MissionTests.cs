@@ -84,6 +84,18 @@ namespace TFE.Tests
             Assert.Equal(2, PlayerManager.player.GetInt("MISSION", 0));
         }
 
+        // The medal is the share of spawned ships and projectiles to destroyed ones: 0.8 or less is bronze.
+        [Fact]
+        public void MoreDestroyedThanSpawnedEarnsBronze()
+        {
+            StartMission(1);
+            Until(() => Gp.totalShipsSpawned > 0);
+            Gp.totalProjectilesDestroyed = 1;
+            TypeShownWords(2);
+            Until(() => gamePlay.mission == GamePlay.Mission.Completed, 300);
+            Assert.Equal(Medails.Medail.Bronze, player.Medails[1]);
+        }
+
         [Fact]
         public void LosingEveryLifeFailsTheMission()
         {
