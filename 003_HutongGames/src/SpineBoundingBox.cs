@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WelraNo;
 using WelraNo.Extensions;
-using WelraNo.MIDI;
 using WelraNo.Spine;
 using Spine;
 using Spine.Unity;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using DG.Tweening;
 using WelraNo;
+using WelraNo.Spine;
 using WelraNo.Extensions;
 using Spine.Unity;
 using UnityEngine;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using WelraNo;
+using WelraNo.Spine;
 using WelraNo.Extensions;
 using Spine.Unity;
 using UnityEngine;

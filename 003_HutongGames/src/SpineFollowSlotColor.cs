@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using WelraNo;
-using WelraNo.MIDI;
 using WelraNo.Spine;
 using Spine;
 using Spine.Unity;

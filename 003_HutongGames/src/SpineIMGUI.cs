@@ -1,5 +1,4 @@
 using WelraNo;
-using WelraNo.MIDI;
 using WelraNo.Spine;
 using Spine.Unity;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections;
-using WelraNo.MIDI;
 using WelraNo.Spine;
 using Spine;
 using Spine.Unity;

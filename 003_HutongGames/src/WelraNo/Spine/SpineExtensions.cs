@@ -396,7 +396,7 @@ namespace WelraNo.Spine
         /// This is a coroutine and subscribes nothing unless it is run, for example with
         /// StartCoroutine. Calling it twice adds the handlers twice.
         /// </summary>
-        public static IEnumerator SubscribeEvents(this IAnimationStateComponent i, AnimationState.TrackEntryDelegate onStart, AnimationState.TrackEntryEventDelegate onEvent, AnimationState.TrackEntryDelegate onComplete, AnimationState.TrackEntryDelegate onEnd)
+        public static IEnumerator SubscribeEvents(this IAnimationStateComponent i, AnimationState.TrackEntryDelegate onStart = null, AnimationState.TrackEntryEventDelegate onEvent = null, AnimationState.TrackEntryDelegate onComplete = null, AnimationState.TrackEntryDelegate onEnd = null)
         {
             if (i == null)
             {
@@ -417,7 +417,7 @@ namespace WelraNo.Spine
             if (onEnd != null) i.AnimationState.End += onEnd;
         }
 
-        public static void UnsubscribeEvents(this IAnimationStateComponent i, AnimationState.TrackEntryDelegate onStart, AnimationState.TrackEntryEventDelegate onEvent, AnimationState.TrackEntryDelegate onComplete, AnimationState.TrackEntryDelegate onEnd)
+        public static void UnsubscribeEvents(this IAnimationStateComponent i, AnimationState.TrackEntryDelegate onStart = null, AnimationState.TrackEntryEventDelegate onEvent = null, AnimationState.TrackEntryDelegate onComplete = null, AnimationState.TrackEntryDelegate onEnd = null)
         {
             // When there is no AnimationState there is nothing to remove, so this returns quietly.
             if (i == null || i.AnimationState == null) return;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
-using UnityExtensions;
+using static UnityExtensions;
 
 namespace HutongGames.PlayMaker.Actions
 {
