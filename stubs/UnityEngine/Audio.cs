@@ -9,6 +9,9 @@ namespace UnityEngine
     {
         public float length { get; private set; }
 
+        // No sample data is held, so there is nothing to free.
+        public bool UnloadAudioData() { return true; }
+
         // A silent clip of lengthSamples / frequency seconds.
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
