@@ -20,9 +20,6 @@ namespace UnityEngine.AI
     {
         public Vector3 velocity;
 
-        // The mesh covers all space, so an agent is on it while it works.
-        public bool isOnNavMesh { get { return isActiveAndEnabled; } }
-
         public bool Warp(Vector3 newPosition)
         {
             transform.position = newPosition;
