@@ -20,11 +20,9 @@ namespace UnityEngine
         public KeyCode keyCode;
         public char character;
         public bool alt;
-        public bool control;
         public Vector2 mousePosition;
 
         public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-        public bool isMouse { get { return type <= EventType.MouseDrag; } }
     }
 
     public class GUIStyleState
