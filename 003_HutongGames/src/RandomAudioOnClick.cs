@@ -5,39 +5,10 @@ using HedgehogTeam.EasyTouch;
 
 using WelraNo;
 
-using BehaviorDesigner;
-
-using BehaviorDesigner.Runtime;
-
-using BehaviorDesigner.Runtime.Tasks;
-
-using BehaviorDesigner.Runtime.Tactical;
-
-using BehaviorDesigner.Runtime.Tactical.Tasks;
-
 using WelraNo.Extensions;
 
-using WelraNo.UCS;
-
-using WelraNo.MIDIUnified;
-using MBS;
-
-
-using UnityEngine.SceneManagement;
-
-using IngameDebugConsole;
-
-using DG.Tweening;
-
-using UnityEngine.UI;
-
-using FMODUnity;
 
 using System.Linq.Expressions;
-
-using Cinemachine;
-
-using TMPro;
 
 
 

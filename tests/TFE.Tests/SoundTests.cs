@@ -1,0 +1,154 @@
+using System.Linq;
+using HedgehogTeam.EasyTouch;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using Xunit;
+
+namespace TFE.Tests
+{
+    // J16: SM, the audio actions, random clips and the background music.
+    public class SoundTests : EngineTest
+    {
+        static T Made<T>() where T : FsmStateAction, new()
+        {
+            var action = new T();
+            action.Reset();
+            return action;
+        }
+
+        static AudioClip Clip(string path, float seconds)
+        {
+            var clip = AudioClip.Create(path.Split('/').Last(), (int)(seconds * 1000), 1, 1000, false);
+            EngineHost.RegisterResource(path, clip);
+            return clip;
+        }
+
+        [Fact]
+        public void SmPlaysEffectsAndMusicByName()
+        {
+            Clip("Audio/FX/hit", 1f);
+            Clip("Audio/Music/Menu/theme", 5f);
+            Clip("Audio/Music/Menu/battle", 5f);
+            SM.PlayFX("hit", 0.5f);
+            SM.PlayMusic("Menu", "theme", true);
+            SM.PlayMusic("Menu", "battle", false);
+            SM.PlayFX("missing");
+
+            var sources = GameObject.Find("SM").GetComponents<AudioSource>();
+            Assert.Equal(new[] { "hit", "battle" }, sources.Select(s => s.clip.name));
+            Assert.All(sources, s => Assert.True(s.isPlaying));
+            Assert.Equal(0.5f, sources[0].volume);
+            Frames(70);
+            Assert.False(sources[0].isPlaying);
+            SM.StopAllMusic();
+            Assert.False(sources[1].isPlaying);
+        }
+
+        [Fact]
+        public void AudioActionsRunInAnFsm()
+        {
+            Clip("Audio/FX/voice", 1f);
+            var sky = new Texture2D(1, 1) { name = "sky" };
+            var plane = new GameObject("Plane", typeof(MeshRenderer));
+            plane.AddComponent<PlaneBackground>().textures = new[] { sky };
+
+            var load = Made<ResourceLoadAudioAction>();
+            load.gameObject = new FsmOwnerDefault();
+            load.id = "Audio/FX/voice";
+            var cached = Made<PlayAudioFromCache>();
+            cached.cacheAliasName = "voices";
+            cached.audioName = "voice";
+            var play = Made<AudioAction>();
+            play.gameObject = new FsmOwnerDefault();
+            play.audioClip = new FsmObject { UseVariable = true };
+            play.volume = 0.5f;
+            play.finishedEvent = new FsmEvent("DONE");
+            var half = Made<AudioActionEvent>();
+            half.gameObject = new FsmOwnerDefault();
+            half.exitTime = 0.5f;
+            var background = Made<BackgroundAction>();
+            background.textureName = "sky";
+
+            var go = new GameObject("Narrator", typeof(AudioSource));
+            var fsm = go.AddComponent<PlayMakerFSM>();
+            fsm.AddState("Load", load, Made<InitAudioCache>(), Made<SoundManagerAction>(), cached);
+            fsm.AddState("Play", play, half);
+            fsm.AddState("Background", background);
+            fsm.AddState("End");
+            fsm.AddTransition("Load", "NEXT", "Play");
+            fsm.AddTransition("Play", "DONE", "Background");
+            fsm.AddTransition("Background", "FINISHED", "End");
+            Frames(1);
+
+            var source = go.GetComponent<AudioSource>();
+            Assert.Equal("voice", source.clip.name);
+            fsm.SendEvent("NEXT");
+            Assert.True(source.isPlaying);
+            Assert.Equal(0.5f, source.volume);
+            Frames(30);
+            Assert.Equal("Play", fsm.ActiveStateName);
+            Frames(40);
+            Assert.Equal("End", fsm.ActiveStateName);
+            Assert.Same(sky, plane.GetComponent<Renderer>().material.GetTexture("_ORSlideshowTexture"));
+        }
+
+        [Fact]
+        public void PlayRandomAudioPlaysAClipAfterEachGap()
+        {
+            var go = new GameObject("Birds", typeof(AudioSource));
+            go.SetActive(false);
+            var random = go.AddComponent<PlayRandomAudio>();
+            random.gapMIN = random.gapMAX = 1f;
+            random.clips = new[] { new PlayRandomAudio.AudioClipContainer { audioClip = AudioClip.Create("tweet", 1000, 1, 1000, false), volume = 0.3f } };
+            go.SetActive(true);
+            var source = go.GetComponent<AudioSource>();
+
+            Frames(50);
+            Assert.False(source.isPlaying);
+            Frames(20);
+            Assert.True(source.isPlaying);
+            Assert.Equal(0.3f, source.volume);
+            Frames(55);
+            Assert.False(source.isPlaying);
+            Frames(60);
+            Assert.True(source.isPlaying);
+        }
+
+        [Fact]
+        public void RandomAudioOnClickPlaysOncePerPressOnItsObject()
+        {
+            Clip("Audio/FX/click", 1f);
+            var go = new GameObject("Button", typeof(AudioSource));
+            var click = go.AddComponent<RandomAudioOnClick>();
+            click.clips = new[] { new RandomAudioOnClick.AudioClipContainer { audioClip = AudioClip.Create("click", 1000, 1, 1000, false) } };
+            var source = go.GetComponent<AudioSource>();
+
+            EasyTouch.RaiseTouchDown(new GameObject("Other"));
+            Assert.False(source.isPlaying);
+            EasyTouch.RaiseTouchDown(go);
+            Assert.True(source.isPlaying);
+            Frames(70);
+            EasyTouch.RaiseTouchDown(go);
+            Assert.False(source.isPlaying);
+            EasyTouch.RaiseTouchUp(go);
+            click.provider = SM.Provider.Default;
+            EasyTouch.RaiseTouchDown(go);
+            Assert.False(source.isPlaying);
+            Assert.True(GameObject.Find("SM").GetComponent<AudioSource>().isPlaying);
+        }
+
+        [Fact]
+        public void BackgroundMusicKeepsTheFirstAcrossScenes()
+        {
+            var first = new GameObject("Music").AddComponent<BackgroundMusic>();
+            var second = new GameObject("Music").AddComponent<BackgroundMusic>();
+            Frames(1);
+            Assert.Same(first, BackgroundMusic.singleton);
+            Assert.True(second == null);
+            Object.Destroy(first.gameObject);
+            Frames(1);
+            Assert.Null(BackgroundMusic.singleton);
+        }
+    }
+}
