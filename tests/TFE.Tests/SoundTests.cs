@@ -91,6 +91,7 @@ namespace TFE.Tests
             Frames(40);
             Assert.Equal("End", fsm.ActiveStateName);
             Assert.Same(sky, plane.GetComponent<Renderer>().material.GetTexture("_ORSlideshowTexture"));
+            plane.SendMessage("OnTransitionComplete");
         }
 
         [Fact]
