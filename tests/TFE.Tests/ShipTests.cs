@@ -12,14 +12,14 @@ namespace TFE.Tests
 {
     public class ShipTests : EngineTest
     {
-        static T Make<T>(string name, Transform parent = null) where T : Component
+        internal static T Make<T>(string name, Transform parent = null) where T : Component
         {
             var go = new GameObject(name);
             if (parent != null) go.transform.SetParent(parent, false);
             return go.AddComponent<T>();
         }
 
-        static PlayMakerFSM Fsm(Component owner) { return owner.gameObject.AddComponent<PlayMakerFSM>(); }
+        internal static PlayMakerFSM Fsm(Component owner) { return owner.gameObject.AddComponent<PlayMakerFSM>(); }
 
         static MeshRenderer Renderer() { return Make<MeshRenderer>("Renderer"); }
 
@@ -40,7 +40,7 @@ namespace TFE.Tests
 
         // The mission scene's parts that a typed word goes through: the mission, the player's ship
         // with its rocket launchers, the HUD, the spawning manager, the effects and the pools.
-        static void BuildMission()
+        internal static void BuildMission()
         {
             Make<Camera>("Main Camera").tag = "MainCamera";
             // The settings asset outlives a test, so its prefab list starts empty here.
@@ -83,7 +83,7 @@ namespace TFE.Tests
         }
 
         // A ship with one part whose word has the given length.
-        static GameObject ShipPrefab(int wordLength)
+        internal static GameObject ShipPrefab(int wordLength)
         {
             return EngineHost.Prefab(() =>
             {
