@@ -86,6 +86,7 @@ namespace TFE.Tests
 
             Frames(60 * (int)bs.timeStopPowerUp.effectDuration);
             Assert.False(TFEGP.Instance.timeStoped);
+            Assert.True(item.active); // until its cooldown ends
         }
 
         [Theory]
