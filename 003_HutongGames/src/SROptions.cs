@@ -2,17 +2,12 @@ using System;
 using System.ComponentModel;
 using WelraNo.Settings;
 using MoreLinq;
-using SRDebugger;
 using SRDebugger.Internal;
-using SRDebugger.Services;
-using SRDebugger.UI.Other;
-using SRF;
 using SRF.Service;
 using JetBrains.Annotations;
 
 using UnityEngine;
 using static TFE;
-using Screen = UnityEngine.Device.Screen;
 
 public delegate void SROptionsPropertyChanged(SROptions sender, string propertyName);
 

@@ -99,12 +99,12 @@ public class TFEMainNewGameUI : MonoBehaviour
     {
         if (string.IsNullOrEmpty(gameNameInput.text))
         {
-            UIStatusMessage.ShowMessage(Lang.GetText("ENTER_NAME", "Enter game name!"), 5, UIStatusMessage.MessageEnum.Normal);
+            UIStatusMessage.ShowMessage(Lang.GetText(TFE.TFEDictionaryUI, "ENTER_NAME", "Enter game name!"), 5, UIStatusMessage.MessageEnum.Normal);
         }
         else
         if(PlayerManager.PlayerNameExists(gameNameInput.text))
         {
-            UIStatusMessage.ShowMessage(Lang.GetText("GAME_EXISTS", "Game name exists!"), 5, UIStatusMessage.MessageEnum.Warning);
+            UIStatusMessage.ShowMessage(Lang.GetText(TFE.TFEDictionaryUI, "GAME_EXISTS", "Game name exists!"), 5, UIStatusMessage.MessageEnum.Warning);
         }
     }
 }

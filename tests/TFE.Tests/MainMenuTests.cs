@@ -1,0 +1,150 @@
+extern alias game;
+using System;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static game::TFE;
+
+namespace TFE.Tests
+{
+    // J6 profiles and the main menu: new game, load, delete, PIN.
+    public class MainMenuTests : EngineTest
+    {
+        // Builds the component inactive so its fields are set before it wakes.
+        static T Panel<T>(Action<T> set) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            var c = go.AddComponent<T>();
+            set(c);
+            go.SetActive(true);
+            return c;
+        }
+
+        static T Ui<T>() where T : Component { return new GameObject(typeof(T).Name).AddComponent<T>(); }
+
+        // The Next button's FSM (DISABLE/ENABLE) or the panel's events FSM (states named after the last event).
+        static PlayMakerFSM Fsm(bool button)
+        {
+            var fsm = Ui<PlayMakerFSM>();
+            fsm.AddState(button ? "DISABLE" : "IDLE");
+            if (button)
+            {
+                fsm.AddState("ENABLE");
+                fsm.AddTransition("DISABLE", "ACTIVATE", "ENABLE");
+                fsm.AddTransition("ENABLE", "DEACTIVATE", "DISABLE");
+            }
+            else
+                foreach (var e in new[] { "ENABLE", "DISABLE", "NEXT" }) { fsm.AddState(e); fsm.AddGlobalTransition(e, e); }
+            return fsm;
+        }
+
+        static TFEMainNewGameUI NewGamePanel()
+        {
+            var button = Fsm(true);
+            var events = Fsm(false);
+            var difficulty = Panel<TFEMainNewGameDifficultyUI>(d =>
+            {
+                d.noviceToggle = Ui<Toggle>(); d.advancedToggle = Ui<Toggle>(); d.aceToggle = Ui<Toggle>();
+                d.difficultyText = Ui<TextMeshProUGUI>(); d.buttonFSM = button; d.eventsFSM = events;
+            });
+            var mode = Panel<TFEMainNewGameModeUI>(m => m.modeToggleGroup = Ui<ToggleGroup>());
+            return Panel<TFEMainNewGameUI>(n =>
+            {
+                n.difficultyUI = difficulty; n.modeUI = mode; n.gameNameInput = Ui<TMP_InputField>();
+                n.buttonFSM = button; n.eventsFSM = events;
+            });
+        }
+
+        static void Create(string name, Action<TFEMainNewGameUI> choose)
+        {
+            var panel = NewGamePanel();
+            panel.gameNameInput.text = name;
+            choose(panel);
+            panel.NewGame();
+        }
+
+        [Fact]
+        public void NewGamePanelEnablesNextOnlyForANewNameAndShowsWhyNot()
+        {
+            var panel = NewGamePanel();
+            panel.gameNameInput.text = "Ann";
+            Assert.Equal("ENABLE", panel.buttonFSM.ActiveStateName);
+            panel.gameNameInput.onSubmit.Invoke("Ann");
+            Assert.Equal("NEXT", panel.eventsFSM.ActiveStateName);
+
+            panel.difficultyUI.aceToggle.isOn = true;
+            panel.difficultyUI.aceToggle.isOn = false;
+            Assert.True(panel.difficultyUI.aceToggle.isOn);
+            panel.difficultyUI.advancedToggle.isOn = true;
+            Assert.False(panel.difficultyUI.aceToggle.isOn);
+            panel.modeUI.mode = Mode.EDU;
+            panel.NewGame();
+            Assert.Equal(("Ann", Difficulty.Medium, Mode.EDU), (player.Name, player.Difficulty, player.Mode));
+
+            panel.Reset();
+            Assert.Equal("DISABLE", panel.buttonFSM.ActiveStateName);
+            panel.gameNameInput.onSubmit.Invoke("");
+            Assert.Equal("Enter game name!", UIStatusMessage.message);
+            panel.gameNameInput.text = "Ann";
+            Assert.Equal("DISABLE", panel.buttonFSM.ActiveStateName);
+            panel.gameNameInput.onSubmit.Invoke("Ann");
+            Assert.Equal(("Game name exists!", UIStatusMessage.MessageEnum.Warning), (UIStatusMessage.message, UIStatusMessage.messageType));
+        }
+
+        [Fact]
+        public void SavedGamesLoadAfterARestartAndDeleteRemovesThem()
+        {
+            Create("Ann", p => p.difficultyUI.aceToggle.isOn = true);
+            Create("Bob", p => p.difficultyUI.noviceToggle.isOn = true);
+            player.Mission = 3;
+            EngineHost.Reset();
+
+            var prefab = EngineHost.Prefab(() =>
+            {
+                var go = new GameObject("GameButton");
+                var b = go.AddComponent<TFEMainLoadGameButtonUI>();
+                b.toggle = go.AddComponent<Toggle>();
+                b.text = go.AddComponent<TextMeshProUGUI>();
+                return go;
+            });
+            var load = Panel<TFEMainLoadGameUI>(l =>
+            {
+                l.buttonPrefab = prefab.GetComponent<TFEMainLoadGameButtonUI>();
+                l.content = new GameObject("Content").transform;
+                l.selectedText = Ui<TextMeshProUGUI>();
+            });
+            var buttons = load.content.GetComponentsInChildren<TFEMainLoadGameButtonUI>();
+            Assert.Equal(new[] { "Ann", "Bob" }, Array.ConvertAll(buttons, b => b.text.text));
+
+            buttons[1].toggle.isOn = true;
+            Assert.Equal(("Bob", Difficulty.Easy, Mode.ARC, 3), (player.Name, player.Difficulty, player.Mode, player.LastMission));
+            buttons[0].toggle.isOn = true;
+            Assert.False(buttons[1].toggle.isOn);
+            Assert.Equal(("Ann", Difficulty.Hard), (player.Name, player.Difficulty));
+
+            var delete = Panel<TFEMainDeleteGameUI>(d => { d.loadPanel = load; d.tmp = load.selectedText; });
+            delete.DeleteGame();
+            Assert.False(PlayerManager.PlayerNameExists("Ann"));
+            Frames(1);
+            Assert.Single(load.content.GetComponentsInChildren<TFEMainLoadGameButtonUI>());
+        }
+
+        [Fact]
+        public void PinIsAskedTwiceThenChecked()
+        {
+            Create("Ann", p => { });
+            var input = Ui<TMP_InputField>();
+            var pin = Panel<UIPin>(u => u.pinInput = input);
+            Panel<TFEMainPinUI>(p => p.uiPin = pin);
+
+            foreach (var (typed, shown) in new[] { ("1234", "Enter PIN again!"), ("9999", "PINs not match! Try again."),
+                ("1234", "Enter PIN again!"), ("1234", "PIN saved."), ("1111", "PIN is not correct! Try again."), ("1234", "PIN is correct.") })
+            {
+                input.onSubmit.Invoke(typed);
+                Assert.Equal(shown, UIStatusMessage.message);
+            }
+        }
+    }
+}
