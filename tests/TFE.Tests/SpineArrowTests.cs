@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
+using WelraNo.Spine;
 using Xunit;
 using Animation = Spine.Animation;
 using Event = Spine.Event;
@@ -26,6 +28,7 @@ namespace TFE.Tests
             var shoot = new EventData("shoot");
             data.Animations.Add(new Animation("idle", 1f));
             data.Animations.Add(new Animation("fire", 1f, new Event(0.5f, shoot)));
+            data.Animations.Add(new Animation("song", 1f, new Event(0.2f, new EventData("MIDI:60")), new Event(0.4f, new EventData("note") { String = "MIDI:64" }), new Event(0.6f, shoot)));
             var asset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
             asset.InitializeWithData(data);
             var go = new GameObject("Skeleton");
@@ -116,6 +119,44 @@ namespace TFE.Tests
             arrow.EffectOut();
             Frames(30);
             Assert.True(go == null);
+        }
+
+        [Fact]
+        public void MidiEventsAreLoggedFromTheStringParameterOrTheName()
+        {
+            var skeleton = Skeleton();
+            skeleton.gameObject.SetActive(false);
+            skeleton.gameObject.AddComponent<SpineMidiEvents>().log = true;
+            skeleton.gameObject.SetActive(true);
+            var output = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(output);
+            try
+            {
+                Frames(2);
+                skeleton.AnimationState.SetAnimation(0, "song", false);
+                Frames(60);
+            }
+            finally { System.Console.SetOut(console); }
+            Assert.Equal(new[] { "MIDI:60", "MIDI:64" }, output.ToString().Split(System.Environment.NewLine, System.StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        [Fact]
+        public void RandomPicksNeverRepeatAndCyclesUseEveryItemBeforeAgain()
+        {
+            SpineAnimationItem[] Items() => new[] { new SpineAnimationItem { animation = "a" }, new SpineAnimationItem { animation = "b" }, new SpineAnimationItem { animation = "c" } };
+            var items = Items();
+            string last = null;
+            for (int i = 0; i < 30; i++)
+            {
+                var pick = items.GetRandomItem(PickupItemEnum.RandomNoRepeat).animation;
+                Assert.NotEqual(last, pick);
+                last = pick;
+            }
+            items = Items();
+            Assert.Equal(new[] { "a", "b", "c", "a" }, new[] { 0, 1, 2, 3 }.Select(_ => items.GetRandomItem(PickupItemEnum.Cycle).animation));
+            items = Items();
+            Assert.Equal(3, new[] { 0, 1, 2 }.Select(_ => items.GetRandomItem(PickupItemEnum.CycleRandom).animation).Distinct().Count());
         }
     }
 }
