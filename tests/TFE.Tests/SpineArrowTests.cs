@@ -158,5 +158,32 @@ namespace TFE.Tests
             items = Items();
             Assert.Equal(3, new[] { 0, 1, 2 }.Select(_ => items.GetRandomItem(PickupItemEnum.CycleRandom).animation).Distinct().Count());
         }
+
+        [Fact]
+        public void ArrowActionShowsAnArrowOnTheOwnerAndHidesItOnExit()
+        {
+            EngineHost.RegisterResource("Arrow/arrow", EngineHost.Prefab(() =>
+            {
+                var prefab = new GameObject("arrow", typeof(MeshFilter), typeof(MeshRenderer));
+                prefab.AddComponent<ArrowScript>().playAudio = false;
+                return prefab;
+            }));
+            var show = Made<Arrow>();
+            show.gameObject = new FsmOwnerDefault();
+            show.move = 1f;
+            show.destroyOnExit = true;
+            var ship = new GameObject("Ship");
+            var fsm = ship.AddComponent<PlayMakerFSM>();
+            fsm.AddState("Show", show);
+            fsm.AddState("Hide");
+            fsm.AddTransition("Show", "HIDE", "Hide");
+
+            Frames(30);
+            var arrow = ship.GetComponentInChildren<ArrowScript>();
+            Assert.Equal(Vector3.one, arrow.transform.localScale);
+            fsm.SendEvent("HIDE");
+            Frames(30);
+            Assert.True(arrow == null);
+        }
     }
 }
