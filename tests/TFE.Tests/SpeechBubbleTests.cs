@@ -159,5 +159,33 @@ namespace TFE.Tests
             control.SendEvent("KILL");
             Assert.Empty(Shown());
         }
+
+        [Fact]
+        public void PausedPoolHoldsANewBubbleAndAHiddenOneStillSpeaks()
+        {
+            var resume = Made<SpeechBubblePROPause>();
+            resume.paused = false;
+            var control = new GameObject("Control").AddComponent<PlayMakerFSM>();
+            control.AddState("Pause", Made<SpeechBubblePROPause>());
+            control.AddState("Resume", resume);
+            control.AddTransition("Pause", "RESUME", "Resume");
+            Frames(1);
+            var line = Line("Psst", 1f);
+            line.showBubble = false;
+            var (say, mouth) = Character("Hero", line);
+            Frames(30);
+
+            var bubble = Shown().Single();
+            Assert.False(bubble.gameObject.activeSelf);
+            Assert.Equal("Quiet", mouth.ActiveStateName);
+            control.SendEvent("RESUME");
+            Frames(2);
+            Assert.True(bubble.gameObject.activeSelf);
+            Assert.Equal(Vector3.zero, bubble.transform.localScale);
+            Assert.Equal("Talk", mouth.ActiveStateName);
+            Frames(65);
+            Assert.Equal("Done", say.ActiveStateName);
+            Assert.Empty(Shown());
+        }
     }
 }
