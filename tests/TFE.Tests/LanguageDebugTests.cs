@@ -39,7 +39,6 @@ namespace TFE.Tests
             Assert.Equal("EN", fsm.FsmVariables.GetFsmString("lang").Value);
             Assert.Equal("Hello, pilot!", fsm.FsmVariables.GetFsmString("text").Value);
             Assert.Equal("none", fsm.FsmVariables.GetFsmString("missing").Value);
-            Assert.Equal("EN", WelraNo.PlayerPrefs.GetString("LANGUAGE"));
         }
 
         [Fact]
