@@ -88,7 +88,7 @@ namespace TFE.Tests
         }
 
         [Fact]
-        public void OnlySlotsEndingWithTheSuffixTakeTheColourKeepingTheirAlpha()
+        public void OnlySlotsMatchingTheSuffixOrPatternTakeTheColourKeepingTheirAlpha()
         {
             var skeleton = Skeleton("hull_c", "wing", "c_gun");
             skeleton.gameObject.SetActive(false);
@@ -100,6 +100,14 @@ namespace TFE.Tests
             Assert.Equal(new Color(1, 0, 0, 0.5f), slots[0].GetColor());
             Assert.Equal(new Color(1, 1, 1, 0.5f), slots[1].GetColor());
             Assert.Equal(new Color(1, 1, 1, 0.5f), slots[2].GetColor());
+
+            var regex = skeleton.gameObject.AddComponent<SpineColorSlotsRegEx>();
+            regex.regexPattern = "^c_|wing$";
+            regex.color = Color.blue;
+            Frames(5);
+            Assert.Equal(new Color(1, 0, 0, 0.5f), slots[0].GetColor());
+            Assert.Equal(new Color(0, 0, 1, 0.5f), slots[1].GetColor());
+            Assert.Equal(new Color(0, 0, 1, 0.5f), slots[2].GetColor());
         }
 
         [Fact]
