@@ -146,5 +146,21 @@ namespace TFE.Tests
                 Assert.Equal(shown, UIStatusMessage.message);
             }
         }
+    
+
+        [Fact]
+        public void TheNewPlayerActionSavesTheGame()
+        {
+            var fsm = Ui<PlayMakerFSM>();
+            var action = new HutongGames.PlayMaker.Actions.TFENewPlayerAction();
+            action.Reset();
+            action.playerName = "Cid";
+            action.difficulty = Difficulty.Hard;
+            fsm.AddState("New", action);
+            Frames(1);
+            EngineHost.Reset();
+            LoadGame("Cid");
+            Assert.Equal(("Cid", Difficulty.Hard, Mode.ARC), (player.Name, player.Difficulty, player.Mode));
+        }
     }
 }
