@@ -101,5 +101,31 @@ namespace TFE.Tests
             Assert.Equal(fired ? 0 : 1, item.count);
             Assert.Equal(!fired, PoolManager.Pools["Ships"].IsSpawned(ship.transform));
         }
+
+        [Fact]
+        public void ABombCooldownPausesWithTheGameAndItsFsmActionSeesItEnd()
+        {
+            Start(4);
+            var timer = Fsm(bs);
+            var wait = new HutongGames.PlayMaker.Actions.TFEBSPowerupCooldownAction { powerUp = HutongGames.PlayMaker.Actions.TFEBSPowerupCooldownAction.PowerUp.AtomBomb, currentCooldown = new HutongGames.PlayMaker.FsmInt(), onCooldownReached = new HutongGames.PlayMaker.FsmEvent("READY") };
+            wait.Reset();
+            timer.AddState("Cooldown", wait); timer.AddState("Ready");
+            timer.AddTransition("Cooldown", "READY", "Ready");
+            Charges(PowerUpTypes.AtomBomb, 1);
+            EngineHost.PressKey(KeyCode.Space);
+            Frames(1);
+            bs.atomBombPowerUp.StartCooldownTimer();
+            bs.atomBombPowerUp.Explode();
+            Frames(60);
+            float left = bs.atomBombPowerUp.remainingCooldown;
+            Assert.Equal(14, left, 0);
+            TFEGP.Instance.paused = true;
+            Frames(120);
+            Assert.Equal(left, bs.atomBombPowerUp.remainingCooldown);
+            TFEGP.Instance.paused = false;
+            Frames(60 * 15);
+            Assert.Equal(0, bs.atomBombPowerUp.remainingCooldown);
+            Assert.Equal("Ready", timer.ActiveStateName);
+        }
     }
 }
