@@ -127,5 +127,39 @@ namespace TFE.Tests
             Assert.Equal(0, bs.atomBombPowerUp.remainingCooldown);
             Assert.Equal("Ready", timer.ActiveStateName);
         }
+
+        [Fact]
+        public void TheTutorialBlocksTheKeysThenGivesABombAndWaitsForThePlayerToUseIt()
+        {
+            Start(4);
+            HutongGames.PlayMaker.Actions.TFETutorialAction Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action action, bool block = false)
+            {
+                var step = new HutongGames.PlayMaker.Actions.TFETutorialAction { action = action, blockPowerUps = block, powerUpType = PowerUpTypes.AtomBomb, onPowerUpUsed = new HutongGames.PlayMaker.FsmEvent("USED") };
+                step.Reset();
+                return step;
+            }
+            var tutorial = Fsm(TFEGP.Instance);
+            tutorial.AddState("Blocked", Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action.BlockPowerUps, true));
+            tutorial.AddState("Give", Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action.GivePowerUpCharge), Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action.BlockPowerUps));
+            tutorial.AddState("Wait", Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action.WaitPowerUpUsage));
+            tutorial.AddState("Used");
+            tutorial.AddTransition("Blocked", "NEXT", "Give");
+            tutorial.AddTransition("Give", "FINISHED", "Wait");
+            tutorial.AddTransition("Wait", "USED", "Used");
+            var item = Charges(PowerUpTypes.AtomBomb, 0);
+            Frames(1);
+            Assert.True(TFEGP.Instance.powerUpsBlockedByTutorial);
+
+            tutorial.SendEvent("NEXT");
+            Frames(2);
+            Assert.Equal(1, item.count);
+            Assert.Equal("Wait", tutorial.ActiveStateName);
+            Assert.True(TFEGP.Instance.waitingForPlayerPowerUp);
+            EngineHost.PressKey(KeyCode.Space);
+            Frames(2);
+            Assert.Equal(0, item.count);
+            Assert.Equal("Used", tutorial.ActiveStateName);
+            Assert.False(TFEGP.Instance.waitingForPlayerPowerUp);
+        }
     }
 }
