@@ -57,8 +57,8 @@ public static partial class TFE
         /// </summary>
         public static void LoadGame(string name)
         {
-            player = new Player();
             PlayerManager.SelectPlayer(name);
+            player = new Player();
             loggedIn = true;
         }
 
