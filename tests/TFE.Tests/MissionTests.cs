@@ -15,7 +15,7 @@ namespace TFE.Tests
         // A new pilot on mission 1 with the given fighters in the wave (mission 1 adds one black ship).
         static void StartMission(int fighters, float timeBetweenShips = 1)
         {
-            EngineHost.Boot(typeof(TFEGP).Assembly, null);
+            BootTests.BootGame(); // words come from the dictionary, which opens on a worker thread
             NewGame("Pilot", Difficulty.Easy, Mode.ARC);
             player.Mission = 1;
             MissionScene.Build(MissionScene.Mission(fighters, timeBetweenShips));
@@ -33,9 +33,11 @@ namespace TFE.Tests
 
         static void TypeShownWords(int ships)
         {
-            for (int i = 0; i < ships; i++)
+            // Two ships may carry the same word, and one typing then takes both.
+            while (Gp.totalShipsDestroyed < ships)
             {
-                Until(() => ShownWord() != null && ShownWord().GetComponentInParent<TFEGPShip>().inArea1);
+                Until(() => Gp.totalShipsDestroyed >= ships || (ShownWord() != null && ShownWord().GetComponentInParent<TFEGPShip>().inArea1));
+                if (Gp.totalShipsDestroyed >= ships) break;
                 EngineHost.TypeText(ShownWord().word.ToLower());
                 Frames(5);
             }
