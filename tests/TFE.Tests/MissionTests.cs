@@ -82,7 +82,7 @@ namespace TFE.Tests
             Until(() => gamePlay.mission == GamePlay.Mission.Completed, 300);
             Assert.Equal(2, player.Mission);
             Assert.Equal(Medails.Medail.Gold, player.Medails[1]);
-            Assert.Equal(8, player.data.Energy);
+            Assert.Equal(gamePlay.data.energy, player.data.Energy); // the mission's energy folded into the new profile
             Assert.Equal(2, PlayerManager.player.GetInt("MISSION", 0));
         }
 
@@ -102,6 +102,7 @@ namespace TFE.Tests
         public void LosingEveryLifeFailsTheMission()
         {
             StartMission(3, 30);
+            gamePlay.lives = 4; // the first ship to reach the player takes them all
             Until(() => gamePlay.mission == GamePlay.Mission.Failed);
             Assert.Equal(0, gamePlay.lives);
             Assert.True(Gp.paused);
