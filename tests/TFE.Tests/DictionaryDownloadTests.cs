@@ -1,7 +1,9 @@
+extern alias game;
 using System;
 using System.IO;
-using System.Linq;
+using System.Reflection;
 using StandIns;
+using UnityEngine;
 using WelraNo.Backend;
 using Xunit;
 
@@ -37,19 +39,32 @@ namespace TFE.Tests
         }
 
         [Fact]
-        public void DownloadsOnceThenReadsTheDiscCopyAndDownloadsAgainWhenItsMD5IsWrong()
+        public void TheDictionaryMissingFromResourcesIsDownloadedSavedAndReadFromDiscNextTime()
         {
             string copy = Path.Combine(DataPath, "TFE_DICTIONARY_en.bytes");
+            for (int start = 0; start < 2; start++)
+            {
+                // The program starts afresh (no language loaded yet), its dictionary missing from Resources.
+                EngineHost.Reset();
+                TFEDictionarySettings.instance.url = server.url;
+                TFEDictionarySettings.instance.resourcesPath = "Missing/";
+                typeof(game::TFE.Dictionary).GetField("selectedLanguage", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Lang.LanguageCode.Unassigned);
+                EngineHost.Boot(typeof(TFEDictionarySettings).Assembly, null);
+                Assert.False(game::TFE.Dictionary.initialized);
+                // The bytes go to the dictionary first, to the disc copy after.
+                Until(() => game::TFE.Dictionary.initialized && File.Exists(copy) && File.ReadAllBytes(copy).AsSpan().SequenceEqual(dictionary));
+                Assert.Equal(1, server.downloads);
+            }
+        }
 
-            Assert.Equal(dictionary, Load());
-            Assert.Equal(dictionary, File.ReadAllBytes(copy));
-            Assert.Equal(dictionary, Load());
-            Assert.Equal(1, server.downloads);
-
+        [Fact]
+        public void AWrongMD5DeletesTheDiscCopyAndDownloadsAgain()
+        {
+            string copy = Path.Combine(DataPath, "TFE_DICTIONARY_en.bytes");
             File.WriteAllBytes(copy, new byte[] { 1, 2, 3 });
             string md5 = new System.Net.Http.HttpClient().GetStringAsync(server.url + "en.bytes.md5").Result;
             Assert.Equal(dictionary, Load(md5));
-            Assert.Equal(2, server.downloads);
+            Assert.Equal(1, server.downloads);
             Assert.Equal(dictionary, File.ReadAllBytes(copy));
         }
 

@@ -13,6 +13,8 @@ namespace TFE.Tests
 {
     public class WordsTests : EngineTest
     {
+        static readonly ConcurrentDictionary<int, ConcurrentQueue<string>> Cache = (ConcurrentDictionary<int, ConcurrentQueue<string>>)typeof(Game.Dictionary).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
         // Asks as a word on screen does: the answer comes back on the main thread, in a frame.
         static string Word(int length)
         {
@@ -22,16 +24,24 @@ namespace TFE.Tests
             return word;
         }
 
+        // Once the fillers' passes in the earlier mode are over, draws the words the cache still holds from it
+        // (each dictionary load in the process started a filler, so a queue may hold more than 20).
+        static void DrawHeldWords(params int[] lengths)
+        {
+            Thread.Sleep(500);
+            foreach (int n in lengths) for (int i = Cache[n].Count; i > 0; i--) Word(n);
+        }
+
         [Fact]
         public void ArcadeDrawsDictionaryWordsOfEachLengthAndTheCacheFills()
         {
             BootTests.BootGame();
             Game.player.Mode = Game.Mode.ARC;
             Game.Dictionary.InitDicionaryCache(); // an earlier test's filler may have ended on its player
+            DrawHeldWords(1, 7); // words of an earlier test's mode
 
-            var cache = (ConcurrentDictionary<int, ConcurrentQueue<string>>)typeof(Game.Dictionary).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            for (int i = 0; i < 9000 && Enumerable.Range(1, 19).Any(n => cache[n].Count < 20); i++) Thread.Sleep(10);
-            Assert.All(Enumerable.Range(1, 19), n => Assert.InRange(cache[n].Count, 20, 40)); // fillers of earlier boots may top up too
+            for (int i = 0; i < 9000 && Enumerable.Range(1, 19).Any(n => Cache[n].Count < 20); i++) Thread.Sleep(10);
+            Assert.All(Enumerable.Range(1, 19), n => Assert.InRange(Cache[n].Count, 20, 40)); // fillers of earlier boots may top up too
 
             var bytes = System.IO.File.ReadAllBytes(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources/TFE/Dictionaries/en.bytes"));
             using (var db = new LiteRepository(new System.IO.MemoryStream(bytes)))
@@ -54,8 +64,7 @@ namespace TFE.Tests
             Game.player.Mode = Game.Mode.EDU;
             Game.player.Universe = Game.Universe.Droids;
             Game.player.Mission = 2;
-            Thread.Sleep(500);
-            for (int i = 0; i < 20; i++) Word(5);
+            DrawHeldWords(5);
 
             Assert.Matches(new Regex("^[fjdksl]{5}$"), Word(5));
             Assert.Matches(new Regex("^[fjdksl]{20}$"), Word(20));
