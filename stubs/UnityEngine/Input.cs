@@ -64,9 +64,12 @@ namespace UnityEngine
             bool wasButton = held.Contains(KeyCode.Mouse0);
             if (nextButton && !wasButton) pressing.Add(KeyCode.Mouse0);
             if (!nextButton && wasButton) releasing.Add(KeyCode.Mouse0);
-            foreach (KeyCode k in releasing) if (held.Remove(k)) up.Add(k);
+            // A key pressed and released since the last frame is down in this one and up in the next.
+            var later = releasing.Where(pressing.Contains).ToList();
+            foreach (KeyCode k in releasing.Except(later)) if (held.Remove(k)) up.Add(k);
             foreach (KeyCode k in pressing) if (held.Add(k)) down.Add(k);
             pressing.Clear(); releasing.Clear();
+            releasing.UnionWith(later);
             foreach (KeyCode k in typing.Select(KeyOf).Where(k => k != KeyCode.None))
                 if (typedLast.Add(k)) { held.Add(k); down.Add(k); up.Remove(k); }
             inputString = typing;

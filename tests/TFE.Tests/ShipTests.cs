@@ -23,7 +23,7 @@ namespace TFE.Tests
 
         static MeshRenderer Renderer() { return Make<MeshRenderer>("Renderer"); }
 
-        static void Prefab(string id, string category, System.Func<GameObject> build)
+        internal static void Prefab(string id, string category, System.Func<GameObject> build)
         {
             Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = id, category = category, prefab = EngineHost.Prefab(build) });
         }
@@ -85,14 +85,24 @@ namespace TFE.Tests
         // A ship with one part whose word has the given length.
         internal static GameObject ShipPrefab(int wordLength)
         {
+            return EnemyPrefab<TFEGPShip>(wordLength, ship => ship.navMeshAgent = ship.gameObject.AddComponent<NavMeshAgent>());
+        }
+
+        // An enemy of the given class in its trigger box with one part whose word has the given length.
+        internal static GameObject EnemyPrefab<T>(int wordLength, System.Action<T> setUp) where T : TFEGPObject
+        {
             return EngineHost.Prefab(() =>
             {
-                var ship = Make<TFEGPShip>("Ship");
-                ship.fsm = Fsm(ship);
-                ship.navMeshAgent = ship.gameObject.AddComponent<NavMeshAgent>();
-                ship.OnDestroyed = new UnityEvent();
+                var enemy = Make<T>(typeof(T).Name);
+                enemy.tag = "Destroyable";
+                enemy.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+                enemy.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+                enemy.fsm = Fsm(enemy);
+                enemy.OnDestroyed = new UnityEvent();
+                enemy.OnEnterZone1 = new UnityEvent(); enemy.OnEnterZone2 = new UnityEvent(); enemy.OnEnterZone3 = new UnityEvent();
+                setUp(enemy);
 
-                var part = Make<TFEGPObjectPart>("Part", ship.transform);
+                var part = Make<TFEGPObjectPart>("Part", enemy.transform);
                 part.OnDestroyedUE = new UnityEvent();
                 var word = Make<TFEGPWord>("Word", part.transform);
                 word.length = wordLength;
@@ -105,8 +115,8 @@ namespace TFE.Tests
                 word.wordPositionT = Make<Transform>("WordPosition", part.transform);
                 part.word = word;
 
-                ship.layersRef = new List<TFEGPObject.Layer> { new TFEGPObject.Layer { parts = new List<TFEGPObjectPart> { part } } };
-                return ship.gameObject;
+                enemy.layersRef = new List<TFEGPObject.Layer> { new TFEGPObject.Layer { parts = new List<TFEGPObjectPart> { part } } };
+                return enemy.gameObject;
             });
         }
 
