@@ -1,10 +1,13 @@
 extern alias game;
+using System.Reflection;
+using System.Threading;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using SRDebugger.Internal;
 using SRF.Service;
 using UnityEngine;
 using Xunit;
+using Game = game::TFE;
 
 namespace TFE.Tests
 {
@@ -39,6 +42,36 @@ namespace TFE.Tests
             Assert.Equal("EN", fsm.FsmVariables.GetFsmString("lang").Value);
             Assert.Equal("Hello, pilot!", fsm.FsmVariables.GetFsmString("text").Value);
             Assert.Equal("none", fsm.FsmVariables.GetFsmString("missing").Value);
+        }
+
+        // EN is the only language and TFE.Dictionary skips a reload of the language it holds, so its
+        // language is set back to none, as before the first load; a change to none and back to EN
+        // then opens the dictionary anew, and the charset follows the language.
+        [Fact]
+        public void ChangingTheLanguageReloadsTheDictionaryAndTheCharset()
+        {
+            BootTests.BootGame();
+            const BindingFlags field = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(Game.Dictionary).GetField("selectedLanguage", field).SetValue(null, Lang.LanguageCode.Unassigned);
+            var db = typeof(Game.Dictionary).GetField("dbRep", field);
+            var before = db.GetValue(null);
+            var fsm = new GameObject("Lang").AddComponent<PlayMakerFSM>();
+            var none = Action<SetLanguage>();
+            none.langCode = Lang.LanguageCode.Unassigned;
+            var en = Action<SetLanguage>();
+            en.langCode = Lang.LanguageCode.EN;
+            fsm.AddState("None", none);
+            fsm.AddState("EN", en);
+            fsm.AddTransition("None", "EN", "EN");
+            Frames(1);
+            Assert.Null(TFELanguageSettings.GetCharset());
+            Assert.Same(before, db.GetValue(null));
+
+            fsm.SendEvent("EN");
+            for (int i = 0; i < 3000 && (!Game.Dictionary.initialized || db.GetValue(null) == before); i++) { Frames(1); Thread.Sleep(10); }
+            Assert.True(Game.Dictionary.initialized);
+            Assert.NotSame(before, db.GetValue(null));
+            Assert.Equal(Lang.LanguageCode.EN, TFELanguageSettings.GetCharset().langCode);
         }
 
         [Fact]
