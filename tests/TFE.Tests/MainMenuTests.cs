@@ -149,6 +149,25 @@ namespace TFE.Tests
     
 
         [Fact]
+        public void SettingsPanelShowsTheStoredSettingsAndStoresItsChanges()
+        {
+            WelraNo.PlayerPrefs.SetFloat("SFX", 0.25f);
+            var ui = Panel<TFESettingsUI>(s =>
+            {
+                s.sfxSlider = Ui<Slider>(); s.musicSlider = Ui<Slider>(); s.voiceSlider = Ui<Slider>(); s.uiSlider = Ui<Slider>();
+                s.qualityDropdown = Ui<TMP_Dropdown>();
+            });
+            Frames(1);
+            Assert.Equal((0.25f, 1f, 1), (ui.sfxSlider.value, ui.musicSlider.value, ui.qualityDropdown.value));
+
+            ui.musicSlider.value = 0.1f;
+            ui.qualityDropdown.value = 2;
+            Assert.True(TFESettings.instance.audioMixer.GetFloat("MUSIC", out float db));
+            Assert.Equal(-20f, db, 3);
+            Assert.Equal((0.1f, 2, 2), (WelraNo.PlayerPrefs.GetFloat("MUSIC"), WelraNo.PlayerPrefs.GetInt("QUALITY"), QualitySettings.GetQualityLevel()));
+        }
+
+        [Fact]
         public void TheNewPlayerActionSavesTheGame()
         {
             var fsm = Ui<PlayMakerFSM>();
