@@ -1,5 +1,7 @@
 extern alias game;
 using System;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -165,6 +167,76 @@ namespace TFE.Tests
             Assert.True(TFESettings.instance.audioMixer.GetFloat("MUSIC", out float db));
             Assert.Equal(-20f, db, 3);
             Assert.Equal((0.1f, 2, 2), (WelraNo.PlayerPrefs.GetFloat("MUSIC"), WelraNo.PlayerPrefs.GetInt("QUALITY"), QualitySettings.GetQualityLevel()));
+        }
+
+        static T Action<T>(Action<T> set) where T : FsmStateAction, new() { var a = new T(); a.Reset(); set(a); return a; }
+
+        static void Run(FsmStateAction action) { Ui<PlayMakerFSM>().AddState("Run", action); Frames(1); }
+
+        [Fact]
+        public void PlayerActionsReportTheLoginAndWriteAndReadTheGame()
+        {
+            NewGame("Ann", Difficulty.Easy, Mode.ARC);
+            gamePlay.data.crystals = 12;
+            var fsm = Ui<PlayMakerFSM>();
+            var v = fsm.FsmVariables;
+            var mode = new FsmEnum();
+            fsm.AddState("Check", Action<TFEPlayerAction>(a => { a.loggedIn = v.GetFsmBool("in"); a.logInEvent = new FsmEvent("IN"); }));
+            fsm.AddState("Write", Action<TFEPlayerVarsAction>(a => { a.write = true; a.mode = new FsmEnum { Value = Mode.EDU }; a.mission = 4; a.crystals = 50; }));
+            fsm.AddState("Read", Action<TFEPlayerVarsAction>(a => { a.minusGamePlay = true; a.name = v.GetFsmString("name"); a.mode = mode; a.crystals = v.GetFsmInt("crystals"); }),
+                Action<TFESettingsVarAction>(a => a.randomAsteroidColor = v.GetFsmColor("color")));
+            fsm.AddState("Logout", Action<TFEPlayerAction>(a => { a.login = false; a.logOutEvent = new FsmEvent("OUT"); }));
+            fsm.AddState("Out");
+            fsm.AddTransition("Check", "IN", "Write");
+            fsm.AddTransition("Write", "FINISHED", "Read");
+            fsm.AddTransition("Read", "FINISHED", "Logout");
+            fsm.AddTransition("Logout", "OUT", "Out");
+            Frames(2);
+            gamePlay.data.crystals = 0;
+
+            Assert.Equal(("Out", false), (fsm.ActiveStateName, loggedIn));
+            Assert.True(v.GetFsmBool("in").Value);
+            Assert.Equal(("Ann", Mode.EDU, 38), (v.GetFsmString("name").Value, (Mode)mode.Value, v.GetFsmInt("crystals").Value));
+            Assert.Contains(v.GetFsmColor("color").Value, TFESettings.instance.asteroidsColors);
+            LoadGame("Ann");
+            Assert.Equal((Mode.EDU, 4, 50), (player.Mode, player.Mission, player.data.Crystals));
+        }
+
+        [Fact]
+        public void PrefsActionsDeleteTypedKeysAndAllOfTheirScope()
+        {
+            NewGame("Ann", Difficulty.Hard, Mode.EDU);
+            player.data.Mines = 7;
+            WelraNo.PlayerPrefs.SetBool("SOUND", true);
+            WelraNo.PlayerPrefs.SetString("SOUND", "on");
+
+            Run(Action<ForieroPlayerPrefsDeleteKey>(a => { a.scopeEnum = ForieroPlayerPrefs.ScopeEnum.Player; a.storeTypeEnum = PlayerManager.GamePlayer.StoreTypeEnum.Integers; a.key = "MINES"; }));
+            Run(Action<ForieroPlayerPrefsDeleteKey>(a => { a.storeTypeEnum = PlayerManager.GamePlayer.StoreTypeEnum.Bools; a.key = "SOUND"; }));
+            LoadGame("Ann");
+            Assert.Equal((1, Difficulty.Hard), (player.data.Mines, player.Difficulty));
+            Assert.Equal((false, "on"), (WelraNo.PlayerPrefs.GetBool("SOUND"), WelraNo.PlayerPrefs.GetString("SOUND")));
+
+            Run(Action<ForieroPlayerPrefsDeleteAll>(a => a.scopeEnum = ForieroPlayerPrefs.ScopeEnum.Player));
+            LoadGame("Ann");
+            Assert.Equal((Difficulty.Easy, "on"), (player.Difficulty, WelraNo.PlayerPrefs.GetString("SOUND")));
+            Run(Action<ForieroPlayerPrefsDeleteAll>(a => { }));
+            Assert.False(PlayerManager.PlayerNameExists("Ann"));
+        }
+
+        // The quit dialog's handlers, the settings panel and the two menu state holders are empty in the game.
+        [Fact]
+        public void QuitDialogAndMenuHoldersDoNothing()
+        {
+            var menu = new GameObject("Menu", typeof(TFEMainUI), typeof(TFEPlayerUI), typeof(TFEMainSettingsUI), typeof(TFEMainQuitUI));
+            var yes = Ui<Button>();
+            var no = Ui<Button>();
+            yes.onClick.AddListener(menu.GetComponent<TFEMainQuitUI>().OnYesClick);
+            no.onClick.AddListener(menu.GetComponent<TFEMainQuitUI>().OnNoClick);
+            yes.onClick.Invoke();
+            no.onClick.Invoke();
+            Frames(1);
+            Assert.False(Application.isQuitting);
+            Assert.True(menu.activeInHierarchy);
         }
 
         [Fact]
