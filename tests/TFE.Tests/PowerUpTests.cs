@@ -34,8 +34,17 @@ namespace TFE.Tests
                 beam.animator = beam.gameObject.AddComponent<Animator>();
                 return beam.gameObject;
             });
+            foreach (var id in new[] { "laser", "super_laser" })
+                Prefab(id, "bs_projectiles", () =>
+                {
+                    var shot = Make<TFEGPBrainShipProjectile>("Laser");
+                    shot.projectileType = TFEGPBrainShipProjectile.ProjectileType.Laser;
+                    shot.baseSpeed = 40;
+                    return shot.gameObject;
+                });
             Make<MeshRenderer>("Background").gameObject.AddComponent<TFEGPBackground>();
             bs = TFEGPBrainShip.Instance;
+            bs.leftCannonT = Make<Transform>("LeftCannon", bs.cannonT); bs.rightCannonT = Make<Transform>("RightCannon", bs.cannonT);
             bs.atomBombFSM = Fsm(bs); bs.coreFSM = Fsm(bs); bs.laserLeftFSM = Fsm(bs); bs.laserRightFSM = Fsm(bs);
             bs.shieldFSM = Fsm(bs); bs.antiRadarFSM = Fsm(bs); bs.aaDefendLeftFSM = Fsm(bs); bs.aaDefendRightFSM = Fsm(bs); bs.cannonFSM = Fsm(bs);
             bs.atomBombFSM.AddState("Idle"); bs.atomBombFSM.AddState("Fire");
@@ -238,6 +247,104 @@ namespace TFE.Tests
             Assert.Equal(1, gamePlay.data.bullets);
             Frames(60 * 15);
             Assert.False(item.active);
+        }
+
+        [Theory]
+        [InlineData(8, true)]
+        [InlineData(9, false)] // level one jams targets of up to 8 letters
+        public void AntiradarJamsAFighterAfterThePlayerThatReachesTheThirdZone(int letters, bool jammed)
+        {
+            Start(letters);
+            var item = gamePlay.PowerUps[PowerUpTypes.AntiRadar];
+            ship.targetsPlayer = true;
+            Enter("Area3");
+            Frames(60);
+            Assert.Equal(jammed, ship.affectedByAntiradar);
+            Assert.Equal(jammed, item.active);
+            Assert.Equal(letters, word.CharactersLeft()); // its word stays whole
+            Frames(60 * 14);
+            Assert.False(item.active);
+        }
+
+        [Theory]
+        [InlineData(false)] // a rocket from the launcher to a ship's word
+        [InlineData(true)]  // a laser from the cannon to a bullet's word
+        public void ATypedWordSendsAShotAlongItsPathToTheWordsPart(bool bullet)
+        {
+            Start(4, bullet: bullet);
+            var part = word.GetComponentInParent<TFEGPObjectPart>();
+            var target = bullet ? part.transform : word.partPositionT;
+            EngineHost.TypeText(word.word.ToLower());
+            Frames(1);
+            var shot = System.Array.Find(Object.FindObjectsOfType<TFEGPBrainShipProjectile>(), p => p.targetT == target);
+            var path = new List<Vector3>();
+            while (path.Count < 120 && !part.destroyed) { path.Add(shot.transform.position); Frames(1); }
+
+            Assert.True(part.destroyed);
+            Assert.True(Vector3.Distance(path[0], (bullet ? bs.rightCannonT : bs.rightRocketLauncherT).position) < 1);
+            Assert.True(Vector3.Distance(path[path.Count - 1], target.position) < 2);
+            for (int i = 1; i < path.Count; i++) Assert.True(path[i].z > path[i - 1].z);
+            Frames(120);
+            Assert.False(enemy.active);
+        }
+
+        [Fact]
+        public void TheBrainShipSkinsFollowThePowerUpLevels()
+        {
+            Start(4, PowerUpLevel.Three);
+            var skins = bs.mainFSM.FsmVariables;
+            Assert.Equal("hull/hull_3_skin", skins.GetFsmString("hullSkin").Value);
+            Assert.Equal("motor/motor_3_skin", skins.GetFsmString("motorSkin").Value);
+            Assert.Equal("cannon/cannon_3_skin", skins.GetFsmString("cannonSkin").Value);
+            Assert.Equal("aa_defend/aa_defend_3_skin", skins.GetFsmString("aaDefendSkin").Value);
+            Assert.Equal(3, bs.hullFSM.FsmVariables.GetFsmInt("level").Value);
+        }
+
+        [Fact]
+        public void TheCannonTurnsToTheWordBeingTyped()
+        {
+            Start(4);
+            enemy.transform.position = new Vector3(-20, 0, 20);
+            Frames(2);
+            EngineHost.TypeText(word.word.Substring(0, 1).ToLower());
+            Frames(10);
+            Assert.Equal(135, bs.cannonT.localEulerAngles.z, 0);
+        }
+
+        [Fact]
+        public void TheBrainShipDriftsAroundItsPlaceUntilTheMissionEnds()
+        {
+            Start(4);
+            bs.idleMovementAmountX = 1; bs.idleSpeedX = 2; bs.idleMovementAmountY = 0.5f; bs.idleSpeedY = 3;
+            var place = bs.transform.position;
+            bs.InitIdleMovement(); // as the scene's intro does when the ship is in place
+            var drift = new List<Vector3>();
+            for (int i = 0; i < 240; i++) { Frames(1); drift.Add(bs.transform.position - place); }
+            Assert.Contains(drift, d => d.x > 0.9f);
+            Assert.Contains(drift, d => d.x < -0.9f);
+            Assert.All(drift, d => Assert.True(Mathf.Abs(d.x) <= 1 && Mathf.Abs(d.z) <= 0.5f && d.y == 0));
+
+            bs.MissionCompleted();
+            Frames(70);
+            var settled = bs.transform.position;
+            Frames(60);
+            Assert.True(Vector3.Distance(place, settled) < 1e-4f);
+            Assert.Equal(settled, bs.transform.position);
+        }
+
+        [Theory]
+        [InlineData(6, 4, 10)] // shields take the damage
+        [InlineData(0, 0, 8)]  // without shields the ship loses lives
+        public void TFEBSShipActionDamagesThePlayer(int shields, int shieldsLeft, int lives)
+        {
+            Start(4);
+            gamePlay.shields = shields;
+            var hit = new HutongGames.PlayMaker.Actions.TFEBSShipAction { action = HutongGames.PlayMaker.Actions.TFEBSShipAction.Action.DamagePlayer, gameObject = new HutongGames.PlayMaker.FsmOwnerDefault(), damage = new HutongGames.PlayMaker.FsmInt { Value = 2 } };
+            hit.Reset();
+            Fsm(bs).AddState("Hit", hit);
+            Frames(1);
+            Assert.Equal(shieldsLeft, gamePlay.shields);
+            Assert.Equal(lives, gamePlay.lives);
         }
     }
 }
