@@ -8,11 +8,11 @@ public class TFEMainQuitUI : MonoBehaviour
 {
     public void OnYesClick()
     {
-        
+        Application.Quit();
     }
 
     public void OnNoClick()
     {
-        
+        gameObject.SetActive(false);
     }
 }

@@ -225,18 +225,19 @@ namespace TFE.Tests
 
         // The quit dialog's handlers, the settings panel and the two menu state holders are empty in the game.
         [Fact]
-        public void QuitDialogAndMenuHoldersDoNothing()
+        public void TheQuitDialogClosesOnNoAndQuitsOnYes()
         {
-            var menu = new GameObject("Menu", typeof(TFEMainUI), typeof(TFEPlayerUI), typeof(TFEMainSettingsUI), typeof(TFEMainQuitUI));
+            var dialog = new GameObject("Quit", typeof(TFEMainQuitUI));
             var yes = Ui<Button>();
             var no = Ui<Button>();
-            yes.onClick.AddListener(menu.GetComponent<TFEMainQuitUI>().OnYesClick);
-            no.onClick.AddListener(menu.GetComponent<TFEMainQuitUI>().OnNoClick);
-            yes.onClick.Invoke();
+            yes.onClick.AddListener(dialog.GetComponent<TFEMainQuitUI>().OnYesClick);
+            no.onClick.AddListener(dialog.GetComponent<TFEMainQuitUI>().OnNoClick);
             no.onClick.Invoke();
             Frames(1);
             Assert.False(Application.isQuitting);
-            Assert.True(menu.activeInHierarchy);
+            Assert.False(dialog.activeSelf);
+            yes.onClick.Invoke();
+            Assert.True(Application.isQuitting);
         }
 
         [Fact]
