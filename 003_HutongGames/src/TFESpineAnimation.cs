@@ -140,18 +140,17 @@ public class TFESpineAnimation : MonoBehaviour, TFEPropagator.ITFEPropagator < T
 				// Only Inactive, Activate and Intercept are remembered as previous; functions and
 				// destroy are not, so PlayPreviousState returns to a base state.
 				animationState = prevAnimationState = AnimationState.Inactive;
-				// Every case passes Set, so the command argument is ignored here.
-				PlayAnimationInternal ( inactive, inactiveLoop, track, SpineCommand.Set );
+				PlayAnimationInternal ( inactive, inactiveLoop, track, command );
 			break;
 
 			case AnimationState.Activate:
 				animationState = prevAnimationState = AnimationState.Activate;
-				PlayAnimationInternal ( active, activeLoop, track, SpineCommand.Set );
+				PlayAnimationInternal ( active, activeLoop, track, command );
 			break;
 
 			case AnimationState.Intercept:
 				animationState = prevAnimationState = AnimationState.Intercept;
-				PlayAnimationInternal ( intercept, interceptLoop, track, SpineCommand.Set );
+				PlayAnimationInternal ( intercept, interceptLoop, track, command );
 			break;
 
 			case AnimationState.Destroy:

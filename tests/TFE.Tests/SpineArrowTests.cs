@@ -193,5 +193,190 @@ namespace TFE.Tests
             Frames(30);
             Assert.True(arrow == null);
         }
+
+        static PlayMakerFSM Fsm(GameObject owner, params FsmStateAction[] actions)
+        {
+            var fsm = owner.AddComponent<PlayMakerFSM>();
+            fsm.AddState("Run", actions);
+            return fsm;
+        }
+
+        static SpineAnimationItem Item(string animation, SpineAnimationItem.CommandEnum command, SpineAnimationItem.LoopEnum loop) =>
+            new SpineAnimationItem { animation = animation, command = command, loopType = loop };
+
+        [Fact]
+        public void StopActionQueuesTheEmptyAnimationCountingItsDelayFromNow()
+        {
+            var skeleton = Skeleton();
+            skeleton.AnimationState.SetAnimation(0, "idle", true);
+            Frames(30);
+            var stop = Made<SpineAnimationStopAction>();
+            stop.gameObject = new FsmOwnerDefault();
+            stop.animationCommand = SpineAnimationStopAction.AnimationCommand.Add;
+            stop.delayType = SpineDelayType.FromNow;
+            stop.delay = 0.25f;
+            stop.track = 0;
+            stop.mix = 0f;
+            Fsm(skeleton.gameObject, stop);
+            Frames(12);
+            Assert.Equal("idle", skeleton.AnimationState.GetCurrent(0).Animation.Name);
+            Frames(10);
+            Assert.Null(skeleton.AnimationState.GetCurrent(0));
+        }
+
+        [Fact]
+        public void ConditionFiresOnTheCountedCompletionOfItsAnimationOnly()
+        {
+            var skeleton = Skeleton();
+            skeleton.AnimationState.SetAnimation(0, "fire", true);
+            skeleton.AnimationState.SetAnimation(1, "idle", true);
+            var wait = Made<SpineEventConditionAction>();
+            wait.gameObject = new FsmOwnerDefault();
+            wait.eventType = SpineEventConditionAction.EventType.Complete;
+            wait.animationName = "fire";
+            wait.loopCount = 2;
+            wait.conditionEvent = new FsmEvent("DONE");
+            var fsm = Fsm(skeleton.gameObject, wait);
+            fsm.AddState("Done");
+            fsm.AddTransition("Run", "DONE", "Done");
+            Frames(90);
+            Assert.Equal("Run", fsm.ActiveStateName);
+            Frames(40);
+            Assert.Equal("Done", fsm.ActiveStateName);
+        }
+
+        [Fact]
+        public void RandomActionPlaysAnExtraAfterItsDelayThenReturnsToTheIdle()
+        {
+            var skeleton = Skeleton();
+            var random = Made<SpineRandomAnimationAction>();
+            random.gameObject = new FsmOwnerDefault();
+            random.idleAnimations = new[] { Item("idle", SpineAnimationItem.CommandEnum.Add, SpineAnimationItem.LoopEnum.Loop) };
+            random.randomAnimations = new[] { Item("fire", SpineAnimationItem.CommandEnum.Set, SpineAnimationItem.LoopEnum.Once) };
+            random.randomMinTime = random.randomMaxTime = 2f;
+            Fsm(skeleton.gameObject, random);
+            string Playing() => skeleton.AnimationState.GetCurrent(0)?.Animation.Name;
+            Frames(110);
+            Assert.Equal("idle", Playing());
+            Frames(20);
+            Assert.Equal("fire", Playing());
+            Frames(60);
+            Assert.Equal("idle", Playing());
+        }
+
+        [Fact]
+        public void TapPlaysOneClickAnimationPerPressThenTheIdleComesBack()
+        {
+            var skeleton = Skeleton();
+            skeleton.gameObject.SetActive(false);
+            var random = skeleton.gameObject.AddComponent<SpineRandomAnimation>();
+            random.idleAnimationItems = new[] { Item("idle", SpineAnimationItem.CommandEnum.Add, SpineAnimationItem.LoopEnum.Loop) };
+            random.randomAnimationItems = new SpineAnimationItem[0];
+            random.onClickAnimationItems = new[] { Item("fire", SpineAnimationItem.CommandEnum.Set, SpineAnimationItem.LoopEnum.Once) };
+            skeleton.gameObject.SetActive(true);
+            Frames(10);
+            Assert.Equal("idle", skeleton.AnimationState.GetCurrent(0).Animation.Name);
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchDown(skeleton.gameObject);
+            var fire = skeleton.AnimationState.GetCurrent(0);
+            Assert.Equal("fire", fire.Animation.Name);
+            Frames(30);
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchDown(skeleton.gameObject);
+            Assert.Same(fire, skeleton.AnimationState.GetCurrent(0));
+            Frames(40);
+            Assert.Equal("idle", skeleton.AnimationState.GetCurrent(0).Animation.Name);
+        }
+
+        [Fact]
+        public void BoneActionWritesOnlyTheBoundSettings()
+        {
+            var go = new GameObject("Bone");
+            var bone = go.AddComponent<SkeletonUtilityBone>();
+            bone.position = true;
+            var set = Made<SpineSkeletonBoneAction>();
+            set.gameObject = new FsmOwnerDefault();
+            set.setMode = true;
+            set.mode = SkeletonUtilityBone.Mode.Override;
+            set.rotation = true;
+            set.overrideAlpha = 0.5f;
+            Fsm(go, set);
+            Frames(2);
+            Assert.Equal(SkeletonUtilityBone.Mode.Override, bone.mode);
+            Assert.True(bone.position && bone.rotation && bone.zPosition);
+            Assert.False(bone.scale);
+            Assert.Equal(0.5f, bone.overrideAlpha);
+        }
+
+        [Fact]
+        public void SlotActionTintsAtOnceAndSwapsTheAttachmentAfterItsDelay()
+        {
+            var skeleton = Skeleton("hull", "gun");
+            var skin = skeleton.Skeleton.Data.DefaultSkin;
+            skin.SetAttachment(1, "gun_small", new Attachment("gun_small"));
+            skin.SetAttachment(1, "gun_big", new Attachment("gun_big"));
+            skeleton.Skeleton.SetAttachment("gun", "gun_small");
+            var tint = Made<SpineSlotAction>();
+            tint.gameObject = new FsmOwnerDefault();
+            tint.command = SpineSlotAction.CommandEnum.color;
+            tint.slotName = "hull";
+            tint.color = Color.green;
+            var swap = Made<SpineSlotAction>();
+            swap.gameObject = new FsmOwnerDefault();
+            swap.slotName = "gun";
+            swap.attachmentName = "gun_big";
+            swap.delay = 0.5f;
+            Fsm(skeleton.gameObject, tint, swap);
+            Frames(20);
+            Assert.Equal(Color.green, skeleton.Skeleton.Slots[0].GetColor());
+            Assert.Equal("gun_small", skeleton.Skeleton.Slots[1].Attachment.Name);
+            Frames(20);
+            Assert.Equal("gun_big", skeleton.Skeleton.Slots[1].Attachment.Name);
+        }
+
+        [Fact]
+        public void PartPlaysItsOneShotThenLoopReturnsFromAFunctionAndStaysDestroyed()
+        {
+            var skeleton = Skeleton();
+            foreach (var name in new[] { "gun/active", "ship/active", "ship/active_loop", "ship/destroy", "ship/function1", "ship/inactive", "ship/inactive_loop" })
+                skeleton.Skeleton.Data.Animations.Add(new Animation(name, 0.5f));
+            skeleton.gameObject.SetActive(false);
+            var part = skeleton.gameObject.AddComponent<TFESpineAnimation>();
+            part.partName = "ship";
+            skeleton.gameObject.SetActive(true);
+            string Playing() => skeleton.AnimationState.GetCurrent(1)?.Animation.Name;
+            Frames(2);
+            Assert.Equal("ship/inactive", Playing());
+            Frames(40);
+            Assert.Equal("ship/inactive_loop", Playing());
+            part.PlayAnimation(TFESpineAnimation.AnimationState.Activate);
+            Assert.Equal("ship/active", Playing());
+            Frames(40);
+            part.PlayAnimation(TFESpineAnimation.AnimationState.Function1);
+            Frames(2);
+            Assert.Equal("ship/function1", Playing());
+            Frames(40);
+            Assert.Equal("ship/active", Playing());
+            part.PlayAnimation(TFESpineAnimation.AnimationState.Destroy);
+            part.PlayAnimation(TFESpineAnimation.AnimationState.Activate);
+            Assert.Equal("ship/destroy", Playing());
+        }
+
+        [Fact]
+        public void FollowerTakesTheSlotColourOrOnlyItsAlpha()
+        {
+            var skeleton = Skeleton("glow");
+            skeleton.gameObject.SetActive(false);
+            var follow = skeleton.gameObject.AddComponent<SpineFollowSlotColor>();
+            follow.slotName = "glow";
+            follow.onlyAlpha = true;
+            follow.spriteRenderer = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+            follow.spriteRenderer.color = Color.red;
+            skeleton.gameObject.SetActive(true);
+            Frames(2);
+            Assert.Equal(new Color(1, 0, 0, 0.5f), follow.spriteRenderer.color);
+            skeleton.Skeleton.Slots[0].SetColor(new Color(0, 1, 0, 0.25f));
+            follow.onlyAlpha = false;
+            Frames(1);
+            Assert.Equal(new Color(0, 1, 0, 0.25f), follow.spriteRenderer.color);
+        }
     }
 }
