@@ -1,7 +1,7 @@
 // Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIStyleState, Event, EventType),
 // and the text settings (Font, FontStyle, TextAnchor, HorizontalWrapMode, VerticalWrapMode).
-// They keep the values set on them and draw nothing; no GUI button is ever pressed. Event.current is the
-// event the host hands to OnGUI.
+// They keep the values set on them and draw nothing; a button is pressed when the mouse button comes up
+// over it. Event.current is the event the host hands to OnGUI.
 namespace UnityEngine
 {
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -46,7 +46,10 @@ namespace UnityEngine
         public static void Box(Rect position, string text) { }
         public static void Box(Rect position, string text, GUIStyle style) { }
         public static void Label(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
+        public static bool Button(Rect position, string text)
+        {
+            return Event.current != null && Event.current.type == EventType.MouseUp && position.Contains(Event.current.mousePosition);
+        }
         public static void DrawTexture(Rect position, Texture image) { }
         public static string TextArea(Rect position, string text) { return text; }
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }

@@ -6,6 +6,7 @@ using Spine;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
+using WelraNo.Extensions;
 using WelraNo.Spine;
 using Xunit;
 using Animation = Spine.Animation;
@@ -167,15 +168,18 @@ namespace TFE.Tests
             Assert.Equal(3, new[] { 0, 1, 2 }.Select(_ => items.GetRandomItem(PickupItemEnum.CycleRandom).animation).Distinct().Count());
         }
 
+        // Arrow caches the first "Arrow/arrow" it loads, so every test registers the same one.
+        static void ArrowPrefab() => EngineHost.RegisterResource("Arrow/arrow", EngineHost.Prefab(() =>
+        {
+            var prefab = new GameObject("arrow", typeof(MeshFilter), typeof(MeshRenderer), typeof(AudioSource));
+            prefab.AddComponent<ArrowScript>().playAudio = false;
+            return prefab;
+        }));
+
         [Fact]
         public void ArrowActionShowsAnArrowOnTheOwnerAndHidesItOnExit()
         {
-            EngineHost.RegisterResource("Arrow/arrow", EngineHost.Prefab(() =>
-            {
-                var prefab = new GameObject("arrow", typeof(MeshFilter), typeof(MeshRenderer));
-                prefab.AddComponent<ArrowScript>().playAudio = false;
-                return prefab;
-            }));
+            ArrowPrefab();
             var show = Made<Arrow>();
             show.gameObject = new FsmOwnerDefault();
             show.move = 1f;
@@ -377,6 +381,132 @@ namespace TFE.Tests
             follow.onlyAlpha = false;
             Frames(1);
             Assert.Equal(new Color(0, 1, 0, 0.25f), follow.spriteRenderer.color);
+        }
+
+        [Fact]
+        public void ArrowInitGivesLaterArrowsTheirPopSound()
+        {
+            ArrowPrefab();
+            var init = Made<ArrowInit>();
+            init.owner = new FsmOwnerDefault();
+            init.defaultAudioClip = AudioClip.Create("pop", 44100, 1, 44100, false);
+            var show = Made<Arrow>();
+            show.gameObject = new FsmOwnerDefault();
+            var fsm = new GameObject("Ship").AddComponent<PlayMakerFSM>();
+            fsm.AddState("Init", init);
+            fsm.AddState("Show", show);
+            fsm.AddTransition("Init", "FINISHED", "Show");
+            try
+            {
+                Frames(5);
+                Assert.True(fsm.GetComponentInChildren<ArrowScript>().GetComponent<AudioSource>().isPlaying);
+            }
+            finally { Arrow._defaultAudioClip = null; }
+        }
+
+        [Fact]
+        public void Arrow2DPointsAtItsOwnerPopsInBobsAndShrinksAwayOnExit()
+        {
+            EngineHost.RegisterResource("Arrow/arrow2D", EngineHost.Prefab(() =>
+            {
+                var prefab = new GameObject("arrow2D", typeof(SpriteRenderer));
+                var script = prefab.AddComponent<ArrowScript2D>();
+                script.playAudio = false;
+                script.spriteRenderer = prefab.GetComponent<SpriteRenderer>();
+                return prefab;
+            }));
+            var show = Made<Arrow2D>();
+            show.gameObject = new FsmOwnerDefault();
+            show.offset = new Vector3(0, 2, 0);
+            show.move = 0.5f;
+            show.color = Color.red;
+            show.destroyOnExit = true;
+            show.arrowObject = new FsmGameObject { UseVariable = true, Name = "arrow" };
+            var ship = new GameObject("Ship");
+            ship.transform.position = new Vector3(3, 0, 0);
+            var fsm = ship.AddComponent<PlayMakerFSM>();
+            fsm.AddState("Show", show);
+            fsm.AddState("Hide");
+            fsm.AddTransition("Show", "HIDE", "Hide");
+
+            Frames(20);
+            var arrow = ship.GetComponentInChildren<ArrowScript2D>();
+            Assert.Same(arrow.gameObject, show.arrowObject.Value);
+            Assert.Equal(Vector3.one, arrow.transform.localScale);
+            Assert.True(Vector3.Distance(new Vector3(3, 2, 0), arrow.transform.position) < 0.001f);
+            Assert.Equal(-1f, arrow.transform.up.y, 3);
+            Assert.Equal(Color.red, arrow.spriteRenderer.color);
+            Frames(60);
+            Assert.Equal(2.5f, arrow.transform.position.y, 2);
+            fsm.SendEvent("HIDE");
+            Assert.Null(show.arrowObject.Value);
+            Frames(20);
+            Assert.True(arrow == null);
+        }
+
+        [Fact]
+        public void Arrow2DActionPlacesATintedArrowByTheClockAfterItsDelay()
+        {
+            EngineHost.RegisterResource("Arrow/Arrow2DAction", EngineHost.Prefab(() =>
+            {
+                var skeleton = Skeleton("bg", "shadow");
+                skeleton.Skeleton.Data.Slots[1].AttachmentName = "shadow";
+                skeleton.Skeleton.Data.DefaultSkin.SetAttachment(1, "shadow", new Attachment("shadow"));
+                var arrow = skeleton.gameObject.AddComponent<Arrow2DObject>();
+                arrow.skeletonAnimation = skeleton;
+                arrow.background = "bg";
+                arrow.shadow = "shadow";
+                return skeleton.gameObject;
+            }));
+            var show = Made<Arrow2DAction>();
+            show.gameObject = new FsmOwnerDefault();
+            show.clock = Arrow2DAction.ClockEnum.Three;
+            show.offset = 1f;
+            show.color = Color.red;
+            show.shadow = false;
+            show.delay = 0.2f;
+            var ship = new GameObject("Ship");
+            ship.transform.position = new Vector3(2, 0, 0);
+            Fsm(ship, show);
+
+            Frames(6);
+            Assert.Null(ship.GetComponentInChildren<Arrow2DObject>());
+            Frames(10);
+            var arrow = ship.GetComponentInChildren<Arrow2DObject>();
+            Assert.Equal(270f, arrow.transform.eulerAngles.z, 3);
+            Assert.Equal(3f, arrow.transform.position.x, 3);
+            var skeletonNow = arrow.skeletonAnimation.Skeleton;
+            Assert.Equal(Color.red, skeletonNow.FindSlot("bg").GetColor());
+            Assert.Null(skeletonNow.FindSlot("shadow").Attachment);
+
+            arrow.DoCreate(new Vector3(5, 5, 0));
+            Assert.Equal(Vector3.zero, arrow.transform.localScale);
+            Frames(20);
+            Assert.Equal(Vector3.one, arrow.transform.localScale);
+            arrow.DoDestroy();
+            Frames(20);
+            Assert.True(arrow == null);
+        }
+
+        [Fact]
+        public void ClickingASkeletonsBoxSelectsItsOverlay()
+        {
+            var camera = new GameObject("Camera", typeof(Camera)) { tag = "MainCamera" };
+            camera.transform.position = new Vector3(0, 0, -10);
+            var skeleton = Skeleton();
+            skeleton.gameObject.AddComponent<SpineBoundingBox>();
+            Frames(2);
+            Assert.Equal(Color.white.A(0.1f), GUI.backgroundColor);
+            EngineHost.SetMouse(new Vector3(700, 540, 0), true);
+            Frames(1);
+            EngineHost.SetMouse(new Vector3(700, 540, 0), false);
+            Frames(1);
+            Assert.Equal(Color.white.A(0.1f), GUI.backgroundColor);
+            EngineHost.SetMouse(new Vector3(960, 540, 0), true);
+            Frames(1);
+            EngineHost.SetMouse(new Vector3(960, 540, 0), false);
+            Frames(1);
+            Assert.Equal(Color.blue.A(0.35f), GUI.backgroundColor);
         }
     }
 }
