@@ -508,5 +508,32 @@ namespace TFE.Tests
             Frames(1);
             Assert.Equal(Color.blue.A(0.35f), GUI.backgroundColor);
         }
+
+        [Fact]
+        public void QueuedDelayCountsFromTheLastStartOrFromNow()
+        {
+            var skeleton = Skeleton();
+            skeleton.AnimationState.SetAnimation(0, "idle", true);
+            skeleton.AnimationState.SetAnimation(1, "idle", true);
+            Frames(30);
+            SpineAnimationAction Queue(int track, SpineDelayType type)
+            {
+                var add = Made<SpineAnimationAction>();
+                add.gameObject = new FsmOwnerDefault();
+                add.animationCommand = SpineAnimationAction.AnimationCommand.Add;
+                add.animationName = "fire";
+                add.loop = false;
+                add.track = track;
+                add.delay = 0.75f;
+                add.delayType = type;
+                return add;
+            }
+            Fsm(skeleton.gameObject, Queue(0, SpineDelayType.SinceLastQueuedAnimationStartTime), Queue(1, SpineDelayType.FromNow));
+            string Playing(int track) => skeleton.AnimationState.GetCurrent(track).Animation.Name;
+            Frames(24);
+            Assert.Equal(new[] { "fire", "idle" }, new[] { Playing(0), Playing(1) });
+            Frames(30);
+            Assert.Equal("fire", Playing(1));
+        }
     }
 }
