@@ -346,5 +346,86 @@ namespace TFE.Tests
             Assert.Equal(shieldsLeft, gamePlay.shields);
             Assert.Equal(lives, gamePlay.lives);
         }
+
+        // Rules of the power-ups, by level.
+
+        [Theory]
+        [InlineData(PowerUpLevel.Two, 5, false, 3)] // level two takes 2 letters off
+        [InlineData(PowerUpLevel.Two, 2, false, 0)] // and finishes a word no longer than that
+        [InlineData(PowerUpLevel.One, 9, false, 0)] // level one takes 10
+        [InlineData(PowerUpLevel.Seven, 4, true, 4)] // a protected word keeps its letters
+        public void TheAtomBombTakesLettersByLevel(PowerUpLevel level, int letters, bool protectedWord, int left)
+        {
+            Start(letters, level);
+            if (protectedWord) word.state = WordState.Protected;
+            bs.atomBombPowerUp.StartCooldownTimer(); // the methods the scene's Fire state calls
+            bs.atomBombPowerUp.Explode();
+            for (int i = 0; i < 500 && word.wordLength == letters && left != letters; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
+            Frames(90);
+            Assert.Equal(left, enemy.GetTotalCharactersLeft());
+        }
+
+        [Theory]
+        [InlineData(PowerUpLevel.Four, 1, 7, EnemySubType.Fighter, true)] // level four takes up to 7 letters
+        [InlineData(PowerUpLevel.One, 1, 4, EnemySubType.FlyingTurret, false)] // fighters only
+        [InlineData(PowerUpLevel.One, 0, 9, EnemySubType.Fighter, true)] // game level 0 takes up to 20 at any level
+        public void TheLaserTakesAFighterOfFewEnoughLetters(PowerUpLevel level, int gameLevel, int letters, EnemySubType type, bool fired)
+        {
+            Start(letters, level);
+            gamePlay.level = gameLevel;
+            ship.shipSubType = type;
+            Charges(PowerUpTypes.Laser, 1);
+            EngineHost.PressKey(KeyCode.Return);
+            Frames(60);
+            Assert.Equal(!fired, ship.active);
+        }
+
+        [Theory]
+        [InlineData(PowerUpLevel.Two, 3, false, true, true)] // level two jams up to 3 letters
+        [InlineData(PowerUpLevel.Two, 4, false, true, false)]
+        [InlineData(PowerUpLevel.One, 4, false, false, false)] // a fighter not after the player is left
+        [InlineData(PowerUpLevel.Two, 2, true, false, false)] // levels two to four leave mines
+        [InlineData(PowerUpLevel.Five, 2, true, false, true)]
+        public void AntiradarJamsTargetsOfFewEnoughLetters(PowerUpLevel level, int letters, bool mine, bool targetsPlayer, bool jammed)
+        {
+            Start(letters, level, mine);
+            if (mine) ((TFEGPProjectile)enemy).projectileType = EnemyProjectile.Mine;
+            else ship.targetsPlayer = targetsPlayer;
+            Enter("Area3");
+            Frames(60);
+            Assert.Equal(jammed, enemy.affectedByAntiradar);
+        }
+
+        [Theory]
+        [InlineData(PowerUpLevel.Two, 3, true)] // level two's shield covers up to 3 letters
+        [InlineData(PowerUpLevel.Two, 4, false)]
+        [InlineData(PowerUpLevel.Six, 7, true)] // level six's up to 7
+        [InlineData(PowerUpLevel.Six, 8, false)]
+        public void TheShieldCoversShipsOfFewEnoughLetters(PowerUpLevel level, int letters, bool covered)
+        {
+            Start(letters, level);
+            enemy.transform.position = new Vector3(0, 0, 2.5f);
+            Frames(2);
+            Assert.Equal(covered ? 5 : 6, gamePlay.shields);
+            Assert.Equal(!covered, ship.active);
+        }
+
+        [Theory]
+        [InlineData(PowerUpLevel.Two, 0.65f, 5)]
+        [InlineData(PowerUpLevel.Three, 0.1f, 6)]
+        [InlineData(PowerUpLevel.Seven, 0.35f, 10)]
+        public void TheTimeStopSlowsTheShipsByItsLevelsMultiplierForItsSeconds(PowerUpLevel level, float multiplier, int seconds)
+        {
+            Start(4, level);
+            Charges(PowerUpTypes.TimeStop, 1);
+            ship.SetSpeed(10, 1);
+            EngineHost.PressKey(KeyCode.LeftShift);
+            Frames(60);
+            Assert.Equal(10 * multiplier, ship.navMeshAgent.speed, 3);
+            Frames(60 * (seconds - 1) - 10);
+            Assert.True(TFEGP.Instance.timeStoped);
+            Frames(20);
+            Assert.False(TFEGP.Instance.timeStoped);
+        }
     }
 }
