@@ -347,6 +347,21 @@ namespace TFE.Tests
             Assert.Equal(lives, gamePlay.lives);
         }
 
+        [Fact]
+        public void ANewChargeAddsToAnActivePowerUpUpToThreeAndShowsOnTheHud()
+        {
+            Start(4);
+            var hud = TFEGPUI.Instance.uiLeft.laserFSM = Fsm(TFEGPUI.Instance.uiLeft);
+            hud.AddState("Idle"); hud.AddState("Charged");
+            hud.AddTransition("Idle", "NEW_CHARGE", "Charged");
+            Frames(1);
+            var laser = Charges(PowerUpTypes.Laser, 2);
+            bs.NewPowerUpCharge(PowerUpTypes.Laser);
+            bs.NewPowerUpCharge(PowerUpTypes.Laser);
+            Assert.Equal(3, laser.count);
+            Assert.Equal("Charged", hud.ActiveStateName);
+        }
+
         // Rules of the power-ups, by level.
 
         [Theory]
