@@ -8,16 +8,16 @@ public class TFEInAppUI : MonoBehaviour
 {
     public void OnBuyClick()
     {
-        
+        TFE.Purchase((id, answer) => gameObject.SetActive(false), (id, answer) => Debug.LogWarning(id + ": " + answer));
     }
 
     public void OnRestoreClick()
     {
-        
+        if (TFE.Purchased()) gameObject.SetActive(false);
     }
 
     public void OnExitClick()
     {
-        
+        gameObject.SetActive(false);
     }
 }

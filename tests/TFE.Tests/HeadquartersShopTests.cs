@@ -207,10 +207,13 @@ namespace TFE.Tests
         [Fact]
         public void UnpaidPurchaseFailsAndSteamLicenceIsRefused()
         {
-            string failed = null;
-            Purchase((id, answer) => failed = "paid", (id, answer) => failed = id);
-            Assert.Equal("unlock", failed);
+            var panel = new GameObject("InApp").AddComponent<TFEInAppUI>();
+            panel.OnBuyClick();
+            panel.OnRestoreClick();
+            Assert.True(panel.gameObject.activeSelf); // unpaid: the panel stays
             Assert.False(Purchased());
+            panel.OnExitClick();
+            Assert.False(panel.gameObject.activeSelf);
 
             var fsm = new GameObject("Edition").AddComponent<PlayMakerFSM>();
             var platform = new PublishingPlatformAction(); platform.steam = new FsmEvent("STEAM");
@@ -232,9 +235,9 @@ namespace TFE.Tests
             Billing.BillingService.SetPurchased("unlock", true);
             try
             {
-                string paid = null;
-                Purchase((id, answer) => paid = id, (id, answer) => paid = "failed");
-                Assert.Equal("unlock", paid);
+                var panel = new GameObject("InApp").AddComponent<TFEInAppUI>();
+                panel.OnBuyClick();
+                Assert.False(panel.gameObject.activeSelf);
                 Assert.True(Purchased());
             }
             finally { Billing.BillingService.SetPurchased("unlock", false); }
