@@ -102,7 +102,7 @@ public class ArrowScript2D : MonoBehaviour
         {
             return;
         }
-        gameObject.transform.DOScale(Vector3.zero, effectInTime).SetEase(easeEffectOut).OnComplete(() => { Destroy(this.gameObject); });
+        gameObject.transform.DOScale(Vector3.zero, effectOutTime).SetEase(easeEffectOut).OnComplete(() => { Destroy(this.gameObject); });
     }
 
     public void EffectPoint()

@@ -421,6 +421,7 @@ namespace TFE.Tests
             show.move = 0.5f;
             show.color = Color.red;
             show.destroyOnExit = true;
+            show.effectOutTime = 1f;
             show.arrowObject = new FsmGameObject { UseVariable = true, Name = "arrow" };
             var ship = new GameObject("Ship");
             ship.transform.position = new Vector3(3, 0, 0);
@@ -441,6 +442,8 @@ namespace TFE.Tests
             fsm.SendEvent("HIDE");
             Assert.Null(show.arrowObject.Value);
             Frames(20);
+            Assert.False(arrow == null); // shrinking over its out time
+            Frames(50);
             Assert.True(arrow == null);
         }
 
