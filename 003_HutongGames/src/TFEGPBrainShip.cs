@@ -398,14 +398,14 @@ public class TFEGPBrainShip : SRSingleton<TFEGPBrainShip>
             case PowerUpTypes.Laser:
                 TFE.gamePlay.PowerUps[PowerUpTypes.Laser].count++;
                 TFEGPUI.Instance.uiLeft.SetLaserState(TFEGPUILeft.ActivePowerUpState.NEW_CHARGE);
-                TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.atomBombIconCode + " +1", Color.green, TFEGPBrainShip.Instance.transform.position, 135, 2, 2);
+                TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.laserIconCode + " +1", Color.green, TFEGPBrainShip.Instance.transform.position, 135, 2, 2);
                 break;
             case PowerUpTypes.Shield:
                 break;
             case PowerUpTypes.TimeStop:
                 TFE.gamePlay.PowerUps[PowerUpTypes.TimeStop].count++;
                 TFEGPUI.Instance.uiLeft.SetTimeStopState(TFEGPUILeft.ActivePowerUpState.NEW_CHARGE);
-                TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.atomBombIconCode + " +1", Color.green, TFEGPBrainShip.Instance.transform.position, 135, 2, 2);
+                TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.timeStopIconCode + " +1", Color.green, TFEGPBrainShip.Instance.transform.position, 135, 2, 2);
                 break;
         }
     }

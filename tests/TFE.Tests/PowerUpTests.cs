@@ -360,6 +360,7 @@ namespace TFE.Tests
             bs.NewPowerUpCharge(PowerUpTypes.Laser);
             Assert.Equal(3, laser.count);
             Assert.Equal("Charged", hud.ActiveStateName);
+            Assert.Contains(Object.FindObjectsOfType<PlayMakerFSM>(), f => f.FsmVariables.GetFsmString("textString").Value == gamePlay.laserIconCode + " +1");
         }
 
         // Rules of the power-ups, by level.

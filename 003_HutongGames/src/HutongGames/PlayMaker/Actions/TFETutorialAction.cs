@@ -95,14 +95,14 @@ namespace HutongGames.PlayMaker.Actions {
                             global::TFE.gamePlay.PowerUps[global::TFE.PowerUpTypes.Laser].count++;
 
                             SRF.Components.SRSingleton<TFEGPUI>.Instance.uiLeft.SetLaserState(TFEGPUILeft.ActivePowerUpState.NEW_CHARGE);
-                            SRF.Components.SRSingleton<TFEGPSpawningManager>.Instance.SpawnGPText(global::TFE.gamePlay.atomBombIconCode + " +1", Color.green, SRF.Components.SRSingleton<TFEGPBrainShip>.Instance.transform.position, 135f, 2f, 2f);
+                            SRF.Components.SRSingleton<TFEGPSpawningManager>.Instance.SpawnGPText(global::TFE.gamePlay.laserIconCode + " +1", Color.green, SRF.Components.SRSingleton<TFEGPBrainShip>.Instance.transform.position, 135f, 2f, 2f);
                             break;
                         default:
 
                             global::TFE.gamePlay.PowerUps[global::TFE.PowerUpTypes.TimeStop].count++;
 
                             SRF.Components.SRSingleton<TFEGPUI>.Instance.uiLeft.SetTimeStopState(TFEGPUILeft.ActivePowerUpState.NEW_CHARGE);
-                            SRF.Components.SRSingleton<TFEGPSpawningManager>.Instance.SpawnGPText(global::TFE.gamePlay.atomBombIconCode + " +1", Color.green, SRF.Components.SRSingleton<TFEGPBrainShip>.Instance.transform.position, 135f, 2f, 2f);
+                            SRF.Components.SRSingleton<TFEGPSpawningManager>.Instance.SpawnGPText(global::TFE.gamePlay.timeStopIconCode + " +1", Color.green, SRF.Components.SRSingleton<TFEGPBrainShip>.Instance.transform.position, 135f, 2f, 2f);
 
                             break;
                     }
