@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Formations.Tasks;
+using BehaviorDesigner.Runtime.Tasks;
 using BehaviorDesigner.Runtime.Tasks.Movement;
+using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
@@ -53,6 +56,132 @@ namespace TFE.Tests
             Assert.True(h.z > 20); // the leader heads forward
             Assert.Equal(h.x + 2, a.x, 1); // first follower: right-hand column
             Assert.Equal(h.x, b.x, 1); // second follower: the leader's column
+        }
+
+        static ExternalBehaviorTree Tree(Task root)
+        {
+            var tree = ScriptableObject.CreateInstance<ExternalBehaviorTree>();
+            tree.BehaviorSource.RootTask = root;
+            return tree;
+        }
+
+        static GameObject Agent(string name, float x = 0)
+        {
+            var go = new GameObject(name);
+            go.transform.position = new Vector3(x, 0, 0);
+            go.AddComponent<NavMeshAgent>();
+            return go;
+        }
+
+        // The movement a designer draws to chase the tree's PlayerTarget.
+        class Seek : NavMeshMovement
+        {
+            public SharedGameObject target = new SharedGameObject { Name = "PlayerTarget" };
+
+            public override TaskStatus OnUpdate()
+            {
+                SetDestination(target.Value.transform.position);
+                return TaskStatus.Running;
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)] // a failure ends the tree before its movement
+        public void ATreeWaitingOnItsFsmGoesOnWhenResumeBehaviorTreeReportsSuccess(bool success)
+        {
+            var agent = Agent("Agent");
+            var fsm = agent.AddComponent<PlayMakerFSM>();
+            var resume = new HutongGames.PlayMaker.Action.ResumeBehaviorTree();
+            resume.Reset();
+            resume.success = success;
+            fsm.AddState("Idle"); fsm.AddState("Working"); fsm.AddState("Done", resume);
+            fsm.AddTransition("Idle", "START", "Working");
+            fsm.AddTransition("Working", "DONE", "Done");
+            Frames(1);
+            var wait = new StartFSM { fsm = fsm, eventName = "START" };
+            agent.AddComponent<BehaviorTree>().SetBehaviorSource(new BehaviorSource { RootTask = new BehaviorTreeReference { externalBehaviors = new ExternalBehavior[] { Tree(wait), Tree(new Column()) } } });
+            Frames(60);
+            Assert.Equal("Working", fsm.ActiveStateName);
+            Assert.Equal(0, agent.transform.position.z, 3); // the tree waits on its FSM
+
+            fsm.SendEvent("DONE");
+            Frames(60);
+            Assert.Equal(success, agent.transform.position.z > 5);
+        }
+
+        [Fact]
+        public void SendEventReachesTheTreeOfItsGroupOrElseTheFirst()
+        {
+            var agent = Agent("Agent");
+            var heard = new List<int>();
+            foreach (int group in new[] { 0, 1 })
+            {
+                var tree = agent.AddComponent<BehaviorTree>();
+                tree.Group = group;
+                tree.RegisterEvent("Attack", () => heard.Add(group)); // as a task waiting for the event does
+            }
+            HutongGames.PlayMaker.Action.SendEvent Send(int group)
+            {
+                var send = new HutongGames.PlayMaker.Action.SendEvent();
+                send.Reset();
+                send.gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = agent };
+                send.group = group;
+                send.eventName = "Attack";
+                return send;
+            }
+            var fsm = new GameObject("Director").AddComponent<PlayMakerFSM>();
+            fsm.AddState("ToGroup1", Send(1)); fsm.AddState("ToGroup5", Send(5));
+            fsm.AddTransition("ToGroup1", "FINISHED", "ToGroup5");
+            Frames(2);
+            Assert.Equal(new[] { 1, 0 }, heard);
+        }
+
+        [Fact]
+        public void TestEnemySwapsItsTreeForTheExternalOneChasingThePlayer()
+        {
+            var agent = Agent("Enemy");
+            var test = agent.AddComponent<TestEnemy>();
+            test.bt = agent.AddComponent<BehaviorTree>();
+            test.bt.SetBehaviorSource(new BehaviorSource { RootTask = new Column() });
+            test.bt.EnableBehavior();
+            test.Player = new GameObject("Player");
+            test.Player.transform.position = new Vector3(8, 0, -6);
+            test.ebt = Tree(new Seek());
+            Frames(30);
+            Assert.True(agent.transform.position.z > 2); // heading forward
+
+            test.enable = true;
+            Frames(180);
+            Assert.False(test.enable);
+            Assert.True(Vector3.Distance(agent.transform.position, test.Player.transform.position) < 0.5f);
+        }
+
+        [Fact]
+        public void TestGroupEnemyLinesItsTreesUpBehindTheFirst()
+        {
+            var trees = new BehaviorTree[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var source = new BehaviorSource { RootTask = new BehaviorTreeReference() };
+                source.SetVariable("PlayerTarget", new SharedTransform());
+                source.SetVariable("Leader", new SharedGameObject());
+                trees[i] = Agent("Agent", 3 * i - 3).AddComponent<BehaviorTree>();
+                trees[i].SetBehaviorSource(source);
+            }
+            var test = new GameObject("Test").AddComponent<TestGroupEnemy>();
+            test.bt = trees;
+            test.playerT = new GameObject("Player").transform;
+            test.leaderGO = trees[0].gameObject;
+            test.ebt = Tree(new Column { leader = new SharedGameObject { Name = "Leader" }, columns = 2 });
+            test.SendMessage("Activate");
+            Frames(300);
+
+            Vector3 h = trees[0].transform.position, a = trees[1].transform.position, b = trees[2].transform.position;
+            Assert.True(h.z > 20); // the first leads forward
+            Assert.Equal(h.x + 2, a.x, 1);
+            Assert.Equal(h.x, b.x, 1);
+            Assert.True(b.z < h.z - 1); // behind the leader in its column
         }
     }
 }
