@@ -15,10 +15,10 @@ namespace TFE.Tests
         [Fact]
         public void HorizontalWavingPatrolWavesBetweenItsLimitsAndTurnsBack()
         {
-            var left = new GameObject("Left").transform; left.position = new Vector3(-5, 0, 0);
-            var right = new GameObject("Right").transform; right.position = new Vector3(5, 0, 0);
+            var left = new GameObject("Left").transform; left.position = new Vector3(-5, 0, 10);
+            var right = new GameObject("Right").transform; right.position = new Vector3(5, 0, 10);
             var agent = new GameObject("Agent");
-            agent.transform.position = new Vector3(-4, 0, 0);
+            agent.transform.position = new Vector3(-4.2f, 0, 10);
             agent.AddComponent<NavMeshAgent>();
             var patrol = new HorizontalWavingPatrol { leftLimitT = left, rightLimitT = right, waveLenght = 4f, waveAmplitude = 1f, waveDefinition = 8 };
             agent.AddComponent<BehaviorTree>().SetBehaviorSource(new BehaviorSource { RootTask = patrol });
@@ -32,8 +32,8 @@ namespace TFE.Tests
             }
             Assert.InRange(maxX, 4.5f, 5.01f);
             Assert.True(agent.transform.position.x < maxX - 1); // it turned back at the right limit
-            Assert.InRange(maxZ, 0.5f, 1.01f);
-            Assert.InRange(minZ, -1.01f, -0.5f);
+            Assert.InRange(maxZ, 10.5f, 11.01f); // about the limits' line, also at the turns
+            Assert.InRange(minZ, 8.99f, 9.5f);
         }
 
         [Fact]

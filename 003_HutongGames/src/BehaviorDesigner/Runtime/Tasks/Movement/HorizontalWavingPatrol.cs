@@ -74,8 +74,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
                             this.zTarget = this.zCenter + Mathf.Sin(this.currentTheta) * this.waveAmplitude.Value;
                             // The limit point keeps (1 - n) of the sine z and the return step adds
                             // back n, so together they sum to the full sine value.
-                            this.zReturningDelta = this.zTarget * xReturningNormalized;
-                            this.zTarget = this.zTarget * (1- xReturningNormalized);
+                            this.zReturningDelta = (this.zTarget - this.zCenter) * xReturningNormalized;
+                            this.zTarget = this.zTarget - this.zReturningDelta;
 
                             SetDestination(new Vector3(this.xTarget, transform.position.y, this.zTarget));
                             useReturningDelta = true;
@@ -115,8 +115,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
 
                             this.currentTheta = this.currentTheta + this.thetaPerPoint;
                             this.zTarget = this.zCenter + Mathf.Sin(this.currentTheta) * this.waveAmplitude.Value;
-                            this.zReturningDelta = this.zTarget * xReturningNormalized;
-                            this.zTarget = this.zTarget * (1 - xReturningNormalized);
+                            this.zReturningDelta = (this.zTarget - this.zCenter) * xReturningNormalized;
+                            this.zTarget = this.zTarget - this.zReturningDelta;
 
                             SetDestination(new Vector3(this.xTarget, transform.position.y, this.zTarget));
                             useReturningDelta = true;
