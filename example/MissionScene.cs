@@ -1,8 +1,10 @@
 // A mission scene's objects and its prefabs, built in code as the scene would hold them (art is blank): camera, the player's
 // brain ship, the HUD with its state machines, the mission manager (TFEGP), the wave manager with a small mission asset,
 // the spawning manager with the ship movement trees, background, effects, pools and prefabs, and the three zone colliders
-// in front of the player. The state machines the scene's designer drew are reduced to what the game's classes rely on:
-// the TV plays the mission's end by telling TFEGP the mission is completed.
+// in front of the player, with the asteroid, capsule, crystal and bullet prefabs. The state machines the scene's designer
+// drew are reduced to what the game's classes rely on: the TV plays the mission's end by telling TFEGP the mission is
+// completed, a crystal flies to the HUD and is consumed, a bullet launched flies
+// at the player, and a fighter that shoots fires one bullet when it reaches Area2.
 // The tests compile this file too, where the name TFE stands for the game's static class through the alias game.
 #if TESTS
 extern alias game;
@@ -26,30 +28,49 @@ using TFE = game::TFE;
 
 public static class MissionScene
 {
-    // The mission asset: one wave of fighters that seek the player, no asteroids, capsules, crystals or boss.
-    public static TFEGPMission Mission(int fighters, float timeBetweenShips)
+    // The mission asset: one wave of fighters that seek the player, with the asteroids, capsules and crystals given, no boss.
+    public static TFEGPMission Mission(int fighters, float timeBetweenShips, int asteroids = 0, int capsules = 0, int crystals = 0)
     {
         var mission = ScriptableObject.CreateInstance<TFEGPMission>();
         mission.missionType = TFEGPMission.MissionType.Boss;
+        mission.asteroidsToSapwnMin = mission.asteroidsToSapwnMax = asteroids;
+        mission.capsulesToSapwnMin = mission.capsulesToSapwnMax = capsules;
+        mission.crystalsToSpawnMin = mission.crystalsToSpawnMax = crystals;
         mission.gameMusicId = "GAME_2";
         mission.rocketIDsAllowed = new TFEGPMission.ProjectileIDs[0];
         mission.mineIDsAllowed = new TFEGPMission.ProjectileIDs[0];
         mission.bossWave = new List<TFEGPMission.TFEWaveSpawn>();
         mission.waves = new List<TFEGPMission.TFEWaveSpawn> { new TFEGPMission.TFEWaveSpawn { timeBetweenShips = timeBetweenShips, ships = new List<TFEGPMission.TFEWaveSpawnShip> {
-            new TFEGPMission.TFEWaveSpawnShip { shipType = TFE.EnemyType.Droid, subType = TFE.EnemySubType.Fighter, amount = fighters, overwriteMovement = true, movementOverwriting = TFE.EnemyMovement.Seek } } } };
+            Fighter(fighters) } } };
         return mission;
     }
 
-    public static void Build() { Build(Mission(3, 6)); }
+    public static TFEGPMission.TFEWaveSpawnShip Fighter(int amount = 1)
+    {
+        return new TFEGPMission.TFEWaveSpawnShip { shipType = TFE.EnemyType.Droid, subType = TFE.EnemySubType.Fighter, amount = amount, overwriteMovement = true, movementOverwriting = TFE.EnemyMovement.Seek };
+    }
 
-    public static void Build(TFEGPMission mission)
+    public static void Build() { Build(Mission(3, 6, 1, 1, 1), true); }
+
+    public static void Build(TFEGPMission mission) { Build(mission, false); }
+
+    public static void Build(TFEGPMission mission, bool fightersShoot)
     {
         Make<Camera>("Main Camera").tag = "MainCamera";
         foreach (var pool in new[] { "Ships", "Projectiles", "BSProjectiles", "VFX", "TargetLines", "TargetMarks", "Collectables", "Turrets" })
             PoolManager.Pools.Create(pool);
-        Prefab("droid_fighter", "Fighter", ShipPrefab);
+        Settings<PrefabSettings>.instance.items.Clear(); // the settings asset outlives a scene (and a test)
+        Prefab("droid_fighter", "Fighter", () => ShipPrefab(fightersShoot));
+        Prefab("collectables", "asteroid", AsteroidPrefab);
+        Prefab("collectables", "capsule", CapsulePrefab);
+        Prefab("collectables", "crystal", CrystalPrefab);
+        Prefab("droids_bullet", "One", BulletPrefab);
         Prefab("", "rocket", () => Rocket().gameObject);
         Prefab("vfx_explosions", "explosion", () => Make<Rigidbody>("Explosion").gameObject);
+        Prefab("bs_projectiles", "laser", () => Laser().gameObject);
+        Prefab("bs_projectiles", "super_laser", () => Laser().gameObject);
+        Prefab("bs_projectiles", "aadefend", AADefendLaser);
+        Prefab("collectables", "targetMark", () => Make<TFEGPTargetMark>("TargetMark").gameObject);
         Prefab("bs_projectiles", "target_line", () => { var l = Make<TFEGPTargetLine>("TargetLine"); l.lineRenderer = l.gameObject.AddComponent<LineRenderer>(); return l.gameObject; });
         Prefab("collectables", "gp_text", () => Fsm(Make<Transform>("Text")).gameObject);
 
@@ -62,10 +83,15 @@ public static class MissionScene
         bs.laserLeftFSM = Fsm(bs); bs.laserRightFSM = Fsm(bs); bs.motorFSM = Fsm(bs);
         bs.engineParticleUtilities = Make<TFEGPParticleUtilities>("Engine", bs.transform);
         bs.cannonT = Make<Transform>("Cannon", bs.transform);
+        bs.leftCannonT = Make<Transform>("LeftCannon", bs.cannonT);
+        bs.rightCannonT = Make<Transform>("RightCannon", bs.cannonT);
         bs.leftRocketLauncherT = Make<Transform>("LeftLauncher", bs.transform);
         bs.rightRocketLauncherT = Make<Transform>("RightLauncher", bs.transform);
         bs.bsSpine = Make<TFEGPBrainShipSpine>("Spine", bs.transform);
         bs.aadefendPowerUp = Make<TFEGPBrainShipAADefend>("AADefend", bs.transform);
+        bs.aadefendPowerUp.leftLaserT = Make<Transform>("LeftLaser", bs.aadefendPowerUp.transform);
+        bs.aadefendPowerUp.rightLaserT = Make<Transform>("RightLaser", bs.aadefendPowerUp.transform);
+        bs.aadefendPowerUp.shootingDuration = 1;
         bs.antiradarPowerUp = Make<TFEGPBrainShipAntiradar>("Antiradar", bs.transform);
         bs.shieldPowerUp = Make<TFEGPBrainShipShield>("Shield", bs.transform);
         bs.timeStopPowerUp = Make<TFEGPBrainShipTimeStop>("TimeStop", bs.transform);
@@ -144,27 +170,84 @@ public static class MissionScene
         vfx.timeStopFeedbackMR = Make<MeshRenderer>("TimeStopFeedback");
     }
 
-    // An enemy fighter: blank skeleton with the skins, a trigger box, a navigation agent, one part with one word.
-    static GameObject ShipPrefab()
+    // An enemy fighter: blank skeleton with the skins, a trigger box, a navigation agent, one part with one word; one that
+    // shoots fires a bullet from Area2 on.
+    static GameObject ShipPrefab(bool shoots)
     {
-        var ship = Make<TFEGPShip>("Fighter");
-        ship.tag = "Destroyable";
-        Trigger(ship.gameObject, new Vector3(1, 1, 1));
-        ship.fsm = Fsm(ship);
+        var ship = Enemy<TFEGPShip>("Fighter", 4, true);
         ship.navMeshAgent = ship.gameObject.AddComponent<NavMeshAgent>();
-        ship.OnDestroyed = new UnityEvent();
-        ship.OnEnterZone1 = new UnityEvent(); ship.OnEnterZone2 = new UnityEvent(); ship.OnEnterZone3 = new UnityEvent();
-        var data = new Spine.SkeletonData();
-        foreach (TFE.EnemySkin skin in Enum.GetValues(typeof(TFE.EnemySkin))) data.Skins.Add(new Spine.Skin(skin.ToString().ToLower()));
-        var asset = ScriptableObject.CreateInstance<Spine.Unity.SkeletonDataAsset>();
-        asset.InitializeWithData(data);
-        ship.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>().skeletonDataAsset = asset;
-        ship.tfeSpineSkeleton = ship.gameObject.AddComponent<TFESpineSkeleton>();
+        Skeleton(ship);
+        if (shoots)
+        {
+            ship.fsm.AddState("Fly", new AwaitZone { zone = TFEZone.Zones.Zone2 });
+            ship.fsm.AddState("Shoot", new HutongGames.PlayMaker.Actions.TFEShootProjectileAction { projectileToShoot = TFE.EnemyProjectile.Bullet });
+            ship.fsm.AddState("Shot");
+            ship.fsm.AddTransition("Fly", "FINISHED", "Shoot");
+            ship.fsm.AddTransition("Shoot", "FINISHED", "Shot");
+        }
+        return ship.gameObject;
+    }
 
-        var part = Make<TFEGPObjectPart>("Part", ship.transform);
+    // An asteroid thrown at the player; its size sets its words.
+    static GameObject AsteroidPrefab()
+    {
+        var asteroid = Enemy<TFEGPAsteroid>("Asteroid", 1, false);
+        asteroid.rb = asteroid.GetComponent<Rigidbody>();
+        asteroid.amplitudeVariation = 30;
+        return asteroid.gameObject;
+    }
+
+    // A capsule that drifts down the screen beside the player.
+    static GameObject CapsulePrefab()
+    {
+        var capsule = Enemy<TFEGPCapsule>("Capsule", 3, false);
+        capsule.speedClosed = 2;
+        capsule.speedOpened = 3;
+        return capsule.gameObject;
+    }
+
+    // A crystal flies to the HUD's counter once it appears and is consumed there.
+    static GameObject CrystalPrefab()
+    {
+        var crystal = Make<TFEGPCrystal>("Crystal");
+        crystal.fsm = Fsm(crystal);
+        crystal.fsm.AddState("Idle");
+        crystal.fsm.AddState("Collect", new Collect());
+        crystal.fsm.AddTransition("Idle", "INIT", "Collect");
+        crystal.textColor = Color.cyan;
+        return crystal.gameObject;
+    }
+
+    // An enemy bullet: once launched it flies at the player's ship.
+    static GameObject BulletPrefab()
+    {
+        var bullet = Enemy<TFEGPProjectile>("Bullet", 1, true);
+        bullet.projectileType = TFE.EnemyProjectile.Bullet;
+        bullet.speed = 8;
+        bullet.OnWordReady = new UnityEvent();
+        Skeleton(bullet);
+        bullet.fsm.AddState("Idle");
+        bullet.fsm.AddState("Fire", new Reload(), new HutongGames.PlayMaker.Actions.TFEProjectileFireAction());
+        bullet.fsm.AddTransition("Idle", "INIT", "Fire");
+        return bullet.gameObject;
+    }
+
+    // An enemy's body: a trigger box (on a kinematic body, or one that its velocity moves), its state machine, its events and
+    // one part with a word of the given length.
+    static T Enemy<T>(string name, int length, bool kinematic) where T : TFEGPObject
+    {
+        var enemy = Make<T>(name);
+        enemy.tag = "Destroyable";
+        Trigger(enemy.gameObject, new Vector3(1, 1, 1));
+        enemy.GetComponent<Rigidbody>().isKinematic = kinematic;
+        enemy.fsm = Fsm(enemy);
+        enemy.OnDestroyed = new UnityEvent();
+        enemy.OnEnterZone1 = new UnityEvent(); enemy.OnEnterZone2 = new UnityEvent(); enemy.OnEnterZone3 = new UnityEvent();
+
+        var part = Make<TFEGPObjectPart>("Part", enemy.transform);
         part.OnDestroyedUE = new UnityEvent();
         var word = Make<TFEGPWord>("Word", part.transform);
-        word.length = 4;
+        word.length = length;
         word.initialState = TFE.WordState.Active;
         word.tmp = Make<TMPro.TextMeshPro>("Text", word.transform);
         word.tmpBackground = Make<SpriteRenderer>("Background", word.transform);
@@ -173,8 +256,40 @@ public static class MissionScene
         word.partPositionT = Make<Transform>("PartPosition", part.transform);
         word.wordPositionT = Make<Transform>("WordPosition", part.transform);
         part.word = word;
-        ship.layersRef = new List<TFEGPObject.Layer> { new TFEGPObject.Layer { parts = new List<TFEGPObjectPart> { part } } };
-        return ship.gameObject;
+        enemy.layersRef = new List<TFEGPObject.Layer> { new TFEGPObject.Layer { parts = new List<TFEGPObjectPart> { part } } };
+        return enemy;
+    }
+
+    // A blank skeleton with the enemy skins.
+    static void Skeleton(TFEGPObject enemy)
+    {
+        var data = new Spine.SkeletonData();
+        foreach (TFE.EnemySkin skin in Enum.GetValues(typeof(TFE.EnemySkin))) data.Skins.Add(new Spine.Skin(skin.ToString().ToLower()));
+        var asset = ScriptableObject.CreateInstance<Spine.Unity.SkeletonDataAsset>();
+        asset.InitializeWithData(data);
+        enemy.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>().skeletonDataAsset = asset;
+        enemy.tfeSpineSkeleton = enemy.gameObject.AddComponent<TFESpineSkeleton>();
+    }
+
+    // The player's anti-air beam that shoots a projectile down.
+    static GameObject AADefendLaser()
+    {
+        var laser = Make<TFEGPBrainShipAADefendLaser>("AADefendLaser");
+        laser.laserBGLineRenderer = Make<LineRenderer>("BeamBackground", laser.transform);
+        laser.laserLineRenderer = Make<LineRenderer>("Beam", laser.transform);
+        laser.shootPS = Make<ParticleSystem>("Shot", laser.transform);
+        laser.explosionPS = Make<ParticleSystem>("Explosion", laser.transform);
+        laser.animator = laser.gameObject.AddComponent<Animator>();
+        return laser.gameObject;
+    }
+
+    static TFEGPBrainShipProjectile Laser()
+    {
+        var laser = Make<TFEGPBrainShipProjectile>("Laser");
+        laser.projectileType = TFEGPBrainShipProjectile.ProjectileType.Laser;
+        laser.baseSpeed = 40;
+        laser.collisionDistance = 0.95f;
+        return laser;
     }
 
     static TFEGPBrainShipProjectile Rocket()
@@ -209,10 +324,12 @@ public static class MissionScene
         Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = id, category = category, prefab = EngineHost.Prefab(build) });
     }
 
-    // The movement tree the scene's designer drew for Seek: head for the player's ship.
+    // The movement tree the scene's designer drew for Seek: head for the player's ship at the ship's speed.
     class Seek : NavMeshMovement
     {
         public SharedGameObject target = new SharedGameObject { Name = "PlayerTargetGO" };
+
+        public Seek() { speed = new SharedFloat { Name = "Speed" }; }
 
         public override TaskStatus OnUpdate()
         {
@@ -228,6 +345,38 @@ public static class MissionScene
         {
             SRSingleton<TFEGP>.Instance.InitBS();
             SRSingleton<TFEGP>.Instance.InitUI();
+            Finish();
+        }
+    }
+
+    // A fighter flies on until it reaches the zone (in this life: a pooled one still holds its last zone until Area1).
+    class AwaitZone : FsmStateAction
+    {
+        public TFEZone.Zones zone;
+
+        public override void OnUpdate()
+        {
+            var enemy = Owner.GetComponent<TFEGPObject>();
+            if (enemy.inArea1 && enemy.currentZone == zone) Finish();
+        }
+    }
+
+    // A bullet taken from the pool is whole again.
+    class Reload : FsmStateAction
+    {
+        public override void OnEnter()
+        {
+            Fsm.Variables.GetFsmBool("Destroyed").Value = false;
+            Finish();
+        }
+    }
+
+    // The crystal's flight to the HUD (a frame here) ends in its consumption.
+    class Collect : FsmStateAction
+    {
+        public override void OnUpdate()
+        {
+            Owner.GetComponent<TFEGPCrystal>().ConsumeCrystal();
             Finish();
         }
     }

@@ -13,13 +13,31 @@ namespace TFE.Tests
         static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }
 
         // A new pilot on mission 1 with the given fighters in the wave (mission 1 adds one black ship).
-        static void StartMission(int fighters, float timeBetweenShips = 1)
+        static void StartMission(int fighters, float timeBetweenShips = 1, bool fightersShoot = false)
+        {
+            StartMission(MissionScene.Mission(fighters, timeBetweenShips), fightersShoot);
+        }
+
+        static void StartMission(TFEGPMission mission, bool fightersShoot = false)
         {
             BootTests.BootGame(); // words come from the dictionary, which opens on a worker thread
             NewGame("Pilot", Difficulty.Easy, Mode.ARC);
             player.Mission = 1;
-            MissionScene.Build(MissionScene.Mission(fighters, timeBetweenShips));
+            MissionScene.Build(mission, fightersShoot);
             Frames(2);
+        }
+
+        // An enemy's words come from the dictionary on a worker thread, so frames wait for them in real time, as the engine's
+        // would (its score is read from them once its layers are set up).
+        static void AwaitWords(TFEGPObject enemy)
+        {
+            var word = enemy.GetComponentInChildren<TFEGPWord>(true);
+            for (int i = 0; i < 500 && word.wordLength == 0; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
+        }
+
+        static void HoldWaves()
+        {
+            TFEGPWaveManager.Instance.Pause(true); // no ship comes, so the only word shown is the test's
         }
 
         // Frames until the condition holds; words come from the dictionary on a worker thread, so this waits in real time too.
@@ -56,9 +74,11 @@ namespace TFE.Tests
         public void TypingAShipsWordDestroysItAndAddsItsScoreToEnergy()
         {
             StartMission(1, 30);
-            Until(() => Gp.activeShips.Count > 0 && Gp.activeShips[0].inArea1 && ShownWord() != null);
+            Until(() => Gp.activeShips.Count > 0);
             var ship = Gp.activeShips[0];
-            EngineHost.TypeText(ShownWord().word.ToLower());
+            AwaitWords(ship);
+            Until(() => ship.score > 0); // its layers set up in Area1
+            EngineHost.TypeText(ship.GetComponentInChildren<TFEGPWord>().word.ToLower());
             Until(() => !Gp.activeShips.Contains(ship), 200);
             Assert.True(ship.destroyedByPlayer);
             Assert.Equal(4, gamePlay.data.energy);
@@ -69,6 +89,8 @@ namespace TFE.Tests
         public void AShipThatReachesThePlayerCostsALifeALetter()
         {
             StartMission(1, 30);
+            Until(() => Gp.activeShips.Count > 0);
+            AwaitWords(Gp.activeShips[0]);
             Until(() => gamePlay.lives < 10);
             Assert.Equal(6, gamePlay.lives);
             Assert.Single(Gp.activeShips);
@@ -126,6 +148,56 @@ namespace TFE.Tests
             Frames(60);
             Assert.False(Gp.paused);
             Assert.NotEqual(at, ship.position);
+        }
+
+        [Fact]
+        public void AnAsteroidCarriesAWordTypingDestroysItForItsScoreAndItsCrystalIsConsumed()
+        {
+            StartMission(1, 30);
+            HoldWaves();
+            SRSingleton<TFEGPSpawningManager>.Instance.SpawnAsteroid(true);
+            var asteroid = Object.FindObjectOfType<TFEGPAsteroid>();
+            AwaitWords(asteroid);
+            Until(() => asteroid.score > 0); // its layers set up in Area1
+            string word = ShownWord().word;
+            EngineHost.TypeText(word.ToLower());
+            Until(() => gamePlay.data.crystals > 0, 300);
+            Assert.False(asteroid.active);
+            Assert.Equal(word.Length, gamePlay.data.energy);
+            Assert.InRange(gamePlay.data.crystals, 12, 15); // a small or medium crystal from an asteroid
+        }
+
+        [Fact]
+        public void ACapsuleDestroyedGivesWhatThePlayerLacks()
+        {
+            StartMission(1, 30);
+            HoldWaves();
+            gamePlay.lives = 3; // shields full, and full power-up charges leave only the hull to mend
+            foreach (var type in new[] { PowerUpTypes.AtomBomb, PowerUpTypes.Laser, PowerUpTypes.TimeStop }) gamePlay.PowerUps[type].count = 3;
+            SRSingleton<TFEGPSpawningManager>.Instance.SpawnCapsule();
+            var capsule = Gp.activeCapsules.Single();
+            Assert.Equal(TFEGPCapsule.CapsuleType.HULL, capsule.capsuleType);
+            AwaitWords(capsule);
+            Until(() => capsule.score > 0);
+            EngineHost.TypeText(ShownWord().word.ToLower());
+            Until(() => gamePlay.lives > 3, 300);
+            Assert.Equal(8, gamePlay.lives);
+            Assert.Equal(3, gamePlay.data.energy);
+            Assert.Empty(Gp.activeCapsules);
+        }
+
+        [Fact]
+        public void AFighterShootsABulletThatFliesAtThePlayerAndCostsALifeALetter()
+        {
+            StartMission(1, 30, fightersShoot: true);
+            gamePlay.PowerUps[PowerUpTypes.AADefend].available = false; // else the player's anti-air beam shoots it down in Area2
+            Until(() => Gp.activeProjectiles.Count > 0);
+            AwaitWords(Gp.activeProjectiles[0]);
+            Assert.Equal(TFEZone.Zones.Zone2, Gp.activeShips[0].currentZone);
+            Until(() => gamePlay.lives < 10);
+            Assert.Equal(9, gamePlay.lives); // a bullet's word is one letter on the first levels
+            Assert.Empty(Gp.activeProjectiles);
+            Assert.Equal(1, Gp.totalProjectilesSpawned);
         }
 
         [Fact]
