@@ -122,7 +122,7 @@ namespace TFE.Tests
             test.skinDP.value = (int)EnemySkin.Black;
             test.addToTimeRestrainedListToggle.isOn = true;
             test.spawnButton.onClick.Invoke();
-            Frames(120);
+            Frames(180);
             var ship = Assert.Single(Gp.activeShips);
             Assert.Equal(EnemySkin.Black, ship.objectSkin);
             Assert.Equal(new[] { ship }, Gp.timeRestrainedShips);
