@@ -25,11 +25,15 @@ namespace TFE.Tests
         }
 
         // Once the fillers' passes in the earlier mode are over, draws the words the cache still holds from it
-        // (each dictionary load in the process started a filler, so a queue may hold more than 20).
+        // (each dictionary load in the process started a filler, so a queue may hold more than 20); twice, as a
+        // pass that began in the earlier mode may still have been adding its words during the first draw.
         static void DrawHeldWords(params int[] lengths)
         {
-            Thread.Sleep(500);
-            foreach (int n in lengths) for (int i = Cache[n].Count; i > 0; i--) Word(n);
+            for (int round = 0; round < 2; round++)
+            {
+                Thread.Sleep(500);
+                foreach (int n in lengths) for (int i = Cache[n].Count; i > 0; i--) Word(n);
+            }
         }
 
         [Fact]
