@@ -27,6 +27,22 @@ namespace TFE.Tests
             Frames(2);
         }
 
+        // A mission of target ships (mission 1 copies one of its ships as a black ship, and a copied target is a target too).
+        static TFEGPMission Targets(TFEGPMission.MissionType type, float timerValue = 0)
+        {
+            var mission = MissionScene.Mission(0, 0);
+            mission.missionType = type;
+            mission.numberOfMissionTargets = 1;
+            mission.numberOfTargetsToSpawnBosses = 2; // no boss stage before the second target
+            var target = MissionScene.Fighter();
+            target.fighterId = TFEGPMission.TFEWaveSpawnShip.FighterIds.Fighter; // the scene's fighter, by name
+            mission.targetShip = new TFEGPMission.TFEChanceSpawn { ship = target };
+            mission.shipsToSpawn = new System.Collections.Generic.List<TFEGPMission.TFEChanceSpawn> { new TFEGPMission.TFEChanceSpawn { ship = MissionScene.Fighter(), chanceToBeSpawned = 1 } };
+            mission.timeBetweenShipsMin = mission.timeBetweenShipsMax = 1;
+            mission.timerValue = timerValue;
+            return mission;
+        }
+
         // An enemy's words come from the dictionary on a worker thread, so frames wait for them in real time, as the engine's
         // would (its score is read from them once its layers are set up).
         static void AwaitWords(TFEGPObject enemy)
@@ -198,6 +214,60 @@ namespace TFE.Tests
             Assert.Equal(9, gamePlay.lives); // a bullet's word is one letter on the first levels
             Assert.Empty(Gp.activeProjectiles);
             Assert.Equal(1, Gp.totalProjectilesSpawned);
+        }
+
+        [Fact]
+        public void ACounterMissionCompletesOnceItsTargetsAreDown()
+        {
+            StartMission(Targets(TFEGPMission.MissionType.Counter));
+            Until(() => Gp.activeShips.Count == 2);
+            Gp.activeShips.ForEach(AwaitWords);
+            var first = Gp.activeShips[0];
+            Until(() => first.score > 0);
+            EngineHost.TypeText(first.GetComponentInChildren<TFEGPWord>().word.ToLower());
+            Until(() => Gp.totalShipsDestroyed == 1, 300);
+            Frames(30);
+            Assert.Equal(GamePlay.Mission.Undefined, gamePlay.mission);
+            TypeShownWords(2);
+            Until(() => gamePlay.mission == GamePlay.Mission.Completed, 300);
+            Assert.Equal(2, TFEGPWaveManager.Instance.targetShipsDestroyed);
+        }
+
+        [Fact]
+        public void ACounterMissionFailsWhenATargetGetsAway()
+        {
+            StartMission(Targets(TFEGPMission.MissionType.Counter));
+            Until(() => Gp.activeShips.Count > 0);
+            new GameObject("Boundary", typeof(TFEGPBoundaries), typeof(BoxCollider)).GetComponent<BoxCollider>().isTrigger = true;
+            GameObject.Find("Boundary").transform.position = Gp.activeShips[0].transform.position;
+            Frames(2);
+            Assert.Equal(GamePlay.Mission.Failed, gamePlay.mission);
+        }
+
+        // The target ships of a timer mission are held, their layers not set up, until the timer (24 on the mission's clock,
+        // which runs twice as fast on Easy); the mission completes once they are down too.
+        [Fact]
+        public void ATimerMissionHoldsItsTargetsUntilItsTime()
+        {
+            StartMission(Targets(TFEGPMission.MissionType.Timer, 24));
+            Until(() => Gp.activeShips.Count == 3);
+            var target = Gp.activeShips.Single(s => s.isTarget);
+            Gp.activeShips.ForEach(AwaitWords);
+            foreach (var ship in Gp.activeShips.Where(s => s != target).ToList())
+            {
+                Until(() => ship.score > 0);
+                EngineHost.TypeText(ship.GetComponentInChildren<TFEGPWord>().word.ToLower());
+                Frames(5);
+            }
+            Until(() => Gp.totalShipsDestroyed == 2, 300);
+            Assert.Contains(target, Gp.timeRestrainedShips);
+            Assert.False(target.layersInitialized);
+            Assert.False(TFEGPWaveManager.Instance.reachedTimer);
+            Until(() => TFEGPWaveManager.Instance.reachedTimer);
+            Assert.Empty(Gp.timeRestrainedShips);
+            Assert.Equal(GamePlay.Mission.Undefined, gamePlay.mission);
+            TypeShownWords(3);
+            Until(() => gamePlay.mission == GamePlay.Mission.Completed, 300);
         }
 
         [Fact]
