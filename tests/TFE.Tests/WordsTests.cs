@@ -45,7 +45,11 @@ namespace TFE.Tests
             DrawHeldWords(1, 7); // words of an earlier test's mode
 
             for (int i = 0; i < 9000 && Enumerable.Range(1, 19).Any(n => Cache[n].Count < 20); i++) Thread.Sleep(10);
-            Assert.All(Enumerable.Range(1, 19), n => Assert.InRange(Cache[n].Count, 20, 40)); // fillers of earlier boots may top up too
+            Thread.Sleep(300); // fillers of earlier boots may each top a queue up by one word past 20
+            var filled = Enumerable.Range(1, 19).Select(n => Cache[n].Count).ToArray();
+            Assert.All(filled, count => Assert.True(count >= 20));
+            Thread.Sleep(300);
+            Assert.Equal(filled, Enumerable.Range(1, 19).Select(n => Cache[n].Count)); // and then stop
 
             var bytes = System.IO.File.ReadAllBytes(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources/TFE/Dictionaries/en.bytes"));
             using (var db = new LiteRepository(new System.IO.MemoryStream(bytes)))
