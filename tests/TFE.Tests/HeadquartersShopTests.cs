@@ -162,6 +162,46 @@ namespace TFE.Tests
         }
 
         [Fact]
+        public void MedalScreenShowsMissionMedalsThenCountsUp()
+        {
+            var medals = new Dictionary<string, PlayMakerFSM>();
+            foreach (var kind in new[] { "Gold", "Silver", "Bronze" })
+            {
+                var m = medals[kind] = new GameObject(kind).AddComponent<PlayMakerFSM>();
+                m.AddState("Off"); m.AddState("Appears"); m.AddState("On");
+                m.AddGlobalTransition("APPEARS", "Appears"); m.AddGlobalTransition("ON", "On");
+            }
+            var show = new TFEUIMissionMedalsAction { goldMedalFSM = medals["Gold"], silverMedalFSM = medals["Silver"],
+                bronzeMedalFSM = medals["Bronze"], appearsEvent = "APPEARS", onEvent = "ON" };
+            var label = new GameObject("Score").AddComponent<TextMeshProUGUI>();
+            var count = new TFEUIMedailsCounterAction();
+            count.Reset();
+            count.tmp = label; count.fromInt = 50; count.addInt = 100; count.countTime = 2f; count.countTimeSteps = 0.1f;
+            var screen = new GameObject("MedalScreen").AddComponent<PlayMakerFSM>();
+            count.storeValue = screen.FsmVariables.GetFsmInt("score");
+            screen.AddState("Medals", show); screen.AddState("Count", count); screen.AddState("Done");
+            screen.AddTransition("Medals", "FINISHED", "Count"); screen.AddTransition("Count", "FINISHED", "Done");
+            Frames(3);
+            Assert.Equal("Appears", medals["Bronze"].ActiveStateName); // mission 5's bronze appears first
+            Assert.Equal(5, medals["Bronze"].FsmVariables.GetFsmInt("missionNumber").Value);
+            Assert.Equal("Off", medals["Gold"].ActiveStateName);
+
+            show.currentMedalReady = true;
+            Frames(2);
+            Assert.Equal(4, medals["Gold"].FsmVariables.GetFsmInt("missionNumber").Value);
+            Assert.Equal(3, medals["Silver"].FsmVariables.GetFsmInt("missionNumber").Value);
+            Assert.Equal(2, medals["Bronze"].FsmVariables.GetFsmInt("missionNumber").Value); // mission 5 is not turned on again
+            Assert.Equal("On", medals["Bronze"].ActiveStateName);
+
+            Frames(63); // 1.05 s of a 2 s count
+            Assert.Equal("100", label.text);
+            Frames(60);
+            Assert.Equal("150", label.text);
+            Assert.Equal(150, screen.FsmVariables.GetFsmInt("score").Value);
+            Assert.Equal("Done", screen.ActiveStateName);
+        }
+
+        [Fact]
         public void ShopReadsLevelPricesAndTintsPowerUpSlots()
         {
             Pilot(1);
@@ -216,11 +256,14 @@ namespace TFE.Tests
             Assert.False(panel.gameObject.activeSelf);
 
             var fsm = new GameObject("Edition").AddComponent<PlayMakerFSM>();
+            var os = new GetPlatformAction(); os.win = new FsmEvent("WIN"); os.osx = new FsmEvent("OSX");
+            fsm.AddState("OS", os); fsm.AddState("Mac");
             var platform = new PublishingPlatformAction(); platform.steam = new FsmEvent("STEAM");
             var steam = new SteamValidAction(); steam.valid = new FsmEvent("VALID"); steam.invalid = new FsmEvent("INVALID");
             fsm.AddState("Platform", platform);
             fsm.AddState("Check", steam);
             fsm.AddState("Valid"); fsm.AddState("Invalid"); fsm.AddState("Steam");
+            fsm.AddTransition("OS", "WIN", "Platform"); fsm.AddTransition("OS", "OSX", "Mac");
             fsm.AddTransition("Platform", "FINISHED", "Check");
             fsm.AddTransition("Platform", "STEAM", "Steam");
             fsm.AddTransition("Check", "VALID", "Valid");

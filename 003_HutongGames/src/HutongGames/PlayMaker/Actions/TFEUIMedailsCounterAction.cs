@@ -53,9 +53,9 @@ namespace HutongGames.PlayMaker.Actions
             // Number of ticks over the whole count, e.g. countTime 2 and countTimeSteps 0.1 gives
             // 20.
             float counts = countTime.Value / countTimeSteps.Value;
-            // Step per tick, at least 1; e.g. addInt 100 over 2 seconds in 20 ticks gives floor(50
-            // / 20) = 2.
-            countDiff = Mathf.Clamp(Mathf.FloorToInt(((float)addInt.Value / countTime.Value) / counts), 1, int.MaxValue);
+            // Step per tick, at least 1; e.g. addInt 100 over 2 seconds in 20 ticks gives floor(100
+            // / 20) = 5.
+            countDiff = Mathf.Clamp(Mathf.FloorToInt((float)addInt.Value / counts), 1, int.MaxValue);
         }
         public override void OnUpdate()
         {
