@@ -1,10 +1,11 @@
 // A mission scene's objects and its prefabs, built in code as the scene would hold them (art is blank): camera, the player's
 // brain ship, the HUD with its state machines, the mission manager (TFEGP), the wave manager with a small mission asset,
 // the spawning manager with the ship movement trees, background, effects, pools and prefabs, and the three zone colliders
-// in front of the player, with the asteroid, capsule, crystal and bullet prefabs. The state machines the scene's designer
+// in front of the player, with the asteroid, capsule, crystal and bullet prefabs, and a frigate whose turret socket takes a gun
+// or a shield generator. The state machines the scene's designer
 // drew are reduced to what the game's classes rely on: the TV plays the mission's end by telling TFEGP the mission is
 // completed, a crystal flies to the HUD and is consumed, a bullet launched flies
-// at the player, and a fighter that shoots fires one bullet when it reaches Area2.
+// at the player, and a fighter that shoots, or a frigate's gun, fires one bullet when it reaches Area2.
 // The tests compile this file too, where the name TFE stands for the game's static class through the alias game.
 #if TESTS
 extern alias game;
@@ -61,6 +62,9 @@ public static class MissionScene
             PoolManager.Pools.Create(pool);
         Settings<PrefabSettings>.instance.items.Clear(); // the settings asset outlives a scene (and a test)
         Prefab("droid_fighter", "Fighter", () => ShipPrefab(fightersShoot));
+        Prefab("droid_frigate", "One", FrigatePrefab);
+        Prefab("droid_turret", "gun", GunPrefab);
+        Prefab("droid_turret", "shield_0", ShieldPrefab);
         Prefab("collectables", "asteroid", AsteroidPrefab);
         Prefab("collectables", "capsule", CapsulePrefab);
         Prefab("collectables", "crystal", CrystalPrefab);
@@ -188,6 +192,45 @@ public static class MissionScene
         return ship.gameObject;
     }
 
+    // A frigate: a fighter's body with a turret socket whose part carries a word of its own; the spawning manager mounts a gun
+    // or a shield from the turret pool on it.
+    static GameObject FrigatePrefab()
+    {
+        var frigate = ShipPrefab(false).GetComponent<TFEGPShip>();
+        frigate.name = "Frigate";
+        var turret = Part<TFEGPObjectTurret>("Turret", Make<Transform>("Socket", frigate.transform), 3);
+        frigate.turrets = new List<TFEGPObjectTurret> { turret };
+        frigate.layersRef[0].parts.Add(turret);
+        foreach (var word in frigate.GetComponentsInChildren<TFEGPWord>()) word.gameObject.SetActive(false); // shown as its layer opens
+        return frigate.gameObject;
+    }
+
+    // A turret's gun: from Area2 on it turns its barrel to the player and fires a bullet.
+    static GameObject GunPrefab()
+    {
+        var gun = Make<TFEGPGunWeapon>("Gun");
+        gun.OnDestroyedUE = new UnityEvent();
+        Skeleton(gun.gameObject);
+        var barrel = Make<Transform>("Barrel", gun.transform);
+        var fsm = Fsm(gun);
+        fsm.AddState("Wait", new AwaitZone { zone = TFEZone.Zones.Zone2 });
+        fsm.AddState("Fire", new HutongGames.PlayMaker.Actions.TFETurretLookAtAction { boneToOverride = new FsmGameObject { Value = barrel.gameObject } },
+            new HutongGames.PlayMaker.Actions.TFEShootProjectileAction { projectileToShoot = TFE.EnemyProjectile.Bullet });
+        fsm.AddTransition("Wait", "FINISHED", "Fire");
+        return gun.gameObject;
+    }
+
+    // A shield generator without batteries (the easy one): while it stands its ship's other words are protected.
+    static GameObject ShieldPrefab()
+    {
+        var shield = Make<TFEGPShieldWeapon>("Shield");
+        shield.OnDestroyedUE = new UnityEvent();
+        shield.bateriesFSMs = new List<PlayMakerFSM>();
+        Skeleton(shield.gameObject);
+        Fsm(shield);
+        return shield.gameObject;
+    }
+
     // An asteroid thrown at the player; its size sets its words.
     static GameObject AsteroidPrefab()
     {
@@ -244,7 +287,14 @@ public static class MissionScene
         enemy.OnDestroyed = new UnityEvent();
         enemy.OnEnterZone1 = new UnityEvent(); enemy.OnEnterZone2 = new UnityEvent(); enemy.OnEnterZone3 = new UnityEvent();
 
-        var part = Make<TFEGPObjectPart>("Part", enemy.transform);
+        enemy.layersRef = new List<TFEGPObject.Layer> { new TFEGPObject.Layer { parts = new List<TFEGPObjectPart> { Part<TFEGPObjectPart>("Part", enemy.transform, length) } } };
+        return enemy;
+    }
+
+    // A part of an enemy with a word of the given length.
+    static T Part<T>(string name, Transform parent, int length) where T : TFEGPObjectPart
+    {
+        var part = Make<T>(name, parent);
         part.OnDestroyedUE = new UnityEvent();
         var word = Make<TFEGPWord>("Word", part.transform);
         word.length = length;
@@ -256,19 +306,20 @@ public static class MissionScene
         word.partPositionT = Make<Transform>("PartPosition", part.transform);
         word.wordPositionT = Make<Transform>("WordPosition", part.transform);
         part.word = word;
-        enemy.layersRef = new List<TFEGPObject.Layer> { new TFEGPObject.Layer { parts = new List<TFEGPObjectPart> { part } } };
-        return enemy;
+        return part;
     }
 
     // A blank skeleton with the enemy skins.
-    static void Skeleton(TFEGPObject enemy)
+    static void Skeleton(TFEGPObject enemy) { enemy.tfeSpineSkeleton = Skeleton(enemy.gameObject); }
+
+    static TFESpineSkeleton Skeleton(GameObject go)
     {
         var data = new Spine.SkeletonData();
         foreach (TFE.EnemySkin skin in Enum.GetValues(typeof(TFE.EnemySkin))) data.Skins.Add(new Spine.Skin(skin.ToString().ToLower()));
         var asset = ScriptableObject.CreateInstance<Spine.Unity.SkeletonDataAsset>();
         asset.InitializeWithData(data);
-        enemy.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>().skeletonDataAsset = asset;
-        enemy.tfeSpineSkeleton = enemy.gameObject.AddComponent<TFESpineSkeleton>();
+        go.AddComponent<Spine.Unity.SkeletonAnimation>().skeletonDataAsset = asset;
+        return go.AddComponent<TFESpineSkeleton>();
     }
 
     // The player's anti-air beam that shoots a projectile down.
@@ -349,14 +400,14 @@ public static class MissionScene
         }
     }
 
-    // A fighter flies on until it reaches the zone (in this life: a pooled one still holds its last zone until Area1).
+    // A fighter, or its turret's gun, flies on until the fighter reaches the zone (in this life: a pooled one still holds its last zone until Area1).
     class AwaitZone : FsmStateAction
     {
         public TFEZone.Zones zone;
 
         public override void OnUpdate()
         {
-            var enemy = Owner.GetComponent<TFEGPObject>();
+            var enemy = Owner.GetComponentInParent<TFEGPObject>();
             if (enemy.inArea1 && enemy.currentZone == zone) Finish();
         }
     }
