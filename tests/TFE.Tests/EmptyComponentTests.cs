@@ -10,7 +10,7 @@ namespace TFE.Tests
         [Fact]
         public void EmptySceneComponentsAddAndRun()
         {
-            Type[] empty = { typeof(TFEMain), typeof(TFEGame), typeof(TFEHeadquarter), typeof(TFEMedails), typeof(TFEShop), typeof(TFETraining), typeof(EmptyTest), typeof(CustomDefineTester) };
+            Type[] empty = { typeof(TFEMain), typeof(TFEGame), typeof(TFEHeadquarter), typeof(TFEMedails), typeof(TFEShop), typeof(TFETraining), typeof(EmptyTest), typeof(CustomDefineTester), typeof(TFEPowerUp), typeof(TFEPowerUpAction) };
             var go = new GameObject("Scene", empty);
             Frames(2);
 

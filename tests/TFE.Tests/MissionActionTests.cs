@@ -27,9 +27,10 @@ namespace TFE.Tests
             TFEGPWaveManager.Instance.Pause(!waves);
         }
 
-        static void Until(System.Func<bool> condition, int frames = 1500)
+        // Frames until the condition holds; words come from the dictionary on a worker thread, so this waits in real time too.
+        static void Until(System.Func<bool> condition, int frames = 600, int sleep = 1)
         {
-            for (int i = 0; i < frames && !condition(); i++) { Frames(1); if (i % 10 == 0) System.Threading.Thread.Sleep(1); }
+            for (int i = 0; i < frames && !condition(); i++) { Frames(1); System.Threading.Thread.Sleep(sleep); }
             Assert.True(condition());
         }
 
@@ -37,7 +38,7 @@ namespace TFE.Tests
         static TFEGPShip FirstShip()
         {
             TFEGPWaveManager.Instance.Pause(false);
-            Until(() => Gp.activeShips.Count > 0 && Gp.activeShips[0].GetComponentInChildren<TFEGPWord>().wordLength > 0);
+            Until(() => Gp.activeShips.Count > 0 && Gp.activeShips[0].GetComponentInChildren<TFEGPWord>().wordLength > 0, 500, 10);
             TFEGPWaveManager.Instance.Pause(true);
             return Gp.activeShips[0];
         }
@@ -197,6 +198,192 @@ namespace TFE.Tests
             fsm.SendEvent("BOSS_SHOWN");
             Until(() => Gp.totalShipsSpawned > 0);
             Assert.Equal("Done", fsm.ActiveStateName);
+        }
+
+        // The fields the scene's designer left on None.
+        static T None<T>(T action)
+        {
+            foreach (var field in typeof(T).GetFields())
+                if (typeof(NamedVariable).IsAssignableFrom(field.FieldType) && field.GetValue(action) == null)
+                {
+                    var none = (NamedVariable)System.Activator.CreateInstance(field.FieldType);
+                    none.UseVariable = true;
+                    field.SetValue(action, none);
+                }
+            return action;
+        }
+
+        [Fact]
+        public void TheVarsStepReadsTheMissionsValues()
+        {
+            StartMission();
+            gamePlay.DamagePlayerShip(3);
+            var read = Made<TFEGPVarsAction>();
+            read.mission = new FsmEnum { Value = GamePlay.Mission.Failed };
+            read.powerUp = new FsmEnum { Value = PowerUpTypes.TimeStop };
+            read.powerUpLevel = new FsmEnum { Value = PowerUpLevel.Seven };
+            read.timeSlowed = true;
+            Run(null, read);
+            Frames(1);
+            Assert.Equal(7, read.lives.Value);
+            Assert.Equal(6, read.shields.Value);
+            Assert.Equal(GamePlay.Mission.Undefined, read.mission.Value);
+            Assert.Equal(gamePlay.PowerUps[PowerUpTypes.TimeStop].level, read.powerUpLevel.Value);
+            Assert.False(read.timeSlowed.Value);
+        }
+
+        [Fact]
+        public void TheVarsStepWritesOnlyTheValuesItNames()
+        {
+            StartMission();
+            var write = Made<TFEGPVarsAction>();
+            write.write = true;
+            write.lives = 3; write.score = 40;
+            write.powerUp = new FsmEnum { Value = PowerUpTypes.Laser };
+            write.powerUpCount = 2;
+            Run(null, None(write));
+            Frames(1);
+            Assert.Equal(3, gamePlay.lives);
+            Assert.Equal(40, gamePlay.data.energy);
+            Assert.Equal(2, gamePlay.PowerUps[PowerUpTypes.Laser].count);
+            Assert.Equal(6, gamePlay.shields);
+            Assert.Equal(GamePlay.Mission.Undefined, gamePlay.mission);
+        }
+
+        [Fact]
+        public void TheShipsDestroyStepDestroysItForThePlayer()
+        {
+            StartMission();
+            var ship = FirstShip();
+            Run(ship.gameObject, Made<TFEShipAction>());
+            Frames(1);
+            Assert.DoesNotContain(ship, Gp.activeShips);
+            Assert.True(ship.destroyedByPlayer);
+            Assert.Equal(1, Gp.totalShipsDestroyed);
+        }
+
+        [Fact]
+        public void TheRegularSpawnStepSpawnsTheShipItNamesThroughTheSpawningManager()
+        {
+            StartMission();
+            var spawn = Made<TFESpawnShipAction>();
+            spawn.action = TFESpawnShipAction.Action.RegularSpawn;
+            spawn.shipType = EnemyType.Droid; spawn.shipSubType = EnemySubType.Fighter; spawn.shipMovement = EnemyMovement.Seek;
+            spawn.isBlack = true;
+            spawn.xRelativePosition = 0.25f;
+            Run(null, spawn);
+            Frames(1);
+            var ship = Assert.Single(Gp.activeShips);
+            Assert.Equal(EnemySkin.Black, ship.objectSkin);
+            Assert.Equal(-TFEGPSpawningManager.Instance.halfHorizontalSizeRef / 2, ship.transform.position.x, 3); // a quarter across the spawning line
+        }
+
+        [Fact]
+        public void AShipLaunchesAChildInItsSkinFromItsHangarToItsLaunchPointThenSetsItFree()
+        {
+            StartMission();
+            var mother = FirstShip();
+            mother.SetSkin(EnemySkin.Gold);
+            var hangar = Make<Transform>("Hangar", mother.transform);
+            var launch = Make<Transform>("Launch", mother.transform);
+            launch.localPosition = new Vector3(2, 1, -1);
+            var child = new FsmGameObject();
+            var spawn = Made<TFESpawnShipAction>();
+            spawn.action = TFESpawnShipAction.Action.Spawn;
+            spawn.parent = mother.gameObject; spawn.spawnPosition = hangar.gameObject; spawn.spawnedShip = child;
+            var animate = Made<TFESpawnShipAction>();
+            animate.action = TFESpawnShipAction.Action.Animate;
+            animate.spawnedShip = child; animate.launchPosition = launch.gameObject; animate.duration = 0.5f;
+            var activate = Made<TFESpawnShipAction>();
+            activate.action = TFESpawnShipAction.Action.Activate;
+            activate.spawnedShip = child; activate.spawnPosition = hangar.gameObject; activate.launchPosition = launch.gameObject;
+            activate.launchDistance = 3; activate.duration = 0.5f;
+            var fsm = Run(mother.gameObject, spawn, animate, activate);
+            Frames(1);
+            var ship = child.Value.GetComponent<TFEGPShip>();
+            Assert.Equal(mother.transform, ship.transform.parent);
+            Assert.Equal(EnemySkin.Gold, ship.objectSkin);
+            Assert.DoesNotContain(ship, Gp.activeShips);
+            Until(() => fsm.ActiveStateName == "S2", 60);
+            Assert.Equal(new Vector3(2, 1, 0), ship.transform.localPosition);
+            Until(() => fsm.ActiveStateName == "Done", 60);
+            Assert.Equal(0, ship.transform.position.y, 3);
+            Assert.Contains(ship, Gp.activeShips);
+            Until(() => ship.layersInitialized, 120);
+        }
+
+        [Fact]
+        public void AWordSetProtectedTakesNoTyping()
+        {
+            StartMission();
+            var ship = FirstShip();
+            Until(() => ship.score > 0); // its layers set up in Area1
+            var word = ship.GetComponentInChildren<TFEGPWord>();
+            var protect = Made<TFEWordAction>();
+            protect.stateToSet = WordState.Protected;
+            Run(word.gameObject, protect);
+            Frames(1);
+            EngineHost.TypeText(word.word.ToLower());
+            Frames(120); // the player's shots would have destroyed it by now
+            Assert.Contains(ship, Gp.activeShips);
+            Assert.Equal(WordState.Protected, word.state);
+        }
+
+        [Fact]
+        public void AShipsShieldPropagatesToItsPartsProtectingTheirWordsUntilItGoesOff()
+        {
+            StartMission();
+            var ship = FirstShip();
+            Until(() => ship.score > 0);
+            var word = ship.GetComponentInChildren<TFEGPWord>();
+            ship.ShieldInteract(true);
+            Assert.Equal(WordState.Protected, word.state);
+            ship.ShieldInteract(false);
+            Assert.Equal(WordState.Active, word.state);
+        }
+
+        [Fact]
+        public void ASkeletonTakesTheSkinOfItsShip()
+        {
+            StartMission();
+            var ship = FirstShip();
+            ship.SetSkin(EnemySkin.Gold);
+            var turret = Make<Transform>("Turret", ship.transform).gameObject;
+            turret.SetActive(false);
+            var skeleton = turret.AddComponent<Spine.Unity.SkeletonAnimation>();
+            skeleton.skeletonDataAsset = ship.GetComponent<Spine.Unity.SkeletonAnimation>().skeletonDataAsset;
+            turret.AddComponent<TFESpineSkeleton>();
+            turret.SetActive(true);
+            Run(turret, Made<TFESetSpineSkinAction>());
+            Frames(1);
+            Assert.Equal("gold", skeleton.Skeleton.Skin.Name);
+        }
+
+        [Fact]
+        public void ThePartAnimationStepPlaysItsStateAndItsAntiradarOnTheirTracks()
+        {
+            var data = new Spine.SkeletonData();
+            data.Bones.Add(new Spine.BoneData(0, "root"));
+            foreach (var name in new[] { "intercept", "intercept_loop", "antiradar", "antiradar_loop" }) data.Animations.Add(new Spine.Animation(name, 0.5f));
+            var asset = ScriptableObject.CreateInstance<Spine.Unity.SkeletonDataAsset>();
+            asset.InitializeWithData(data);
+            var part = new GameObject("Part");
+            part.SetActive(false);
+            var skeleton = part.AddComponent<Spine.Unity.SkeletonAnimation>();
+            skeleton.skeletonDataAsset = asset;
+            part.AddComponent<TFESpineAnimation>();
+            var play = Made<TFESpineAnimationAction>();
+            play.stateToPlay = TFESpineAnimation.AnimationState.Intercept;
+            var jam = Made<TFESpineAnimationAction>();
+            jam.action = TFESpineAnimationAction.Action.Antiradar;
+            jam.antiradarState = TFESpineAnimation.AntiradarState.Active;
+            Run(part, play, jam);
+            part.SetActive(true);
+            Frames(2);
+            Assert.Equal("intercept", skeleton.AnimationState.GetCurrent(1).Animation.Name);
+            Assert.Equal("antiradar", skeleton.AnimationState.GetCurrent(2).Animation.Name);
+            Frames(40);
+            Assert.Equal("intercept_loop", skeleton.AnimationState.GetCurrent(1).Animation.Name);
         }
 
         [Fact]
