@@ -1,8 +1,8 @@
 // A mission scene's objects and its prefabs, built in code as the scene would hold them (art is blank): camera, the player's
 // brain ship, the HUD with its state machines, the mission manager (TFEGP), the wave manager with a small mission asset,
 // the spawning manager with the ship movement trees, background, effects, pools and prefabs, and the three zone colliders
-// in front of the player, with the asteroid, capsule, crystal and bullet prefabs, and a frigate whose turret socket takes a gun
-// or a shield generator. The state machines the scene's designer
+// in front of the player, with the asteroid, capsule, crystal and bullet prefabs, a frigate whose turret socket takes a gun
+// or a shield generator, and a mothership. The state machines the scene's designer
 // drew are reduced to what the game's classes rely on: the TV plays the mission's end by telling TFEGP the mission is
 // completed, a crystal flies to the HUD and is consumed, a bullet launched flies
 // at the player, and a fighter that shoots, or a frigate's gun, fires one bullet when it reaches Area2.
@@ -63,6 +63,7 @@ public static class MissionScene
         Settings<PrefabSettings>.instance.items.Clear(); // the settings asset outlives a scene (and a test)
         Prefab("droid_fighter", "Fighter", () => ShipPrefab(fightersShoot));
         Prefab("droid_frigate", "One", FrigatePrefab);
+        Prefab("droid_mothership", "Mothership", () => ShipPrefab(false));
         Prefab("droid_turret", "gun", GunPrefab);
         Prefab("droid_turret", "shield_0", ShieldPrefab);
         Prefab("collectables", "asteroid", AsteroidPrefab);
@@ -192,14 +193,19 @@ public static class MissionScene
         return ship.gameObject;
     }
 
-    // A frigate: a fighter's body with a turret socket whose part carries a word of its own; the spawning manager mounts a gun
-    // or a shield from the turret pool on it.
+    // A frigate: a fighter's body with a turret socket whose part carries a word of its own and plays its animations on the
+    // frigate's skeleton; the spawning manager mounts a gun or a shield from the turret pool on it.
     static GameObject FrigatePrefab()
     {
         var frigate = ShipPrefab(false).GetComponent<TFEGPShip>();
         frigate.name = "Frigate";
         var turret = Part<TFEGPObjectTurret>("Turret", Make<Transform>("Socket", frigate.transform), 3);
         frigate.turrets = new List<TFEGPObjectTurret> { turret };
+        foreach (var name in new[] { "turret/active", "turret/function1", "turret/destroy" })
+            frigate.GetComponent<Spine.Unity.SkeletonAnimation>().skeletonDataAsset.GetSkeletonData(true).Animations.Add(new Spine.Animation(name, 0.5f));
+        turret.spineAnimation = turret.gameObject.AddComponent<TFESpineAnimation>();
+        turret.spineAnimation.findIn = WelraNo.Spine.SpineExtensions.FindIn.Parent;
+        turret.spineAnimation.partName = "turret";
         frigate.layersRef[0].parts.Add(turret);
         foreach (var word in frigate.GetComponentsInChildren<TFEGPWord>()) word.gameObject.SetActive(false); // shown as its layer opens
         return frigate.gameObject;

@@ -126,8 +126,8 @@ public class TFEGPObjectPart : MonoBehaviour, TFEPropagator.ITFEPropagator<TFEGP
         yield return null;
         partState = TFE.EnemyState.Destroyed;
 
-        destroyed = true;
         OnDestroyed?.Invoke(this);
+        destroyed = true;
         parentObject._OnPartDestroyed?.Invoke();
         OnDestroyedUE.Invoke();
         yield break;

@@ -1,6 +1,9 @@
 extern alias game;
 using System.Collections.Generic;
 using System.Linq;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using PathologicalGames;
 using SRF.Components;
 using UnityEngine;
 using Xunit;
@@ -14,8 +17,8 @@ namespace TFE.Tests
     {
         static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }
 
-        // A new pilot's first mission, its waves held, and a frigate sent in with the given turret.
-        static TFEGPShip Frigate(EnemyTurretType turret)
+        // A new pilot's first mission, its waves held.
+        static void Scene()
         {
             BootTests.BootGame();
             NewGame("Pilot", Difficulty.Easy, Mode.ARC);
@@ -23,6 +26,12 @@ namespace TFE.Tests
             MissionScene.Build(MissionScene.Mission(1, 30));
             Frames(2);
             TFEGPWaveManager.Instance.Pause(true);
+        }
+
+        // A frigate sent in with the given turret.
+        static TFEGPShip Frigate(EnemyTurretType turret)
+        {
+            Scene();
             Random.InitState(1); // the first socket rolls for a shield (one in ten on level 1); this seed keeps its gun
             SRSingleton<TFEGPSpawningManager>.Instance.SpawnShip(EnemyType.Droid, EnemySubType.Frigate, EnemyMovement.Seek, new List<EnemyTurretType> { turret }, "One");
             return Gp.activeShips.Single();
@@ -44,14 +53,15 @@ namespace TFE.Tests
             Until(() => Gp.activeProjectiles.Count > 0);
             Assert.Equal(TFEZone.Zones.Zone2, frigate.currentZone);
             var bullet = Gp.activeProjectiles[0];
-            Until(() => bullet.GetComponentInChildren<TFEGPWord>(true).wordLength > 0);
-            Assert.Matches("^[A-Z]$", bullet.GetComponentInChildren<TFEGPWord>(true).word);
 
             // The barrel's angle is the player's bearing from the gun (0 straight down the screen), relative to the ship.
-            Frames(30);
+            Frames(5);
             Vector3 to = Gp.BS.transform.position - gun.transform.position;
             float bearing = Mathf.Atan2(to.x, -to.z) * Mathf.Rad2Deg + frigate.transform.localEulerAngles.y;
             Assert.InRange(Mathf.DeltaAngle(bearing, gun.transform.Find("Barrel").localEulerAngles.z), -2f, 2f);
+
+            Until(() => bullet.GetComponentInChildren<TFEGPWord>(true).wordLength > 0);
+            Assert.Matches("^[A-Z]$", bullet.GetComponentInChildren<TFEGPWord>(true).word);
         }
 
         [Fact]
@@ -65,6 +75,9 @@ namespace TFE.Tests
             EngineHost.TypeText(hull.word.ToLower());
             Frames(60);
             Assert.Equal(WordState.Protected, hull.state);
+            EngineHost.PressKey(KeyCode.Backspace); // the generator's word may have taken its first letters
+            Frames(1);
+            EngineHost.ReleaseKey(KeyCode.Backspace);
 
             EngineHost.TypeText(generator.word.ToLower());
             Until(() => frigate.turrets[0].destroyed, 300);
@@ -73,6 +86,84 @@ namespace TFE.Tests
             EngineHost.TypeText(hull.word.ToLower());
             Until(() => !frigate.active, 300);
             Assert.True(frigate.destroyedByPlayer);
+        }
+    
+        // A turret part's FSM: the animation action plays the part's animation on the ship's skeleton while the part stands;
+        // the state action tells it destroyed once its word is typed (the easy shield generator has no batteries); a destroyed
+        // part plays its destroy animation and nothing more.
+        [Fact]
+        public void ATurretPartsActionsPlayItsAnimationAndTellItsStateUntilItsWordDestroysIt()
+        {
+            var turret = Frigate(EnemyTurretType.Shield).turrets[0];
+            var fsm = ShipTests.Fsm(turret);
+            fsm.AddState("Idle");
+            fsm.AddState("Fire", new TFEObjectPartAnimationAction { animation = TFESpineAnimation.AnimationState.Function1 });
+            fsm.AddState("Check", new TFEObjectPartStateAction { targetState = EnemyState.Destroyed, equal = new FsmEvent("GONE"), different = new FsmEvent("ALIVE") });
+            fsm.AddState("Alive");
+            fsm.AddState("Gone");
+            fsm.AddGlobalTransition("FIRE", "Fire");
+            fsm.AddGlobalTransition("CHECK", "Check");
+            fsm.AddTransition("Check", "ALIVE", "Alive");
+            fsm.AddTransition("Check", "GONE", "Gone");
+            var skeleton = turret.GetComponentInParent<Spine.Unity.SkeletonAnimation>();
+            string Playing() => skeleton.AnimationState.GetCurrent(1)?.Animation.Name;
+            Until(() => turret.active && turret.word.wordLength > 0);
+
+            fsm.SendEvent("FIRE");
+            Frames(2);
+            Assert.Equal("turret/function1", Playing());
+            fsm.SendEvent("CHECK");
+            Frames(2);
+            Assert.Equal("Alive", fsm.ActiveStateName);
+
+            EngineHost.TypeText(turret.word.word.ToLower());
+            Until(() => turret.destroyed, 300);
+            Assert.Equal("turret/destroy", Playing()); // its layer plays the part's destroy animation
+            fsm.SendEvent("CHECK");
+            Frames(2);
+            Assert.Equal("Gone", fsm.ActiveStateName);
+            fsm.SendEvent("FIRE");
+            Frames(2);
+            Assert.Equal("turret/destroy", Playing());
+        }
+
+        // A shield generator's FSM turns on the shield of a mothership that has none, its words protected, then finds none left.
+        [Fact]
+        public void TheShieldGeneratorActionShieldsAMothershipThatHasNone()
+        {
+            Scene();
+            SRSingleton<TFEGPSpawningManager>.Instance.SpawnShip(EnemyType.Droid, EnemySubType.Mothership, EnemyMovement.Seek, null);
+            var mothership = Gp.activeShips.Single();
+            var part = mothership.GetComponentInChildren<TFEGPObjectPart>();
+            Until(() => part.active && part.word.wordLength > 0);
+            var fsm = ShipTests.Fsm(new GameObject("Generator").transform);
+            fsm.AddState("Evaluate", new TFEShieldGeneratorAction { shipsAvailable = new FsmEvent("SHIPS"), noShipsAvailable = new FsmEvent("NONE") });
+            fsm.AddState("Generate", new TFEShieldGeneratorAction { action = TFEShieldGeneratorAction.Action.Generate });
+            fsm.AddState("Idle");
+            fsm.AddTransition("Evaluate", "SHIPS", "Generate");
+            fsm.AddTransition("Generate", "FINISHED", "Evaluate");
+            fsm.AddTransition("Evaluate", "NONE", "Idle");
+            Frames(5);
+            Assert.Equal("Idle", fsm.ActiveStateName);
+            Assert.True(mothership.isShieldOn);
+            Assert.Equal(WordState.Protected, part.word.state);
+        }
+
+        // The explosion action waits its delay, then spawns an explosion of its scale at its object.
+        [Fact]
+        public void TheExplosionActionSpawnsAnExplosionAtItsObjectAfterItsDelay()
+        {
+            Scene();
+            var wreck = new GameObject("Wreck");
+            wreck.transform.position = new Vector3(2, 0, 5);
+            ShipTests.Fsm(wreck.transform).AddState("Explode", new TFEExplosionAction { explosionPosition = wreck, explosionScale = 2f, delay = 0.5f });
+            Rigidbody[] Explosions() => PoolManager.Pools["VFX"].GetComponentsInChildren<Rigidbody>();
+            Frames(24);
+            Assert.Empty(Explosions());
+            Frames(12);
+            var explosion = Explosions().Single().transform;
+            Assert.Equal(wreck.transform.position, explosion.position);
+            Assert.Equal(Vector3.one * 2, explosion.localScale);
         }
     }
 }
