@@ -65,7 +65,8 @@ public static class MissionScene
         Prefab("droid_frigate", "One", FrigatePrefab);
         Prefab("droid_mothership", "Mothership", () => ShipPrefab(false));
         Prefab("droid_turret", "gun", GunPrefab);
-        Prefab("droid_turret", "shield_0", ShieldPrefab);
+        Prefab("droid_turret", "shield_0", () => ShieldPrefab(0));
+        Prefab("droid_turret", "shield_2", () => ShieldPrefab(2));
         Prefab("collectables", "asteroid", AsteroidPrefab);
         Prefab("collectables", "capsule", CapsulePrefab);
         Prefab("collectables", "crystal", CrystalPrefab);
@@ -226,12 +227,16 @@ public static class MissionScene
         return gun.gameObject;
     }
 
-    // A shield generator without batteries (the easy one): while it stands its ship's other words are protected.
-    static GameObject ShieldPrefab()
+    // A shield generator (easy: no batteries; medium: two, each taking a hit and showing its recharge): while it stands its
+    // ship's other words are protected.
+    static GameObject ShieldPrefab(int batteries)
     {
         var shield = Make<TFEGPShieldWeapon>("Shield");
         shield.OnDestroyedUE = new UnityEvent();
+        shield.batteries = batteries;
+        shield.rechargeTime = 1;
         shield.bateriesFSMs = new List<PlayMakerFSM>();
+        for (int i = 0; i < batteries; i++) shield.bateriesFSMs.Add(Fsm(Make<Transform>("Battery" + i, shield.transform)));
         Skeleton(shield.gameObject);
         Fsm(shield);
         return shield.gameObject;

@@ -75,6 +75,7 @@ public static partial class TFE
         public void Init()
         {
             data = new Data();
+            difficulty = player.Difficulty;
             shields = 6;
             shieldsRecharge = 1;
             TFE.Words.words = new List<TFEGPWord>();

@@ -18,10 +18,10 @@ namespace TFE.Tests
         static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }
 
         // A new pilot's first mission, its waves held.
-        static void Scene()
+        static void Scene(Difficulty difficulty = Difficulty.Easy)
         {
             BootTests.BootGame();
-            NewGame("Pilot", Difficulty.Easy, Mode.ARC);
+            NewGame("Pilot", difficulty, Mode.ARC);
             player.Mission = 1;
             MissionScene.Build(MissionScene.Mission(1, 30));
             Frames(2);
@@ -29,9 +29,9 @@ namespace TFE.Tests
         }
 
         // A frigate sent in with the given turret.
-        static TFEGPShip Frigate(EnemyTurretType turret)
+        static TFEGPShip Frigate(EnemyTurretType turret, Difficulty difficulty = Difficulty.Easy)
         {
-            Scene();
+            Scene(difficulty);
             Random.InitState(1); // the first socket rolls for a shield (one in ten on level 1); this seed keeps its gun
             SRSingleton<TFEGPSpawningManager>.Instance.SpawnShip(EnemyType.Droid, EnemySubType.Frigate, EnemyMovement.Seek, new List<EnemyTurretType> { turret }, "One");
             return Gp.activeShips.Single();
@@ -40,7 +40,7 @@ namespace TFE.Tests
         // Frames until the condition holds; words come from the dictionary on a worker thread, so this waits in real time too.
         static void Until(System.Func<bool> condition, int frames = 3000)
         {
-            for (int i = 0; i < frames && !condition(); i++) { Frames(1); if (i % 10 == 0) System.Threading.Thread.Sleep(1); }
+            for (int i = 0; i < frames && !condition(); i++) { Frames(1); System.Threading.Thread.Sleep(2); }
             Assert.True(condition());
         }
 
@@ -88,6 +88,29 @@ namespace TFE.Tests
             Assert.True(frigate.destroyedByPlayer);
         }
     
+        // A medium shield generator's two batteries take a hit each: the shield drops (its ship's word open to typing) while one
+        // recharges and comes back after the recharge time, a new word on the generator; the third hit destroys it.
+        [Fact]
+        public void AShieldGeneratorsBatteriesTakeAHitEachThenTheNextDestroysIt()
+        {
+            var frigate = Frigate(EnemyTurretType.Shield, Difficulty.Medium);
+            var shield = frigate.GetComponentInChildren<TFEGPShieldWeapon>();
+            var hull = frigate.layersRef[0].parts[0].word;
+            var generator = frigate.turrets[0].word;
+            for (int hit = 1; hit <= 3; hit++)
+            {
+                Until(() => hull.state == WordState.Protected && generator.gameObject.activeInHierarchy && generator.tmp.text.Length > 0);
+                EngineHost.TypeText(generator.word.ToLower());
+                Until(() => !frigate.isShieldOn, 300);
+                Assert.Equal(WordState.Active, hull.state);
+                if (hit == 3) break;
+                Assert.Equal(2 - hit, shield.activeBatteries);
+                Frames(30);
+                Assert.False(frigate.isShieldOn);
+            }
+            Until(() => frigate.turrets[0].destroyed, 120);
+        }
+
         // A turret part's FSM: the animation action plays the part's animation on the ship's skeleton while the part stands;
         // the state action tells it destroyed once its word is typed (the easy shield generator has no batteries); a destroyed
         // part plays its destroy animation and nothing more.
