@@ -62,7 +62,8 @@ public static class MissionScene
             PoolManager.Pools.Create(pool);
         Settings<PrefabSettings>.instance.items.Clear(); // the settings asset outlives a scene (and a test)
         Prefab("droid_fighter", "Fighter", () => ShipPrefab(fightersShoot));
-        Prefab("droid_frigate", "One", FrigatePrefab);
+        Prefab("droid_frigate", "One", () => FrigatePrefab(0));
+        Prefab("droid_frigate", "Two", () => FrigatePrefab(1));
         Prefab("droid_mothership", "Mothership", () => ShipPrefab(false));
         Prefab("droid_turret", "gun", GunPrefab);
         Prefab("droid_turret", "shield_0", () => ShieldPrefab(0));
@@ -195,12 +196,14 @@ public static class MissionScene
     }
 
     // A frigate: a fighter's body with a turret socket whose part carries a word of its own and plays its animations on the
-    // frigate's skeleton; the spawning manager mounts a gun or a shield from the turret pool on it.
-    static GameObject FrigatePrefab()
+    // frigate's skeleton (frigate Two's socket has a shield battery); the spawning manager mounts a gun or a shield from the
+    // turret pool on it.
+    static GameObject FrigatePrefab(int shieldBatteries)
     {
         var frigate = ShipPrefab(false).GetComponent<TFEGPShip>();
         frigate.name = "Frigate";
         var turret = Part<TFEGPObjectTurret>("Turret", Make<Transform>("Socket", frigate.transform), 3);
+        turret.shieldBatteries = shieldBatteries;
         frigate.turrets = new List<TFEGPObjectTurret> { turret };
         foreach (var name in new[] { "turret/active", "turret/function1", "turret/destroy" })
             frigate.GetComponent<Spine.Unity.SkeletonAnimation>().skeletonDataAsset.GetSkeletonData(true).Animations.Add(new Spine.Animation(name, 0.5f));
@@ -212,13 +215,20 @@ public static class MissionScene
         return frigate.gameObject;
     }
 
-    // A turret's gun: from Area2 on it turns its barrel to the player and fires a bullet.
+    // A turret's gun: from Area2 on it turns its barrel to the player and fires a bullet; its light shows its socket's shield
+    // battery on, then consumed.
     static GameObject GunPrefab()
     {
         var gun = Make<TFEGPGunWeapon>("Gun");
         gun.OnDestroyedUE = new UnityEvent();
         Skeleton(gun.gameObject);
         var barrel = Make<Transform>("Barrel", gun.transform);
+        gun.shildFSM = Fsm(Make<Transform>("ShieldLight", gun.transform));
+        gun.shildFSM.AddState("Off");
+        gun.shildFSM.AddState("On");
+        gun.shildFSM.AddState("Consumed");
+        gun.shildFSM.AddTransition("Off", "TURN_ON", "On");
+        gun.shildFSM.AddTransition("On", "BATERRY_CONSUMED_1", "Consumed");
         var fsm = Fsm(gun);
         fsm.AddState("Wait", new AwaitZone { zone = TFEZone.Zones.Zone2 });
         fsm.AddState("Fire", new HutongGames.PlayMaker.Actions.TFETurretLookAtAction { boneToOverride = new FsmGameObject { Value = barrel.gameObject } },

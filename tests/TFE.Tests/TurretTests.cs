@@ -29,11 +29,11 @@ namespace TFE.Tests
         }
 
         // A frigate sent in with the given turret.
-        static TFEGPShip Frigate(EnemyTurretType turret, Difficulty difficulty = Difficulty.Easy)
+        static TFEGPShip Frigate(EnemyTurretType turret, Difficulty difficulty = Difficulty.Easy, string id = "One")
         {
             Scene(difficulty);
             Random.InitState(1); // the first socket rolls for a shield (one in ten on level 1); this seed keeps its gun
-            SRSingleton<TFEGPSpawningManager>.Instance.SpawnShip(EnemyType.Droid, EnemySubType.Frigate, EnemyMovement.Seek, new List<EnemyTurretType> { turret }, "One");
+            SRSingleton<TFEGPSpawningManager>.Instance.SpawnShip(EnemyType.Droid, EnemySubType.Frigate, EnemyMovement.Seek, new List<EnemyTurretType> { turret }, id);
             return Gp.activeShips.Single();
         }
 
@@ -109,6 +109,26 @@ namespace TFE.Tests
                 Assert.False(frigate.isShieldOn);
             }
             Until(() => frigate.turrets[0].destroyed, 120);
+        }
+
+        // A gun turret's shield battery takes one hit: the gun's light turns on at its mounting and shows the battery consumed,
+        // the turret's word comes back a second later with a new word, and the next hit destroys the turret.
+        [Fact]
+        public void AGunTurretsShieldBatteryTakesAHitThenTheNextDestroysIt()
+        {
+            var frigate = Frigate(EnemyTurretType.Cannon, id: "Two");
+            var turret = frigate.turrets[0];
+            var light = frigate.GetComponentInChildren<TFEGPGunWeapon>().shildFSM;
+            Frames(1);
+            Assert.Equal("On", light.ActiveStateName);
+            Until(() => turret.active && turret.word.tmp.text.Length > 0);
+            EngineHost.TypeText(turret.word.word.ToLower());
+            Until(() => light.ActiveStateName == "Consumed", 300);
+            Assert.False(turret.word.gameObject.activeSelf);
+            Until(() => turret.word.gameObject.activeSelf && turret.word.tmp.text.Length > 0, 120);
+            Assert.False(turret.destroyed);
+            EngineHost.TypeText(turret.word.word.ToLower());
+            Until(() => turret.destroyed, 300);
         }
 
         // A turret part's FSM: the animation action plays the part's animation on the ship's skeleton while the part stands;
