@@ -364,7 +364,7 @@ public static class MissionScene
         return laser;
     }
 
-    static TFEGPBrainShipProjectile Rocket()
+    internal static TFEGPBrainShipProjectile Rocket()
     {
         var rocket = Make<TFEGPBrainShipProjectile>("Rocket");
         rocket.projectileType = TFEGPBrainShipProjectile.ProjectileType.Rocket;
@@ -382,16 +382,16 @@ public static class MissionScene
         if (body) go.AddComponent<Rigidbody>().isKinematic = true;
     }
 
-    static T Make<T>(string name, Transform parent = null) where T : Component
+    internal static T Make<T>(string name, Transform parent = null) where T : Component
     {
         var go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent, false);
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
-    static PlayMakerFSM Fsm(Component owner) { return owner.gameObject.AddComponent<PlayMakerFSM>(); }
+    internal static PlayMakerFSM Fsm(Component owner) { return owner.gameObject.AddComponent<PlayMakerFSM>(); }
 
-    static void Prefab(string category, string id, Func<GameObject> build)
+    internal static void Prefab(string category, string id, Func<GameObject> build)
     {
         Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = id, category = category, prefab = EngineHost.Prefab(build) });
     }

@@ -8,6 +8,7 @@ using UnityEngine;
 using Xunit;
 using static game::TFE;
 using static TFE.Tests.ShipTests;
+using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests
 {

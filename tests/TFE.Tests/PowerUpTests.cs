@@ -6,6 +6,7 @@ using UnityEngine.Events;
 using Xunit;
 using static game::TFE;
 using static TFE.Tests.ShipTests;
+using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests
 {
@@ -26,7 +27,7 @@ namespace TFE.Tests
             foreach (var item in player.PowerUps.Values) item.level = level;
             BuildMission();
             PoolManager.Pools.Create("Projectiles");
-            Prefab("aadefend", "bs_projectiles", () =>
+            Prefab("bs_projectiles", "aadefend", () =>
             {
                 var beam = Make<TFEGPBrainShipAADefendLaser>("AADefendLaser");
                 beam.laserBGLineRenderer = Make<LineRenderer>("BG", beam.transform); beam.laserLineRenderer = Make<LineRenderer>("Beam", beam.transform);
@@ -35,7 +36,7 @@ namespace TFE.Tests
                 return beam.gameObject;
             });
             foreach (var id in new[] { "laser", "super_laser" })
-                Prefab(id, "bs_projectiles", () =>
+                Prefab("bs_projectiles", id, () =>
                 {
                     var shot = Make<TFEGPBrainShipProjectile>("Laser");
                     shot.projectileType = TFEGPBrainShipProjectile.ProjectileType.Laser;

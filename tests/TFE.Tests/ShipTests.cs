@@ -7,36 +7,14 @@ using UnityEngine.Events;
 using WelraNo.Settings;
 using Xunit;
 using static game::TFE;
+using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests
 {
     public class ShipTests : EngineTest
     {
-        internal static T Make<T>(string name, Transform parent = null) where T : Component
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
-        }
-
-        internal static PlayMakerFSM Fsm(Component owner) { return owner.gameObject.AddComponent<PlayMakerFSM>(); }
 
         static MeshRenderer Renderer() { return Make<MeshRenderer>("Renderer"); }
-
-        internal static void Prefab(string id, string category, System.Func<GameObject> build)
-        {
-            Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = id, category = category, prefab = EngineHost.Prefab(build) });
-        }
-
-        static TFEGPBrainShipProjectile Rocket()
-        {
-            var rocket = Make<TFEGPBrainShipProjectile>("Rocket");
-            rocket.projectileType = TFEGPBrainShipProjectile.ProjectileType.Rocket;
-            rocket.baseSpeed = 20;
-            rocket.speedCurve = AnimationCurve.Linear(0, 1, 1, 1);
-            rocket.collisionDistance = 0.95f;
-            return rocket;
-        }
 
         // The mission scene's parts that a typed word goes through: the mission, the player's ship
         // with its rocket launchers, the HUD, the spawning manager, the effects and the pools.
@@ -48,10 +26,10 @@ namespace TFE.Tests
             foreach (var pool in new[] { "Ships", "BSProjectiles", "VFX", "TargetLines", "Collectables", "Turrets" })
                 PoolManager.Pools.Create(pool);
 
-            Prefab("rocket", "", () => Rocket().gameObject);
-            Prefab("explosion", "vfx_explosions", () => Make<Rigidbody>("Explosion").gameObject);
-            Prefab("target_line", "bs_projectiles", () => { var l = Make<TFEGPTargetLine>("TargetLine"); l.lineRenderer = l.gameObject.AddComponent<LineRenderer>(); return l.gameObject; });
-            Prefab("gp_text", "collectables", () => Fsm(Make<Transform>("Text")).gameObject);
+            Prefab("", "rocket", () => Rocket().gameObject);
+            Prefab("vfx_explosions", "explosion", () => Make<Rigidbody>("Explosion").gameObject);
+            Prefab("bs_projectiles", "target_line", () => { var l = Make<TFEGPTargetLine>("TargetLine"); l.lineRenderer = l.gameObject.AddComponent<LineRenderer>(); return l.gameObject; });
+            Prefab("collectables", "gp_text", () => Fsm(Make<Transform>("Text")).gameObject);
 
             var bs = Make<TFEGPBrainShip>("BrainShip");
             bs.mainFSM = Fsm(bs); bs.hullFSM = Fsm(Make<Transform>("Hull")); bs.rocketLauncherFSM = Fsm(Make<Transform>("Launcher"));

@@ -138,7 +138,7 @@ namespace TFE.Tests
         public void ATurretPartsActionsPlayItsAnimationAndTellItsStateUntilItsWordDestroysIt()
         {
             var turret = Frigate(EnemyTurretType.Shield).turrets[0];
-            var fsm = ShipTests.Fsm(turret);
+            var fsm = MissionScene.Fsm(turret);
             fsm.AddState("Idle");
             fsm.AddState("Fire", new TFEObjectPartAnimationAction { animation = TFESpineAnimation.AnimationState.Function1 });
             fsm.AddState("Check", new TFEObjectPartStateAction { targetState = EnemyState.Destroyed, equal = new FsmEvent("GONE"), different = new FsmEvent("ALIVE") });
@@ -179,7 +179,7 @@ namespace TFE.Tests
             var mothership = Gp.activeShips.Single();
             var part = mothership.GetComponentInChildren<TFEGPObjectPart>();
             Until(() => part.active && part.word.wordLength > 0);
-            var fsm = ShipTests.Fsm(new GameObject("Generator").transform);
+            var fsm = MissionScene.Fsm(new GameObject("Generator").transform);
             fsm.AddState("Evaluate", new TFEShieldGeneratorAction { shipsAvailable = new FsmEvent("SHIPS"), noShipsAvailable = new FsmEvent("NONE") });
             fsm.AddState("Generate", new TFEShieldGeneratorAction { action = TFEShieldGeneratorAction.Action.Generate });
             fsm.AddState("Idle");
@@ -199,7 +199,7 @@ namespace TFE.Tests
             Scene();
             var wreck = new GameObject("Wreck");
             wreck.transform.position = new Vector3(2, 0, 5);
-            ShipTests.Fsm(wreck.transform).AddState("Explode", new TFEExplosionAction { explosionPosition = wreck, explosionScale = 2f, delay = 0.5f });
+            MissionScene.Fsm(wreck.transform).AddState("Explode", new TFEExplosionAction { explosionPosition = wreck, explosionScale = 2f, delay = 0.5f });
             Rigidbody[] Explosions() => PoolManager.Pools["VFX"].GetComponentsInChildren<Rigidbody>();
             Frames(24);
             Assert.Empty(Explosions());

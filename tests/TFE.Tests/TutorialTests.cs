@@ -9,6 +9,7 @@ using WelraNo.Settings;
 using Xunit;
 using static game::TFE;
 using static TFE.Tests.ShipTests;
+using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests
 {
