@@ -1,16 +1,32 @@
 // A mission scene's objects for typing, built in code as the scene and its prefabs would hold them (art is
 // blank): camera, brain ship, the gameplay and spawning managers, the target line pool, and enemy words
 // that come after the mission's start. What the screen would show of the words is written out.
+// The tests compile this file too, where the name TFE stands for the game's static class through the alias game.
+#if TESTS
+extern alias game;
+#endif
 using System;
 using System.Collections;
 using PathologicalGames;
 using TMPro;
 using UnityEngine;
 using WelraNo.Settings;
+#if TESTS
+namespace TFE.Tests {
+using TFE = game::TFE;
+#endif
 
 public static class TypingScene
 {
     public static void Build()
+    {
+        var gp = Scene();
+        TFE.Words.OnWordFocused = w => Console.WriteLine("typing " + w.word + " : " + w.word.Substring(0, w.charIndex));
+        gp.StartCoroutine(Spawn());
+    }
+
+    // The scene's objects for typing: camera, brain ship, target line prefab and pool, and the gameplay and spawning managers.
+    public static TFEGP Scene()
     {
         new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
         new GameObject("BrainShip", typeof(TFEGPBrainShip)).GetComponent<TFEGPBrainShip>().enabled = false;
@@ -22,9 +38,7 @@ public static class TypingScene
         });
         Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = "target_line", category = "bs_projectiles", prefab = targetLine });
         PoolManager.Pools.Create("TargetLines");
-        var gp = new GameObject("GP", typeof(TFEGP), typeof(TFEGPSpawningManager)).GetComponent<TFEGP>();
-        TFE.Words.OnWordFocused = w => Console.WriteLine("typing " + w.word + " : " + w.word.Substring(0, w.charIndex));
-        gp.StartCoroutine(Spawn());
+        return new GameObject("GP", typeof(TFEGP), typeof(TFEGPSpawningManager)).GetComponent<TFEGP>();
     }
 
     // Three words after the mission's start; a finished word leaves and a new one comes.
@@ -35,6 +49,22 @@ public static class TypingScene
     }
 
     static void Word(int length)
+    {
+        var word = NewWord(length);
+        var go = word.gameObject;
+        string text = "";
+        word.OnWordReady = () => Console.WriteLine("word : " + (text = word.word));
+        word.OnDone = () =>
+        {
+            Console.WriteLine("done : " + text);
+            UnityEngine.Object.Destroy(go);
+            Word(length);
+        };
+        go.SetActive(true);
+    }
+
+    // A word as the enemy prefabs hold it, inactive until its handlers are set.
+    public static TFEGPWord NewWord(int length)
     {
         var go = new GameObject("Word");
         go.SetActive(false);
@@ -47,14 +77,9 @@ public static class TypingScene
         word.startingPointRect = new GameObject("StartingPoint").AddComponent<RectTransform>();
         word.partPositionT = new GameObject("Part").transform;
         word.wordPositionT = new GameObject("WordPosition").transform;
-        string text = "";
-        word.OnWordReady = () => Console.WriteLine("word : " + (text = word.word));
-        word.OnDone = () =>
-        {
-            Console.WriteLine("done : " + text);
-            UnityEngine.Object.Destroy(go);
-            Word(length);
-        };
-        go.SetActive(true);
+        return word;
     }
 }
+#if TESTS
+}
+#endif

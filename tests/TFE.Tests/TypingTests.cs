@@ -1,10 +1,7 @@
 extern alias game;
 using System.Linq;
 using System.Threading;
-using PathologicalGames;
-using TMPro;
 using UnityEngine;
-using WelraNo.Settings;
 using Xunit;
 using Game = game::TFE;
 
@@ -20,17 +17,7 @@ namespace TFE.Tests
         {
             BootTests.BootGame();
             Game.gamePlay = new Game.GamePlay();
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-            new GameObject("BrainShip", typeof(TFEGPBrainShip)).GetComponent<TFEGPBrainShip>().enabled = false;
-            var targetLine = EngineHost.Prefab(() =>
-            {
-                var go = new GameObject("TargetLine", typeof(LineRenderer), typeof(TFEGPTargetLine));
-                go.GetComponent<TFEGPTargetLine>().lineRenderer = go.GetComponent<LineRenderer>();
-                return go;
-            });
-            Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = "target_line", category = "bs_projectiles", prefab = targetLine });
-            PoolManager.Pools.Create("TargetLines");
-            gp = new GameObject("GP", typeof(TFEGP), typeof(TFEGPSpawningManager)).GetComponent<TFEGP>();
+            gp = TypingScene.Scene();
             Frames(1);
             gp.startCinematicCompleted = true;
         }
@@ -38,18 +25,8 @@ namespace TFE.Tests
         // A word as the enemy prefabs hold it; the dictionary's answer is then replaced by text.
         static TFEGPWord Word(string text)
         {
-            var go = new GameObject("Word");
-            go.SetActive(false);
-            var word = go.AddComponent<TFEGPWord>();
-            word.initialState = Game.WordState.Active;
-            word.length = text.Length;
-            word.tmp = new GameObject("Text").AddComponent<TextMeshPro>();
-            word.tmpBackground = new GameObject("Background").AddComponent<SpriteRenderer>();
-            word.backgroundRect = new GameObject("BackgroundRect").AddComponent<RectTransform>();
-            word.startingPointRect = new GameObject("StartingPoint").AddComponent<RectTransform>();
-            word.partPositionT = new GameObject("Part").transform;
-            word.wordPositionT = new GameObject("WordPosition").transform;
-            go.SetActive(true);
+            var word = TypingScene.NewWord(text.Length);
+            word.gameObject.SetActive(true);
             for (int i = 0; i < 500 && word.word == ""; i++) { Frames(1); Thread.Sleep(5); }
             word.word = word.tmp.text = text;
             return word;
