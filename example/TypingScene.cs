@@ -21,7 +21,7 @@ public static class TypingScene
     public static void Build()
     {
         var gp = Scene();
-        TFE.Words.OnWordFocused = w => Console.WriteLine("typing " + w.word + " : " + w.word.Substring(0, w.charIndex));
+        TFE.Words.OnWordFocused = w => { if (w.state != TFE.WordState.Done) Console.WriteLine("typing " + w.word + " : " + w.word.Substring(0, w.charIndex)); };
         gp.StartCoroutine(Spawn());
     }
 
@@ -29,7 +29,10 @@ public static class TypingScene
     public static TFEGP Scene()
     {
         new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-        new GameObject("BrainShip", typeof(TFEGPBrainShip)).GetComponent<TFEGPBrainShip>().enabled = false;
+        var bs = new GameObject("BrainShip", typeof(TFEGPBrainShip), typeof(PlayMakerFSM), typeof(TFEGPParticleUtilities)).GetComponent<TFEGPBrainShip>();
+        bs.mainFSM = bs.hullFSM = bs.GetComponent<PlayMakerFSM>(); // the skins are written into them at the mission's start
+        bs.engineParticleUtilities = bs.GetComponent<TFEGPParticleUtilities>();
+        bs.enabled = false;
         var targetLine = EngineHost.Prefab(() =>
         {
             var go = new GameObject("TargetLine", typeof(LineRenderer), typeof(TFEGPTargetLine));
@@ -48,6 +51,13 @@ public static class TypingScene
         for (int length = 3; length <= 5; length++) Word(length);
     }
 
+    // The next word comes a frame later, once the typed key has gone through the words on screen.
+    static IEnumerator Next(int length)
+    {
+        yield return null;
+        Word(length);
+    }
+
     static void Word(int length)
     {
         var word = NewWord(length);
@@ -58,7 +68,7 @@ public static class TypingScene
         {
             Console.WriteLine("done : " + text);
             UnityEngine.Object.Destroy(go);
-            Word(length);
+            SRF.Components.SRSingleton<TFEGP>.Instance.StartCoroutine(Next(length));
         };
         go.SetActive(true);
     }
