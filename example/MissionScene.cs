@@ -298,7 +298,7 @@ public static class MissionScene
 
     // An enemy's body: a trigger box (on a kinematic body, or one that its velocity moves), its state machine, its events and
     // one part with a word of the given length.
-    static T Enemy<T>(string name, int length, bool kinematic) where T : TFEGPObject
+    internal static T Enemy<T>(string name, int length, bool kinematic) where T : TFEGPObject
     {
         var enemy = Make<T>(name);
         enemy.tag = "Destroyable";

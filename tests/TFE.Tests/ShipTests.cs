@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PathologicalGames;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.Events;
 using WelraNo.Settings;
 using Xunit;
 using static game::TFE;
@@ -71,29 +70,8 @@ namespace TFE.Tests
         {
             return EngineHost.Prefab(() =>
             {
-                var enemy = Make<T>(typeof(T).Name);
-                enemy.tag = "Destroyable";
-                enemy.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-                enemy.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-                enemy.fsm = Fsm(enemy);
-                enemy.OnDestroyed = new UnityEvent();
-                enemy.OnEnterZone1 = new UnityEvent(); enemy.OnEnterZone2 = new UnityEvent(); enemy.OnEnterZone3 = new UnityEvent();
+                var enemy = Enemy<T>(typeof(T).Name, wordLength, true);
                 setUp(enemy);
-
-                var part = Make<TFEGPObjectPart>("Part", enemy.transform);
-                part.OnDestroyedUE = new UnityEvent();
-                var word = Make<TFEGPWord>("Word", part.transform);
-                word.length = wordLength;
-                word.initialState = WordState.Active;
-                word.tmp = Make<TMPro.TextMeshPro>("Text", word.transform);
-                word.tmpBackground = Make<SpriteRenderer>("Background", word.transform);
-                word.backgroundRect = Make<RectTransform>("BackgroundRect", word.transform);
-                word.startingPointRect = Make<RectTransform>("StartingPoint", word.transform);
-                word.partPositionT = Make<Transform>("PartPosition", part.transform);
-                word.wordPositionT = Make<Transform>("WordPosition", part.transform);
-                part.word = word;
-
-                enemy.layersRef = new List<TFEGPObject.Layer> { new TFEGPObject.Layer { parts = new List<TFEGPObjectPart> { part } } };
                 return enemy.gameObject;
             });
         }
