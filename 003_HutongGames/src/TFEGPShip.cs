@@ -54,6 +54,7 @@ public class TFEGPShip : TFEGPObject
         base.OnEnable();
         active = true;
         destroyedByPlayer = false;
+        OnShipDestroyed = null;
     }
 
     /// <summary>

@@ -112,6 +112,24 @@ namespace TFE.Tests
             Assert.Single(Gp.activeShips);
         }
 
+        // A ship back from the pool hears none of its last spawn's handlers (a counter mission's filler ship is no target).
+        [Fact]
+        public void APooledShipKeepsNoDestroyedHandlerFromItsLastSpawn()
+        {
+            StartMission(1, 30);
+            HoldWaves();
+            var spawning = SRSingleton<TFEGPSpawningManager>.Instance;
+            int heard = 0;
+            spawning.SpawnShip(EnemyType.Droid, EnemySubType.Fighter, EnemyMovement.Seek, null, OnDestroyed: s => heard++);
+            var ship = Gp.activeShips.Last();
+            ship.DestroyObject(byPlayer: false);
+            Frames(90); // back in the pool
+            spawning.SpawnShip(EnemyType.Droid, EnemySubType.Fighter, EnemyMovement.Seek, null);
+            Assert.Same(ship, Gp.activeShips.Last());
+            ship.DestroyObject(byPlayer: false);
+            Assert.Equal(1, heard);
+        }
+
         [Fact]
         public void TheLastShipDestroyedCompletesTheMissionAndSavesProgressAndMedal()
         {
