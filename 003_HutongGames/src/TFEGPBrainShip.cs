@@ -319,7 +319,7 @@ public class TFEGPBrainShip : SRSingleton<TFEGPBrainShip>
     /// </summary>
     public void DoDamage(TFEGPObject destroyable, Action<int> DamageAction)
     {
-        destroyable.DestroyObject();
+        destroyable.DestroyObject(byPlayer: false);
         DamageAction?.Invoke(destroyable.GetTotalCharactersLeft());
         TFEGPVfx.Instance.PlayDamageFeedback(destroyable.transform.position.x < 0);
         OnDamageReceived?.Invoke();

@@ -101,15 +101,19 @@ namespace TFE.Tests
             Assert.Equal(10, gamePlay.lives);
         }
 
+        // A crash is no kill: it pays no score and counts for no medal.
         [Fact]
-        public void AShipThatReachesThePlayerCostsALifeALetter()
+        public void AShipThatReachesThePlayerCostsALifeALetterAndPaysNothing()
         {
             StartMission(1, 30);
             Until(() => Gp.activeShips.Count > 0);
-            AwaitWords(Gp.activeShips[0]);
+            var ship = Gp.activeShips[0];
+            AwaitWords(ship);
             Until(() => gamePlay.lives < 10);
             Assert.Equal(6, gamePlay.lives);
             Assert.Single(Gp.activeShips);
+            Assert.False(ship.destroyedByPlayer);
+            Assert.Equal((0, 0), (gamePlay.data.energy, Gp.totalShipsDestroyed));
         }
 
         // A ship back from the pool hears none of its last spawn's handlers (a counter mission's filler ship is no target).
