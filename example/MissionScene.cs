@@ -120,6 +120,7 @@ public static class MissionScene
         ui.OnPause = new UnityEvent(); ui.OnUnpause = new UnityEvent();
         ui.uiLeft = Make<TFEGPUILeft>("Left", ui.transform);
         ui.uiLeft.shotsFSM = Fsm(ui.uiLeft); ui.uiLeft.redLightsFSM = Fsm(ui.uiLeft);
+        ui.uiLeft.redLightsFSM.AddState("Off"); ui.uiLeft.redLightsFSM.AddState("Hit"); ui.uiLeft.redLightsFSM.AddGlobalTransition("HIT", "Hit");
         ui.uiLeft.atomBombFSM = Fsm(ui.uiLeft); ui.uiLeft.laserFSM = Fsm(ui.uiLeft); ui.uiLeft.timeStopFSM = Fsm(ui.uiLeft);
         ui.uiLeft.atomBombTimerFSM = Fsm(ui.uiLeft); ui.uiLeft.laserTimerFSM = Fsm(ui.uiLeft); ui.uiLeft.timeStopTimerFSM = Fsm(ui.uiLeft);
         ui.uiRight = Make<TFEGPUIRight>("Right", ui.transform);
@@ -140,6 +141,7 @@ public static class MissionScene
 
         var gp = Make<TFEGP>("GamePlay");
         gp.ui = ui;
+        bs.OnDamageReceived.AddListener(gp.UIHit); // the hit lights
         gp.activeShips = new List<TFEGPShip>();
         gp.timeRestrainedShips = new List<TFEGPShip>();
         gp.activeCapsules = new List<TFEGPCapsule>();

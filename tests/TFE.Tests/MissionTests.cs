@@ -101,7 +101,7 @@ namespace TFE.Tests
             Assert.Equal(10, gamePlay.lives);
         }
 
-        // A crash is no kill: it pays no score and counts for no medal.
+        // A crash is no kill: it pays no score and counts for no medal, and it lights the HUD's hit lights.
         [Fact]
         public void AShipThatReachesThePlayerCostsALifeALetterAndPaysNothing()
         {
@@ -109,11 +109,13 @@ namespace TFE.Tests
             Until(() => Gp.activeShips.Count > 0);
             var ship = Gp.activeShips[0];
             AwaitWords(ship);
+            Assert.Equal("Off", Gp.ui.uiLeft.redLightsFSM.ActiveStateName);
             Until(() => gamePlay.lives < 10);
             Assert.Equal(6, gamePlay.lives);
             Assert.Single(Gp.activeShips);
             Assert.False(ship.destroyedByPlayer);
             Assert.Equal((0, 0), (gamePlay.data.energy, Gp.totalShipsDestroyed));
+            Assert.Equal("Hit", Gp.ui.uiLeft.redLightsFSM.ActiveStateName);
         }
 
         // A ship back from the pool hears none of its last spawn's handlers (a counter mission's filler ship is no target).
