@@ -891,14 +891,13 @@ public class TFEGPWaveManager : SRF.Components.SRSingleton<TFEGPWaveManager>
         SRF.Components.SRSingleton<TFEGPUI>.Instance.uiMission.SetMissionTextState(TFEGPUIMission.MissionTextState.HIDE);
         SRF.Components.SRSingleton<TFEGPUI>.Instance.uiTV.SetTVState(TFEGPUITV.TVState.MISSION_END, TFE.gamePlay.level);
 
-        // This is spawned divided by destroyed, so the ratio grows when fewer things are
-        // destroyed. If nothing was destroyed, the float division gives infinity, or NaN when
-        // nothing was spawned either. Infinity yields Gold and NaN yields Silver.
-        var projectilesRatio = (float) (SRF.Components.SRSingleton<TFEGP>.Instance.totalProjectilesSpawned + SRF.Components.SRSingleton<TFEGP>.Instance.totalShipsSpawned) /
-                               (float) (SRF.Components.SRSingleton<TFEGP>.Instance.totalProjectilesDestroyed + SRF.Components.SRSingleton<TFEGP>.Instance.totalShipsDestroyed);
+        // This is destroyed divided by spawned. If nothing was spawned, the float division
+        // gives NaN, which yields Silver.
+        var projectilesRatio = (float) (SRF.Components.SRSingleton<TFEGP>.Instance.totalProjectilesDestroyed + SRF.Components.SRSingleton<TFEGP>.Instance.totalShipsDestroyed) /
+                               (float) (SRF.Components.SRSingleton<TFEGP>.Instance.totalProjectilesSpawned + SRF.Components.SRSingleton<TFEGP>.Instance.totalShipsSpawned);
         
-        // Example: 18 spawned and 20 destroyed gives 0.9, which is Gold. 16 spawned and 20
-        // destroyed gives 0.8, which is Bronze.
+        // Example: 18 destroyed of 20 spawned gives 0.9, which is Gold. 16 destroyed of 20
+        // spawned gives 0.8, which is Bronze.
         if (projectilesRatio >= 0.9f)
         {
             TFE.gamePlay.medail = TFE.Medails.Medail.Gold;

@@ -148,18 +148,18 @@ namespace TFE.Tests
             Assert.Equal(2, PlayerManager.player.GetInt("MISSION", 0));
         }
 
-        // The medal is the share of spawned ships and projectiles to destroyed ones (two ships each way here): 0.9 and up
+        // The medal is the share of spawned ships and projectiles that were destroyed (two ships each way here): 0.9 and up
         // is gold, 0.8 or less bronze, silver in between.
         [Theory]
         [InlineData(16, Medails.Medail.Gold)]   // 18 / 20
         [InlineData(15, Medails.Medail.Silver)] // 17 / 20
         [InlineData(14, Medails.Medail.Bronze)] // 16 / 20
-        public void TheMedalFollowsTheShareOfSpawnedToDestroyed(int projectilesSpawned, Medails.Medail medal)
+        public void TheMedalFollowsTheShareOfSpawnedThatWasDestroyed(int projectilesDestroyed, Medails.Medail medal)
         {
             StartMission(1);
             Until(() => Gp.totalShipsSpawned > 0);
-            Gp.totalProjectilesSpawned = projectilesSpawned;
-            Gp.totalProjectilesDestroyed = 18;
+            Gp.totalProjectilesSpawned = 18;
+            Gp.totalProjectilesDestroyed = projectilesDestroyed;
             TypeShownWords(2);
             Until(() => gamePlay.mission == GamePlay.Mission.Completed, 300);
             Assert.Equal(medal, player.Medails[1]);
