@@ -196,18 +196,16 @@ public class TFEGPWaveManager : SRF.Components.SRSingleton<TFEGPWaveManager>
                     }
 
                     // Each draw rerolls until it lands on a ship whose amount is not used up, so
-                    // each ship type appears roughly amount times in random order. The last item
+                    // each ship type appears amount times in random order. The last item
                     // of the wave adds the wave's clearingTime to its wait.
                     for (int j = 0; j < totalAmount; j++)
                     {
                         int index = 0;
                         do
                         {
-                            // shipPerWave is never incremented, so this condition only rerolls on
-                            // ship types whose amount is 0 or less. If every amount in the wave is
-                            // 0 or less, totalAmount is 0 or less and the loop body never runs.
                             index = UnityEngine.Random.Range(0, mission.waves[i].ships.Count);
                         } while (shipPerWave[index] >= mission.waves[i].ships[index].amount);
+                        shipPerWave[index]++;
                 
                         spawnItems.Add(CreateSpawnItem(mission.waves[i], mission.waves[i].ships[index], j == totalAmount - 1 ? mission.waves[i].clearingTime : 0));
                     }

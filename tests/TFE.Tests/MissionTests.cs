@@ -118,6 +118,21 @@ namespace TFE.Tests
             Assert.Equal("Hit", Gp.ui.uiLeft.redLightsFSM.ActiveStateName);
         }
 
+        // A wave's entries are drawn each as many times as its amount says.
+        [Fact]
+        public void AWaveDrawsEachShipItsAmountOfTimes()
+        {
+            var mission = MissionScene.Mission(1, 30);
+            var frigates = MissionScene.Fighter(9);
+            frigates.subType = EnemySubType.Frigate;
+            mission.waves[0].ships.Add(frigates);
+            StartMission(mission);
+            Until(() => TFEGPWaveManager.Instance.spawnItems != null);
+            var drawn = TFEGPWaveManager.Instance.spawnItems.ToList();
+            drawn.Remove(drawn.First(i => i.isBlackShip)); // the black ship is an item marked and copied
+            Assert.Equal((1, 9), (drawn.Count(i => i.subType == EnemySubType.Fighter), drawn.Count(i => i.subType == EnemySubType.Frigate)));
+        }
+
         // A ship back from the pool hears none of its last spawn's handlers (a counter mission's filler ship is no target).
         [Fact]
         public void APooledShipKeepsNoDestroyedHandlerFromItsLastSpawn()
