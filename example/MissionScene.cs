@@ -1,10 +1,10 @@
 // A mission scene's objects and its prefabs, built in code as the scene would hold them (art is blank): camera, the player's
-// brain ship, the HUD with its state machines, the mission manager (TFEGP), the wave manager with a small mission asset,
+// brain ship with its power-ups (the laser's beams, the shield's box), the HUD with its state machines, the mission manager (TFEGP), the wave manager with a small mission asset,
 // the spawning manager with the ship movement trees, background, effects, pools and prefabs, and the three zone colliders
 // in front of the player, with the asteroid, capsule, crystal and bullet prefabs, a frigate whose turret socket takes a gun
 // or a shield generator, and a mothership. The state machines the scene's designer
 // drew are reduced to what the game's classes rely on: the TV plays the mission's end by telling TFEGP the mission is
-// completed, a crystal flies to the HUD and is consumed, a bullet launched flies
+// completed, the atom bomb's Fire state sets it off, a crystal flies to the HUD and is consumed, a bullet launched flies
 // at the player, and a fighter that shoots, or a frigate's gun, fires one bullet when it reaches Area2.
 // The tests compile this file too, where the name TFE stands for the game's static class through the alias game.
 #if TESTS
@@ -101,9 +101,21 @@ public static class MissionScene
         bs.aadefendPowerUp.shootingDuration = 1;
         bs.antiradarPowerUp = Make<TFEGPBrainShipAntiradar>("Antiradar", bs.transform);
         bs.shieldPowerUp = Make<TFEGPBrainShipShield>("Shield", bs.transform);
+        Trigger(bs.shieldPowerUp.gameObject, new Vector3(8, 8, 6)); // wider than the ship, so it meets a word first
         bs.timeStopPowerUp = Make<TFEGPBrainShipTimeStop>("TimeStop", bs.transform);
-        bs.laserPowerUp = Make<TFEGPBrainShipLaser>("Laser", bs.transform);
+        var laser = bs.laserPowerUp = Make<TFEGPBrainShipLaser>("Laser", bs.transform);
+        laser.laserAnimator = laser.gameObject.AddComponent<Animator>();
+        laser.leftLaserT = Make<Transform>("LeftLaser", laser.transform);
+        laser.rightLaserT = Make<Transform>("RightLaser", laser.transform);
+        laser.laserBGLineRenderer = Make<LineRenderer>("BeamBackground", laser.transform);
+        laser.laserLineRenderer = Make<LineRenderer>("Beam", laser.transform);
+        laser.chargingPS = Make<ParticleSystem>("Charging", laser.transform);
+        laser.explosionPS = Make<ParticleSystem>("Explosion", laser.transform);
         bs.atomBombPowerUp = Make<TFEGPBrainShipAtomBomb>("AtomBomb", bs.transform);
+        bs.atomBombFSM.AddState("Idle");
+        bs.atomBombFSM.AddState("Fire", new Detonate());
+        bs.atomBombFSM.AddTransition("Idle", "FIRE", "Fire");
+        bs.atomBombFSM.AddTransition("Fire", "FINISHED", "Idle");
         bs.OnDestroyed = new UnityEvent();
         bs.OnDamageReceived = new UnityEvent();
 
@@ -398,12 +410,13 @@ public static class MissionScene
         Settings<PrefabSettings>.instance.items.Add(new PrefabItem { id = id, category = category, prefab = EngineHost.Prefab(build) });
     }
 
-    // The movement tree the scene's designer drew for Seek: head for the player's ship at the ship's speed.
-    class Seek : NavMeshMovement
+    // The movement tree the scene's designer drew for Seek: head for the player's ship (the tree's PlayerTargetGO, or the
+    // variable named) at the ship's speed.
+    internal class Seek : NavMeshMovement
     {
-        public SharedGameObject target = new SharedGameObject { Name = "PlayerTargetGO" };
+        public SharedGameObject target;
 
-        public Seek() { speed = new SharedFloat { Name = "Speed" }; }
+        public Seek(string targetName = "PlayerTargetGO") { target = new SharedGameObject { Name = targetName }; speed = new SharedFloat { Name = "Speed" }; }
 
         public override TaskStatus OnUpdate()
         {
@@ -419,6 +432,17 @@ public static class MissionScene
         {
             SRSingleton<TFEGP>.Instance.InitBS();
             SRSingleton<TFEGP>.Instance.InitUI();
+            Finish();
+        }
+    }
+
+    // The atom bomb's Fire state: its cooldown starts and it goes off.
+    class Detonate : FsmStateAction
+    {
+        public override void OnEnter()
+        {
+            TFEGPBrainShip.Instance.atomBombPowerUp.StartCooldownTimer();
+            TFEGPBrainShip.Instance.atomBombPowerUp.Explode();
             Finish();
         }
     }

@@ -73,18 +73,6 @@ namespace TFE.Tests
             return go;
         }
 
-        // The movement a designer draws to chase the tree's PlayerTarget.
-        class Seek : NavMeshMovement
-        {
-            public SharedGameObject target = new SharedGameObject { Name = "PlayerTarget" };
-
-            public override TaskStatus OnUpdate()
-            {
-                SetDestination(target.Value.transform.position);
-                return TaskStatus.Running;
-            }
-        }
-
         [Theory]
         [InlineData(true)]
         [InlineData(false)] // a failure ends the tree before its movement
@@ -147,7 +135,8 @@ namespace TFE.Tests
             test.bt.EnableBehavior();
             test.Player = new GameObject("Player");
             test.Player.transform.position = new Vector3(8, 0, -6);
-            test.ebt = Tree(new Seek());
+            test.ebt = Tree(new MissionScene.Seek("PlayerTarget")); // the mission scene's Seek, after the test scene's variable
+            test.ebt.SetVariable("Speed", (SharedFloat)10);
             Frames(30);
             Assert.True(agent.transform.position.z > 2); // heading forward
 

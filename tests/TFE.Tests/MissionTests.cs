@@ -251,6 +251,7 @@ namespace TFE.Tests
         {
             StartMission(1, 30, fightersShoot: true);
             gamePlay.PowerUps[PowerUpTypes.AADefend].available = false; // else the player's anti-air beam shoots it down in Area2
+            gamePlay.shields = 0; // and the shield takes a word this short
             Until(() => Gp.activeProjectiles.Count > 0);
             AwaitWords(Gp.activeProjectiles[0]);
             Assert.Equal(TFEZone.Zones.Zone2, Gp.activeShips[0].currentZone);

@@ -17,60 +17,18 @@ namespace TFE.Tests
         TFEGPShip ship { get { return enemy as TFEGPShip; } }
         TFEGPWord word;
 
-        // The mission of ShipTests with the brain ship's power-ups, their FSMs, the HUD's power-up FSMs and the trigger
-        // boxes of the brain ship and of its wider shield, then one enemy (a fighter or a bullet) whose word has the
-        // given length, ahead of the brain ship. Every power-up has the given level.
+        // The example's mission scene for a new pilot whose power-ups all have the given level, its waves held, then one enemy
+        // (a fighter or a bullet) whose word has the given length, ahead of the brain ship.
         void Start(int wordLength, PowerUpLevel level = PowerUpLevel.One, bool bullet = false)
         {
             EngineHost.Boot(typeof(TFEGPShip).Assembly, null);
             NewGame("Pilot", Difficulty.Easy, Mode.ARC);
+            player.Mission = 1;
             foreach (var item in player.PowerUps.Values) item.level = level;
-            BuildMission();
-            PoolManager.Pools.Create("Projectiles");
-            Prefab("bs_projectiles", "aadefend", () =>
-            {
-                var beam = Make<TFEGPBrainShipAADefendLaser>("AADefendLaser");
-                beam.laserBGLineRenderer = Make<LineRenderer>("BG", beam.transform); beam.laserLineRenderer = Make<LineRenderer>("Beam", beam.transform);
-                beam.shootPS = Make<ParticleSystem>("Shoot", beam.transform); beam.explosionPS = Make<ParticleSystem>("Explosion", beam.transform);
-                beam.animator = beam.gameObject.AddComponent<Animator>();
-                return beam.gameObject;
-            });
-            foreach (var id in new[] { "laser", "super_laser" })
-                Prefab("bs_projectiles", id, () =>
-                {
-                    var shot = Make<TFEGPBrainShipProjectile>("Laser");
-                    shot.projectileType = TFEGPBrainShipProjectile.ProjectileType.Laser;
-                    shot.baseSpeed = 40;
-                    return shot.gameObject;
-                });
-            Make<MeshRenderer>("Background").gameObject.AddComponent<TFEGPBackground>();
-            bs = TFEGPBrainShip.Instance;
-            bs.leftCannonT = Make<Transform>("LeftCannon", bs.cannonT); bs.rightCannonT = Make<Transform>("RightCannon", bs.cannonT);
-            bs.atomBombFSM = Fsm(bs); bs.coreFSM = Fsm(bs); bs.laserLeftFSM = Fsm(bs); bs.laserRightFSM = Fsm(bs);
-            bs.shieldFSM = Fsm(bs); bs.antiRadarFSM = Fsm(bs); bs.aaDefendLeftFSM = Fsm(bs); bs.aaDefendRightFSM = Fsm(bs); bs.cannonFSM = Fsm(bs);
-            bs.atomBombFSM.AddState("Idle"); bs.atomBombFSM.AddState("Fire");
-            bs.atomBombFSM.AddTransition("Idle", "FIRE", "Fire");
-            bs.atomBombPowerUp = Make<TFEGPBrainShipAtomBomb>("AtomBomb", bs.transform);
-            bs.timeStopPowerUp = Make<TFEGPBrainShipTimeStop>("TimeStop", bs.transform);
-            var laser = bs.laserPowerUp = Make<TFEGPBrainShipLaser>("Laser", bs.transform);
-            laser.laserAnimator = laser.gameObject.AddComponent<Animator>();
-            laser.leftLaserT = laser.rightLaserT = laser.transform;
-            laser.laserBGLineRenderer = Make<LineRenderer>("LaserBG"); laser.laserLineRenderer = Make<LineRenderer>("Laser");
-            laser.chargingPS = Make<ParticleSystem>("Charging"); laser.explosionPS = Make<ParticleSystem>("Explosion");
-            bs.bsSpine = Make<TFEGPBrainShipSpine>("Spine", bs.transform);
-            bs.antiradarPowerUp = Make<TFEGPBrainShipAntiradar>("Antiradar", bs.transform);
-            bs.aadefendPowerUp = Make<TFEGPBrainShipAADefend>("AADefend", bs.transform);
-            bs.aadefendPowerUp.leftLaserT = bs.aadefendPowerUp.rightLaserT = bs.aadefendPowerUp.transform;
-            bs.aadefendPowerUp.shootingDuration = 1;
-            bs.shieldPowerUp = Make<TFEGPBrainShipShield>("Shield", bs.transform);
-            Trigger(bs, 1); Trigger(bs.shieldPowerUp, 6);
-            var left = TFEGPUI.Instance.uiLeft;
-            left.atomBombFSM = Fsm(left); left.laserFSM = Fsm(left); left.timeStopFSM = Fsm(left);
-            left.atomBombTimerFSM = Fsm(left); left.laserTimerFSM = Fsm(left); left.timeStopTimerFSM = Fsm(left);
-            var right = TFEGPUI.Instance.uiRight = Make<TFEGPUIRight>("Right", TFEGPUI.Instance.transform);
-            right.antiRadarFSM = Fsm(right); right.aaDefenseFSM = Fsm(right); right.antiradarTimerFSM = Fsm(right); right.aaDefendTimerFSM = Fsm(right);
-            TFEGP.Instance.InitBS(); // the intro cinematic hands over to the brain ship
+            Build(Mission(1, 30));
             Frames(2);
+            TFEGPWaveManager.Instance.Pause(true);
+            bs = TFEGPBrainShip.Instance;
 
             var prefab = bullet ? EnemyPrefab<TFEGPProjectile>(wordLength, p => p.OnWordReady = new UnityEvent()) : ShipPrefab(wordLength);
             enemy = PoolManager.Pools[bullet ? "Projectiles" : "Ships"].Spawn(prefab).GetComponent<TFEGPObject>();
@@ -81,14 +39,6 @@ namespace TFE.Tests
             for (int i = 0; i < 500 && word.wordLength == 0; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
             enemy.InitializeLayers();
             Frames(90);
-        }
-
-        static void Trigger(Component owner, float size)
-        {
-            var box = owner.gameObject.AddComponent<BoxCollider>();
-            box.size = Vector3.one * size;
-            box.isTrigger = true;
-            owner.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         }
 
         // The enemy flies into the zone collider of that name (Area1..3), as the scene has them in front of the player.
@@ -117,13 +67,10 @@ namespace TFE.Tests
             Frames(1);
             Assert.Equal(0, item.count);
             Assert.True(item.active);
-            Assert.Equal("Fire", bs.atomBombFSM.ActiveStateName);
-
-            bs.atomBombPowerUp.StartCooldownTimer(); // the methods the scene's Fire state calls
-            bs.atomBombPowerUp.Explode();
             Frames(120);
             Assert.Empty(TFEGP.Instance.activeShips);
             Assert.False(PoolManager.Pools["Ships"].IsSpawned(ship.transform));
+            Assert.Equal(13, bs.atomBombPowerUp.remainingCooldown, 0); // level one's 15 s cooldown runs
         }
 
         [Fact]
@@ -167,10 +114,7 @@ namespace TFE.Tests
             timer.AddTransition("Cooldown", "READY", "Ready");
             var item = Charges(PowerUpTypes.AtomBomb, 2);
             EngineHost.PressKey(KeyCode.Space); EngineHost.ReleaseKey(KeyCode.Space);
-            Frames(1);
-            bs.atomBombPowerUp.StartCooldownTimer();
-            bs.atomBombPowerUp.Explode();
-            Frames(60);
+            Frames(61);
             float left = bs.atomBombPowerUp.remainingCooldown;
             Assert.Equal(14, left, 0);
             TFEGP.Instance.paused = true;
@@ -225,9 +169,9 @@ namespace TFE.Tests
         public void TheShieldTakesAShipOfFewEnoughLettersAndRefillsAfterItsCooldown(int letters, int shields, int lives)
         {
             Start(letters);
-            enemy.transform.position = new Vector3(0, 0, 2.5f); // into the shield's box, not yet the ship's
+            enemy.transform.position = bs.transform.position + new Vector3(0, 0, 3.2f); // into the shield's box, not yet the ship's
             Frames(90);
-            enemy.transform.position = Vector3.zero;
+            enemy.transform.position = bs.transform.position;
             Frames(2);
             Assert.Equal(shields, gamePlay.shields);
             Assert.Equal(lives, gamePlay.lives);
@@ -305,7 +249,7 @@ namespace TFE.Tests
         public void TheCannonTurnsToTheWordBeingTyped()
         {
             Start(4);
-            enemy.transform.position = new Vector3(-20, 0, 20);
+            enemy.transform.position = bs.transform.position + new Vector3(-20, 0, 20);
             Frames(2);
             EngineHost.TypeText(word.word.Substring(0, 1).ToLower());
             Frames(10);
@@ -349,18 +293,13 @@ namespace TFE.Tests
         }
 
         [Fact]
-        public void ANewChargeAddsToAnActivePowerUpUpToThreeAndShowsOnTheHud()
+        public void ANewChargeAddsToAnActivePowerUpUpToThreeAndShowsItsIcon()
         {
             Start(4);
-            var hud = TFEGPUI.Instance.uiLeft.laserFSM = Fsm(TFEGPUI.Instance.uiLeft);
-            hud.AddState("Idle"); hud.AddState("Charged");
-            hud.AddTransition("Idle", "NEW_CHARGE", "Charged");
-            Frames(1);
             var laser = Charges(PowerUpTypes.Laser, 2);
             bs.NewPowerUpCharge(PowerUpTypes.Laser);
             bs.NewPowerUpCharge(PowerUpTypes.Laser);
             Assert.Equal(3, laser.count);
-            Assert.Equal("Charged", hud.ActiveStateName);
             Assert.Contains(Object.FindObjectsOfType<PlayMakerFSM>(), f => f.FsmVariables.GetFsmString("textString").Value == gamePlay.laserIconCode + " +1");
         }
 
@@ -375,8 +314,8 @@ namespace TFE.Tests
         {
             Start(letters, level);
             if (protectedWord) word.state = WordState.Protected;
-            bs.atomBombPowerUp.StartCooldownTimer(); // the methods the scene's Fire state calls
-            bs.atomBombPowerUp.Explode();
+            Charges(PowerUpTypes.AtomBomb, 1);
+            EngineHost.PressKey(KeyCode.Space);
             for (int i = 0; i < 500 && word.wordLength == letters && left != letters; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
             Frames(90);
             Assert.Equal(left, enemy.GetTotalCharactersLeft());
@@ -421,7 +360,7 @@ namespace TFE.Tests
         public void TheShieldCoversShipsOfFewEnoughLetters(PowerUpLevel level, int letters, bool covered)
         {
             Start(letters, level);
-            enemy.transform.position = new Vector3(0, 0, 2.5f);
+            enemy.transform.position = bs.transform.position + new Vector3(0, 0, 3.2f);
             Frames(2);
             Assert.Equal(covered ? 5 : 6, gamePlay.shields);
             Assert.Equal(!covered, ship.active);

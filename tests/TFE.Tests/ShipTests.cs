@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PathologicalGames;
 using UnityEngine;
 using UnityEngine.AI;
-using WelraNo.Settings;
 using Xunit;
 using static game::TFE;
 using static TFE.Tests.MissionScene;
@@ -12,53 +11,6 @@ namespace TFE.Tests
 {
     public class ShipTests : EngineTest
     {
-
-        static MeshRenderer Renderer() { return Make<MeshRenderer>("Renderer"); }
-
-        // The mission scene's parts that a typed word goes through: the mission, the player's ship
-        // with its rocket launchers, the HUD, the spawning manager, the effects and the pools.
-        internal static void BuildMission()
-        {
-            Make<Camera>("Main Camera").tag = "MainCamera";
-            // The settings asset outlives a test, so its prefab list starts empty here.
-            Settings<PrefabSettings>.instance.items.Clear();
-            foreach (var pool in new[] { "Ships", "BSProjectiles", "VFX", "TargetLines", "Collectables", "Turrets" })
-                PoolManager.Pools.Create(pool);
-
-            Prefab("", "rocket", () => Rocket().gameObject);
-            Prefab("vfx_explosions", "explosion", () => Make<Rigidbody>("Explosion").gameObject);
-            Prefab("bs_projectiles", "target_line", () => { var l = Make<TFEGPTargetLine>("TargetLine"); l.lineRenderer = l.gameObject.AddComponent<LineRenderer>(); return l.gameObject; });
-            Prefab("collectables", "gp_text", () => Fsm(Make<Transform>("Text")).gameObject);
-
-            var bs = Make<TFEGPBrainShip>("BrainShip");
-            bs.mainFSM = Fsm(bs); bs.hullFSM = Fsm(Make<Transform>("Hull")); bs.rocketLauncherFSM = Fsm(Make<Transform>("Launcher"));
-            bs.engineParticleUtilities = Make<TFEGPParticleUtilities>("Engine");
-            bs.cannonT = Make<Transform>("Cannon", bs.transform);
-            bs.leftRocketLauncherT = Make<Transform>("LeftLauncher", bs.transform);
-            bs.rightRocketLauncherT = Make<Transform>("RightLauncher", bs.transform);
-            bs.leftRocket = Rocket();
-            bs.rightRocket = Rocket();
-
-            var ui = Make<TFEGPUI>("UI");
-            ui.uiLeft = Make<TFEGPUILeft>("Left", ui.transform);
-            ui.uiLeft.shotsFSM = Fsm(ui.uiLeft);
-
-            var gp = Make<TFEGP>("GamePlay");
-            gp.ui = ui;
-            gp.activeShips = new List<TFEGPShip>();
-            gp.timeRestrainedShips = new List<TFEGPShip>();
-            gp.activeCapsules = new List<TFEGPCapsule>();
-            gp.activeProjectiles = new List<TFEGPProjectile>();
-
-            Make<TFEGPSpawningManager>("Spawning").screenRatioRef = 1;
-
-            var vfx = Make<TFEGPVfx>("Vfx");
-            vfx.damageFeedbackMR = Renderer();
-            vfx.nukeExplosionFeedbackMR = Renderer();
-            vfx.laserExplosionFeedbackMR = Renderer();
-            vfx.timeStopFeedbackMR = Renderer();
-        }
-
         // A ship with one part whose word has the given length.
         internal static GameObject ShipPrefab(int wordLength)
         {
@@ -81,8 +33,10 @@ namespace TFE.Tests
         {
             EngineHost.Boot(typeof(TFEGPShip).Assembly, null);
             NewGame("Pilot", Difficulty.Easy, Mode.ARC);
-            BuildMission();
+            player.Mission = 1;
+            Build(Mission(1, 30));
             Frames(2);
+            TFEGPWaveManager.Instance.Pause(true);
 
             var ship = PoolManager.Pools["Ships"].Spawn(ShipPrefab(4)).GetComponent<TFEGPShip>();
             SRF.Components.SRSingleton<TFEGP>.Instance.activeShips.Add(ship);
