@@ -31,8 +31,10 @@ public static class Program
         var typed = new ConcurrentQueue<char>();
         var reader = new Thread(() =>
         {
+            // A live terminal hands over each key as it is pressed (Enter, Space, Escape and Backspace among them; Ctrl+D ends
+            // the input); piped input comes a character at a time.
             int c;
-            while ((c = Console.In.Read()) != -1) typed.Enqueue((char)c);
+            while ((c = Console.IsInputRedirected ? Console.In.Read() : Console.ReadKey(true).KeyChar) != -1 && c != 4) typed.Enqueue((char)c);
             Volatile.Write(ref ended, true);
         }) { IsBackground = true };
         reader.Start();
@@ -40,7 +42,12 @@ public static class Program
         // One frame a character; a live keyboard gets frames at the engine's pace.
         while (!Application.isQuitting)
         {
-            if (typed.TryDequeue(out char ch)) EngineHost.TypeText(ch.ToString());
+            if (typed.TryDequeue(out char ch))
+            {
+                // A capital letter is typed with Shift held, as on a keyboard.
+                if (char.IsUpper(ch)) { EngineHost.PressKey(KeyCode.LeftShift); EngineHost.ReleaseKey(KeyCode.LeftShift); }
+                EngineHost.TypeText(ch.ToString());
+            }
             else if (Volatile.Read(ref ended)) break;
             EngineHost.Tick(1f / 60f);
             if (scene == "Mission") report.Frame();
