@@ -72,7 +72,7 @@ namespace TFE.Tests
 
             var go = new GameObject("Narrator", typeof(AudioSource));
             var fsm = go.AddComponent<PlayMakerFSM>();
-            fsm.AddState("Load", load, Made<InitAudioCache>(), Made<SoundManagerAction>(), cached);
+            fsm.AddState("Load", load, Made<InitAudioCache>(), cached);
             fsm.AddState("Play", play, half);
             fsm.AddState("Background", background);
             fsm.AddState("End");
@@ -92,6 +92,35 @@ namespace TFE.Tests
             Assert.Equal("End", fsm.ActiveStateName);
             Assert.Same(sky, plane.GetComponent<Renderer>().material.GetTexture("_ORSlideshowTexture"));
             plane.SendMessage("OnTransitionComplete");
+        }
+
+        [Fact]
+        public void SoundManagerActionPlaysItsEffectAfterItsDelayAtItsVolume()
+        {
+            Clip("Audio/FX/boom", 1f);
+            Clip("Audio/FX/click", 1f);
+            var boom = Made<SoundManagerAction>();
+            boom.audioName = "boom";
+            boom.delay = 0.5f;
+            boom.volume = 0.8f;
+            var click = Made<SoundManagerAction>();
+            click.audioName = "click";
+            var fsm = new GameObject("Speaker").AddComponent<PlayMakerFSM>();
+            fsm.AddState("Boom", boom);
+            fsm.AddState("Click", click);
+            fsm.AddState("End");
+            fsm.AddTransition("Boom", "FINISHED", "Click");
+            fsm.AddTransition("Click", "FINISHED", "End");
+
+            Frames(25);
+            Assert.Equal("Boom", fsm.ActiveStateName);
+            Assert.Null(GameObject.Find("SM"));
+            Frames(10);
+            Assert.Equal("End", fsm.ActiveStateName);
+            var sources = GameObject.Find("SM").GetComponents<AudioSource>();
+            Assert.Equal(new[] { "boom", "click" }, sources.Select(s => s.clip.name));
+            Assert.Equal(new[] { 0.8f, 1f }, sources.Select(s => s.volume));
+            Assert.All(sources, s => Assert.True(s.isPlaying));
         }
 
         [Fact]

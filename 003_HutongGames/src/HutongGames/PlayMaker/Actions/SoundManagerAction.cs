@@ -17,9 +17,26 @@ namespace HutongGames.PlayMaker.Actions
             volume = new FsmFloat() { UseVariable = true };
         }
 
+        private float time;
+
         public override void OnEnter()
         {
-            // All fields are ignored, and the action finishes at once.
+            time = 0f;
+            Play();
+        }
+
+        public override void OnUpdate()
+        {
+            time += Time.deltaTime;
+            Play();
+        }
+
+        // Plays audioName through SM once delay has passed (at once without one), at volume (full
+        // when unset), then finishes.
+        void Play()
+        {
+            if (time < delay.Value) return;
+            SM.PlayFX(audioName.Value, volume.IsNone ? 1f : volume.Value);
             Finish();
         }
     }
