@@ -56,9 +56,6 @@ namespace TFE.Tests
             var load = Made<ResourceLoadAudioAction>();
             load.gameObject = new FsmOwnerDefault();
             load.id = "Audio/FX/voice";
-            var cached = Made<PlayAudioFromCache>();
-            cached.cacheAliasName = "voices";
-            cached.audioName = "voice";
             var play = Made<AudioAction>();
             play.gameObject = new FsmOwnerDefault();
             play.audioClip = new FsmObject { UseVariable = true };
@@ -72,7 +69,7 @@ namespace TFE.Tests
 
             var go = new GameObject("Narrator", typeof(AudioSource));
             var fsm = go.AddComponent<PlayMakerFSM>();
-            fsm.AddState("Load", load, Made<InitAudioCache>(), cached);
+            fsm.AddState("Load", load);
             fsm.AddState("Play", play, half);
             fsm.AddState("Background", background);
             fsm.AddState("End");
@@ -121,6 +118,48 @@ namespace TFE.Tests
             Assert.Equal(new[] { "boom", "click" }, sources.Select(s => s.clip.name));
             Assert.Equal(new[] { 0.8f, 1f }, sources.Select(s => s.volume));
             Assert.All(sources, s => Assert.True(s.isPlaying));
+        }
+
+        [Fact]
+        public void CacheActionsPlayAClipOfTheFolderByNameWithItsFades()
+        {
+            Clip("Audio/Voices/hello", 1f);
+            Clip("Audio/Voices/bye", 1f);
+            var init = Made<InitAudioCache>();
+            init.aliasName = "voices";
+            init.audioFolder = "Audio/Voices";
+            var bye = Made<PlayAudioFromCache>();
+            bye.cacheAliasName = "voices";
+            bye.audioName = "bye";
+            bye.delay = 0.5f;
+            bye.volume = 0.6f;
+            bye.fadeInTime = 0.25f;
+            bye.fadeOutTime = 0.25f;
+            bye.pan = -0.5f;
+            var hello = Made<PlayAudioFromCache>();
+            hello.cacheAliasName = "voices";
+            hello.audioName = "hello";
+            var fsm = new GameObject("Narrator").AddComponent<PlayMakerFSM>();
+            fsm.AddState("Bye", init, bye);
+            fsm.AddState("Hello", hello);
+            fsm.AddState("End");
+            fsm.AddTransition("Bye", "FINISHED", "Hello");
+            fsm.AddTransition("Hello", "FINISHED", "End");
+
+            Frames(25);
+            Assert.Null(GameObject.Find("SM"));
+            Frames(10);
+            Assert.Equal("End", fsm.ActiveStateName);
+            var sources = GameObject.Find("SM").GetComponents<AudioSource>();
+            Assert.Equal(new[] { "bye", "hello" }, sources.Select(s => s.clip.name));
+            Assert.Equal(new[] { -0.5f, 0f }, sources.Select(s => s.panStereo));
+            Assert.InRange(sources[0].volume, 0.1f, 0.5f);
+            Assert.Equal(1f, sources[1].volume);
+            Frames(20);
+            Assert.Equal(0.6f, sources[0].volume);
+            Frames(25);
+            Assert.InRange(sources[0].volume, 0.1f, 0.5f);
+            Assert.True(sources[0].isPlaying);
         }
 
         [Fact]

@@ -8,7 +8,7 @@ namespace HutongGames.PlayMaker.Actions
     public class InitAudioCache : FsmStateAction
     {
         /// <summary>
-        /// Both fields are kept for the inspector. OnEnter reads neither and finishes at once.
+        /// OnEnter loads the clips of the Resources folder audioFolder into SM's cache under aliasName.
         /// </summary>
         public FsmString aliasName;
         public FsmString audioFolder;
@@ -21,6 +21,7 @@ namespace HutongGames.PlayMaker.Actions
         
         public override void OnEnter()
         {
+            SM.InitCache(aliasName.Value, audioFolder.Value);
             Finish();
         }
     }

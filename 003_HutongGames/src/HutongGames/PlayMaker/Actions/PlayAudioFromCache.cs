@@ -93,6 +93,7 @@ namespace HutongGames.PlayMaker.Actions
                 return;
             }
 
+            SM.PlayFromCache(cacheAliasName.Value, audioName.Value, volume.IsNone ? 1f : volume.Value, fadeInTime.Value, fadeOutTime.Value, pan.Value);
             Finish();
         }
     }
