@@ -38,7 +38,11 @@ public class PlayRandomAudio : MonoBehaviour {
         this.FireAction(UnityEngine.Random.Range(gapMIN, gapMAX), () => {
             // Integer Range excludes the max, so index stays within clips; clips must not be
             // empty.
+            // Without allowRepeating, the last clip drawn again is drawn anew while there are others.
+            int last = index;
             index = Random.Range(0, clips.Length);
+            while (!allowRepeating && clips.Length > 1 && index == last)
+                index = Random.Range(0, clips.Length);
             audioSource.clip = clips[index].audioClip;
             audioSource.volume = clips[index].volume;
             audioSource.Play();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using HedgehogTeam.EasyTouch;
 using HutongGames.PlayMaker;
@@ -163,13 +164,13 @@ namespace TFE.Tests
         }
 
         [Fact]
-        public void PlayRandomAudioPlaysAClipAfterEachGap()
+        public void PlayRandomAudioPlaysAClipAfterEachGapNeverTheSameTwiceInARow()
         {
             var go = new GameObject("Birds", typeof(AudioSource));
             go.SetActive(false);
             var random = go.AddComponent<PlayRandomAudio>();
             random.gapMIN = random.gapMAX = 1f;
-            random.clips = new[] { new PlayRandomAudio.AudioClipContainer { audioClip = AudioClip.Create("tweet", 1000, 1, 1000, false), volume = 0.3f } };
+            random.clips = new[] { "tweet", "chirp" }.Select(n => new PlayRandomAudio.AudioClipContainer { audioClip = AudioClip.Create(n, 1000, 1, 1000, false), volume = 0.3f }).ToArray();
             go.SetActive(true);
             var source = go.GetComponent<AudioSource>();
 
@@ -180,8 +181,15 @@ namespace TFE.Tests
             Assert.Equal(0.3f, source.volume);
             Frames(55);
             Assert.False(source.isPlaying);
-            Frames(60);
-            Assert.True(source.isPlaying);
+            var played = new List<string> { source.clip.name };
+            for (int i = 0; i < 1500; i++)
+            {
+                bool was = source.isPlaying;
+                Frames(1);
+                if (!was && source.isPlaying) played.Add(source.clip.name);
+            }
+            Assert.Equal(13, played.Count);
+            Assert.All(played.Zip(played.Skip(1)), p => Assert.NotEqual(p.First, p.Second));
         }
 
         [Fact]
