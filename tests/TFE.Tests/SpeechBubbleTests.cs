@@ -105,6 +105,30 @@ namespace TFE.Tests
         }
 
         [Fact]
+        public void RandomLineNeverRepeatsTheLastOneAcrossEntries()
+        {
+            EngineHost.RegisterResource("Lang/Greetings/en", new TextAsset("{\"greet_01\":\"Hi\",\"greet_02\":\"Hello\"}"));
+            var line = Line("?", 0.1f);
+            line.dictionary = "Greetings";
+            line.id = "greet";
+            line.random = true;
+            var (say, _) = Character("Hero", line);
+            say.AddTransition("Done", "AGAIN", "Say");
+
+            var said = new List<string>();
+            for (int i = 0; i < 8; i++)
+            {
+                if (i > 0) say.SendEvent("AGAIN");
+                Frames(2);
+                said.Add(Shown().Single().GetComponentInChildren<Text>().text);
+                Frames(60);
+                Assert.Equal("Done", say.ActiveStateName);
+            }
+            Assert.Equal(new[] { "Hello", "Hi" }, said.Distinct().OrderBy(t => t));
+            Assert.All(said.Zip(said.Skip(1)), p => Assert.NotEqual(p.First, p.Second));
+        }
+
+        [Fact]
         public void QueuedBubblesWaitTheirTurnAndTextStaysItsTime()
         {
             var first = Line("One", 1f);

@@ -676,9 +676,6 @@ namespace HutongGames.PlayMaker.Actions
             sb_randomId="";
             sb_text="";
             bubble_script = null;
-            // This replaces the static repeat list, so the non-repeat memory is cleared on every
-            // OnEnter of any instance.
-            randomRepeatCheck = new List<RepeatObject>();
             langResourceItem = null;
         }
 
