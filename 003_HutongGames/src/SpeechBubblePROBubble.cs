@@ -68,9 +68,9 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 
 	private IEnumerator WaitForTimeFinished(Action onFinished)
 	{
-		// Counts down from duration while paused keeps the loop alive, so a paused bubble never
-		// runs out. With duration 2 at 60 fps this takes about 121 frames.
-		for (float t = settings.duration; t >= 0 || paused; t -= Time.deltaTime) 
+		// Counts down from duration and holds while paused, as the audio wait does, so a paused
+		// bubble keeps its time left. With duration 2 at 60 fps this takes about 121 frames.
+		for (float t = settings.duration; t >= 0 || paused; t -= paused ? 0f : Time.deltaTime) 
 			yield return null;
 		
 		settings.iMouth?.DoMouthShutup();

@@ -180,6 +180,7 @@ namespace TFE.Tests
             control.SendEvent("RESUME");
             Assert.Equal("Talk", mouth.ActiveStateName);
             Frames(30);
+            Assert.Equal("Say", say.ActiveStateName);
             control.SendEvent("KILL");
             Assert.Empty(Shown());
         }
