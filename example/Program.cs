@@ -20,7 +20,6 @@ public static class Program
         Environment.SetEnvironmentVariable("UNITY_WEB_HOSTS", "diploma-service.example=" + diploma.url);
         var dictionaries = new StandIns.FileStandInServer(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "TFE", "Dictionaries"));
         TFEDictionarySettings.instance.url = dictionaries.url;
-        EngineHost.RegisterScene("Typing", TypingScene.Build);
         EngineHost.RegisterScene("Mission", MissionScene.Build);
         string scene = args.Length > 0 ? args[0] : "Mission";
         // A new pilot who picked the first mission on the headquarters map.

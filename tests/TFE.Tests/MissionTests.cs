@@ -13,7 +13,7 @@ namespace TFE.Tests
         static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }
 
         // A new pilot on mission 1 with the given fighters in the wave (mission 1 adds one black ship).
-        static void StartMission(int fighters, float timeBetweenShips = 1, bool fightersShoot = false)
+        internal static void StartMission(int fighters, float timeBetweenShips = 1, bool fightersShoot = false)
         {
             StartMission(MissionScene.Mission(fighters, timeBetweenShips), fightersShoot);
         }
@@ -57,7 +57,7 @@ namespace TFE.Tests
         }
 
         // Frames until the condition holds; words come from the dictionary on a worker thread, so this waits in real time too.
-        static void Until(System.Func<bool> condition, int frames = 3000)
+        internal static void Until(System.Func<bool> condition, int frames = 3000)
         {
             for (int i = 0; i < frames && !condition(); i++) { Frames(1); if (i % 10 == 0) System.Threading.Thread.Sleep(1); }
             Assert.True(condition(), "lives " + gamePlay.lives + ", mission " + gamePlay.mission + ", spawned " + Gp.totalShipsSpawned + ", destroyed " + Gp.totalShipsDestroyed);

@@ -1,6 +1,6 @@
 extern alias game;
 using System.Linq;
-using System.Threading;
+using SRF.Components;
 using UnityEngine;
 using Xunit;
 using Game = game::TFE;
@@ -10,24 +10,21 @@ namespace TFE.Tests
     public class TypingTests : EngineTest
     {
         TFEGP gp;
+        int shown;
 
-        // The mission scene's part for typing: camera, brain ship, gameplay and spawning managers,
-        // the target line prefab and its pool.
+        // The mission scene started as the game starts it (its intro hands over to the brain ship and the HUD), with one
+        // fighter and mission 1's black ship; typing waits until both are in Area1 with their words.
         void BuildScene()
         {
-            BootTests.BootGame();
-            Game.gamePlay = new Game.GamePlay();
-            gp = TypingScene.Scene();
-            Frames(1);
-            gp.startCinematicCompleted = true;
+            MissionTests.StartMission(1, 0.5f);
+            gp = SRSingleton<TFEGP>.Instance;
+            MissionTests.Until(() => gp.activeShips.Count == 2 && gp.activeShips.All(s => s.inArea1 && s.GetComponentInChildren<TFEGPWord>().word != ""));
         }
 
-        // A word as the enemy prefabs hold it; the dictionary's answer is then replaced by text.
-        static TFEGPWord Word(string text)
+        // A ship's word; the dictionary's answer is then replaced by text.
+        TFEGPWord Word(string text)
         {
-            var word = TypingScene.NewWord(text.Length);
-            word.gameObject.SetActive(true);
-            for (int i = 0; i < 500 && word.word == ""; i++) { Frames(1); Thread.Sleep(5); }
+            var word = gp.activeShips[shown++].GetComponentInChildren<TFEGPWord>();
             word.word = word.tmp.text = text;
             return word;
         }
