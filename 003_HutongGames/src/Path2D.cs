@@ -29,6 +29,17 @@ public class Path2D : MonoBehaviour
                 minLength = tmp;
             }
         }
+        // The path again with a point every minLength along it, from its first point.
+        float start = 0;
+        for (int n = 0, i = 0; n * minLength <= pathLength + minLength / 1000; n++)
+        {
+            while (i < points.Count - 2 && n * minLength > start + Vector3.Distance(points[i], points[i + 1]))
+            {
+                start += Vector3.Distance(points[i], points[i + 1]);
+                i++;
+            }
+            result.Add(Vector3.MoveTowards(points[i], points[i + 1], n * minLength - start));
+        }
         return result;
     }
 }

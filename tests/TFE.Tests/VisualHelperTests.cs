@@ -127,6 +127,16 @@ namespace TFE.Tests
         }
 
         [Fact]
+        public void PathIsResampledAtItsShortestSegment()
+        {
+            var path = Make<Path2D>("Path");
+            var points = new System.Collections.Generic.List<Vector3> { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 2, 0), new Vector3(4, 2, 0) };
+
+            Assert.Equal(new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(1, 2, 0), new Vector3(2, 2, 0), new Vector3(3, 2, 0), new Vector3(4, 2, 0) },
+                path.NormalizePath(points), new Near());
+        }
+
+        [Fact]
         public void ChristmasIsForcedOn()
         {
             var tree = new GameObject("Tree");
