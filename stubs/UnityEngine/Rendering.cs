@@ -29,6 +29,7 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { properties[nameID] = value; }
+        public float GetFloat(string name) { return properties.TryGetValue(Shader.PropertyToID(name), out object f) ? (float)f : 0f; }
         public void SetColor(int nameID, Color value) { properties[nameID] = value; }
         public void SetTexture(string name, Texture value) { properties[Shader.PropertyToID(name)] = value; }
 

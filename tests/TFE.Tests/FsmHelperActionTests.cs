@@ -78,6 +78,21 @@ namespace TFE.Tests
         }
 
         [Fact]
+        public void MaterialPropertySetsTheFloatOnItsOwnersImage()
+        {
+            var set = Made<TFEGPMaterialProperty>();
+            set.gameObject = new FsmOwnerDefault();
+            set.propertyName = "_Glow";
+            set.propertyValue = 0.25f;
+            var image = new GameObject("Glow").AddComponent<UnityEngine.UI.Image>();
+            image.material = new Material();
+            image.gameObject.AddComponent<PlayMakerFSM>().AddState("Set", set);
+
+            Frames(1);
+            Assert.Equal(0.25f, image.material.GetFloat("_Glow"));
+        }
+
+        [Fact]
         public void AnimateSpriteActionPlaysToTheEnd()
         {
             var go = new GameObject("Narrator");

@@ -21,7 +21,7 @@ namespace HutongGames.PlayMaker.Actions {
 		/// </summary>
 		public override void OnEnter()
 		{
-			UnityEngine.UI.Image rend = gameObject.GameObject.Value.GetComponent<UnityEngine.UI.Image>();
+			UnityEngine.UI.Image rend = Fsm.GetOwnerDefaultTarget(gameObject).GetComponent<UnityEngine.UI.Image>();
 			if (rend == null) {
 				return;
 			}
