@@ -1,6 +1,7 @@
 // Stand-in for the engine's ParticleSystem with the main and colour-over-lifetime modules, MinMaxGradient and
 // Gradient. Nothing is emitted or drawn: a system "plays" for its main.duration in game time (for ever when
-// main.loop), from Play or, with main.playOnAwake, from when it is made, until Stop.
+// main.loop), from Play or, with main.playOnAwake, from when it is made and each time its object is enabled
+// again (World.Activate), until Stop.
 namespace UnityEngine
 {
     public struct GradientColorKey

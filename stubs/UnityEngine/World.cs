@@ -98,6 +98,7 @@ namespace UnityEngine
 
         static void Activate(GameObject go)
         {
+            foreach (ParticleSystem ps in go.components.OfType<ParticleSystem>()) if (ps.main.playOnAwake) ps.Play();
             foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToArray())
                 if (!mb.destroyed && Runs(go)) Wake(mb);
             foreach (Transform child in go.transform.Cast<Transform>().ToArray())

@@ -74,6 +74,13 @@ namespace TFE.Tests
             Frames(5, 0.1f);
             Assert.False(pool.IsSpawned(e));
             Assert.False(e.gameObject.activeSelf);
+
+            // Spawned again, the same object plays its particles again before it goes back.
+            Assert.Same(e, pool.Spawn(explosion));
+            Frames(7, 0.1f);
+            Assert.True(pool.IsSpawned(e));
+            Frames(5, 0.1f);
+            Assert.False(pool.IsSpawned(e));
         }
     }
 }
