@@ -240,19 +240,26 @@ namespace TFE.Tests
             Assert.True(Application.isQuitting);
         }
 
+        // Ann is loaded; the new player Cid takes her place in TFE.player with his own values.
         [Fact]
-        public void TheNewPlayerActionSavesTheGame()
+        public void TheNewPlayerActionStartsAndSavesTheNewPlayer()
         {
+            NewGame("Ann", Difficulty.Hard, Mode.EDU);
+            player.Mission = 4;
+            player.data.Crystals = 50;
             var fsm = Ui<PlayMakerFSM>();
             var action = new HutongGames.PlayMaker.Actions.TFENewPlayerAction();
             action.Reset();
-            action.playerName = "Cid";
+            action.playerName = fsm.FsmVariables.GetFsmString("name");
+            action.playerName.Value = "Cid";
             action.difficulty = Difficulty.Hard;
+            action.mode = Mode.EDU;
             fsm.AddState("New", action);
             Frames(1);
+            Assert.Equal(("Cid", 0, 0), (player.Name, player.Mission, player.data.Crystals));
             EngineHost.Reset();
             LoadGame("Cid");
-            Assert.Equal(("Cid", Difficulty.Hard, Mode.ARC), (player.Name, player.Difficulty, player.Mode));
+            Assert.Equal((Difficulty.Hard, Mode.EDU), (player.Difficulty, player.Mode));
         }
     }
 }

@@ -24,9 +24,10 @@ namespace HutongGames.PlayMaker.Actions
         }
         public override void OnEnter()
         {
-            // The player is added before TFE.player is set, so these assignments go to the new
-            // player.
+            // The player is added and TFE.player replaced, as TFE.NewGame does, so these
+            // assignments go to the new player.
             PlayerManager.AddPlayer(playerName.Value);
+            TFE.player = new TFE.Player();
             TFE.player.Difficulty = (TFE.Difficulty)difficulty.Value;
             TFE.player.Mode = (TFE.Mode)mode.Value;
             PlayerManager.Save();
