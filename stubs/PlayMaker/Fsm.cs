@@ -116,7 +116,8 @@ namespace HutongGames.PlayMaker
             if (entry == entries) Event("FINISHED");
         }
 
-        // The engine never leaves a serialized field of these types empty, so an action built in code gets blank ones too.
+        // The engine never leaves a serialized field of these types empty, so an action built in code gets blank ones too; a
+        // variable-only field ([UIHint(UIHint.Variable)]) left unset names no variable, so it is None.
         void Prepare(FsmStateAction action)
         {
             action.Fsm = this;
@@ -125,7 +126,10 @@ namespace HutongGames.PlayMaker
                 {
                     Type ft = field.FieldType;
                     bool blank = typeof(NamedVariable).IsAssignableFrom(ft) || ft == typeof(FsmOwnerDefault) || ft == typeof(FsmAnimationCurve);
-                    if (blank && !ft.IsAbstract && field.GetValue(action) == null) field.SetValue(action, Activator.CreateInstance(ft));
+                    if (!blank || ft.IsAbstract || field.GetValue(action) != null) continue;
+                    object made = Activator.CreateInstance(ft);
+                    if (made is NamedVariable v) v.UseVariable = field.GetCustomAttribute<UIHintAttribute>()?.Hint == UIHint.Variable;
+                    field.SetValue(action, made);
                 }
         }
     }

@@ -178,6 +178,7 @@ namespace TFE.Tests
         {
             NewGame("Ann", Difficulty.Easy, Mode.ARC);
             gamePlay.data.crystals = 12;
+            player.data.Mines = 7;
             var fsm = Ui<PlayMakerFSM>();
             var v = fsm.FsmVariables;
             var mode = new FsmEnum();
@@ -200,6 +201,7 @@ namespace TFE.Tests
             Assert.Contains(v.GetFsmColor("color").Value, TFESettings.instance.asteroidsColors);
             LoadGame("Ann");
             Assert.Equal((Mode.EDU, 4, 50), (player.Mode, player.Mission, player.data.Crystals));
+            Assert.Equal((4, 7), (player.LastMission, player.data.Mines)); // the write left the values it does not name
         }
 
         [Fact]

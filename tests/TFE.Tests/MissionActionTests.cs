@@ -224,7 +224,9 @@ namespace TFE.Tests
             read.powerUp = new FsmEnum { Value = PowerUpTypes.TimeStop };
             read.powerUpLevel = new FsmEnum { Value = PowerUpLevel.Seven };
             read.timeSlowed = true;
-            Run(null, read);
+            var fsm = Run(null, read);
+            read.lives = fsm.FsmVariables.GetFsmInt("lives");
+            read.shields = fsm.FsmVariables.GetFsmInt("shields");
             Frames(1);
             Assert.Equal(7, read.lives.Value);
             Assert.Equal(6, read.shields.Value);
