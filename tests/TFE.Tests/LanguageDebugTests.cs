@@ -77,8 +77,6 @@ namespace TFE.Tests
         [Fact]
         public void DebugOptionsWriteTheDebugSettingsAndTheActionReadsThem()
         {
-            // The settings asset's serialized player, as the engine's loader fills it.
-            TFEDebugSettings.instance.player = new TFEDebugSettings.Player { data = new TFEDebugSettings.Player.Data() };
             SROptions.OnStartup();
             Assert.Contains(SROptions.Current, SRServiceManager.GetService<InternalOptionsRegistry>().Containers);
             var options = SROptions.Current;
