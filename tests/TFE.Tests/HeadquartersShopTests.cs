@@ -164,6 +164,12 @@ namespace TFE.Tests
         [Fact]
         public void MedalScreenShowsMissionMedalsThenCountsUp()
         {
+            Pilot(1);
+            foreach (var medal in new[] { Medails.Medail.Silver, Medails.Medail.Gold, Medails.Medail.Bronze })
+            {
+                gamePlay.medail = medal;
+                gamePlay.MissionCompleted();
+            }
             var medals = new Dictionary<string, PlayMakerFSM>();
             foreach (var kind in new[] { "Gold", "Silver", "Bronze" })
             {
@@ -182,16 +188,15 @@ namespace TFE.Tests
             screen.AddState("Medals", show); screen.AddState("Count", count); screen.AddState("Done");
             screen.AddTransition("Medals", "FINISHED", "Count"); screen.AddTransition("Count", "FINISHED", "Done");
             Frames(3);
-            Assert.Equal("Appears", medals["Bronze"].ActiveStateName); // mission 5's bronze appears first
-            Assert.Equal(5, medals["Bronze"].FsmVariables.GetFsmInt("missionNumber").Value);
+            Assert.Equal("Appears", medals["Bronze"].ActiveStateName); // the finished mission 3's bronze appears first
+            Assert.Equal(3, medals["Bronze"].FsmVariables.GetFsmInt("missionNumber").Value);
             Assert.Equal("Off", medals["Gold"].ActiveStateName);
 
             show.currentMedalReady = true;
             Frames(2);
-            Assert.Equal(4, medals["Gold"].FsmVariables.GetFsmInt("missionNumber").Value);
-            Assert.Equal(3, medals["Silver"].FsmVariables.GetFsmInt("missionNumber").Value);
-            Assert.Equal(2, medals["Bronze"].FsmVariables.GetFsmInt("missionNumber").Value); // mission 5 is not turned on again
-            Assert.Equal("On", medals["Bronze"].ActiveStateName);
+            Assert.Equal((2, "On"), (medals["Gold"].FsmVariables.GetFsmInt("missionNumber").Value, medals["Gold"].ActiveStateName));
+            Assert.Equal((1, "On"), (medals["Silver"].FsmVariables.GetFsmInt("missionNumber").Value, medals["Silver"].ActiveStateName));
+            Assert.Equal("Appears", medals["Bronze"].ActiveStateName); // mission 3 is not turned on again
 
             Frames(63); // 1.05 s of a 2 s count
             Assert.Equal("100", label.text);

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using static TFE;
 using static TFE.Medails;
 using UnityEngine;
@@ -26,16 +27,17 @@ namespace HutongGames.PlayMaker.Actions
         private List<Medail> medails;
         public override void OnEnter()
         {
-            // The mission is fixed at 5 here, so index 4 of the list below is the one that plays
-            // appearsEvent.
-            currentMission = 5;
+            // The mission just finished: Mission has already moved on by one, as
+            // TFEUIMedailsMissions.GiveMissionShip reads it.
+            currentMission = player.Mission - 1;
             StartCoroutine(OnEnterCo());
         }
         private IEnumerator OnEnterCo()
         {
-            // One entry per mission, indexed by mission number minus one; Undefined entries match
-            // no case and show no medal.
-            medails = new List<Medail> { Medail.Gold, Medail.Bronze, Medail.Silver, Medail.Gold, Medail.Bronze, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined, Medail.Undefined };
+            // The player's saved medals, which hold mission m at index m (index 0 unused), from
+            // mission 1 on: one entry per mission, indexed by mission number minus one; Undefined
+            // entries match no case and show no medal.
+            medails = player.Medails.Skip(1).ToList();
 
             // currentMission must be between 1 and medails.Count, or this indexing throws.
             var medail = medails[currentMission - 1];
