@@ -53,7 +53,7 @@ public class TFEUIMedailsMissions : MonoBehaviour
         SetupMissionShips();
     }
 
-    void SetupMissionShips()
+    public void SetupMissionShips()
     {
         var lastMission = player.LastMission;
 

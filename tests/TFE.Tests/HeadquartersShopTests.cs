@@ -154,8 +154,15 @@ namespace TFE.Tests
             Assert.Null(Playing(ui.silverSkeleton, 1));
             Assert.Null(Playing(ui.bronzeSkeleton, 2)); // the newest ship waits to be given
 
-            ui.GiveMissionShip();
+            // The scene's FSM gives the finished mission's ship, then shows the saved ones.
+            var fsm = new GameObject("MedalsFsm").AddComponent<PlayMakerFSM>();
+            fsm.AddState("Give", new TFEUIMedailsMissionsAction { command = TFEUIMedailsMissionsAction.Command.Add });
+            fsm.AddState("Show", new TFEUIMedailsMissionsAction { command = TFEUIMedailsMissionsAction.Command.On });
+            fsm.AddState("Done");
+            fsm.AddTransition("Give", "FINISHED", "Show"); fsm.AddTransition("Show", "FINISHED", "Done");
             Frames(70);
+            Assert.Equal("Done", fsm.ActiveStateName);
+            Assert.Equal("missions/droids/01/loop", Playing(ui.goldSkeleton, 1));
             Assert.False(ui.giveSkeleton.gameObject.activeSelf);
             Assert.Equal("missions/droids/02/loop_start", Playing(ui.bronzeSkeleton, 2));
             Assert.Null(Playing(ui.goldSkeleton, 2));

@@ -1,9 +1,12 @@
 using static TFE;
+using UnityEngine;
 
 namespace HutongGames.PlayMaker.Actions
 {
     /// <summary>
-    /// Command is chosen in the editor; entering this state does nothing.
+    /// Command is chosen in the editor; entering this state runs it on the scene's
+    /// TFEUIMedailsMissions (Add gives the finished mission's ship, On shows the saved missions'
+    /// ships) and finishes.
     /// </summary>
     [ActionCategory("TFE")]
     public class TFEUIMedailsMissionsAction : FsmStateAction
@@ -15,7 +18,10 @@ namespace HutongGames.PlayMaker.Actions
         }
         public override void OnEnter()
         {
-
+            var missions = Object.FindObjectOfType<TFEUIMedailsMissions>();
+            if (command == Command.Add) missions.GiveMissionShip();
+            else missions.SetupMissionShips();
+            Finish();
         }
         public override void OnUpdate()
         {
