@@ -21,7 +21,9 @@ namespace UnityEngine
         }
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        // The player's platform: the system this runs on, unless the host runs it as another (EngineHost.SetPlatform).
+        internal static readonly RuntimePlatform system = OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform { get; internal set; } = system;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return false; } }

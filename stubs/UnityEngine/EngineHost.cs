@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        // Ends every object, forgets the scenes and starts time, input, random and PlayerPrefs afresh.
+        // Ends every object, forgets the scenes and starts time, input, random, PlayerPrefs and the platform afresh.
         public static void Reset()
         {
             SceneManager.inFrame = false;
@@ -23,6 +23,7 @@ namespace UnityEngine
             Random.Reset();
             PlayerPrefs.Reload();
             Application.isQuitting = false;
+            Application.platform = Application.system;
         }
 
         // Calls every static [RuntimeInitializeOnLoadMethod] method of that load type in the assembly.
@@ -96,5 +97,7 @@ namespace UnityEngine
         public static void SetMouse(Vector3 position, bool leftButton) { Input.Mouse(position, leftButton); }
         // Turns the mouse wheel for the next frame (one notch is 0.1, as Input.GetAxis("Mouse ScrollWheel") gives it).
         public static void ScrollMouse(float delta) { Input.Scroll(delta); }
+        // Runs the player as built for another platform (Application.platform) until the next Reset.
+        public static void SetPlatform(RuntimePlatform platform) { Application.platform = platform; }
     }
 }

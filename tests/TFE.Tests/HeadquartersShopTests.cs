@@ -281,7 +281,12 @@ namespace TFE.Tests
             fsm.AddTransition("Check", "VALID", "Valid");
             fsm.AddTransition("Check", "INVALID", "Invalid");
             Frames(3);
-            Assert.Equal("Invalid", fsm.ActiveStateName);
+            Assert.Equal("Invalid", fsm.ActiveStateName); // this machine is not a Mac: win
+
+            EngineHost.SetPlatform(RuntimePlatform.OSXPlayer);
+            fsm.enabled = false; fsm.enabled = true; // starts over from the platform check
+            Frames(1);
+            Assert.Equal("Mac", fsm.ActiveStateName);
         }
 
         [Fact]

@@ -22,8 +22,12 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnter()
         {
-            // Only win is ever sent, whatever the platform, and osx is never used.
-            if(win != null)
+            // osx is sent on macOS (its player or the editor), win elsewhere.
+            if (Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor)
+            {
+                Fsm.Event(osx);
+            }
+            else if(win != null)
             {
                 Fsm.Event(win);
             }
