@@ -9,7 +9,7 @@ public static class Program
 {
     static bool ended;
 
-    public static int Main(string[] args)
+    public static int Main()
     {
         Assembly game = Assembly.Load("TFE");
         EngineHost.Reset();
@@ -21,10 +21,10 @@ public static class Program
         var dictionaries = new StandIns.FileStandInServer(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "TFE", "Dictionaries"));
         TFEDictionarySettings.instance.url = dictionaries.url;
         EngineHost.RegisterScene("Mission", MissionScene.Build);
-        string scene = args.Length > 0 ? args[0] : "Mission";
         // A new pilot who picked the first mission on the headquarters map.
-        if (scene == "Mission") { TFE.NewGame("Pilot", TFE.Difficulty.Easy, TFE.Mode.ARC); TFE.player.Mission = 1; }
-        EngineHost.Boot(game, scene);
+        TFE.NewGame("Pilot", TFE.Difficulty.Easy, TFE.Mode.ARC);
+        TFE.player.Mission = 1;
+        EngineHost.Boot(game, "Mission");
         var report = new MissionReport();
 
         var typed = new ConcurrentQueue<char>();
@@ -49,8 +49,8 @@ public static class Program
             }
             else if (Volatile.Read(ref ended)) break;
             EngineHost.Tick(1f / 60f);
-            if (scene == "Mission") report.Frame();
-            if (!Console.IsInputRedirected || scene == "Mission") Thread.Sleep(16);
+            report.Frame();
+            Thread.Sleep(16);
         }
         EngineHost.Tick(1f / 60f);
         return 0;
