@@ -19,18 +19,9 @@ namespace UnityEngine
                 return dir;
             }
         }
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         // The player's platform: the system this runs on, unless the host runs it as another (EngineHost.SetPlatform).
         internal static readonly RuntimePlatform system = OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer;
         public static RuntimePlatform platform { get; internal set; } = system;
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static string version { get { return "1.0"; } }
-        public static string productName { get { return "TFE"; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static bool isQuitting { get; internal set; }
 
         public static void Quit() { Quit(0); }
@@ -46,16 +37,12 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1920;
         public static int height { get; internal set; } = 1080;
-        public static float dpi { get { return 96f; } }
-        public static bool fullScreen { get; set; }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public static partial class QualitySettings
     {
         static int level;
         public static int GetQualityLevel() { return level; }
-        public static void SetQualityLevel(int index) { level = index; }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
     }
 }

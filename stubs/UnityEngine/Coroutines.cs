@@ -25,7 +25,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -69,16 +68,6 @@ namespace UnityEngine
     public partial class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        Action<AsyncOperation> onCompleted;
-        // A handler added after the operation ended is called at once.
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value(this); else onCompleted += value; }
-            remove { onCompleted -= value; }
-        }
-        internal void Complete() { isDone = true; onCompleted?.Invoke(this); onCompleted = null; }
+        internal void Complete() { isDone = true; }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
         protected readonly List<TAction> listeners = new List<TAction>();
         public void AddListener(TAction call) { listeners.Add(call); }
         public void RemoveListener(TAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         // A listener may add or remove listeners while it runs; the call goes to those present when it started.
         protected TAction[] Current() { return listeners.ToArray(); }
     }

@@ -10,17 +10,10 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Scheduler.Start(this, routine); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value) { return Scheduler.Start(this, (IEnumerator)World.CallNamed(this, methodName, value), methodName); }
-        public void StopCoroutine(IEnumerator routine) { Scheduler.Stop(this, routine); }
         public void StopCoroutine(Coroutine routine) { Scheduler.Stop(routine); }
-        public void StopCoroutine(string methodName) { Scheduler.StopNamed(this, methodName); }
-        public void StopAllCoroutines() { Scheduler.StopAll(this); }
 
         public void Invoke(string methodName, float time) { Scheduler.Invoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Scheduler.Invoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Scheduler.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -13,8 +13,6 @@ namespace UnityEngine
         string objectName = "";
 
         public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return instanceId; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
@@ -31,18 +29,14 @@ namespace UnityEngine
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null, null); }
         public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, true, position, rotation); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, true, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (Alive(obj)) World.QueueDestroy(obj, Time.time + t); }
         public static void DestroyImmediate(Object obj) { if (Alive(obj)) World.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -52,14 +46,8 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)FindObjectOfType(typeof(T), includeInactive); }
         public static Object FindObjectOfType(Type type) { return FindObjectOfType(type, false); }
         public static Object FindObjectOfType(Type type, bool includeInactive) { return World.FindAll(type, includeInactive).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return World.FindAll(typeof(T), false).Cast<T>().ToArray(); }
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return World.FindAll(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return World.FindAll(type, false).ToArray(); }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

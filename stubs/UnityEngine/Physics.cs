@@ -28,33 +28,12 @@ namespace UnityEngine
         public override Bounds bounds { get { return WorldBox(center, size * 0.5f); } }
     }
 
-    public partial class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-                return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
-            }
-        }
-    }
-
     public partial class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public bool freezeRotation { get; set; }
-        public float mass { get; set; } = 1f;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
     }
 
     public static partial class Physics
@@ -63,7 +42,6 @@ namespace UnityEngine
 
         internal static void Reset() { touching.Clear(); }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity); }
         // The nearest enabled collider whose world box the ray enters within maxDistance.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {

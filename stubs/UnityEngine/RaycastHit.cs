@@ -7,6 +7,5 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
         internal static void Reset() { registered.Clear(); loaded.Clear(); }
         internal static void Register(string path, Object asset) { registered[path] = asset; }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type type)
         {
@@ -75,7 +74,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
         public static Object[] LoadAll(string path, Type type)
         {
             var found = registered.Where(p => p.Key == path || p.Key.StartsWith(path.TrimEnd('/') + "/")).Select(p => Fit(p.Value, type));
@@ -87,7 +85,6 @@ namespace UnityEngine
             return found.Where(o => o != null).ToArray();
         }
 
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static ResourceRequest LoadAsync(string path, Type type)
         {
@@ -96,7 +93,6 @@ namespace UnityEngine
             return request;
         }
 
-        public static void UnloadAsset(Object asset) { }
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();

@@ -1,7 +1,6 @@
 // Stand-in for the engine's UnityEngine.SceneManagement: scenes are builders the host registered by name.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -12,9 +11,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
         public string name { get; }
         public int buildIndex { get; }
-        public bool isLoaded { get { return name != null; } }
         public bool IsValid() { return name != null; }
-        public GameObject[] GetRootGameObjects() { Scene self = this; return World.Roots().Where(g => g.scene == self).ToArray(); }
         public static bool operator ==(Scene a, Scene b) { return a.name == b.name && a.buildIndex == b.buildIndex; }
         public static bool operator !=(Scene a, Scene b) { return !(a == b); }
         public override bool Equals(object o) { return o is Scene s && this == s; }
@@ -27,34 +24,20 @@ namespace UnityEngine.SceneManagement
         static Scene active = new Scene("", -1);
         static string pending;
         internal static bool inFrame;
-        internal static readonly Scene DontDestroyScene = new Scene("DontDestroyOnLoad", -1);
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount { get { return 1; } }
-        public static int sceneCountInBuildSettings { get { return scenes.Count; } }
         public static Scene GetActiveScene() { return active; }
         public static Scene GetSceneByName(string name) { int i = IndexOf(name); return i < 0 ? default(Scene) : new Scene(name, i); }
-        public static Scene GetSceneByBuildIndex(int index) { return index >= 0 && index < scenes.Count ? new Scene(scenes[index].Key, index) : default(Scene); }
 
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(scenes[sceneBuildIndex].Key); }
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             if (IndexOf(sceneName) < 0) { Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings"); return; }
             if (inFrame) pending = sceneName; else Load(sceneName);
         }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            var op = new AsyncOperation();
-            LoadScene(sceneName, mode);
-            if (pending == null) op.Complete(); else loadOps.Add(op);
-            return op;
-        }
-        static readonly List<AsyncOperation> loadOps = new List<AsyncOperation>();
 
         static int IndexOf(string name) { return scenes.FindIndex(p => p.Key == name); }
 
@@ -66,7 +49,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void Reset()
         {
-            scenes.Clear(); loadOps.Clear();
+            scenes.Clear();
             pending = null; inFrame = false;
             active = new Scene("", -1);
             sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
@@ -79,8 +62,6 @@ namespace UnityEngine.SceneManagement
             string name = pending;
             pending = null;
             Load(name);
-            foreach (AsyncOperation op in loadOps.ToArray()) op.Complete();
-            loadOps.Clear();
         }
 
         static void Load(string name)
@@ -89,7 +70,6 @@ namespace UnityEngine.SceneManagement
             World.DestroyAll(true);
             if (old.IsValid() && old.name != "") sceneUnloaded?.Invoke(old);
             active = new Scene(name, IndexOf(name));
-            Time.LevelLoaded();
             World.deferWake++;
             try { scenes[IndexOf(name)].Value?.Invoke(); }
             finally { World.deferWake--; }

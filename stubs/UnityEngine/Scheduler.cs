@@ -106,15 +106,7 @@ namespace UnityEngine
                 if (!co.done && co.owner && World.Runs(co.owner.gameObject)) Step(co);
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in running.Where(c => c.owner == owner && c.routine == routine).ToArray()) Finish(co);
-        }
         internal static void Stop(Coroutine co) { if (co != null) Finish(co); }
-        internal static void StopNamed(MonoBehaviour owner, string name)
-        {
-            foreach (Coroutine co in names.Where(p => p.Value == name && p.Key.owner == owner).Select(p => p.Key).ToArray()) Finish(co);
-        }
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine co in running.Where(c => c.owner == owner).ToArray()) Finish(co);
@@ -132,10 +124,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
         }
     }
 }

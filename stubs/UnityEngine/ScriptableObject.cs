@@ -16,13 +16,6 @@ namespace UnityEngine
             World.Call(so, "OnEnable");
             return so;
         }
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                foreach (Type t in asm.GetTypes())
-                    if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            return null;
-        }
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
     }
 
@@ -34,7 +27,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { data = bytes; World.RegisterAsset(this); }
         public byte[] bytes { get { return data; } }
         public string text { get { return Encoding.UTF8.GetString(data); } }
-        public long dataSize { get { return data.Length; } }
         public override string ToString() { return text; }
     }
 }

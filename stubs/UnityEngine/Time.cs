@@ -8,16 +8,12 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
-        static float levelLoadTime;
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = levelLoadTime = 0f;
+            deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -30,7 +26,5 @@ namespace UnityEngine
             deltaTime = dt * timeScale;
             time += deltaTime;
         }
-
-        internal static void LevelLoaded() { levelLoadTime = time; }
     }
 }

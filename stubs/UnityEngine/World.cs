@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -19,12 +18,6 @@ namespace UnityEngine
         internal static void Register(GameObject go) { objects.Add(go); go.isAsset = buildingAssets > 0; }
         internal static void RegisterAsset(Object asset) { assets.Add(asset); }
         internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(g => !g.destroyed && !g.transform.root.gameObject.isAsset).ToArray(); }
-        internal static IEnumerable<GameObject> Roots() { return LiveObjects().Where(g => g.transform.parent == null); }
-
-        internal static Scene SceneOf(GameObject go)
-        {
-            return go.transform.root.gameObject.keptOnLoad ? SceneManager.DontDestroyScene : SceneManager.GetActiveScene();
-        }
 
         internal static string PathOf(GameObject go)
         {

@@ -7,7 +7,6 @@ namespace UnityEngine.UI
 {
     public class Selectable : MonoBehaviour
     {
-        public bool interactable = true;
     }
 
     public class Button : Selectable
