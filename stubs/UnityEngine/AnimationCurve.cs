@@ -8,7 +8,6 @@ namespace UnityEngine
     public partial struct Keyframe
     {
         public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
@@ -21,28 +20,11 @@ namespace UnityEngine
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
         public AnimationCurve() : this(new Keyframe[0]) { }
-        public int length { get { return keys.Length; } }
-        public Keyframe this[int index] { get { return keys[index]; } }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
-        }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-        public int AddKey(Keyframe key)
-        {
-            keys = keys.Concat(new[] { key }).OrderBy(k => k.time).ToArray();
-            return Array.IndexOf(keys, key);
         }
 
         // Before the first key and after the last the curve holds their values.

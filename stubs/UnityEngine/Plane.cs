@@ -6,10 +6,6 @@ namespace UnityEngine
         Vector3 n;
         float d;
         public Plane(Vector3 inNormal, Vector3 inPoint) { n = inNormal.normalized; d = -Vector3.Dot(n, inPoint); }
-        public Plane(Vector3 inNormal, float distance) { n = inNormal.normalized; d = distance; }
-        public Vector3 normal { get { return n; } set { n = value; } }
-        public float distance { get { return d; } set { d = value; } }
         public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(n, point) + d; }
-        public bool GetSide(Vector3 point) { return GetDistanceToPoint(point) > 0f; }
     }
 }
