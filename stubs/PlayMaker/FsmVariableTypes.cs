@@ -52,8 +52,6 @@ namespace HutongGames.PlayMaker
     [Serializable]
     public class FsmVector2 : NamedVariable
     {
-        public Vector2 Value { get; set; }
-        public static implicit operator FsmVector2(Vector2 value) { return new FsmVector2 { Value = value }; }
     }
 
     [Serializable]
@@ -81,7 +79,6 @@ namespace HutongGames.PlayMaker
     public class FsmTexture : NamedVariable
     {
         public Texture Value { get; set; }
-        public static implicit operator FsmTexture(Texture value) { return new FsmTexture { Value = value }; }
     }
 
     [Serializable]

@@ -1,7 +1,7 @@
 // Stand-in for PlayMaker's PlayMakerFSM component: hosts one Fsm, starts it, runs it each frame and takes events by name; disabled,
 // it stops, and it starts over when it runs again.
-// Graphs are editor data, so the host builds them in code: AddState (the first added is the start state unless StartState says
-// otherwise), AddTransition, AddGlobalTransition; variables come from FsmVariables.GetFsmX(name).
+// Graphs are editor data, so the host builds them in code: AddState (the first added is the start state), AddTransition,
+// AddGlobalTransition; variables come from FsmVariables.GetFsmX(name).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +19,6 @@ public class PlayMakerFSM : MonoBehaviour
     public Fsm Fsm { get { return Own(); } }
     public FsmVariables FsmVariables { get { return Own().Variables; } }
     public string ActiveStateName { get { return Own().ActiveStateName; } }
-    public string StartState { get { return Own().startState; } set { Own().startState = value; } }
 
     public void SendEvent(string eventName) { Own().Event(eventName); }
 

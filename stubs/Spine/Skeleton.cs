@@ -22,7 +22,6 @@ namespace Spine
         public List<Slot> Slots { get; } = new List<Slot>();
         public Skin Skin { get => skin; set => SetSkin(value); }
 
-        public Bone FindBone(string boneName) { return Bones.Find(b => b.Data.Name == boneName); }
         public Slot FindSlot(string slotName) { return Slots.Find(s => s.Data.Name == slotName); }
         public int FindSlotIndex(string slotName) { return Slots.FindIndex(s => s.Data.Name == slotName); }
 

@@ -27,9 +27,7 @@ namespace XNode
 
         public NodePort GetPort(string fieldName) { return Table().TryGetValue(fieldName, out var p) ? p : null; }
         public NodePort GetInputPort(string fieldName) { var p = GetPort(fieldName); return p != null && p.IsInput ? p : null; }
-        public NodePort GetOutputPort(string fieldName) { var p = GetPort(fieldName); return p != null && p.IsOutput ? p : null; }
 
-        public NodePort AddDynamicInput(Type type, string fieldName) { return Add(new NodePort(this, fieldName, type, NodePort.IO.Input, true)); }
         public NodePort AddDynamicOutput(Type type, string fieldName) { return Add(new NodePort(this, fieldName, type, NodePort.IO.Output, true)); }
 
         NodePort Add(NodePort port) { Table()[port.fieldName] = port; return port; }

@@ -22,8 +22,6 @@ namespace Spine.Unity
             return skeletonData;
         }
 
-        public AnimationStateData GetAnimationStateData() { return stateData; }
-
         /// <summary>A new skeleton in its setup pose and a new animation state, or nulls when no data is held.</summary>
         internal void Build(out Skeleton skeleton, out Spine.AnimationState state)
         {
