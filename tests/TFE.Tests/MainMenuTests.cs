@@ -242,13 +242,16 @@ namespace TFE.Tests
             Assert.True(Application.isQuitting);
         }
 
-        // Ann is loaded; the new player Cid takes her place in TFE.player with his own values.
+        // Ann is loaded; the new player Cid takes her place in TFE.player with his own values, and each profile reads back
+        // after a restart what was saved under its keys.
         [Fact]
         public void TheNewPlayerActionStartsAndSavesTheNewPlayer()
         {
             NewGame("Ann", Difficulty.Hard, Mode.EDU);
             player.Mission = 4;
             player.data.Crystals = 50;
+            player.data.Mines = 7;
+            player.data.Rockets = 3;
             var fsm = Ui<PlayMakerFSM>();
             var action = new HutongGames.PlayMaker.Actions.TFENewPlayerAction();
             action.Reset();
@@ -262,6 +265,9 @@ namespace TFE.Tests
             EngineHost.Reset();
             LoadGame("Cid");
             Assert.Equal((Difficulty.Hard, Mode.EDU), (player.Difficulty, player.Mode));
+            LoadGame("Ann");
+            Assert.Equal(("Ann", Difficulty.Hard, Mode.EDU), (player.Name, player.Difficulty, player.Mode));
+            Assert.Equal((7, 3, 4, 50), (player.data.Mines, player.data.Rockets, player.LastMission, player.data.Crystals));
         }
     }
 }

@@ -7,7 +7,6 @@ using SRF.Components;
 using UnityEngine;
 using Xunit;
 using static game::TFE;
-using static TFE.Tests.ShipTests;
 using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests

@@ -1,5 +1,6 @@
 extern alias game;
 using System.Linq;
+using PathologicalGames;
 using SRF.Components;
 using UnityEngine;
 using Xunit;
@@ -95,7 +96,8 @@ namespace TFE.Tests
             AwaitWords(ship);
             Until(() => ship.score > 0); // its layers set up in Area1
             EngineHost.TypeText(ship.GetComponentInChildren<TFEGPWord>().word.ToLower());
-            Until(() => !Gp.activeShips.Contains(ship), 200);
+            Until(() => !PoolManager.Pools["Ships"].IsSpawned(ship.transform), 200); // back in the pool
+            Assert.DoesNotContain(ship, Gp.activeShips);
             Assert.True(ship.destroyedByPlayer);
             Assert.Equal(4, gamePlay.data.energy);
             Assert.Equal(10, gamePlay.lives);

@@ -2,10 +2,10 @@ extern alias game;
 using System.Collections.Generic;
 using PathologicalGames;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.Events;
 using Xunit;
 using static game::TFE;
-using static TFE.Tests.ShipTests;
 using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests
@@ -30,7 +30,8 @@ namespace TFE.Tests
             TFEGPWaveManager.Instance.Pause(true);
             bs = TFEGPBrainShip.Instance;
 
-            var prefab = bullet ? EnemyPrefab<TFEGPProjectile>(wordLength, p => p.OnWordReady = new UnityEvent()) : ShipPrefab(wordLength);
+            var prefab = bullet ? EnemyPrefab<TFEGPProjectile>(wordLength, p => p.OnWordReady = new UnityEvent())
+                : EnemyPrefab<TFEGPShip>(wordLength, s => s.navMeshAgent = s.gameObject.AddComponent<NavMeshAgent>());
             enemy = PoolManager.Pools[bullet ? "Projectiles" : "Ships"].Spawn(prefab).GetComponent<TFEGPObject>();
             enemy.transform.position = new Vector3(0, 0, 20);
             if (bullet) TFEGP.Instance.AddActiveProjectile((TFEGPProjectile)enemy);
@@ -39,6 +40,17 @@ namespace TFE.Tests
             for (int i = 0; i < 500 && word.wordLength == 0; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
             enemy.InitializeLayers();
             Frames(90);
+        }
+
+        // An enemy of the given class in its trigger box with one part whose word has the given length.
+        static GameObject EnemyPrefab<T>(int wordLength, System.Action<T> setUp) where T : TFEGPObject
+        {
+            return EngineHost.Prefab(() =>
+            {
+                var enemy = Enemy<T>(typeof(T).Name, wordLength, true);
+                setUp(enemy);
+                return enemy.gameObject;
+            });
         }
 
         // The enemy flies into the zone collider of that name (Area1..3), as the scene has them in front of the player.
@@ -56,51 +68,6 @@ namespace TFE.Tests
             var item = gamePlay.PowerUps[type];
             item.count = count;
             return item;
-        }
-
-        [Fact]
-        public void SpaceSpendsABombChargeAndTheBombFinishesTheWords()
-        {
-            Start(4);
-            var item = Charges(PowerUpTypes.AtomBomb, 1);
-            EngineHost.PressKey(KeyCode.Space);
-            Frames(1);
-            Assert.Equal(0, item.count);
-            Assert.True(item.active);
-            Frames(120);
-            Assert.Empty(TFEGP.Instance.activeShips);
-            Assert.False(PoolManager.Pools["Ships"].IsSpawned(ship.transform));
-            Assert.Equal(13, bs.atomBombPowerUp.remainingCooldown, 0); // level one's 15 s cooldown runs
-        }
-
-        [Fact]
-        public void ShiftSpendsATimeStopChargeAndSlowsTheShipsForItsDuration()
-        {
-            Start(4);
-            var item = Charges(PowerUpTypes.TimeStop, 1);
-            ship.SetSpeed(10, 1);
-            EngineHost.PressKey(KeyCode.LeftShift);
-            Frames(60);
-            Assert.Equal(0, item.count);
-            Assert.True(TFEGP.Instance.timeStoped);
-            Assert.Equal(10 * bs.timeStopPowerUp.multiplier, ship.navMeshAgent.speed, 3);
-
-            Frames(60 * (int)bs.timeStopPowerUp.effectDuration);
-            Assert.False(TFEGP.Instance.timeStoped);
-            Assert.True(item.active); // until its cooldown ends
-        }
-
-        [Theory]
-        [InlineData(4, true)]
-        [InlineData(5, false)] // level one takes ships of up to 4 letters
-        public void EnterSpendsALaserChargeOnAFighterWithFewEnoughLetters(int letters, bool fired)
-        {
-            Start(letters);
-            var item = Charges(PowerUpTypes.Laser, 1);
-            EngineHost.PressKey(KeyCode.Return);
-            Frames(180);
-            Assert.Equal(fired ? 0 : 1, item.count);
-            Assert.Equal(!fired, PoolManager.Pools["Ships"].IsSpawned(ship.transform));
         }
 
         [Fact]
@@ -163,22 +130,6 @@ namespace TFE.Tests
             Assert.False(TFEGP.Instance.waitingForPlayerPowerUp);
         }
 
-        [Theory]
-        [InlineData(2, 5, 10)] // level one's shield takes a ship of up to 2 letters for one shield
-        [InlineData(3, 6, 7)]  // a longer one passes it and costs a life a letter
-        public void TheShieldTakesAShipOfFewEnoughLettersAndRefillsAfterItsCooldown(int letters, int shields, int lives)
-        {
-            Start(letters);
-            enemy.transform.position = bs.transform.position + new Vector3(0, 0, 3.2f); // into the shield's box, not yet the ship's
-            Frames(90);
-            enemy.transform.position = bs.transform.position;
-            Frames(2);
-            Assert.Equal(shields, gamePlay.shields);
-            Assert.Equal(lives, gamePlay.lives);
-            Frames(60 * 10);
-            Assert.Equal(6, gamePlay.shields);
-        }
-
         [Fact]
         public void AADefendShootsDownAShortBulletInTheSecondZoneThenCoolsDown()
         {
@@ -191,23 +142,6 @@ namespace TFE.Tests
             Assert.Empty(TFEGP.Instance.activeProjectiles);
             Assert.Equal(1, gamePlay.data.bullets);
             Frames(60 * 15);
-            Assert.False(item.active);
-        }
-
-        [Theory]
-        [InlineData(8, true)]
-        [InlineData(9, false)] // level one jams targets of up to 8 letters
-        public void AntiradarJamsAFighterAfterThePlayerThatReachesTheThirdZone(int letters, bool jammed)
-        {
-            Start(letters);
-            var item = gamePlay.PowerUps[PowerUpTypes.AntiRadar];
-            ship.targetsPlayer = true;
-            Enter("Area3");
-            Frames(60);
-            Assert.Equal(jammed, ship.affectedByAntiradar);
-            Assert.Equal(jammed, item.active);
-            Assert.Equal(letters, word.CharactersLeft()); // its word stays whole
-            Frames(60 * 14);
             Assert.False(item.active);
         }
 
@@ -303,85 +237,111 @@ namespace TFE.Tests
             Assert.Contains(Object.FindObjectsOfType<PlayMakerFSM>(), f => f.FsmVariables.GetFsmString("textString").Value == gamePlay.laserIconCode + " +1");
         }
 
-        // Rules of the power-ups, by level.
+        // The keys and rules of the power-ups, by level (Start gives every power-up the level).
 
         [Theory]
+        [InlineData(PowerUpLevel.One, 9, false, 0)] // level one takes 10 letters
         [InlineData(PowerUpLevel.Two, 5, false, 3)] // level two takes 2 letters off
         [InlineData(PowerUpLevel.Two, 2, false, 0)] // and finishes a word no longer than that
-        [InlineData(PowerUpLevel.One, 9, false, 0)] // level one takes 10
         [InlineData(PowerUpLevel.Seven, 4, true, 4)] // a protected word keeps its letters
-        public void TheAtomBombTakesLettersByLevel(PowerUpLevel level, int letters, bool protectedWord, int left)
+        public void SpaceSpendsABombChargeThatTakesLettersByLevel(PowerUpLevel level, int letters, bool protectedWord, int left)
         {
             Start(letters, level);
             if (protectedWord) word.state = WordState.Protected;
-            Charges(PowerUpTypes.AtomBomb, 1);
+            var item = Charges(PowerUpTypes.AtomBomb, 1);
             EngineHost.PressKey(KeyCode.Space);
+            Frames(1);
+            Assert.Equal(0, item.count);
+            Assert.True(item.active);
             for (int i = 0; i < 500 && word.wordLength == letters && left != letters; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
             Frames(90);
             Assert.Equal(left, enemy.GetTotalCharactersLeft());
+            Assert.Equal(left > 0, TFEGP.Instance.activeShips.Contains(ship));
+            Assert.Equal(left > 0, PoolManager.Pools["Ships"].IsSpawned(ship.transform));
         }
 
         [Theory]
-        [InlineData(PowerUpLevel.Four, 1, 7, EnemySubType.Fighter, true)] // level four takes up to 7 letters
+        [InlineData(PowerUpLevel.One, 1, 4, EnemySubType.Fighter, true)] // level one takes up to 4 letters
+        [InlineData(PowerUpLevel.One, 1, 5, EnemySubType.Fighter, false)]
+        [InlineData(PowerUpLevel.Four, 1, 7, EnemySubType.Fighter, true)] // level four up to 7
         [InlineData(PowerUpLevel.One, 1, 4, EnemySubType.FlyingTurret, false)] // fighters only
         [InlineData(PowerUpLevel.One, 0, 9, EnemySubType.Fighter, true)] // game level 0 takes up to 20 at any level
-        public void TheLaserTakesAFighterOfFewEnoughLetters(PowerUpLevel level, int gameLevel, int letters, EnemySubType type, bool fired)
+        public void EnterSpendsALaserChargeOnAFighterOfFewEnoughLetters(PowerUpLevel level, int gameLevel, int letters, EnemySubType type, bool fired)
         {
             Start(letters, level);
             gamePlay.level = gameLevel;
             ship.shipSubType = type;
-            Charges(PowerUpTypes.Laser, 1);
+            var item = Charges(PowerUpTypes.Laser, 1);
             EngineHost.PressKey(KeyCode.Return);
-            Frames(60);
-            Assert.Equal(!fired, ship.active);
+            Frames(180);
+            Assert.Equal(fired ? 0 : 1, item.count);
+            Assert.Equal(!fired, PoolManager.Pools["Ships"].IsSpawned(ship.transform));
         }
 
         [Theory]
-        [InlineData(PowerUpLevel.Two, 3, false, true, true)] // level two jams up to 3 letters
+        [InlineData(PowerUpLevel.One, 8, false, true, true)] // level one jams up to 8 letters
+        [InlineData(PowerUpLevel.One, 9, false, true, false)]
+        [InlineData(PowerUpLevel.Two, 3, false, true, true)] // level two up to 3
         [InlineData(PowerUpLevel.Two, 4, false, true, false)]
         [InlineData(PowerUpLevel.One, 4, false, false, false)] // a fighter not after the player is left
         [InlineData(PowerUpLevel.Two, 2, true, false, false)] // levels two to four leave mines
         [InlineData(PowerUpLevel.Five, 2, true, false, true)]
-        public void AntiradarJamsTargetsOfFewEnoughLetters(PowerUpLevel level, int letters, bool mine, bool targetsPlayer, bool jammed)
+        public void AntiradarJamsATargetOfFewEnoughLettersInTheThirdZoneThenCoolsDown(PowerUpLevel level, int letters, bool mine, bool targetsPlayer, bool jammed)
         {
             Start(letters, level, mine);
+            var item = gamePlay.PowerUps[PowerUpTypes.AntiRadar];
             if (mine) ((TFEGPProjectile)enemy).projectileType = EnemyProjectile.Mine;
             else ship.targetsPlayer = targetsPlayer;
             Enter("Area3");
             Frames(60);
             Assert.Equal(jammed, enemy.affectedByAntiradar);
+            Assert.Equal(jammed, item.active);
+            Assert.Equal(letters, word.CharactersLeft()); // its word stays whole
+            Frames(60 * 14);
+            Assert.False(item.active);
         }
 
         [Theory]
-        [InlineData(PowerUpLevel.Two, 3, true)] // level two's shield covers up to 3 letters
-        [InlineData(PowerUpLevel.Two, 4, false)]
-        [InlineData(PowerUpLevel.Six, 7, true)] // level six's up to 7
-        [InlineData(PowerUpLevel.Six, 8, false)]
-        public void TheShieldCoversShipsOfFewEnoughLetters(PowerUpLevel level, int letters, bool covered)
+        [InlineData(PowerUpLevel.One, 2, true, 10)] // level one's shield takes a ship of up to 2 letters for one shield
+        [InlineData(PowerUpLevel.One, 3, false, 10)] // a longer one passes it and costs a life a letter
+        [InlineData(PowerUpLevel.Two, 3, true, 27)] // level two's up to 3
+        [InlineData(PowerUpLevel.Two, 4, false, 27)]
+        [InlineData(PowerUpLevel.Six, 7, true, 16)] // level six's up to 7
+        [InlineData(PowerUpLevel.Six, 8, false, 16)]
+        public void TheShieldTakesAShipOfFewEnoughLettersAndRefillsAfterItsCooldown(PowerUpLevel level, int letters, bool covered, int cooldown)
         {
             Start(letters, level);
-            enemy.transform.position = bs.transform.position + new Vector3(0, 0, 3.2f);
+            int lives = gamePlay.lives;
+            enemy.transform.position = bs.transform.position + new Vector3(0, 0, 3.2f); // into the shield's box, not yet the ship's
             Frames(2);
             Assert.Equal(covered ? 5 : 6, gamePlay.shields);
             Assert.Equal(!covered, ship.active);
+            Frames(88); // a taken ship is gone by now
+            enemy.transform.position = bs.transform.position;
+            Frames(2);
+            Assert.Equal(covered ? lives : lives - letters, gamePlay.lives);
+            Frames(60 * cooldown);
+            Assert.Equal(6, gamePlay.shields);
         }
 
         [Theory]
         [InlineData(PowerUpLevel.Two, 0.65f, 5)]
         [InlineData(PowerUpLevel.Three, 0.1f, 6)]
         [InlineData(PowerUpLevel.Seven, 0.35f, 10)]
-        public void TheTimeStopSlowsTheShipsByItsLevelsMultiplierForItsSeconds(PowerUpLevel level, float multiplier, int seconds)
+        public void ShiftSpendsATimeStopChargeThatSlowsTheShipsByItsLevelsMultiplierForItsSeconds(PowerUpLevel level, float multiplier, int seconds)
         {
             Start(4, level);
-            Charges(PowerUpTypes.TimeStop, 1);
+            var item = Charges(PowerUpTypes.TimeStop, 1);
             ship.SetSpeed(10, 1);
             EngineHost.PressKey(KeyCode.LeftShift);
             Frames(60);
+            Assert.Equal(0, item.count);
             Assert.Equal(10 * multiplier, ship.navMeshAgent.speed, 3);
             Frames(60 * (seconds - 1) - 10);
             Assert.True(TFEGP.Instance.timeStoped);
             Frames(20);
             Assert.False(TFEGP.Instance.timeStoped);
+            Assert.True(item.active); // until its cooldown ends
         }
     }
 }

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using WelraNo.Settings;
 using Xunit;
 using static game::TFE;
-using static TFE.Tests.ShipTests;
 using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests
