@@ -58,6 +58,17 @@ namespace TFE.Tests
         }
 
         [Fact]
+        public void DoNotDestroyKeepsItsObjectThroughASceneLoad()
+        {
+            EngineHost.RegisterScene("Menu", () => { });
+            var kept = new GameObject("Music", typeof(DoNotDestroy));
+            var dropped = new GameObject("Intro");
+            SceneManager.LoadScene("Menu");
+            Assert.True(kept != null);
+            Assert.True(dropped == null);
+        }
+
+        [Fact]
         public void SceneFadeInClearsTheOverlayAndRemovesItself()
         {
             var fade = new GameObject("Fade").AddComponent<SceneFade>();
