@@ -90,6 +90,7 @@ namespace TFE.Tests
             Assert.Equal("End", fsm.ActiveStateName);
             Assert.Same(sky, plane.GetComponent<Renderer>().material.GetTexture("_ORSlideshowTexture"));
             plane.SendMessage("OnTransitionComplete");
+            Assert.Same(sky, plane.GetComponent<Renderer>().material.GetTexture("_MainTex"));
         }
 
         [Fact]

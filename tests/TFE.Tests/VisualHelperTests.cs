@@ -177,6 +177,7 @@ namespace TFE.Tests
             PlaneBackground.SetTexture("a");
             Assert.Same(a, back.material.GetTexture("_ORSlideshowTexture"));
             back.SendMessage("OnTransitionComplete");
+            Assert.Same(a, back.material.GetTexture("_MainTex"));
         }
 
         [Fact]
