@@ -225,7 +225,6 @@ namespace TFE.Tests
             Assert.False(PlayerManager.PlayerNameExists("Ann"));
         }
 
-        // The quit dialog's handlers, the settings panel and the two menu state holders are empty in the game.
         [Fact]
         public void TheQuitDialogClosesOnNoAndQuitsOnYes()
         {
