@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J21: effects end with their particles, destroyed or given back to their pool.
+    // Effects end with their particles, destroyed or given back to their pool.
     public class EffectLifetimeTests : EngineTest
     {
         static ParticleSystem Particles(GameObject go, float duration, bool loop = false)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J24: the empty scene components can be added and run frames without effect.
+    // The empty scene components can be added and run frames without effect.
     public class EmptyComponentTests : EngineTest
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J21: the small PlayMaker actions the scenes chain: waits, GUI events, sprite animation, 3D text.
+    // The small PlayMaker actions the scenes chain: waits, GUI events, sprite animation, 3D text.
     public class FsmHelperActionTests : EngineTest
     {
         static T Made<T>() where T : FsmStateAction, new()

@@ -13,7 +13,7 @@ using Animation = Spine.Animation;
 
 namespace TFE.Tests
 {
-    // J11 headquarters maps and medals, J12 shop prices and power-up colours, J13 purchases and editions.
+    // The headquarters maps and medals, the shop's prices and power-up colours, purchases and editions.
     public class HeadquartersShopTests : EngineTest
     {
         // Skeleton data holding every animation the maps and medal skeletons ask for.

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J21: the pointer hand, touch, wheel and mouse-look helpers.
+    // The pointer hand, touch, wheel and mouse-look helpers.
     public class InputHelperTests : EngineTest
     {
         public class Receiver : MonoBehaviour

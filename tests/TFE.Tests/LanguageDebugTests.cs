@@ -11,7 +11,7 @@ using Game = game::TFE;
 
 namespace TFE.Tests
 {
-    // J4 the language actions, J23 the debug options.
+    // The language actions and the debug options.
     public class LanguageDebugTests : EngineTest
     {
         static T Action<T>() where T : FsmStateAction, new() { var a = new T(); a.Reset(); return a; }

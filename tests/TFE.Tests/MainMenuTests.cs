@@ -10,7 +10,7 @@ using static game::TFE;
 
 namespace TFE.Tests
 {
-    // J6 profiles and the main menu: new game, load, delete, PIN.
+    // Profiles and the main menu: new game, load, delete, PIN.
     public class MainMenuTests : EngineTest
     {
         // Builds the component inactive so its fields are set before it wakes.

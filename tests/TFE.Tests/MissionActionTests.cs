@@ -11,7 +11,7 @@ using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests
 {
-    // J7/J8: the HUD and the PlayMaker actions that drive a mission, each in an FSM of the example's mission scene.
+    // The HUD and the PlayMaker actions that drive a mission, each in an FSM of the example's mission scene.
     public class MissionActionTests : EngineTest
     {
         static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }

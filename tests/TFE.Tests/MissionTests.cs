@@ -8,7 +8,7 @@ using static game::TFE;
 
 namespace TFE.Tests
 {
-    // J7: a mission plays from the start through the game's classes, on the example's scene (example/MissionScene.cs).
+    // A mission plays from the start through the game's classes, on the example's scene (example/MissionScene.cs).
     public class MissionTests : EngineTest
     {
         static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }

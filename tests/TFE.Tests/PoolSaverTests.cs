@@ -3,7 +3,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J21: a pooled child outlives its destroyed parent.
+    // The pool saver: a pooled child outlives its destroyed parent.
     public class PoolSaverTests : EngineTest
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J20: the intro scene fades in, waits, fades out and loads the next scene.
+    // Scene flow: the intro scene fades in, waits, fades out and loads the next scene.
     public class SceneFlowTests : EngineTest
     {
         int loads;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J16: SM, the audio actions, random clips and the background music.
+    // Sound: SM, the audio actions, random clips and the background music.
     public class SoundTests : EngineTest
     {
         static T Made<T>() where T : FsmStateAction, new()

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J17: bubbles shown by the SpeechBubblePRO actions over a character whose mouth is an FSM.
+    // Speech bubbles shown by the SpeechBubblePRO actions over a character whose mouth is an FSM.
     public class SpeechBubbleTests : EngineTest
     {
         readonly SpeechBubblePROCanvasPool pool;

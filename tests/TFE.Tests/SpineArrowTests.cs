@@ -14,7 +14,7 @@ using Event = Spine.Event;
 
 namespace TFE.Tests
 {
-    // J18 Spine helpers: animation actions in an FSM, events to UI, slot colours. J19 tutorial arrows.
+    // The Spine helpers: animation actions in an FSM, events to UI, slot colours; and the tutorial arrows.
     public class SpineArrowTests : EngineTest
     {
         // A skeleton whose "fire" animation raises "shoot" half way through.

@@ -11,7 +11,7 @@ using static game::TFE;
 
 namespace TFE.Tests
 {
-    // J7: turrets and their weapons on the example's mission scene (example/MissionScene.cs): the spawning manager mounts a
+    // Turrets and their weapons on the example's mission scene (example/MissionScene.cs): the spawning manager mounts a
     // gun or a shield generator from the turret pool on a frigate's socket.
     public class TurretTests : EngineTest
     {

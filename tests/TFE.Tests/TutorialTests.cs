@@ -12,8 +12,8 @@ using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests
 {
-    // The example's mission scene on the tutorial level (mission 0, where no wave spawns ships): the tutorial's steps (J10)
-    // and the test scene's spawner (J9).
+    // The example's mission scene on the tutorial level (mission 0, where no wave spawns ships): the tutorial's steps
+    // and the test scene's spawner.
     public class TutorialTests : EngineTest
     {
         static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J22: an FSM sets up its object's video player, steps it and stops it.
+    // Video: an FSM sets up its object's video player, steps it and stops it.
     public class VideoActionTests : EngineTest
     {
         [Fact]

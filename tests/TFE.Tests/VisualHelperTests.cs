@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // J21: helpers that place, size, colour and move objects on the main camera's screen (1920x1080, half height 5).
+    // Visual helpers that place, size, colour and move objects on the main camera's screen (1920x1080, half height 5).
     public class VisualHelperTests : EngineTest
     {
         static T Make<T>(string name) where T : Component
