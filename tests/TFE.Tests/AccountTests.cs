@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    public class AccountTests : ServerTest
+    public class AccountTests : EngineTest
     {
         readonly WordPressStandInServer server = new WordPressStandInServer();
         readonly WPLoginUI ui;
@@ -37,7 +37,7 @@ namespace TFE.Tests
         void Shown(GameObject screen, string status = null, UIStatusMessage.MessageEnum type = UIStatusMessage.MessageEnum.Success)
         {
             Until(() => ui.active_screen == screen && screen.activeSelf && screen.GetComponent<CanvasGroup>().interactable
-                && ui.transform.localScale == Vector3.one && (status == null || UIStatusMessage.message == status));
+                && ui.transform.localScale == Vector3.one && (status == null || UIStatusMessage.message == status), 5000, 2);
             if (status != null) Assert.Equal(type, UIStatusMessage.messageType);
         }
 

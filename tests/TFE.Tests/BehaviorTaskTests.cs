@@ -80,9 +80,7 @@ namespace TFE.Tests
         {
             var agent = Agent("Agent");
             var fsm = agent.AddComponent<PlayMakerFSM>();
-            var resume = new HutongGames.PlayMaker.Action.ResumeBehaviorTree();
-            resume.Reset();
-            resume.success = success;
+            var resume = Made<HutongGames.PlayMaker.Action.ResumeBehaviorTree>(r => r.success = success);
             fsm.AddState("Idle"); fsm.AddState("Working"); fsm.AddState("Done", resume);
             fsm.AddTransition("Idle", "START", "Working");
             fsm.AddTransition("Working", "DONE", "Done");
@@ -111,8 +109,7 @@ namespace TFE.Tests
             }
             HutongGames.PlayMaker.Action.SendEvent Send(int group)
             {
-                var send = new HutongGames.PlayMaker.Action.SendEvent();
-                send.Reset();
+                var send = Made<HutongGames.PlayMaker.Action.SendEvent>();
                 send.gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = agent };
                 send.group = group;
                 send.eventName = "Attack";

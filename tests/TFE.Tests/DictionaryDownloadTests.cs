@@ -9,7 +9,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    public class DictionaryDownloadTests : ServerTest
+    public class DictionaryDownloadTests : EngineTest
     {
         readonly string served = Path.Combine(Path.GetTempPath(), "tfe-served-" + Guid.NewGuid().ToString("N"));
         readonly FileStandInServer server;
@@ -34,7 +34,7 @@ namespace TFE.Tests
             byte[] result = null;
             string saved = null;
             new Downloader("TFE_DICTIONARY").LoadBytesFromDiscOrDownload("en.bytes", server.url + "en.bytes", b => result = b, null, serverSideHash, saved: p => saved = p);
-            Until(() => saved != null);
+            Until(() => saved != null, 5000, 2);
             return result;
         }
 
@@ -52,7 +52,7 @@ namespace TFE.Tests
                 EngineHost.Boot(typeof(TFEDictionarySettings).Assembly, null);
                 Assert.False(game::TFE.Dictionary.initialized);
                 // The bytes go to the dictionary first, to the disc copy after.
-                Until(() => game::TFE.Dictionary.initialized && File.Exists(copy) && File.ReadAllBytes(copy).AsSpan().SequenceEqual(dictionary));
+                Until(() => game::TFE.Dictionary.initialized && File.Exists(copy) && File.ReadAllBytes(copy).AsSpan().SequenceEqual(dictionary), 5000, 2);
                 Assert.Equal(1, server.downloads);
             }
         }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    public class DiplomaTests : ServerTest
+    public class DiplomaTests : EngineTest
     {
         readonly DiplomaStandInServer server = new DiplomaStandInServer();
         Texture2D diploma;
@@ -28,7 +28,7 @@ namespace TFE.Tests
             error = null;
             var form = new ForieroDiploma.DiplomaStruct { name = "Ada", lastname = lastname, email = "ada@example.com", background = "blue", result = "98" };
             ForieroDiploma.Send(form, t => diploma = t, e => error = e);
-            Until(() => diploma != null || error != null);
+            Until(() => diploma != null || error != null, 5000, 2);
         }
 
         [Fact]

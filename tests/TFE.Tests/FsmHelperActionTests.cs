@@ -8,13 +8,6 @@ namespace TFE.Tests
     // The small PlayMaker actions the scenes chain: waits, GUI events, sprite animation, 3D text.
     public class FsmHelperActionTests : EngineTest
     {
-        static T Made<T>() where T : FsmStateAction, new()
-        {
-            var action = new T();
-            action.Reset();
-            return action;
-        }
-
         [Fact]
         public void SenderWakesTheListenerAfterTheWait()
         {
@@ -22,25 +15,19 @@ namespace TFE.Tests
             wait.frames = 3;
             var send = Made<GUIEventSender>();
             send.id = "start";
-            var sender = new GameObject("Sender").AddComponent<PlayMakerFSM>();
-            sender.AddState("Wait", wait);
-            sender.AddState("Send", send);
-            sender.AddTransition("Wait", "FINISHED", "Send");
+            Run(null, wait, send);
 
             var listen = Made<GUIEventListener>();
             listen.id = "start";
             var text = Made<Text3DAction>();
             text.contentString = "GO";
             var label = new GameObject("Label", typeof(TextMesh));
-            var listener = label.AddComponent<PlayMakerFSM>();
-            listener.AddState("Listen", listen);
-            listener.AddState("Show", text);
-            listener.AddTransition("Listen", "FINISHED", "Show");
+            var listener = Run(label, listen, text);
 
             Frames(2);
-            Assert.Equal("Listen", listener.ActiveStateName);
+            Assert.Equal("S0", listener.ActiveStateName);
             Frames(3);
-            Assert.Equal("Show", listener.ActiveStateName);
+            Assert.Equal("Done", listener.ActiveStateName);
             Assert.Equal("<color=white>GO</color>", label.GetComponent<TextMesh>().text);
         }
 

@@ -187,8 +187,7 @@ namespace TFE.Tests
             var show = new TFEUIMissionMedalsAction { goldMedalFSM = medals["Gold"], silverMedalFSM = medals["Silver"],
                 bronzeMedalFSM = medals["Bronze"], appearsEvent = "APPEARS", onEvent = "ON" };
             var label = new GameObject("Score").AddComponent<TextMeshProUGUI>();
-            var count = new TFEUIMedailsCounterAction();
-            count.Reset();
+            var count = Made<TFEUIMedailsCounterAction>();
             count.tmp = label; count.fromInt = 50; count.addInt = 100; count.countTime = 2f; count.countTimeSteps = 0.1f;
             var screen = new GameObject("MedalScreen").AddComponent<PlayMakerFSM>();
             count.storeValue = screen.FsmVariables.GetFsmInt("score");
@@ -219,14 +218,12 @@ namespace TFE.Tests
             Pilot(1);
             player.PowerUps[PowerUpTypes.Laser].level = PowerUpLevel.Two;
             var fsm = new GameObject("Shop").AddComponent<PlayMakerFSM>();
-            var read = new TFEPlayerVarsAction();
-            read.Reset();
+            var read = Made<TFEPlayerVarsAction>();
             read.powerUp = new FsmEnum { Value = PowerUpTypes.Laser };
             read.powerUpLevel = new FsmEnum { Value = PowerUpLevel.Two };
             read.powerUpLevelCrystalCost = new FsmInt();
             read.powerUpColor = new FsmColor();
-            var buy = new TFEPlayerVarsAction();
-            buy.Reset();
+            var buy = Made<TFEPlayerVarsAction>();
             buy.write = true;
             buy.powerUp = new FsmEnum { Value = PowerUpTypes.Laser };
             buy.powerUpLevel = new FsmEnum { Value = PowerUpLevel.Three };

@@ -14,22 +14,20 @@ namespace TFE.Tests
     // The language actions and the debug options.
     public class LanguageDebugTests : EngineTest
     {
-        static T Action<T>() where T : FsmStateAction, new() { var a = new T(); a.Reset(); return a; }
-
         [Fact]
         public void LanguageActionsSetAndReadTheLanguageAndItsTexts()
         {
             EngineHost.RegisterResource("Lang/Menu test/en", new TextAsset("{\"HELLO\":\"[PILOT] Hello, pilot!\"}"));
             var fsm = new GameObject("Lang").AddComponent<PlayMakerFSM>();
-            var set = Action<SetLanguage>();
+            var set = Made<SetLanguage>();
             set.langCode = Lang.LanguageCode.EN;
-            var get = Action<GetLanguage>();
+            var get = Made<GetLanguage>();
             get.storeResult = fsm.FsmVariables.GetFsmString("lang");
-            var text = Action<DictionaryGetText>();
+            var text = Made<DictionaryGetText>();
             text.variable = fsm.FsmVariables.GetFsmString("text");
             text.dictionary = "Menu test";
             text.id = "HELLO";
-            var missing = Action<DictionaryGetText>();
+            var missing = Made<DictionaryGetText>();
             missing.variable = fsm.FsmVariables.GetFsmString("missing");
             missing.dictionary = "Menu test";
             missing.id = "NONE";
@@ -56,9 +54,9 @@ namespace TFE.Tests
             var db = typeof(Game.Dictionary).GetField("dbRep", field);
             var before = db.GetValue(null);
             var fsm = new GameObject("Lang").AddComponent<PlayMakerFSM>();
-            var none = Action<SetLanguage>();
+            var none = Made<SetLanguage>();
             none.langCode = Lang.LanguageCode.Unassigned;
-            var en = Action<SetLanguage>();
+            var en = Made<SetLanguage>();
             en.langCode = Lang.LanguageCode.EN;
             fsm.AddState("None", none);
             fsm.AddState("EN", en);
@@ -89,7 +87,7 @@ namespace TFE.Tests
             Assert.False(options.EnableTestingGameplayUI);
 
             var fsm = new GameObject("Debug").AddComponent<PlayMakerFSM>();
-            var action = Action<TFEDebugAction>();
+            var action = Made<TFEDebugAction>();
             action.test = fsm.FsmVariables.GetFsmBool("test");
             action.isTestEvent = new FsmEvent("TEST");
             fsm.AddState("Check", action);

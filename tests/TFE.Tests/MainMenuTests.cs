@@ -169,10 +169,6 @@ namespace TFE.Tests
             Assert.Equal((0.1f, 2, 2), (WelraNo.PlayerPrefs.GetFloat("MUSIC"), WelraNo.PlayerPrefs.GetInt("QUALITY"), QualitySettings.GetQualityLevel()));
         }
 
-        static T Action<T>(Action<T> set) where T : FsmStateAction, new() { var a = new T(); a.Reset(); set(a); return a; }
-
-        static void Run(FsmStateAction action) { Ui<PlayMakerFSM>().AddState("Run", action); Frames(1); }
-
         [Fact]
         public void PlayerActionsReportTheLoginAndWriteAndReadTheGame()
         {
@@ -182,11 +178,11 @@ namespace TFE.Tests
             var fsm = Ui<PlayMakerFSM>();
             var v = fsm.FsmVariables;
             var mode = new FsmEnum();
-            fsm.AddState("Check", Action<TFEPlayerAction>(a => { a.loggedIn = v.GetFsmBool("in"); a.logInEvent = new FsmEvent("IN"); }));
-            fsm.AddState("Write", Action<TFEPlayerVarsAction>(a => { a.write = true; a.mode = new FsmEnum { Value = Mode.EDU }; a.mission = 4; a.crystals = 50; }));
-            fsm.AddState("Read", Action<TFEPlayerVarsAction>(a => { a.minusGamePlay = true; a.name = v.GetFsmString("name"); a.mode = mode; a.crystals = v.GetFsmInt("crystals"); }),
-                Action<TFESettingsVarAction>(a => a.randomAsteroidColor = v.GetFsmColor("color")));
-            fsm.AddState("Logout", Action<TFEPlayerAction>(a => { a.login = false; a.logOutEvent = new FsmEvent("OUT"); }));
+            fsm.AddState("Check", Made<TFEPlayerAction>(a => { a.loggedIn = v.GetFsmBool("in"); a.logInEvent = new FsmEvent("IN"); }));
+            fsm.AddState("Write", Made<TFEPlayerVarsAction>(a => { a.write = true; a.mode = new FsmEnum { Value = Mode.EDU }; a.mission = 4; a.crystals = 50; }));
+            fsm.AddState("Read", Made<TFEPlayerVarsAction>(a => { a.minusGamePlay = true; a.name = v.GetFsmString("name"); a.mode = mode; a.crystals = v.GetFsmInt("crystals"); }),
+                Made<TFESettingsVarAction>(a => a.randomAsteroidColor = v.GetFsmColor("color")));
+            fsm.AddState("Logout", Made<TFEPlayerAction>(a => { a.login = false; a.logOutEvent = new FsmEvent("OUT"); }));
             fsm.AddState("Out");
             fsm.AddTransition("Check", "IN", "Write");
             fsm.AddTransition("Write", "FINISHED", "Read");
@@ -212,16 +208,16 @@ namespace TFE.Tests
             WelraNo.PlayerPrefs.SetBool("SOUND", true);
             WelraNo.PlayerPrefs.SetString("SOUND", "on");
 
-            Run(Action<ForieroPlayerPrefsDeleteKey>(a => { a.scopeEnum = ForieroPlayerPrefs.ScopeEnum.Player; a.storeTypeEnum = PlayerManager.GamePlayer.StoreTypeEnum.Integers; a.key = "MINES"; }));
-            Run(Action<ForieroPlayerPrefsDeleteKey>(a => { a.storeTypeEnum = PlayerManager.GamePlayer.StoreTypeEnum.Bools; a.key = "SOUND"; }));
+            Run(null, Made<ForieroPlayerPrefsDeleteKey>(a => { a.scopeEnum = ForieroPlayerPrefs.ScopeEnum.Player; a.storeTypeEnum = PlayerManager.GamePlayer.StoreTypeEnum.Integers; a.key = "MINES"; })); Frames(1);
+            Run(null, Made<ForieroPlayerPrefsDeleteKey>(a => { a.storeTypeEnum = PlayerManager.GamePlayer.StoreTypeEnum.Bools; a.key = "SOUND"; })); Frames(1);
             LoadGame("Ann");
             Assert.Equal((1, Difficulty.Hard), (player.data.Mines, player.Difficulty));
             Assert.Equal((false, "on"), (WelraNo.PlayerPrefs.GetBool("SOUND"), WelraNo.PlayerPrefs.GetString("SOUND")));
 
-            Run(Action<ForieroPlayerPrefsDeleteAll>(a => a.scopeEnum = ForieroPlayerPrefs.ScopeEnum.Player));
+            Run(null, Made<ForieroPlayerPrefsDeleteAll>(a => a.scopeEnum = ForieroPlayerPrefs.ScopeEnum.Player)); Frames(1);
             LoadGame("Ann");
             Assert.Equal((Difficulty.Easy, "on"), (player.Difficulty, WelraNo.PlayerPrefs.GetString("SOUND")));
-            Run(Action<ForieroPlayerPrefsDeleteAll>(a => { }));
+            Run(null, Made<ForieroPlayerPrefsDeleteAll>()); Frames(1);
             Assert.False(PlayerManager.PlayerNameExists("Ann"));
         }
 
@@ -252,8 +248,7 @@ namespace TFE.Tests
             player.data.Mines = 7;
             player.data.Rockets = 3;
             var fsm = Ui<PlayMakerFSM>();
-            var action = new HutongGames.PlayMaker.Actions.TFENewPlayerAction();
-            action.Reset();
+            var action = Made<TFENewPlayerAction>();
             action.playerName = fsm.FsmVariables.GetFsmString("name");
             action.playerName.Value = "Cid";
             action.difficulty = Difficulty.Hard;

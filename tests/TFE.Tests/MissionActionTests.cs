@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
-using SRF.Components;
 using UnityEngine;
 using Xunit;
 using static game::TFE;
@@ -14,24 +13,12 @@ namespace TFE.Tests
     // The HUD and the PlayMaker actions that drive a mission, each in an FSM of the example's mission scene.
     public class MissionActionTests : EngineTest
     {
-        static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }
-
         // A new pilot on mission 1 (one fighter and a black ship, far apart); waves held unless asked.
         static void StartMission(bool waves = false)
         {
-            BootTests.BootGame();
-            NewGame("Pilot", Difficulty.Easy, Mode.ARC);
-            player.Mission = 1;
-            MissionScene.Build(MissionScene.Mission(1, 30));
-            Until(() => Gp.startCinematicCompleted);
+            MissionTests.StartMission(1, 30);
+            Until(() => Gp.startCinematicCompleted, 600);
             TFEGPWaveManager.Instance.Pause(!waves);
-        }
-
-        // Frames until the condition holds; words come from the dictionary on a worker thread, so this waits in real time too.
-        static void Until(System.Func<bool> condition, int frames = 600, int sleep = 1)
-        {
-            for (int i = 0; i < frames && !condition(); i++) { Frames(1); System.Threading.Thread.Sleep(sleep); }
-            Assert.True(condition());
         }
 
         // The first ship of the wave, its word drawn from the dictionary.
@@ -41,23 +28,6 @@ namespace TFE.Tests
             Until(() => Gp.activeShips.Count > 0 && Gp.activeShips[0].GetComponentInChildren<TFEGPWord>().wordLength > 0, 500, 10);
             TFEGPWaveManager.Instance.Pause(true);
             return Gp.activeShips[0];
-        }
-
-        static T Made<T>() where T : FsmStateAction, new()
-        {
-            var action = new T();
-            action.Reset();
-            return action;
-        }
-
-        // An FSM on the object (a new one if none) running the actions in turn, one state each, then "Done".
-        static PlayMakerFSM Run(GameObject owner, params FsmStateAction[] steps)
-        {
-            var fsm = (owner ?? new GameObject("Fsm")).AddComponent<PlayMakerFSM>();
-            for (int i = 0; i < steps.Length; i++) fsm.AddState("S" + i, steps[i]);
-            fsm.AddState("Done");
-            for (int i = 0; i < steps.Length; i++) fsm.AddTransition("S" + i, "FINISHED", i + 1 < steps.Length ? "S" + (i + 1) : "Done");
-            return fsm;
         }
 
         // A HUD display's FSM that counts the events it is sent, by name.
@@ -196,7 +166,7 @@ namespace TFE.Tests
             Frames(300);
             Assert.Equal(0, Gp.totalShipsSpawned);
             fsm.SendEvent("BOSS_SHOWN");
-            Until(() => Gp.totalShipsSpawned > 0);
+            Until(() => Gp.totalShipsSpawned > 0, 600);
             Assert.Equal("Done", fsm.ActiveStateName);
         }
 
@@ -319,7 +289,7 @@ namespace TFE.Tests
         {
             StartMission();
             var ship = FirstShip();
-            Until(() => ship.score > 0); // its layers set up in Area1
+            Until(() => ship.score > 0, 600); // its layers set up in Area1
             var word = ship.GetComponentInChildren<TFEGPWord>();
             var protect = Made<TFEWordAction>();
             protect.stateToSet = WordState.Protected;
@@ -336,7 +306,7 @@ namespace TFE.Tests
         {
             StartMission();
             var ship = FirstShip();
-            Until(() => ship.score > 0);
+            Until(() => ship.score > 0, 600);
             var word = ship.GetComponentInChildren<TFEGPWord>();
             ship.ShieldInteract(true);
             Assert.Equal(WordState.Protected, word.state);

@@ -11,18 +11,16 @@ namespace TFE.Tests
     // A mission plays from the start through the game's classes, on the example's scene (example/MissionScene.cs).
     public class MissionTests : EngineTest
     {
-        static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }
-
         // A new pilot on mission 1 with the given fighters in the wave (mission 1 adds one black ship).
         internal static void StartMission(int fighters, float timeBetweenShips = 1, bool fightersShoot = false)
         {
             StartMission(MissionScene.Mission(fighters, timeBetweenShips), fightersShoot);
         }
 
-        static void StartMission(TFEGPMission mission, bool fightersShoot = false)
+        internal static void StartMission(TFEGPMission mission, bool fightersShoot = false, Difficulty difficulty = Difficulty.Easy)
         {
             BootTests.BootGame(); // words come from the dictionary, which opens on a worker thread
-            NewGame("Pilot", Difficulty.Easy, Mode.ARC);
+            NewGame("Pilot", difficulty, Mode.ARC);
             player.Mission = 1;
             MissionScene.Build(mission, fightersShoot);
             Frames(2);
@@ -46,22 +44,14 @@ namespace TFE.Tests
 
         // An enemy's words come from the dictionary on a worker thread, so frames wait for them in real time, as the engine's
         // would (its score is read from them once its layers are set up).
-        static void AwaitWords(TFEGPObject enemy)
+        internal static void AwaitWords(TFEGPObject enemy)
         {
-            var word = enemy.GetComponentInChildren<TFEGPWord>(true);
-            for (int i = 0; i < 500 && word.wordLength == 0; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
+            Until(() => enemy.GetComponentInChildren<TFEGPWord>(true).wordLength > 0, 500, 10);
         }
 
         static void HoldWaves()
         {
             TFEGPWaveManager.Instance.Pause(true); // no ship comes, so the only word shown is the test's
-        }
-
-        // Frames until the condition holds; words come from the dictionary on a worker thread, so this waits in real time too.
-        internal static void Until(System.Func<bool> condition, int frames = 3000)
-        {
-            for (int i = 0; i < frames && !condition(); i++) { Frames(1); if (i % 10 == 0) System.Threading.Thread.Sleep(1); }
-            Assert.True(condition(), "lives " + gamePlay.lives + ", mission " + gamePlay.mission + ", spawned " + Gp.totalShipsSpawned + ", destroyed " + Gp.totalShipsDestroyed);
         }
 
         static TFEGPWord ShownWord() { return Words.words.FirstOrDefault(w => !string.IsNullOrEmpty(w.word) && w.gameObject.activeInHierarchy); }

@@ -34,10 +34,10 @@ namespace TFE.Tests
                 : EnemyPrefab<TFEGPShip>(wordLength, s => s.navMeshAgent = s.gameObject.AddComponent<NavMeshAgent>());
             enemy = PoolManager.Pools[bullet ? "Projectiles" : "Ships"].Spawn(prefab).GetComponent<TFEGPObject>();
             enemy.transform.position = new Vector3(0, 0, 20);
-            if (bullet) TFEGP.Instance.AddActiveProjectile((TFEGPProjectile)enemy);
-            else { ship.shipSubType = EnemySubType.Fighter; TFEGP.Instance.activeShips.Add(ship); }
+            if (bullet) Gp.AddActiveProjectile((TFEGPProjectile)enemy);
+            else { ship.shipSubType = EnemySubType.Fighter; Gp.activeShips.Add(ship); }
             word = enemy.GetComponentInChildren<TFEGPWord>();
-            for (int i = 0; i < 500 && word.wordLength == 0; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
+            MissionTests.AwaitWords(enemy);
             enemy.InitializeLayers();
             Frames(90);
         }
@@ -75,8 +75,7 @@ namespace TFE.Tests
         {
             Start(4);
             var timer = Fsm(bs);
-            var wait = new HutongGames.PlayMaker.Actions.TFEBSPowerupCooldownAction { powerUp = HutongGames.PlayMaker.Actions.TFEBSPowerupCooldownAction.PowerUp.AtomBomb, currentCooldown = new HutongGames.PlayMaker.FsmInt(), onCooldownReached = new HutongGames.PlayMaker.FsmEvent("READY") };
-            wait.Reset();
+            var wait = Made<HutongGames.PlayMaker.Actions.TFEBSPowerupCooldownAction>(w => { w.powerUp = HutongGames.PlayMaker.Actions.TFEBSPowerupCooldownAction.PowerUp.AtomBomb; w.currentCooldown = new HutongGames.PlayMaker.FsmInt(); w.onCooldownReached = new HutongGames.PlayMaker.FsmEvent("READY"); });
             timer.AddState("Cooldown", wait); timer.AddState("Ready");
             timer.AddTransition("Cooldown", "READY", "Ready");
             var item = Charges(PowerUpTypes.AtomBomb, 2);
@@ -84,10 +83,10 @@ namespace TFE.Tests
             Frames(61);
             float left = bs.atomBombPowerUp.remainingCooldown;
             Assert.Equal(14, left, 0);
-            TFEGP.Instance.paused = true;
+            Gp.paused = true;
             Frames(120);
             Assert.Equal(left, bs.atomBombPowerUp.remainingCooldown);
-            TFEGP.Instance.paused = false;
+            Gp.paused = false;
             Frames(60 * 15);
             Assert.Equal(0, bs.atomBombPowerUp.remainingCooldown);
             Assert.Equal("Ready", timer.ActiveStateName);
@@ -102,11 +101,9 @@ namespace TFE.Tests
             Start(4);
             HutongGames.PlayMaker.Actions.TFETutorialAction Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action action, bool block = false)
             {
-                var step = new HutongGames.PlayMaker.Actions.TFETutorialAction { action = action, blockPowerUps = block, powerUpType = PowerUpTypes.AtomBomb, onPowerUpUsed = new HutongGames.PlayMaker.FsmEvent("USED") };
-                step.Reset();
-                return step;
+                return Made<HutongGames.PlayMaker.Actions.TFETutorialAction>(s => { s.action = action; s.blockPowerUps = block; s.powerUpType = PowerUpTypes.AtomBomb; s.onPowerUpUsed = new HutongGames.PlayMaker.FsmEvent("USED"); });
             }
-            var tutorial = Fsm(TFEGP.Instance);
+            var tutorial = Fsm(Gp);
             tutorial.AddState("Blocked", Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action.BlockPowerUps, true));
             tutorial.AddState("Give", Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action.GivePowerUpCharge), Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action.BlockPowerUps));
             tutorial.AddState("Wait", Step(HutongGames.PlayMaker.Actions.TFETutorialAction.Action.WaitPowerUpUsage));
@@ -116,18 +113,18 @@ namespace TFE.Tests
             tutorial.AddTransition("Wait", "USED", "Used");
             var item = Charges(PowerUpTypes.AtomBomb, 0);
             Frames(1);
-            Assert.True(TFEGP.Instance.powerUpsBlockedByTutorial);
+            Assert.True(Gp.powerUpsBlockedByTutorial);
 
             tutorial.SendEvent("NEXT");
             Frames(2);
             Assert.Equal(1, item.count);
             Assert.Equal("Wait", tutorial.ActiveStateName);
-            Assert.True(TFEGP.Instance.waitingForPlayerPowerUp);
+            Assert.True(Gp.waitingForPlayerPowerUp);
             EngineHost.PressKey(KeyCode.Space);
             Frames(2);
             Assert.Equal(0, item.count);
             Assert.Equal("Used", tutorial.ActiveStateName);
-            Assert.False(TFEGP.Instance.waitingForPlayerPowerUp);
+            Assert.False(Gp.waitingForPlayerPowerUp);
         }
 
         [Fact]
@@ -139,7 +136,7 @@ namespace TFE.Tests
             Assert.True(item.active);
             Assert.True(PoolManager.Pools["VFX"].IsSpawned(Object.FindObjectOfType<TFEGPBrainShipAADefendLaser>().transform));
             Frames(30);
-            Assert.Empty(TFEGP.Instance.activeProjectiles);
+            Assert.Empty(Gp.activeProjectiles);
             Assert.Equal(1, gamePlay.data.bullets);
             Frames(60 * 15);
             Assert.False(item.active);
@@ -218,8 +215,7 @@ namespace TFE.Tests
         {
             Start(4);
             gamePlay.shields = shields;
-            var hit = new HutongGames.PlayMaker.Actions.TFEBSShipAction { action = HutongGames.PlayMaker.Actions.TFEBSShipAction.Action.DamagePlayer, gameObject = new HutongGames.PlayMaker.FsmOwnerDefault(), damage = new HutongGames.PlayMaker.FsmInt { Value = 2 } };
-            hit.Reset();
+            var hit = Made<HutongGames.PlayMaker.Actions.TFEBSShipAction>(h => { h.action = HutongGames.PlayMaker.Actions.TFEBSShipAction.Action.DamagePlayer; h.gameObject = new HutongGames.PlayMaker.FsmOwnerDefault(); h.damage = new HutongGames.PlayMaker.FsmInt { Value = 2 }; });
             Fsm(bs).AddState("Hit", hit);
             Frames(1);
             Assert.Equal(shieldsLeft, gamePlay.shields);
@@ -253,10 +249,10 @@ namespace TFE.Tests
             Frames(1);
             Assert.Equal(0, item.count);
             Assert.True(item.active);
-            for (int i = 0; i < 500 && word.wordLength == letters && left != letters; i++) { Frames(1); System.Threading.Thread.Sleep(10); }
+            Until(() => enemy.GetTotalCharactersLeft() == left, 500, 10);
             Frames(90);
             Assert.Equal(left, enemy.GetTotalCharactersLeft());
-            Assert.Equal(left > 0, TFEGP.Instance.activeShips.Contains(ship));
+            Assert.Equal(left > 0, Gp.activeShips.Contains(ship));
             Assert.Equal(left > 0, PoolManager.Pools["Ships"].IsSpawned(ship.transform));
         }
 
@@ -338,9 +334,9 @@ namespace TFE.Tests
             Assert.Equal(0, item.count);
             Assert.Equal(10 * multiplier, ship.navMeshAgent.speed, 3);
             Frames(60 * (seconds - 1) - 10);
-            Assert.True(TFEGP.Instance.timeStoped);
+            Assert.True(Gp.timeStoped);
             Frames(20);
-            Assert.False(TFEGP.Instance.timeStoped);
+            Assert.False(Gp.timeStoped);
             Assert.True(item.active); // until its cooldown ends
         }
     }

@@ -11,13 +11,6 @@ namespace TFE.Tests
     // Sound: SM, the audio actions, random clips and the background music.
     public class SoundTests : EngineTest
     {
-        static T Made<T>() where T : FsmStateAction, new()
-        {
-            var action = new T();
-            action.Reset();
-            return action;
-        }
-
         static AudioClip Clip(string path, float seconds)
         {
             var clip = AudioClip.Create(path.Split('/').Last(), (int)(seconds * 1000), 1, 1000, false);
@@ -104,18 +97,13 @@ namespace TFE.Tests
             boom.volume = 0.8f;
             var click = Made<SoundManagerAction>();
             click.audioName = "click";
-            var fsm = new GameObject("Speaker").AddComponent<PlayMakerFSM>();
-            fsm.AddState("Boom", boom);
-            fsm.AddState("Click", click);
-            fsm.AddState("End");
-            fsm.AddTransition("Boom", "FINISHED", "Click");
-            fsm.AddTransition("Click", "FINISHED", "End");
+            var fsm = Run(null, boom, click);
 
             Frames(25);
-            Assert.Equal("Boom", fsm.ActiveStateName);
+            Assert.Equal("S0", fsm.ActiveStateName); // the boom's delay
             Assert.Null(GameObject.Find("SM"));
             Frames(10);
-            Assert.Equal("End", fsm.ActiveStateName);
+            Assert.Equal("Done", fsm.ActiveStateName);
             var sources = GameObject.Find("SM").GetComponents<AudioSource>();
             Assert.Equal(new[] { "boom", "click" }, sources.Select(s => s.clip.name));
             Assert.Equal(new[] { 0.8f, 1f }, sources.Select(s => s.volume));

@@ -13,13 +13,6 @@ namespace TFE.Tests
     {
         readonly SpeechBubblePROCanvasPool pool;
 
-        static T Made<T>() where T : FsmStateAction, new()
-        {
-            var action = new T();
-            action.Reset();
-            return action;
-        }
-
         public SpeechBubbleTests()
         {
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";

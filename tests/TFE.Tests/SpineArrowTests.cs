@@ -39,13 +39,6 @@ namespace TFE.Tests
             return skeleton;
         }
 
-        static T Made<T>() where T : FsmStateAction, new()
-        {
-            var action = new T();
-            action.Reset();
-            return action;
-        }
-
         [Fact]
         public void FsmPlaysTheAnimationAndMovesOnItsSpineEvent()
         {
@@ -392,10 +385,7 @@ namespace TFE.Tests
             init.defaultAudioClip = AudioClip.Create("pop", 44100, 1, 44100, false);
             var show = Made<Arrow>();
             show.gameObject = new FsmOwnerDefault();
-            var fsm = new GameObject("Ship").AddComponent<PlayMakerFSM>();
-            fsm.AddState("Init", init);
-            fsm.AddState("Show", show);
-            fsm.AddTransition("Init", "FINISHED", "Show");
+            var fsm = Run(new GameObject("Ship"), init, show);
             try
             {
                 Frames(5);

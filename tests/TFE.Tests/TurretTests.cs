@@ -15,16 +15,10 @@ namespace TFE.Tests
     // gun or a shield generator from the turret pool on a frigate's socket.
     public class TurretTests : EngineTest
     {
-        static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }
-
         // A new pilot's first mission, its waves held.
         static void Scene(Difficulty difficulty = Difficulty.Easy)
         {
-            BootTests.BootGame();
-            NewGame("Pilot", difficulty, Mode.ARC);
-            player.Mission = 1;
-            MissionScene.Build(MissionScene.Mission(1, 30));
-            Frames(2);
+            MissionTests.StartMission(MissionScene.Mission(1, 30), difficulty: difficulty);
             TFEGPWaveManager.Instance.Pause(true);
         }
 
@@ -35,13 +29,6 @@ namespace TFE.Tests
             Random.InitState(1); // the first socket rolls for a shield (one in ten on level 1); this seed keeps its gun
             SRSingleton<TFEGPSpawningManager>.Instance.SpawnShip(EnemyType.Droid, EnemySubType.Frigate, EnemyMovement.Seek, new List<EnemyTurretType> { turret }, id);
             return Gp.activeShips.Single();
-        }
-
-        // Frames until the condition holds; words come from the dictionary on a worker thread, so this waits in real time too.
-        static void Until(System.Func<bool> condition, int frames = 3000)
-        {
-            for (int i = 0; i < frames && !condition(); i++) { Frames(1); System.Threading.Thread.Sleep(2); }
-            Assert.True(condition());
         }
 
         [Fact]

@@ -16,8 +16,6 @@ namespace TFE.Tests
     // and the test scene's spawner.
     public class TutorialTests : EngineTest
     {
-        static TFEGP Gp { get { return SRSingleton<TFEGP>.Instance; } }
-
         static void StartTutorial()
         {
             BootTests.BootGame(); // ship words come from the dictionary
@@ -35,9 +33,7 @@ namespace TFE.Tests
 
         static TFETutorialAction Step(TFETutorialAction.Action action, bool pause = false)
         {
-            var step = new TFETutorialAction { action = action, pause = pause };
-            step.Reset();
-            return step;
+            return Made<TFETutorialAction>(s => { s.action = action; s.pause = pause; });
         }
 
         [Fact]

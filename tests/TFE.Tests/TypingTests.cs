@@ -1,6 +1,5 @@
 extern alias game;
 using System.Linq;
-using SRF.Components;
 using UnityEngine;
 using Xunit;
 using Game = game::TFE;
@@ -9,7 +8,6 @@ namespace TFE.Tests
 {
     public class TypingTests : EngineTest
     {
-        TFEGP gp;
         int shown;
 
         // The mission scene started as the game starts it (its intro hands over to the brain ship and the HUD), with one
@@ -17,14 +15,13 @@ namespace TFE.Tests
         void BuildScene()
         {
             MissionTests.StartMission(1, 0.5f);
-            gp = SRSingleton<TFEGP>.Instance;
-            MissionTests.Until(() => gp.activeShips.Count == 2 && gp.activeShips.All(s => s.inArea1 && s.GetComponentInChildren<TFEGPWord>().word != ""));
+            Until(() => Gp.activeShips.Count == 2 && Gp.activeShips.All(s => s.inArea1 && s.GetComponentInChildren<TFEGPWord>().word != ""));
         }
 
         // A ship's word; the dictionary's answer is then replaced by text.
         TFEGPWord Word(string text)
         {
-            var word = gp.activeShips[shown++].GetComponentInChildren<TFEGPWord>();
+            var word = Gp.activeShips[shown++].GetComponentInChildren<TFEGPWord>();
             word.word = word.tmp.text = text;
             return word;
         }
@@ -83,9 +80,9 @@ namespace TFE.Tests
             Type("d");
             Press(KeyCode.Escape);
             Assert.Equal(Game.WordState.Active, dog.state);
-            Assert.False(gp.paused);
+            Assert.False(Gp.paused);
 
-            gp.paused = true;
+            Gp.paused = true;
             Type("d");
             Assert.Equal(Game.WordState.Active, dog.state);
         }

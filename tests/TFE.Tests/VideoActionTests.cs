@@ -39,13 +39,9 @@ namespace TFE.Tests
         [Fact]
         public void StepForwardWithoutAPlayerMovesOn()
         {
-            var fsm = new GameObject("Empty").AddComponent<PlayMakerFSM>();
-            fsm.AddState("Step", new VideoPlayerStepForward());
-            fsm.AddState("Next");
-            fsm.AddTransition("Step", "FINISHED", "Next");
-
+            var fsm = Run(null, new VideoPlayerStepForward());
             Frames(1);
-            Assert.Equal("Next", fsm.ActiveStateName);
+            Assert.Equal("Done", fsm.ActiveStateName);
         }
     }
 }

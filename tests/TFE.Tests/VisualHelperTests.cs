@@ -3,17 +3,13 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
+using static TFE.Tests.MissionScene;
 
 namespace TFE.Tests
 {
     // Visual helpers that place, size, colour and move objects on the main camera's screen (1920x1080, half height 5).
     public class VisualHelperTests : EngineTest
     {
-        static T Make<T>(string name) where T : Component
-        {
-            return new GameObject(name).AddComponent<T>();
-        }
-
         public VisualHelperTests()
         {
             var cam = Make<Camera>("Main Camera");
