@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.Serialization;
 
 [CreateAssetMenu(menuName = "Scriptable Objects/SpeechBubblePRO/Settings")]
 public class SpeechBubblePROSettings: ScriptableObject

@@ -11,7 +11,6 @@ using SRF.Components;
 using static TFE;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
 
 public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>

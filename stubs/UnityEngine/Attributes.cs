@@ -47,9 +47,3 @@ namespace UnityEngine
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
     }
 }
-
-// The game's files name this namespace in a using and use none of it.
-namespace UnityEngine.Serialization
-{
-    public class FormerlySerializedAsAttribute : Attribute { }
-}

@@ -13,7 +13,6 @@ using System.Text.RegularExpressions;
 using TMPro;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Event = Spine.Event;
