@@ -33,7 +33,7 @@ public static class Program
             // A live terminal hands over each key as it is pressed (Enter, Space, Escape and Backspace among them; Ctrl+D ends
             // the input); piped input comes a character at a time.
             int c;
-            while ((c = Console.IsInputRedirected ? Console.In.Read() : Console.ReadKey(true).KeyChar) != -1 && c != 4) typed.Enqueue((char)c);
+            while ((c = Console.IsInputRedirected ? Console.In.Read() : Console.ReadKey(true) is var key && key.Key != ConsoleKey.Backspace ? key.KeyChar : '\b') != -1 && c != 4) typed.Enqueue((char)c);
             Volatile.Write(ref ended, true);
         }) { IsBackground = true };
         reader.Start();
