@@ -40,6 +40,7 @@ namespace HutongGames.PlayMaker
         string value = "";
         public string Value { get { return value; } set { this.value = value ?? ""; } }
         public static implicit operator FsmString(string value) { return new FsmString { Value = value }; }
+        public override string ToString() { return value; }
     }
 
     [Serializable]
