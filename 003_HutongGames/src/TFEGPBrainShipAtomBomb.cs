@@ -42,7 +42,7 @@ public class TFEGPBrainShipAtomBomb : MonoBehaviour, TFE.IPowerUp
             // already had.
             case TFE.PowerUpLevel.One:
                 cooldown = 15;
-                bombPower = 10;
+                bombPower = 1;
                 affectProtectedWords = false;
                 break;
             case TFE.PowerUpLevel.Two:

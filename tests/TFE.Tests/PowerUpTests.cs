@@ -236,7 +236,7 @@ namespace TFE.Tests
         // The keys and rules of the power-ups, by level (Start gives every power-up the level).
 
         [Theory]
-        [InlineData(PowerUpLevel.One, 9, false, 0)] // level one takes 10 letters
+        [InlineData(PowerUpLevel.One, 9, false, 8)] // level one takes 1 letter
         [InlineData(PowerUpLevel.Two, 5, false, 3)] // level two takes 2 letters off
         [InlineData(PowerUpLevel.Two, 2, false, 0)] // and finishes a word no longer than that
         [InlineData(PowerUpLevel.Seven, 4, true, 4)] // a protected word keeps its letters
