@@ -32,9 +32,9 @@ public class TFEGPBrainShipAntiradar : MonoBehaviour, TFE.IPowerUp
         switch (powerUpItem.level)
         {
             case TFE.PowerUpLevel.One:
-                lettersAmount = 8;
+                lettersAmount = 2;
                 cooldown = 14;
-                targetMines = true;
+                targetMines = false;
                 break;
             case TFE.PowerUpLevel.Two:
                 lettersAmount = 3;

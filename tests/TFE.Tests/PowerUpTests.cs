@@ -275,12 +275,13 @@ namespace TFE.Tests
         }
 
         [Theory]
-        [InlineData(PowerUpLevel.One, 8, false, true, true)] // level one jams up to 8 letters
-        [InlineData(PowerUpLevel.One, 9, false, true, false)]
+        [InlineData(PowerUpLevel.One, 2, false, true, true)] // level one jams up to 2 letters
+        [InlineData(PowerUpLevel.One, 3, false, true, false)]
         [InlineData(PowerUpLevel.Two, 3, false, true, true)] // level two up to 3
         [InlineData(PowerUpLevel.Two, 4, false, true, false)]
-        [InlineData(PowerUpLevel.One, 4, false, false, false)] // a fighter not after the player is left
-        [InlineData(PowerUpLevel.Two, 2, true, false, false)] // levels two to four leave mines
+        [InlineData(PowerUpLevel.One, 2, false, false, false)] // a fighter not after the player is left
+        [InlineData(PowerUpLevel.One, 2, true, false, false)] // levels one to four leave mines
+        [InlineData(PowerUpLevel.Two, 2, true, false, false)]
         [InlineData(PowerUpLevel.Five, 2, true, false, true)]
         public void AntiradarJamsATargetOfFewEnoughLettersInTheThirdZoneThenCoolsDown(PowerUpLevel level, int letters, bool mine, bool targetsPlayer, bool jammed)
         {
