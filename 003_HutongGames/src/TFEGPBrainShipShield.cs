@@ -26,7 +26,7 @@ public class TFEGPBrainShipShield : MonoBehaviour, TFE.IPowerUp
         {
             case TFE.PowerUpLevel.One:
                 damageCovering = 2;
-                cooldown = 10;
+                cooldown = 30;
                 break;
             case TFE.PowerUpLevel.Two:
                 damageCovering = 3;

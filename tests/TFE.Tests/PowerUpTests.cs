@@ -299,8 +299,8 @@ namespace TFE.Tests
         }
 
         [Theory]
-        [InlineData(PowerUpLevel.One, 2, true, 10)] // level one's shield takes a ship of up to 2 letters for one shield
-        [InlineData(PowerUpLevel.One, 3, false, 10)] // a longer one passes it and costs a life a letter
+        [InlineData(PowerUpLevel.One, 2, true, 30)] // level one's shield takes a ship of up to 2 letters for one shield
+        [InlineData(PowerUpLevel.One, 3, false, 30)] // a longer one passes it and costs a life a letter
         [InlineData(PowerUpLevel.Two, 3, true, 27)] // level two's up to 3
         [InlineData(PowerUpLevel.Two, 4, false, 27)]
         [InlineData(PowerUpLevel.Six, 7, true, 16)] // level six's up to 7
@@ -317,7 +317,9 @@ namespace TFE.Tests
             enemy.transform.position = bs.transform.position;
             Frames(2);
             Assert.Equal(covered ? lives : lives - letters, gamePlay.lives);
-            Frames(60 * cooldown);
+            Frames(60 * cooldown - 120);
+            Assert.Equal(covered ? 5 : 6, gamePlay.shields); // not before its cooldown
+            Frames(120);
             Assert.Equal(6, gamePlay.shields);
         }
 
