@@ -61,7 +61,7 @@ public class TFEGPBrainShipTimeStop : MonoBehaviour, TFE.IPowerUp
         {
             case TFE.PowerUpLevel.One:
                 cooldown = 15;
-                multiplier = 0.2f;
+                multiplier = 0.7f;
                 effectDuration = 4;
                 break;
             case TFE.PowerUpLevel.Two:
