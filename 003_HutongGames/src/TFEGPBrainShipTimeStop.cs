@@ -71,7 +71,7 @@ public class TFEGPBrainShipTimeStop : MonoBehaviour, TFE.IPowerUp
                 break;
             case TFE.PowerUpLevel.Three:
                 cooldown = 13;
-                multiplier = 0.1f;
+                multiplier = 0.6f;
                 effectDuration = 6;
                 break;
             case TFE.PowerUpLevel.Four:

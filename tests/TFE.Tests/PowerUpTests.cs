@@ -326,7 +326,7 @@ namespace TFE.Tests
         [Theory]
         [InlineData(PowerUpLevel.One, 0.7f, 4)]
         [InlineData(PowerUpLevel.Two, 0.65f, 5)]
-        [InlineData(PowerUpLevel.Three, 0.1f, 6)]
+        [InlineData(PowerUpLevel.Three, 0.6f, 6)]
         [InlineData(PowerUpLevel.Seven, 0.35f, 10)]
         public void ShiftSpendsATimeStopChargeThatSlowsTheShipsByItsLevelsMultiplierForItsSeconds(PowerUpLevel level, float multiplier, int seconds)
         {
