@@ -146,12 +146,12 @@ public class TFEGPBrainShipAADefend : MonoBehaviour, IPowerUp
             if (projectiles[i].transform.position.x > 0)
             {
                  TFEGPSpawningManager.Instance.SpawnAADefendLaser(rightLaserT, projectiles[i]);
-                TFEGP.Instance.BS.SetAADefendLeftState(TFEGPBrainShip.AADefendLeftState.FIRE);
+                TFEGP.Instance.BS.SetAADefendRightState(TFEGPBrainShip.AADefendRightState.FIRE);
             }
             else
             {
                  TFEGPSpawningManager.Instance.SpawnAADefendLaser(leftLaserT, projectiles[i]);
-                TFEGP.Instance.BS.SetAADefendRightState(TFEGPBrainShip.AADefendRightState.FIRE);
+                TFEGP.Instance.BS.SetAADefendLeftState(TFEGPBrainShip.AADefendLeftState.FIRE);
             }
 
             // The salvo is spread over shootingDuration: 2 targets with a duration of 1 are 0.5 s
