@@ -46,6 +46,7 @@ public class TFEGPShieldWeapon : TFEGPWeapon {
 
     IEnumerator RechargeShieldsCO() {
         activeBatteries--;
+        int battery = activeBatteries;
         yield return new WaitForSeconds(rechargeTime);
 
         objectTurret.word.gameObject.SetActive(true);
@@ -53,10 +54,10 @@ public class TFEGPShieldWeapon : TFEGPWeapon {
 
         // The index is the count after the decrement, so bateriesFSMs needs at least batteries
         // entries, e.g. a count of 4 uses indices 3 down to 0.
-        bateriesFSMs[activeBatteries].SendEvent("RECHARGE");
+        bateriesFSMs[battery].SendEvent("RECHARGE");
 
         yield return new WaitForSeconds(1f);
 
-        bateriesFSMs[activeBatteries].SendEvent("DESTROYED");
+        bateriesFSMs[battery].SendEvent("DESTROYED");
     }
 }
