@@ -355,11 +355,11 @@ public class TFEGPWaveManager : SRF.Components.SRSingleton<TFEGPWaveManager>
         float chance = UnityEngine.Random.value;
         
         // Picks an entry by cumulative chance against a value in [0,1]. If the chances add up to
-        // less than the value drawn, this returns null.
+        // less than the value drawn, the last entry is taken.
         float chancesSum = 0;
         for (int i = 0; i < mission.shipsToSpawn.Count; i++)
         {
-            if (chance < (mission.shipsToSpawn[i].chanceToBeSpawned + chancesSum))
+            if (chance < (mission.shipsToSpawn[i].chanceToBeSpawned + chancesSum) || i == mission.shipsToSpawn.Count - 1)
             {
                 spawnItem = CreateSpawnItem(mission.shipsToSpawn[i]);
                 spawnItem.timeToWait = UnityEngine.Random.Range(mission.timeBetweenShipsMin, mission.timeBetweenShipsMax);

@@ -307,6 +307,20 @@ namespace TFE.Tests
             Until(() => gamePlay.mission == GamePlay.Mission.Completed, 300);
         }
 
+        // A timer mission's filler ships are drawn by their chances; a draw past chances that add up to just under one (three
+        // ships at 0.33) takes the last ship.
+        [Fact]
+        public void AFillerDrawPastChancesJustUnderOneTakesTheLastShip()
+        {
+            var mission = Targets(TFEGPMission.MissionType.Timer, 24);
+            var fighter = mission.shipsToSpawn[0];
+            fighter.chanceToBeSpawned = 0.33f;
+            mission.shipsToSpawn.AddRange(new[] { fighter, fighter });
+            mission.allShipsSpawnDuration = 1000; // a thousand draws, some past 0.99
+            StartMission(mission);
+            Until(() => Gp.activeShips.Count > 0);
+        }
+
         [Fact]
         public void LivesFollowTheHullLevel()
         {
