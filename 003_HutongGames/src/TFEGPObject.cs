@@ -413,6 +413,7 @@ public class TFEGPObject : MonoBehaviour {
             OnPartDestroyed = _OnPartDestroyed;
             parentLayer = _parentLayer;
             layersBlockedByPartsEnabled = false;
+            layersBlockedByLayersEnabled = false;
             
             for (int i = 0; i < parts.Count; i++) {
                 parts[i].OnDestroyed = PartDestroyed;

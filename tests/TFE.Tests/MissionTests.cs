@@ -143,6 +143,38 @@ namespace TFE.Tests
             Assert.Equal(1, heard);
         }
 
+        // An enemy's inner layer opens once its outer layer is down, in each life the pool gives it, and its last part down
+        // destroys the enemy.
+        [Fact]
+        public void AnInnerLayerOpensOnceTheOuterIsDownInEachLife()
+        {
+            StartMission(1, 30);
+            HoldWaves();
+            var enemy = Object.Instantiate(EngineHost.Prefab(() =>
+            {
+                var outer = MissionScene.Enemy<TFEGPObject>("Enemy", 3, true);
+                var inner = MissionScene.Enemy<TFEGPObject>("Inner", 3, true).layersRef[0];
+                inner.parts[0].transform.SetParent(outer.transform, false);
+                outer.layersRef[0].hasLayersBlockedByLayers = true;
+                outer.layersRef[0].layersBlockedByLayersIds = new System.Collections.Generic.List<int> { 1 };
+                outer.layersRef.Add(inner);
+                return outer.gameObject;
+            })).GetComponent<TFEGPObject>();
+            var (outerPart, innerPart) = (enemy.layersRef[0].parts[0], enemy.layersRef[1].parts[0]);
+            Until(() => Dictionary.initialized);
+            for (int life = 1; life <= 2; life++)
+            {
+                enemy.InitializeLayers();
+                Frames(70); // its layers set up a second on
+                outerPart.OnProjectileCollision();
+                Frames(2);
+                Assert.True(innerPart.active);
+                innerPart.OnProjectileCollision();
+                Frames(2);
+                Assert.False(enemy.layersInitialized);
+            }
+        }
+
         [Fact]
         public void TheLastShipDestroyedCompletesTheMissionAndSavesProgressAndMedal()
         {
