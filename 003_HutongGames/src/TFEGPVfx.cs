@@ -190,7 +190,7 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
 
     private float laserExplosionFeedbackLeftValue;
     private float laserExplosionFeedbackRightValue;
-    private bool animatingLaserExplosionFeedback;
+    private int animatingLaserExplosionFeedback;
 
     private float timeStopFeedbackValue;
     private bool animatingTimeStopFeedback;
@@ -255,16 +255,16 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
     }
 
     void UpdateLaserExplosionFeedback() {
-        if (!animatingLaserExplosionFeedback) return;
+        if (animatingLaserExplosionFeedback == 0) return;
         laserExplosionFeedbackMat.SetFloat(feedbackLeftId, laserExplosionFeedbackLeftValue);
         laserExplosionFeedbackMat.SetFloat(feedbackRightId, laserExplosionFeedbackRightValue);
     }
 
     public void AnimateLaserExplosionFeedback(bool left) { 
         
-        // The left and right tweens share one flag, so whichever side finishes first stops
-        // material updates for the other side too.
-        animatingLaserExplosionFeedback = true;
+        // Each flash is counted while it runs, so the material updates until the last one, of
+        // either side, has finished.
+        animatingLaserExplosionFeedback++;
 
         if (left) {
 
@@ -276,7 +276,7 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
                     DOTween.To(()=> laserExplosionFeedbackLeftValue, x=> laserExplosionFeedbackLeftValue = x, 0f, 4f)
                         .SetDelay(.5f)
                         .SetEase(Ease.OutCubic)
-                        .OnComplete(()=> animatingLaserExplosionFeedback = false);
+                        .OnComplete(()=> animatingLaserExplosionFeedback--);
                 });
             
         } else {
@@ -289,7 +289,7 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
                     DOTween.To(()=> laserExplosionFeedbackRightValue, x=> laserExplosionFeedbackRightValue = x, 0f, 4f)
                         .SetDelay(.5f)
                         .SetEase(Ease.OutCubic)
-                        .OnComplete(()=> animatingLaserExplosionFeedback = false);
+                        .OnComplete(()=> animatingLaserExplosionFeedback--);
                 });
 
             
