@@ -260,8 +260,7 @@ public static partial class TFE
             {
                 if (doFullDamage)
                 {
-                    shields --;
-                    return;
+                    damage = 1;
                 }
                 
                 shields = Mathf.Clamp(shields - damage, 0, 6);
