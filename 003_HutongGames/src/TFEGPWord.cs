@@ -180,6 +180,7 @@ public class TFEGPWord : MonoBehaviour
 						tmpBackground.color = TextBackgroundColorProtected ();
 						line?.SetColor ( TextBackgroundColorProtected () );
 						OnProtected?.Invoke ();
+						StateChanged ( false );
 					break;
 					
 					case TFE.WordState.Active:
