@@ -100,8 +100,7 @@ public class TFEGPWord : MonoBehaviour
 		line.points3 [ 0 ] = partPositionT.position + offset;
 		line.points3 [ 1 ] = startingPointRect.position;
 		line.textureOffset += offsetSpeed * Time.deltaTime;
-		// This overrides the inspector lineWidth passed to the constructor on every frame.
-		line.lineWidth = 30f;
+		line.lineWidth = lineWidth;
 	}
 
 	private void RemoveLine ()
