@@ -169,6 +169,14 @@ namespace TFE.Tests
             return prefab;
         }));
 
+        // A perspective main camera 10 units before the z = 0 plane: 108 pixels there are 1.155 units.
+        static void PerspectiveCamera()
+        {
+            var camera = new GameObject("Camera", typeof(Camera)) { tag = "MainCamera" };
+            camera.transform.position = new Vector3(0, 0, -10);
+            camera.GetComponent<Camera>().orthographic = false;
+        }
+
         [Fact]
         public void ArrowActionShowsAnArrowOnTheOwnerAndHidesItOnExit()
         {
@@ -182,10 +190,15 @@ namespace TFE.Tests
             fsm.AddState("Show", show);
             fsm.AddState("Hide");
             fsm.AddTransition("Show", "HIDE", "Hide");
+            PerspectiveCamera();
+            var mark = new GameObject("Mark");
+            mark.transform.position = new Vector3(3, 0, 0);
+            Fsm(mark, Made<Arrow>(a => { a.gameObject = new FsmOwnerDefault(); a.pixelOffset = true; a.offset = new Vector3(0, 108, 0); }));
 
             Frames(30);
             var arrow = ship.GetComponentInChildren<ArrowScript>();
             Assert.Equal(Vector3.one, arrow.transform.localScale);
+            Assert.True(Vector3.Distance(new Vector3(3, 1.155f, 0), mark.GetComponentInChildren<ArrowScript>().transform.position) < 0.01f);
             fsm.SendEvent("HIDE");
             Frames(30);
             Assert.True(arrow == null);
@@ -419,8 +432,13 @@ namespace TFE.Tests
             fsm.AddState("Show", show);
             fsm.AddState("Hide");
             fsm.AddTransition("Show", "HIDE", "Hide");
+            PerspectiveCamera();
+            var mark = new GameObject("Mark");
+            mark.transform.position = new Vector3(-3, 0, 0);
+            Fsm(mark, Made<Arrow2D>(a => { a.gameObject = new FsmOwnerDefault(); a.pixelOffset = true; a.offset = new Vector3(0, 108, 0); }));
 
             Frames(20);
+            Assert.True(Vector3.Distance(new Vector3(-3, 1.155f, 0), mark.GetComponentInChildren<ArrowScript2D>().transform.position) < 0.01f);
             var arrow = ship.GetComponentInChildren<ArrowScript2D>();
             Assert.Same(arrow.gameObject, show.arrowObject.Value);
             Assert.Equal(Vector3.one, arrow.transform.localScale);

@@ -226,10 +226,10 @@ namespace HutongGames.PlayMaker.Actions
 					else
 					{
 						// The offset is added in screen pixels to the target's screen position.
-						// The result is converted back at depth go.z and stored as a world delta.
+						// The result is converted back at the target's depth and stored as a world delta.
 						Vector3 oldPoint = Camera.main.WorldToScreenPoint(go.transform.position);
 						oldPoint += offset.Value;
-						Vector3 newPoint = Camera.main.ScreenToWorldPoint(new Vector3(oldPoint.x,oldPoint.y,go.transform.position.z));
+						Vector3 newPoint = Camera.main.ScreenToWorldPoint(oldPoint);
 						arrowScript.offset = new Vector3(newPoint.x,newPoint.y,go.transform.position.z)-go.transform.position;
 
 					}

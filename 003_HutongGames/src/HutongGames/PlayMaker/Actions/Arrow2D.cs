@@ -252,10 +252,10 @@ namespace HutongGames.PlayMaker.Actions
 					else
 					{
 						// The offset is added in screen pixels, then the point is turned back into
-						// world space at depth go.z and stored as a world delta.
+						// world space at the target's depth and stored as a world delta.
 						Vector3 oldPoint = cam.WorldToScreenPoint(go.transform.position);
 						oldPoint += offset.Value;
-						Vector3 newPoint = cam.ScreenToWorldPoint(new Vector3(oldPoint.x,oldPoint.y,go.transform.position.z));
+						Vector3 newPoint = cam.ScreenToWorldPoint(oldPoint);
 						arrowScript.offset = new Vector3(newPoint.x,newPoint.y,go.transform.position.z)-go.transform.position;
 						
 					}
