@@ -193,12 +193,14 @@ namespace TFE.Tests
             PerspectiveCamera();
             var mark = new GameObject("Mark");
             mark.transform.position = new Vector3(3, 0, 0);
-            Fsm(mark, Made<Arrow>(a => { a.gameObject = new FsmOwnerDefault(); a.pixelOffset = true; a.offset = new Vector3(0, 108, 0); }));
+            Fsm(mark, Made<Arrow>(a => { a.gameObject = new FsmOwnerDefault(); a.pixelOffset = true; a.offset = new Vector3(0, 108, 0); }),
+                Made<Arrow>(a => { a.pointScreenPixel = a.normalized = a.pixelOffset = true; a.screenPoint = new Vector3(0.75f, -0.5f, 10); a.offset = new Vector3(0.1f, 0, 0); }));
 
             Frames(30);
             var arrow = ship.GetComponentInChildren<ArrowScript>();
             Assert.Equal(Vector3.one, arrow.transform.localScale);
             Assert.True(Vector3.Distance(new Vector3(3, 1.155f, 0), mark.GetComponentInChildren<ArrowScript>().transform.position) < 0.01f);
+            Assert.True(Vector3.Distance(new Vector3(3.079f, 0, 0), GameObject.Find("Point").GetComponentInChildren<ArrowScript>().transform.position) < 0.01f);
             fsm.SendEvent("HIDE");
             Frames(30);
             Assert.True(arrow == null);
@@ -435,10 +437,12 @@ namespace TFE.Tests
             PerspectiveCamera();
             var mark = new GameObject("Mark");
             mark.transform.position = new Vector3(-3, 0, 0);
-            Fsm(mark, Made<Arrow2D>(a => { a.gameObject = new FsmOwnerDefault(); a.pixelOffset = true; a.offset = new Vector3(0, 108, 0); }));
+            Fsm(mark, Made<Arrow2D>(a => { a.gameObject = new FsmOwnerDefault(); a.pixelOffset = true; a.offset = new Vector3(0, 108, 0); }),
+                Made<Arrow2D>(a => { a.pointScreenPixel = a.normalized = a.pixelOffset = true; a.screenPoint = new Vector3(0.75f, -0.5f, 10); a.offset = new Vector3(0.1f, 0, 0); }));
 
             Frames(20);
             Assert.True(Vector3.Distance(new Vector3(-3, 1.155f, 0), mark.GetComponentInChildren<ArrowScript2D>().transform.position) < 0.01f);
+            Assert.True(Vector3.Distance(new Vector3(3.079f, 0, 0), GameObject.Find("Point").GetComponentInChildren<ArrowScript2D>().transform.position) < 0.01f);
             var arrow = ship.GetComponentInChildren<ArrowScript2D>();
             Assert.Same(arrow.gameObject, show.arrowObject.Value);
             Assert.Equal(Vector3.one, arrow.transform.localScale);

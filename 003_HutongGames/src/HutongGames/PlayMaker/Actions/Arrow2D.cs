@@ -235,12 +235,12 @@ namespace HutongGames.PlayMaker.Actions
 					
 					if(normalized)
 					{
-						pointer = new Vector3(pointer.x*Screen.width,pointer.y*Screen.height,pointer.z);
+						pointer = axesVec+new Vector3(pointer.x*Screen.width,pointer.y*Screen.height,pointer.z);
 						// The normalized offset is scaled by the screen size and subtracted, and
-						// the result is stored as a world position, not a delta.
+						// the result is stored as a delta from go.
 						pointer -= new Vector3(offset.Value.x*Screen.width,offset.Value.y*Screen.height,offset.Value.z);
 						pointer = cam.ScreenToWorldPoint(pointer);
-						arrowScript.offset = pointer;
+						arrowScript.offset = pointer-go.transform.position;
 					}
 					else
 					{
