@@ -77,7 +77,7 @@ public class PixelPerfect : MonoBehaviour
     public Vector3 GetWorldPosition (Vector2 aScreenPixelPosition, TextAnchor anAnchor)
     {
         // Pixel y counts from the top, so it is flipped into Unity's bottom-up screen space.
-        Vector3 v = Camera.main.ScreenToWorldPoint (new Vector3 (aScreenPixelPosition.x, Screen.height - aScreenPixelPosition.y, transform.position.z));
+        Vector3 v = Camera.main.ScreenToWorldPoint (new Vector3 (aScreenPixelPosition.x, Screen.height - aScreenPixelPosition.y, dist));
         Vector3 pos = new Vector3 (v.x, v.y, transform.position.z);
 
         // MiddleCenter keeps the centre on the point. Other anchors shift it by half the pixel

@@ -71,6 +71,10 @@ namespace TFE.Tests
             Assert.Equal(10.05f * 1920 / 1080, backdrop.transform.localScale.x, 3);
             Assert.Equal(10.05f, backdrop.transform.localScale.y, 3);
             Assert.Equal(new Rect(852, 432, 216, 216), BoundingBox.BoundsToRect(box.bounds));
+
+            Camera.main.orthographic = false;
+            pixel.GetComponent<PixelPerfect>().InitPixelPerfect();
+            Assert.Equal(new Vector3(-10.264f, 5.7735f, 0), pixel.transform.position, new Near());
         }
 
         [Fact]
