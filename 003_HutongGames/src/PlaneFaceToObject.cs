@@ -12,13 +12,13 @@ public class PlaneFaceToObject : MonoBehaviour
 
 	void LateUpdate ()
     {
-        FaceTo();
+        if (realTime) FaceTo();
     }
 
     void FaceTo()
     {
-            // With realTime off nothing happens, not even in Awake.
-            if (realTime && target)
+            // Awake faces the target once; with realTime on, LateUpdate follows it each frame.
+            if (target)
             {
                 transform.LookAt(target);
                 // LookAt aims local +Z, and the 90° tilt about X turns a flat plane toward the

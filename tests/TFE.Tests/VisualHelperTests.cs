@@ -98,6 +98,10 @@ namespace TFE.Tests
             face.target = tree.transform;
             face.realTime = true;
             tree.transform.position = new Vector3(0, 0, 5);
+            var board = new GameObject("Board");
+            board.SetActive(false);
+            board.AddComponent<PlaneFaceToObject>().target = tree.transform;
+            board.SetActive(true);
             var sparks = Make<ParticleSystem>("Sparks");
             sparks.gameObject.AddComponent<ParticleSystemRenderer>();
             sparks.gameObject.SetActive(false);
@@ -111,6 +115,7 @@ namespace TFE.Tests
             Assert.False(tree.activeSelf);
             Assert.True(house.activeSelf);
             Assert.Equal(90f, face.transform.localEulerAngles.x, 3);
+            Assert.Equal(90f, board.transform.localEulerAngles.x, 3);
             Assert.Equal(7, sparks.GetComponent<Renderer>().sortingOrder);
 
             float first = pulse.color.a;
