@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 public class PoolSaverParent : MonoBehaviour
@@ -8,7 +9,7 @@ public class PoolSaverParent : MonoBehaviour
     /// </summary>
     void OnDestroy()
     {
-        foreach (Transform t in transform)
+        foreach (Transform t in transform.Cast<Transform>().ToArray())
         {
             PoolSaverChild p = t.GetComponent<PoolSaverChild>();
 

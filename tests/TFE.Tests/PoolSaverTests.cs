@@ -3,7 +3,7 @@ using Xunit;
 
 namespace TFE.Tests
 {
-    // The pool saver: a pooled child outlives its destroyed parent.
+    // The pool saver: pooled children outlive their destroyed parent.
     public class PoolSaverTests : EngineTest
     {
         [Fact]
@@ -14,6 +14,9 @@ namespace TFE.Tests
             var child = new GameObject("Trail").AddComponent<PoolSaverChild>();
             child.poolTransform = pool;
             child.transform.SetParent(parent.transform);
+            var smoke = new GameObject("Smoke").AddComponent<PoolSaverChild>();
+            smoke.poolTransform = pool;
+            smoke.transform.SetParent(parent.transform);
 
             Object.Destroy(parent);
             Frames(1);
@@ -21,6 +24,7 @@ namespace TFE.Tests
             Assert.True(parent == null);
             Assert.True(child != null);
             Assert.Same(pool, child.transform.parent);
+            Assert.Same(pool, smoke.transform.parent);
         }
     }
 }
