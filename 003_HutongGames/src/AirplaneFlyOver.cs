@@ -64,6 +64,7 @@ public class AirplaneFlyOver : MonoBehaviour
 		{
 			tweener.Kill();
 		}
+		transform.DOKill();
 	}
 
 	// Use this for initialization
