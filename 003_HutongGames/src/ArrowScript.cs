@@ -62,6 +62,11 @@ public class ArrowScript : MonoBehaviour
         Destroy(particleEffect);
     }
 
+    void OnEnable()
+    {
+        disabled = false;
+    }
+
     void OnDisable()
     {
         disabled = true;

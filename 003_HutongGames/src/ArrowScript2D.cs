@@ -61,6 +61,11 @@ public class ArrowScript2D : MonoBehaviour
         Destroy(particleEffect);
     }
 
+    private void OnEnable()
+    {
+        disabled = false;
+    }
+
     private void OnDisable()
     {
         disabled = true;
@@ -96,8 +101,6 @@ public class ArrowScript2D : MonoBehaviour
 
     public void EffectOut()
     {
-        // Once disabled, the flag is never cleared, so EffectOut stays a no-op even after
-        // re-enabling.
         if (disabled || destroyed)
         {
             return;
