@@ -132,7 +132,7 @@ public class ArrowScript2D : MonoBehaviour
         transform.Translate(new Vector3(0, (move), 0) * -1, Space.World);
         Vector3 p2 = transform.localPosition;
         transform.localPosition = p1;
-        transform.DOLocalMove(p2, moveInTime).SetEase(easeMoveOut).OnComplete(() => { EffectPointIn(); });
+        transform.DOLocalMove(p2, moveOutTime).SetEase(easeMoveOut).OnComplete(() => { EffectPointIn(); });
         // The effect spawns at the top of the bounce, on the arrow's layer.
         if (isOrthographics)
         {
