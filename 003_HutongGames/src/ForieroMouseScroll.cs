@@ -20,9 +20,8 @@ public class ForieroMouseScroll : MonoBehaviour {
 	{
 		dampingPos -= Input.GetAxis("Mouse ScrollWheel") * sensitivityDistance;
 		dampingPos = Mathf.Clamp(dampingPos, min, max);
-		// Arguments are ordered so currentPos moves toward dampingPos less the larger damping
-		// times frame time is.
-		currentPos = Mathf.Lerp(dampingPos, currentPos, Time.deltaTime * damping);
+		// currentPos moves toward dampingPos by damping times frame time of the way each frame.
+		currentPos = Mathf.Lerp(currentPos, dampingPos, Time.deltaTime * damping);
 		currentPos = Mathf.Clamp(currentPos, min, max);
 
 		// OnScroll is sent only when the value changed since the last frame.

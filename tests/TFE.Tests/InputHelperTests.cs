@@ -91,7 +91,7 @@ namespace TFE.Tests
 
             EngineHost.ScrollMouse(1f);
             EngineHost.SetMouse(new Vector3(0, 100, 0), false);
-            Frames(30);
+            Frames(200);
             Assert.Equal(1f, scroll.currentPos, 3);
             Assert.Equal(1f, (float)receiver.got[receiver.got.Count - 1], 3);
             Assert.Equal(300f, look.transform.localEulerAngles.x, 2);
