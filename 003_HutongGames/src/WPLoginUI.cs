@@ -171,7 +171,7 @@ public class WPLoginUI : MonoBehaviour {
         else {
             DisplayScreen ( login_screen, () => {
                 // Auto-login runs only after the login screen finishes appearing, and only when a
-                // password is stored.
+                // password is held from this run (it is never written to disc).
                 if ( autoLogin && !String.IsNullOrEmpty ( WPLoginCore.password ) ) {
                     DoAutoLogin ();
                 }

@@ -66,6 +66,7 @@ namespace TFE.Tests
             ui.DoLogin();
             Shown(ui.logout_screen, "\"alice\" logged IN successfully!");
             Assert.Equal("alice", ui.logout_username.text);
+            Assert.DoesNotContain("secret", System.IO.File.ReadAllText(System.IO.Path.Combine(DataPath, "PlayerPrefs.json"))); // remembered, the name only
 
             ui.pass_change_old.text = "secret";
             ui.pass_change_new.text = ui.pass_change_verify.text = "better";

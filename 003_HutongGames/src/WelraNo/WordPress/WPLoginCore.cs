@@ -313,6 +313,7 @@ namespace WelraNo.WordPress
             {
                 userName = "";
             }
+            PlayerPrefs.DeleteKey<string>(prefsPassword);
 
             SubscribeEvents();
         }
@@ -323,6 +324,6 @@ namespace WelraNo.WordPress
         public static bool rememberMe { get { return PlayerPrefs.GetBool(prefsRememberMe, true); } set { PlayerPrefs.SetBool(prefsRememberMe, value); } }
         public static string userName { get { return PlayerPrefs.GetString(prefsUsername, ""); } set { PlayerPrefs.SetString(prefsUsername, value); } }
         public static bool autoLogin { get { return PlayerPrefs.GetBool(prefsAutologin, false); } set { PlayerPrefs.SetBool(prefsAutologin, value); } }
-        internal static string password { get { return PlayerPrefs.GetString(prefsPassword, ""); } set { PlayerPrefs.SetString(prefsPassword, value); } }
+        internal static string password { get; set; } = "";
     }
 }
