@@ -82,5 +82,13 @@ namespace TFE.Tests
             }
             Assert.Equal(0, server.downloads);
         }
+
+        [Fact]
+        public void AFailedDownloadGivesNoBytes()
+        {
+            byte[] result = { 0 };
+            new Downloader("TFE_DICTIONARY").LoadBytesFromDiscOrDownload("de.bytes", server.url + "de.bytes", b => result = b);
+            Until(() => result == null, 5000, 2);
+        }
     }
 }

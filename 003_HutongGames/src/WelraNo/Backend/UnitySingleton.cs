@@ -158,7 +158,7 @@ namespace WelraNo.Backend
                             saved?.Invoke( UnifiedIO.SystemIO.Internal.Path.GetFullPath( id + "_" + fileId ) );
                         } );                        
                     }
-                },Debug.LogException );
+                }, ex => { Debug.LogException( ex ); result?.Invoke( null ); } );
             }
 
             return cust;
