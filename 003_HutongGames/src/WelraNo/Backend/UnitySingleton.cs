@@ -64,7 +64,7 @@ namespace WelraNo.Backend
                     // An empty hash accepts any cached copy. MD5 returns lowercase hex and the
                     // match is exact, so the server hash must be lowercase too.
                     return string.IsNullOrEmpty( serverSideHash ) || serverSideHash == MD5(bytes);
-                } ).Subscribe( same => 
+                } ).ObserveOnMainThread().Subscribe( same => 
                 {
                     if ( same )
                     {
@@ -108,7 +108,7 @@ namespace WelraNo.Backend
 
                     return loadedBytes;
 
-                } ).Subscribe( loadedBytes =>
+                } ).ObserveOnMainThread().Subscribe( loadedBytes =>
                 {
                     if ( loadedBytes == null )
                     {
