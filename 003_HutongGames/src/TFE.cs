@@ -133,6 +133,11 @@ public static partial class TFE
             /// Unused in the shown code.
             /// </summary>
             private static volatile int threads = 0;
+            /// <summary>
+            /// The charset the cached words were built from, null for dictionary words. The filler empties
+            /// the cache when the charset changes, and GetWord takes no cached word of another one.
+            /// </summary>
+            private static volatile string cacheAnagram = null;
             private readonly static System.Random random = new System.Random((int)System.DateTime.Now.Ticks);
             
             private static TFEDictionarySettings settings
@@ -300,6 +305,11 @@ public static partial class TFE
                         if (_initialized)
                         {
                             var anagram = Anagram();
+                            if (anagram != cacheAnagram)
+                            {
+                                foreach (var queue in cache.Values) queue.Clear();
+                                cacheAnagram = anagram;
+                            }
                             for (int i = 1; i < 20; i++)
                             {
                                 if (cache.ContainsKey(i))
@@ -335,7 +345,7 @@ public static partial class TFE
             }
 
             /// <summary>
-            /// First tries a cached word. On a cache miss it keeps generating until Validator
+            /// First tries a cached word of the same charset. On a cache miss it keeps generating until Validator
             /// accepts one, which runs on a thread-pool thread through UniTask.Run.
             /// </summary>
             public static UniTask<string> GetWord(int length)
@@ -344,7 +354,7 @@ public static partial class TFE
                 
                 return UniTask.Run(() =>
                 {
-                    string s = GetWordCached(length);
+                    string s = anagram == cacheAnagram ? GetWordCached(length) : null;
 
                     if (String.IsNullOrEmpty(s))
                     {

@@ -63,16 +63,19 @@ namespace TFE.Tests
             }
         }
 
-        // After a switch to EDU, the words the cache held for arcade play are used up first; then the
-        // filler and a length it does not cache both give words of the mission's charset.
+        // After a switch to EDU, a length the cache holds arcade words for and a length it does not cache both
+        // give words of the mission's charset.
         [Fact]
         public void EduBuildsWordsFromTheMissionsCharset()
         {
             BootTests.BootGame();
+            Game.player.Mode = Game.Mode.ARC;
+            Game.Dictionary.InitDicionaryCache();
+            DrawHeldWords(5);
+            Until(() => Cache[5].Count >= 20, 9000, 10);
             Game.player.Mode = Game.Mode.EDU;
             Game.player.Universe = Game.Universe.Droids;
             Game.player.Mission = 2;
-            DrawHeldWords(5);
 
             Assert.Matches(new Regex("^[fjdksl]{5}$"), Word(5));
             Assert.Matches(new Regex("^[fjdksl]{20}$"), Word(20));
