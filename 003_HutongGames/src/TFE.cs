@@ -134,8 +134,9 @@ public static partial class TFE
             /// </summary>
             private static volatile int threads = 0;
             /// <summary>
-            /// The charset the cached words were built from, null for dictionary words. The filler empties
-            /// the cache when the charset changes, and GetWord takes no cached word of another one.
+            /// The charset the cached words were built from, null for dictionary words ("" while a
+            /// dictionary loads). The filler empties the cache when the charset changes, and GetWord
+            /// takes no cached word of another one.
             /// </summary>
             private static volatile string cacheAnagram = null;
             private readonly static System.Random random = new System.Random((int)System.DateTime.Now.Ticks);
@@ -197,8 +198,10 @@ public static partial class TFE
                 if (selectedLanguage == Lang.selectedLanguage) yield break;
                 
                 // Clears the ready flag and the old database first. The cache loop then stops
-                // drawing words from the previous language while the new one loads.
+                // drawing words from the previous language while the new one loads, and GetWord
+                // takes no cached word until the loop has emptied the cache on the new one.
                 _initialized = false;
+                cacheAnagram = "";
 
                 dbStream = null;
                 dbRep = null;
