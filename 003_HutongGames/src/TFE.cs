@@ -404,8 +404,8 @@ public static partial class TFE
                 for (int i = 0; i < length; i++)
                 {
                     // Both the filler task and GetWord can call this method, so the shared
-                    // System.Random may be used from several threads.
-                    result += anagram[random.Next(0, anagram.Length)];
+                    // System.Random is locked while it is used.
+                    lock (random) result += anagram[random.Next(0, anagram.Length)];
                 }
 
                 return result;

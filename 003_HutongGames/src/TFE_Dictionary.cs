@@ -23,7 +23,9 @@ public static partial class TFE
             var count = rep.Query<TFEGPWord.Word>("words").Where("LENGTH($.Text) = @0", length).Count();
             if (count == 0) return "";
 
-            var word = rep.Query<TFEGPWord.Word>("words").Where("LENGTH($.Text) = @0", length).Skip(random.Next(count)).FirstOrDefault();
+            int skip;
+            lock (random) skip = random.Next(count);
+            var word = rep.Query<TFEGPWord.Word>("words").Where("LENGTH($.Text) = @0", length).Skip(skip).FirstOrDefault();
             return word.Text;
         }
     }
