@@ -130,7 +130,7 @@ public static partial class TFE
             };
 
             /// <summary>
-            /// Unused in the shown code.
+            /// Counts the filler tasks started; only the latest keeps running.
             /// </summary>
             private static volatile int threads = 0;
             /// <summary>
@@ -261,9 +261,9 @@ public static partial class TFE
                 dbStream = new MemoryStream(bytes);
                 dbStream.Position = 0;
                 
-                // This starts a new, endless filler task each time a dictionary loads. The tasks
-                // wait on _initialized, which only becomes true once the LiteRepository below is
-                // opened.
+                // This starts a new filler task each time a dictionary loads, and the one before
+                // ends after its pass. The task waits on _initialized, which only becomes true once
+                // the LiteRepository below is opened.
                 InitDicionaryCache();
                 
                 // Opens the repository off the main thread. If construction fails, dbRep is reset
@@ -301,9 +301,10 @@ public static partial class TFE
             {
                 if (TFEDebugSettings.debug) Debug.Log("TFE | DB : Initialing Cache");
                 
+                var thread = Interlocked.Increment(ref threads);
                 Task.Run(async () =>
                 {
-                    while (true)
+                    while (thread == threads)
                     {
                         if (_initialized)
                         {

@@ -24,28 +24,17 @@ namespace TFE.Tests
             return word;
         }
 
-        // Once the fillers' passes in the earlier mode are over, draws the words the cache still holds from it
-        // (each dictionary load in the process started a filler, so a queue may hold more than 20); twice, as a
-        // pass that began in the earlier mode may still have been adding its words during the first draw.
-        static void DrawHeldWords(params int[] lengths)
-        {
-            for (int round = 0; round < 2; round++)
-            {
-                Thread.Sleep(500);
-                foreach (int n in lengths) for (int i = Cache[n].Count; i > 0; i--) Word(n);
-            }
-        }
-
         [Fact]
         public void ArcadeDrawsDictionaryWordsOfEachLengthAndTheCacheFills()
         {
             BootTests.BootGame();
             Game.player.Mode = Game.Mode.ARC;
             Game.Dictionary.InitDicionaryCache(); // an earlier test's filler may have ended on its player
-            DrawHeldWords(1, 7); // words of an earlier test's mode
+            // Its first pass empties the cache of an earlier test's mode.
+            Until(() => typeof(Game.Dictionary).GetField("cacheAnagram", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null, 9000, 10);
 
             for (int i = 0; i < 9000 && Enumerable.Range(1, 19).Any(n => Cache[n].Count < 20); i++) Thread.Sleep(10);
-            Thread.Sleep(300); // fillers of earlier boots may each top a queue up by one word past 20
+            Thread.Sleep(300); // the filler before the one started above may end its pass a word past 20
             var filled = Enumerable.Range(1, 19).Select(n => Cache[n].Count).ToArray();
             Assert.All(filled, count => Assert.True(count >= 20));
             Thread.Sleep(300);
@@ -71,7 +60,6 @@ namespace TFE.Tests
             BootTests.BootGame();
             Game.player.Mode = Game.Mode.ARC;
             Game.Dictionary.InitDicionaryCache();
-            DrawHeldWords(5);
             Until(() => Cache[5].Count >= 20, 9000, 10);
             Game.player.Mode = Game.Mode.EDU;
             Game.player.Universe = Game.Universe.Droids;
