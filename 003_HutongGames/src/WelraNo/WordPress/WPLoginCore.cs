@@ -92,7 +92,7 @@ namespace WelraNo.WordPress
 
             if (string.IsNullOrEmpty(pEmail) ||
                string.IsNullOrEmpty(pPassword) ||
-               string.IsNullOrEmpty(pUserName))
+               string.IsNullOrEmpty(userName))
             {
                 if(OnFailed != null)
                     OnFailed();
@@ -125,7 +125,7 @@ namespace WelraNo.WordPress
             }
 
             var register = new CMLData();
-            register.Set("username", pUserName);
+            register.Set("username", userName);
             register.Set("email", pEmail);
             register.Set("password", pPassword);
             UIStatusMessage.ShowMessage("Registering, please wait!", -1f, UIStatusMessage.MessageEnum.Normal);
