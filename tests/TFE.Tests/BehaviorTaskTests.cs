@@ -107,19 +107,20 @@ namespace TFE.Tests
                 tree.Group = group;
                 tree.RegisterEvent("Attack", () => heard.Add(group)); // as a task waiting for the event does
             }
-            HutongGames.PlayMaker.Action.SendEvent Send(int group)
+            HutongGames.PlayMaker.Action.SendEvent Send(int group, GameObject target = null)
             {
                 var send = Made<HutongGames.PlayMaker.Action.SendEvent>();
-                send.gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = agent };
+                send.gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = target ?? agent };
                 send.group = group;
                 send.eventName = "Attack";
                 return send;
             }
             var fsm = new GameObject("Director").AddComponent<PlayMakerFSM>();
-            fsm.AddState("ToGroup1", Send(1)); fsm.AddState("ToGroup5", Send(5));
-            fsm.AddTransition("ToGroup1", "FINISHED", "ToGroup5");
+            fsm.AddState("ToGroup1", Send(1)); fsm.AddState("ToGroup5", Send(5)); fsm.AddState("ToNoTree", Send(0, new GameObject("Rock"))); fsm.AddState("Done");
+            fsm.AddTransition("ToGroup1", "FINISHED", "ToGroup5"); fsm.AddTransition("ToGroup5", "FINISHED", "ToNoTree"); fsm.AddTransition("ToNoTree", "FINISHED", "Done");
             Frames(2);
             Assert.Equal(new[] { 1, 0 }, heard);
+            Assert.Equal("Done", fsm.ActiveStateName); // a target with no tree hears nothing, and the FSM goes on
         }
 
         [Fact]

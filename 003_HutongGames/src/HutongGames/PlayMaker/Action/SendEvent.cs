@@ -32,6 +32,7 @@ namespace HutongGames.PlayMaker.Action
 			var behaviors = go.GetComponents<BehaviorTree>();
 			// The first tree is the default. When there are several, the first whose group matches
 			// is used, and with no match the first is kept.
+			behaviorTree = null;
 			if (behaviors != null && behaviors.Length > 0) {
 				behaviorTree = behaviors[0];
 				if (behaviors.Length > 1) {
@@ -43,9 +44,7 @@ namespace HutongGames.PlayMaker.Action
 					}
 				}
 			}
-			// A target with no behaviour tree leaves behaviorTree unset, or still holding the tree
-			// found on an earlier entry.
-			behaviorTree.SendEvent(eventName.Value);
+			if (behaviorTree != null) behaviorTree.SendEvent(eventName.Value);
 			Finish();
 		}
 	}
