@@ -234,6 +234,12 @@ namespace TFE.Tests
             Assert.Equal("idle", skeleton.AnimationState.GetCurrent(0).Animation.Name);
             Frames(10);
             Assert.Null(skeleton.AnimationState.GetCurrent(0));
+
+            skeleton.AnimationState.SetAnimation(0, "idle", true);
+            skeleton.AnimationState.SetAnimation(2, "idle", true); // track 1 left empty
+            var all = Run(skeleton.gameObject, Made<SpineAnimationStopAction>(a => { a.gameObject = new FsmOwnerDefault(); a.animationCommand = SpineAnimationStopAction.AnimationCommand.Set; a.mix = 0f; }));
+            Frames(5);
+            Assert.Equal(("Done", null, null), (all.ActiveStateName, skeleton.AnimationState.GetCurrent(0), skeleton.AnimationState.GetCurrent(2)));
         }
 
         [Fact]

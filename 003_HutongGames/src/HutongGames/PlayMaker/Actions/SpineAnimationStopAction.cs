@@ -128,7 +128,7 @@ namespace HutongGames.PlayMaker.Actions
                 foreach (Spine.TrackEntry entry in iAnimationState.AnimationState.Tracks)
                 {
                     // Tracks can contain null slots for unused indices.
-                    DoStopAnimation(entry.TrackIndex, defaultDelay);
+                    if (entry != null) DoStopAnimation(entry.TrackIndex, defaultDelay);
                 }
             }
             else
