@@ -238,8 +238,9 @@ namespace TFE.Tests
             skeleton.AnimationState.SetAnimation(0, "idle", true);
             skeleton.AnimationState.SetAnimation(2, "idle", true); // track 1 left empty
             var all = Run(skeleton.gameObject, Made<SpineAnimationStopAction>(a => { a.gameObject = new FsmOwnerDefault(); a.animationCommand = SpineAnimationStopAction.AnimationCommand.Set; a.mix = 0f; }));
+            var bare = Run(new GameObject("Bare"), Made<SpineAnimationStopAction>(a => a.gameObject = new FsmOwnerDefault())); // no skeleton: nothing to stop
             Frames(5);
-            Assert.Equal(("Done", null, null), (all.ActiveStateName, skeleton.AnimationState.GetCurrent(0), skeleton.AnimationState.GetCurrent(2)));
+            Assert.Equal(("Done", "Done", null, null), (all.ActiveStateName, bare.ActiveStateName, skeleton.AnimationState.GetCurrent(0), skeleton.AnimationState.GetCurrent(2)));
         }
 
         [Fact]

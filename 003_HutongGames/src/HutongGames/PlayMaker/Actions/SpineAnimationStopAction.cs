@@ -121,10 +121,8 @@ namespace HutongGames.PlayMaker.Actions
 
             // An unbound track stops every entry currently on the state's tracks, using each
             // entry's own track index.
-            if (track.IsNone)
+            if (track.IsNone && iAnimationState != null)
             {
-                // Unlike DoStopAnimation, this loop dereferences iAnimationState without a null
-                // check when no track is bound.
                 foreach (Spine.TrackEntry entry in iAnimationState.AnimationState.Tracks)
                 {
                     // Tracks can contain null slots for unused indices.
