@@ -52,7 +52,7 @@ namespace TFE.Tests
             listen.gameObject = new FsmOwnerDefault();
             listen.events = new List<SpineEventAction.AnimEvent> { new SpineEventAction.AnimEvent { fsmEvent = new FsmEvent("SHOT"), spineEventName = "shoot" } };
             var fsm = skeleton.gameObject.AddComponent<PlayMakerFSM>();
-            fsm.AddState("Play", play, listen);
+            fsm.AddState("Play", play, Made<SpineEventAction>(a => a.gameObject = new FsmOwnerDefault()), listen); // one with no events first
             fsm.AddState("Shot");
             fsm.AddTransition("Play", "SHOT", "Shot");
 

@@ -46,8 +46,7 @@ namespace HutongGames.PlayMaker.Actions
         public FsmEvent[] sendEventName;
 
         /// <summary>
-        /// Each entry sends its FSM event when a Spine event of the same name fires. Reset sets
-        /// this list to null, and HandleEvent iterates it without a check.
+        /// Each entry sends its FSM event when a Spine event of the same name fires.
         /// </summary>
         public List<AnimEvent> events;
 
@@ -101,7 +100,7 @@ namespace HutongGames.PlayMaker.Actions
             animationStart = null;
             animationEnd = null;
             animationComplete = null;
-            events = null;
+            events = new List<AnimEvent>();
             spineEventName = null;
             sendEventName = null;
             
