@@ -255,11 +255,12 @@ namespace TFE.Tests
             wait.animationName = "fire";
             wait.loopCount = 2;
             wait.conditionEvent = new FsmEvent("DONE");
-            var fsm = Fsm(skeleton.gameObject, wait);
+            var loops = Made<SpineEventAction>(a => { a.gameObject = new FsmOwnerDefault(); a.loopCount = new FsmInt(); });
+            var fsm = Fsm(skeleton.gameObject, wait, loops);
             fsm.AddState("Done");
             fsm.AddTransition("Run", "DONE", "Done");
             Frames(90);
-            Assert.Equal("Run", fsm.ActiveStateName);
+            Assert.Equal(("Run", 1), (fsm.ActiveStateName, loops.loopCount.Value));
             Frames(40);
             Assert.Equal("Done", fsm.ActiveStateName);
         }

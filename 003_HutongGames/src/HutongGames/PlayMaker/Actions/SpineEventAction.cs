@@ -160,9 +160,9 @@ namespace HutongGames.PlayMaker.Actions
         {
             if (animationName != null) animationName.Value = trackEntry.Animation.Name;
             if (eventName != null) eventName.Value = "Animation Complete";
-            // Whole number of times the track time has passed TrackEnd. For example, 7.5 / 2.5 =
-            // 3. For a looping entry TrackEnd can be very large, which makes this 0.
-            if (loopCount != null) loopCount.Value = (int)(trackEntry.TrackTime / trackEntry.TrackEnd);
+            // Whole number of times the track time has passed the animation's length. For example,
+            // 7.5 / 2.5 = 3.
+            if (loopCount != null) loopCount.Value = (int)(trackEntry.TrackTime / (trackEntry.AnimationEnd - trackEntry.AnimationStart));
             if (animationComplete != null) Fsm.Event(animationComplete);
         }
 
