@@ -282,6 +282,11 @@ namespace TFE.Tests
             Assert.Equal(0, ship.transform.position.y, 3);
             Assert.Contains(ship, Gp.activeShips);
             Until(() => ship.layersInitialized, 120);
+
+            animate.spawnedShip = new FsmGameObject(); // nothing spawned: nothing to launch
+            var none = Run(null, animate);
+            Frames(1);
+            Assert.Equal("Done", none.ActiveStateName);
         }
 
         [Fact]

@@ -77,7 +77,7 @@ namespace HutongGames.PlayMaker.Actions {
 
                 case Action.Animate:
 
-                    if (Equals(spawnedShip, null) || launchPosition.Value == null) {
+                    if (spawnedShip.Value == null || launchPosition.Value == null) {
                         Finish();
                         return;
                     }
