@@ -21,16 +21,18 @@ namespace TFE.Tests
                 new VideoPlayerSetVideoClip { videoClip = clip },
                 new VideoPlayerSetWaitForFirstFrame { waitForFirstFrame = false });
             fsm.AddState("Step", new VideoPlayerStepForward());
+            fsm.AddState("Stepped");
             fsm.AddState("Stop", new VideoPlayerStop());
             fsm.AddTransition("Setup", "FINISHED", "Step");
-            fsm.AddTransition("Step", "STOP", "Stop");
+            fsm.AddTransition("Step", "FINISHED", "Stepped");
+            fsm.AddTransition("Stepped", "STOP", "Stop");
 
             Frames(3);
             Assert.Equal("file:///intro.mp4", player.url);
             Assert.Same(clip, player.clip);
             Assert.False(player.waitForFirstFrame);
             Assert.Equal(0, player.frame);
-            Assert.Equal("Step", fsm.ActiveStateName);
+            Assert.Equal("Stepped", fsm.ActiveStateName);
 
             fsm.SendEvent("STOP");
             Assert.Equal(-1, player.frame);

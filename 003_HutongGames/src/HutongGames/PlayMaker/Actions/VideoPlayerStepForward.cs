@@ -25,11 +25,11 @@ namespace HutongGames.PlayMaker.Actions
         {
             GetVideoPlayer ();
 
-            // Steps one frame on entry. Finish is called only in the branch where no player is
-            // found, so with a player present the action stays active.
+            // Steps one frame on entry, then finishes.
             if( _vp != null )
             {
                 _vp.StepForward();
+                Finish();
             }
             else
             {
