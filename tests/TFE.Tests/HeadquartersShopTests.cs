@@ -188,11 +188,11 @@ namespace TFE.Tests
                 bronzeMedalFSM = medals["Bronze"], appearsEvent = "APPEARS", onEvent = "ON" };
             var label = new GameObject("Score").AddComponent<TextMeshProUGUI>();
             var count = Made<TFEUIMedailsCounterAction>();
-            count.tmp = label; count.fromInt = 50; count.addInt = 100; count.countTime = 2f; count.countTimeSteps = 0.1f;
+            count.tmp = label; count.fromInt = 50; count.addInt = 100; count.countTime = 2f; count.countTimeSteps = 0.1f; count.finished = new FsmEvent("COUNTED");
             var screen = new GameObject("MedalScreen").AddComponent<PlayMakerFSM>();
             count.storeValue = screen.FsmVariables.GetFsmInt("score");
             screen.AddState("Medals", show); screen.AddState("Count", count); screen.AddState("Done");
-            screen.AddTransition("Medals", "FINISHED", "Count"); screen.AddTransition("Count", "FINISHED", "Done");
+            screen.AddTransition("Medals", "FINISHED", "Count"); screen.AddTransition("Count", "COUNTED", "Done");
             Frames(3);
             Assert.Equal("Appears", medals["Bronze"].ActiveStateName); // the finished mission 3's bronze appears first
             Assert.Equal(3, medals["Bronze"].FsmVariables.GetFsmInt("missionNumber").Value);

@@ -75,6 +75,7 @@ namespace HutongGames.PlayMaker.Actions
                     {
                         storeValue.Value = v;
                     }
+                    Fsm.Event(finished);
                     Finish();
                     break;
                 }
