@@ -67,14 +67,13 @@ namespace TFE.Tests
             fsm.AddState("Play", play, half);
             fsm.AddState("Background", background);
             fsm.AddState("End");
-            fsm.AddTransition("Load", "NEXT", "Play");
+            fsm.AddTransition("Load", "FINISHED", "Play");
             fsm.AddTransition("Play", "DONE", "Background");
             fsm.AddTransition("Background", "FINISHED", "End");
             Frames(1);
 
             var source = go.GetComponent<AudioSource>();
             Assert.Equal("voice", source.clip.name);
-            fsm.SendEvent("NEXT");
             Assert.True(source.isPlaying);
             Assert.Equal(0.5f, source.volume);
             Frames(30);

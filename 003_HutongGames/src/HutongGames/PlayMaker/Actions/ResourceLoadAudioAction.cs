@@ -28,13 +28,15 @@ namespace HutongGames.PlayMaker.Actions
 
             if(go1 != null)
             {
-                // A missing AudioSource throws here. The action never calls Finish.
+                // A missing AudioSource throws here.
                 go.GetComponent<AudioSource>().clip = go1;
             }
             else
             {
                 Debug.Log("NOT FOUND RESOURCE AUDIO : " + id);
             }
+
+            Finish();
         }
     }
 }
