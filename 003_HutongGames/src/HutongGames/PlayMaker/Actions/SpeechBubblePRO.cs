@@ -326,9 +326,9 @@ namespace HutongGames.PlayMaker.Actions
 
         private void InitRandomTextId()
         {
-            // Without a dictionary or id, sb_randomId keeps its value from ResetPrivateVars, so
-            // the audio lookup uses that value.
-            if(dictionary.IsNone || id.IsNone)
+            // Without an id, sb_randomId keeps its value from ResetPrivateVars, so the audio
+            // lookup uses that value. Without a dictionary the id is looked up in the default one.
+            if(id.IsNone)
             {
                 return;
             }
