@@ -93,8 +93,7 @@ namespace HutongGames.PlayMaker.Actions {
             }
 
             // An empty idle list falls back to whatever is already playing on track 0, wrapped as
-            // a single item. It is not reapplied here, and the random timer stays at its current
-            // value.
+            // a single item. It is not reapplied here, but the random timer is rolled.
             if (idleAnimationItems.Count == 0) {
                 idleAnimationItems = new List<SpineAnimationItem> {
                     new SpineAnimationItem {
@@ -108,6 +107,7 @@ namespace HutongGames.PlayMaker.Actions {
                         loopCountMAX = 1
                     }
                 };
+                InitRandomTime();
             } else {
                 // The pick is stored in lastIdleAnimation as well as applied.
                 var first = lastIdleAnimation = idleAnimationItems.GetRandomItem(idlePickupItem);
