@@ -179,6 +179,7 @@ namespace HutongGames.PlayMaker.Actions {
             randomAnimationItems = new List<SpineAnimationItem>(randomAnimations);
             clickAnimationItems = new List<SpineAnimationItem>(clickAnimations);
 
+            initialized = false;
             coroutine = this.StartCoroutine(Init());
         }
 
