@@ -68,8 +68,8 @@ namespace HutongGames.PlayMaker.Actions
                 v = Mathf.Clamp(v, fromInt.Value, fromInt.Value + (addInt.Value * multiplier.Value));
                 t += countTimeSteps.Value;
                 tmp.text = v.ToString();
-                // Finishing is tested against fromInt plus addInt alone, without the multiplier.
-                if (v >= fromInt.Value + addInt.Value)
+                // Finishes once the value reaches that cap.
+                if (v >= fromInt.Value + (addInt.Value * multiplier.Value))
                 {
                     if (!storeValue.IsNone)
                     {
