@@ -576,6 +576,7 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		iBubbleControl?.SetTextFont(this.settings.font);
 		
 		// The bubble starts at its from-scale and inactive, so it stays unseen until DoIn.
+		settings.animation = settings.animation != null ? settings.animation : ScriptableObject.CreateInstance<SpeechBubblePROAnimation>();
 		rt.localScale = settings.animation.scaleFrom;
 		
 		gameObject.SetActive(false);

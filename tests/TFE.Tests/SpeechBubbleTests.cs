@@ -76,6 +76,7 @@ namespace TFE.Tests
         [Fact]
         public void BubbleShowsTextPlaysItsClipAndMovesTheMouth()
         {
+            pool.settings.animation = null; // settings with no animation asset, their default
             var line = Line("Hello");
             line.placement = TextAnchor.UpperLeft;
             line.audioClip = AudioClip.Create("hello", 1000, 1, 1000, false);
