@@ -256,6 +256,8 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		foreach (Tween tween in tweens.Where(tween => tween != null))
 			tween.Kill();
 
+		delayCallTween?.Kill();
+
 		// Despawning leads to OnDespawned, which clears settings and frees the next bubble in the
 		// queue.
 		pool.pool.Despawn(transform);

@@ -180,6 +180,19 @@ namespace TFE.Tests
         }
 
         [Fact]
+        public void KillingALineOnThePoolsTimeLeavesTheNextLineOnTheReusedBubble()
+        {
+            var first = Line("Wait");
+            first.bubbleId = "b1";
+            Character("Hero", first);
+            Frames(2);
+            pool.KillBubble("b1");
+            Character("Guide", Line("Next", 4f));
+            Frames(225); // past the pool's 3 s that the killed line waited for, and an out animation
+            Assert.Equal("Next", Shown().Single().GetComponentInChildren<Text>().text);
+        }
+
+        [Fact]
         public void PausedPoolHoldsANewBubbleAndAHiddenOneStillSpeaks()
         {
             var resume = Made<SpeechBubblePROPause>();
