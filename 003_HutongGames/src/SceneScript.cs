@@ -12,7 +12,7 @@ public class SceneScript : MonoBehaviour {
     public static float loadingTreshold = 0.8f;
 
     void OnDestroy() {
-        singleton = null;
+        if (singleton == this) singleton = null;
     }
 
     void Awake() {

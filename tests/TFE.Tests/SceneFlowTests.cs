@@ -41,6 +41,9 @@ namespace TFE.Tests
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
             Assert.Equal(1f, SceneScript.fadeColor.a);
             Assert.NotNull(Object.FindObjectOfType<SceneScript>());
+            new GameObject("Menu").AddComponent<SceneScript>(); // two later scenes' own overlays: the kept one ends both
+            new GameObject("Menu").AddComponent<SceneScript>();
+            Assert.Single(Object.FindObjectsOfType<SceneScript>());
         }
 
         [Fact]
