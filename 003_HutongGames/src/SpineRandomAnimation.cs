@@ -102,6 +102,7 @@ public class SpineRandomAnimation : MonoBehaviour
     void OnDisable()
     {
         UnsubscribeEvents();
+        isDown = false;
     }
 
     
@@ -129,8 +130,7 @@ public class SpineRandomAnimation : MonoBehaviour
     void EasyTouch_On_TouchUp(Gesture gesture)
     {
         if (!enabled) return;
-        if (gesture.pickedObject != gameObject) return;
-        // A touch-up only clears isDown when a matching touch-down on this object set it.
+        // A touch-up anywhere ends the press that a touch-down on this object began.
         if(!isDown)
             return;
 

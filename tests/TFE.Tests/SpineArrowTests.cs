@@ -304,6 +304,15 @@ namespace TFE.Tests
             Assert.Same(fire, skeleton.AnimationState.GetCurrent(0));
             Frames(40);
             Assert.Equal("idle", skeleton.AnimationState.GetCurrent(0).Animation.Name);
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchUp(null); // released off the object
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchDown(skeleton.gameObject);
+            fire = skeleton.AnimationState.GetCurrent(0);
+            Assert.Equal("fire", fire.Animation.Name);
+            random.enabled = false; // released while the component is off
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchUp(skeleton.gameObject);
+            random.enabled = true;
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchDown(skeleton.gameObject);
+            Assert.NotSame(fire, skeleton.AnimationState.GetCurrent(0));
         }
 
         [Fact]
