@@ -56,8 +56,8 @@ public class RandomAudioOnClick : MonoBehaviour
 
     void EasyTouch_On_TouchUp(Gesture gesture)
     {
-        // Only a touch-up on this same object clears the press; releases elsewhere leave it set.
-        if (gesture.pickedObject != this.gameObject || !isDown) return;
+        // A touch-up anywhere clears the press, as the finger may leave the object before it lifts.
+        if (!isDown) return;
         isDown = false;
 
 
@@ -128,6 +128,7 @@ public class RandomAudioOnClick : MonoBehaviour
     void OnDisable()
     {
         UnsubscribeEvents();
+        isDown = false;
     }
 
     /// <summary>

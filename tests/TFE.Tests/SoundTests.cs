@@ -200,7 +200,18 @@ namespace TFE.Tests
             click.provider = SM.Provider.Default;
             EasyTouch.RaiseTouchDown(go);
             Assert.False(source.isPlaying);
-            Assert.True(GameObject.Find("SM").GetComponent<AudioSource>().isPlaying);
+            var sm = GameObject.Find("SM").GetComponent<AudioSource>();
+            Assert.True(sm.isPlaying);
+            Frames(70);
+            EasyTouch.RaiseTouchUp(null); // released off the object
+            EasyTouch.RaiseTouchDown(go);
+            Assert.True(sm.isPlaying);
+            click.enabled = false; // released while the component is off
+            EasyTouch.RaiseTouchUp(go);
+            click.enabled = true;
+            Frames(70);
+            EasyTouch.RaiseTouchDown(go);
+            Assert.True(sm.isPlaying);
         }
 
         [Fact]
