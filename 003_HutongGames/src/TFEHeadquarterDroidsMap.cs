@@ -79,7 +79,7 @@ public class TFEHeadquarterDroidsMap : MonoBehaviour
             if (lastMission == mission && m == mission)
             {
                 iMapASC.AnimationState.SetAnimation(waysTrack + mission, $"missions/way/{mission:00}/01_start", false);
-                iMapASC.AnimationState.AddAnimation(waysTrack + mission, $"missions/way/{mission:00}/02_start_loop", false, 0, SpineDelayType.FromNow);
+                iMapASC.AnimationState.AddAnimation(waysTrack + mission, $"missions/way/{mission:00}/02_start_loop", true, 0, SpineDelayType.FromNow);
             }
             else if (m == mission)
             {

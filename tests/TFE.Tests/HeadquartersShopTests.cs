@@ -93,6 +93,8 @@ namespace TFE.Tests
             Assert.Equal("missions/way/03/04_completed", Playing(map, 103));
             Assert.Equal("missions/planets/04/03_completed_loop", Playing(map, 304));
             Assert.Equal("missions/planets/06/00_off_loop", Playing(map, 306));
+            Frames(70);
+            Assert.True(map.AnimationState.GetCurrent(105).Loop); // the way's start gave way to its loop
 
             droids.NextMission();
             Assert.Equal(5, player.Mission); // can't pass the furthest unlocked mission
