@@ -573,7 +573,6 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		audioSource.outputAudioMixerGroup = this.settings.audioMixerGroup;
 
 		iBubbleControl = gameObject.GetInterfaceComponent<ISBProBubbleControl>();
-		iBubbleControl?.SetCorner(this.settings.corner);
 		iBubbleControl?.SetText(this.settings.text);
 		iBubbleControl?.SetTextFont(this.settings.font);
 		
@@ -582,6 +581,8 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		rt.localScale = settings.animation.scaleFrom;
 		
 		gameObject.SetActive(false);
+		// Chosen after the disable, whose OnDisable on the bubble control shows all four corners.
+		iBubbleControl?.SetCorner(this.settings.corner);
 		
 		// Uses the canvas's world camera if it has one, and Camera.main if not.
 		c = pool.canvas.worldCamera != null ? pool.canvas.worldCamera : Camera.main;

@@ -44,10 +44,12 @@ public class TFESpeechBubbleControl : MonoBehaviour, ISBProBubbleControl
     }
 
     /// <summary>
-    /// Only activates the chosen corner and never hides the others. Center activates none.
+    /// Hides all four corners, then activates the chosen one. Center activates none.
     /// </summary>
     public void SetCorner(SpeechBubblePRO.CornerEnum corner)
     {
+        foreach (RectTransform cornerRT in new[] { bottomLeftRT, bottomRightRT, topLeftRT, topRighRT }) if (cornerRT) cornerRT.gameObject.SetActive(false);
+
         switch (corner)
         {
             case SpeechBubblePRO.CornerEnum.BottomLeft:

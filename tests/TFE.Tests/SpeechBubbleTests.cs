@@ -26,7 +26,12 @@ namespace TFE.Tests
                 var bubble = new GameObject("Bubble", typeof(RectTransform), typeof(AudioSource));
                 var fit = new GameObject("Fit", typeof(RectTransform), typeof(HorizontalLayoutGroup), typeof(ContentSizeFitter), typeof(Text));
                 fit.transform.SetParent(bubble.transform, false);
-                bubble.AddComponent<TFESpeechBubbleControl>().bubbleText = fit.GetComponent<Text>();
+                var control = bubble.AddComponent<TFESpeechBubbleControl>();
+                control.bubbleText = fit.GetComponent<Text>();
+                control.bottomRightRT = new GameObject("BottomRight", typeof(RectTransform)).GetComponent<RectTransform>();
+                control.topLeftRT = new GameObject("TopLeft", typeof(RectTransform)).GetComponent<RectTransform>();
+                control.bottomRightRT.SetParent(bubble.transform, false);
+                control.topLeftRT.SetParent(bubble.transform, false);
                 bubble.AddComponent<SpeechBubblePROBubble>();
                 return bubble;
             });
@@ -88,6 +93,8 @@ namespace TFE.Tests
             Assert.Equal("Hello", bubble.GetComponentInChildren<Text>().text);
             Assert.Equal(new Vector2(1f, 0f), ((RectTransform)bubble.transform).pivot);
             Assert.Equal(15, bubble.GetComponentInChildren<HorizontalLayoutGroup>().padding.bottom);
+            var corners = bubble.GetComponent<TFESpeechBubbleControl>();
+            Assert.Equal((true, false), (corners.bottomRightRT.gameObject.activeSelf, corners.topLeftRT.gameObject.activeSelf));
             Assert.True(bubble.GetComponent<AudioSource>().isPlaying);
             Assert.Equal(0.5f, bubble.GetComponent<AudioSource>().volume);
             Assert.Equal("Talk", mouth.ActiveStateName);
