@@ -298,8 +298,8 @@ public class TFESpineAnimation : MonoBehaviour, TFEPropagator.ITFEPropagator < T
 			else
 			{
 				// Precise match drops the first six characters of the animation name and compares
-				// the rest with "partName/name"; a name shorter than six characters throws.
-				if ( animation.Name.Substring ( 6 ) == ( partName + "/" + name ) ) return animation;
+				// the rest with "partName/name"; a name shorter than six characters is passed over.
+				if ( animation.Name.Length >= 6 && animation.Name.Substring ( 6 ) == ( partName + "/" + name ) ) return animation;
 			}
 		}
 
