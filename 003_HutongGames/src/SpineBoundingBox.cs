@@ -209,7 +209,7 @@ public class SpineBoundingBox : MonoBehaviour
                 }
 
                 // Stored on this instance, so this instance's LateUpdate applies it and refreshes
-                // its own windows.
+                // the new selection's windows.
                 select = instances[i];
             }
         }
@@ -224,7 +224,7 @@ public class SpineBoundingBox : MonoBehaviour
             selected = select;
             select = null;
             
-            UpdateWindows();
+            selected.UpdateWindows();
         }
     }
 
