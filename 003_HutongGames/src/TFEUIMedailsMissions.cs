@@ -112,11 +112,11 @@ public class TFEUIMedailsMissions : MonoBehaviour
         if (start)
         {
             sc.AnimationState.SetAnimation(i, $"missions/{t}/{mi:00}/loop_start", false);
-            sc.AnimationState.AddAnimation(i, $"missions/{t}/{mi:00}/loop", false, 0, SpineDelayType.FromNow);
+            sc.AnimationState.AddAnimation(i, $"missions/{t}/{mi:00}/loop", true, 0, SpineDelayType.FromNow);
         }
         else
         {
-            sc.AnimationState.SetAnimation(i, $"missions/{t}/{mi:00}/loop", false);
+            sc.AnimationState.SetAnimation(i, $"missions/{t}/{mi:00}/loop", true);
         }
 
         // Clears the same track on the other two medal skeletons so a mission never shows two
