@@ -75,6 +75,8 @@ public class ForieroTVOFF : MonoBehaviour {
 		if (colorTween != null) colorTween.Kill();
 		if (delayTween != null) delayTween.Kill();
 		if (sizeTween != null) sizeTween.Kill();
+		Destroy(blackPixel);
+		Destroy(whitePixel);
 	}
 	
 	void QuitApp()
