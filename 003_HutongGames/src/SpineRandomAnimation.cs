@@ -143,7 +143,7 @@ public class SpineRandomAnimation : MonoBehaviour
         
         if (gesture.pickedObject != gameObject) return;
         
-        // Ignores repeated touch-downs until a touch-up on this object, so holding a finger on the
+        // Ignores repeated touch-downs until the next touch-up, so holding a finger on the
         // object triggers only one on-tap animation.
         if(isDown)
             return;
