@@ -94,8 +94,8 @@ public class TFEHeadquarterUFOsMap : MonoBehaviour
 
         var m1 = lastMission - 12;
         iMapASC.AnimationState.SetAnimation(waysTrack + m1, $"way/{m1:00}/start", false);
-        // Setting loop on the same track right away replaces start, so only the loop plays.
-        iMapASC.AnimationState.SetAnimation(waysTrack + m1, $"way/{m1:00}/loop", true);
+        // The loop is queued after start on the same track.
+        iMapASC.AnimationState.AddAnimation(waysTrack + m1, $"way/{m1:00}/loop", true, 0, SpineDelayType.FromNow);
     }
 
     void SetupShip()

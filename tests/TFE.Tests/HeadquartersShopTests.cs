@@ -119,7 +119,7 @@ namespace TFE.Tests
             Assert.True(ufos.gameObject.activeSelf);
             Assert.Equal("ship/03/start_loop", Playing(map, 200));
             Assert.Equal("way/02/loop", Playing(map, 102));
-            Assert.Equal("way/03/loop", Playing(map, 103));
+            Assert.Equal("way/03/start", Playing(map, 103)); // the newest way starts, then loops
             Assert.Equal("planets/02/loop", Playing(map, 302));
             Assert.Null(Playing(map, 303));
 
