@@ -58,7 +58,7 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         // the scaled value.
         this.halfHorizontalSizeRef *= Camera.main.aspect / this.screenRatioRef;
         
-        this.playerT = this.playerT = SRSingleton<TFEGP>.Instance.BS.transform;
+        this.playerT = SRSingleton<TFEGP>.Instance.BS.transform;
     }
 
     void ActivateFormation(List<TFEGPShip> ships, ExternalBehaviorTree ebt)
@@ -519,14 +519,14 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
             {
                 // Keeps rolling until the prefab id is not "Target". This never ends if that
                 // category holds only "Target" entries.
-                PrefabItem cs = null;
+                PrefabItem prefabItem = null;
                 do
                 {
-                    cs = this.prefabSettings.RandomPrefabItem($"{EnemyType.Droid}_{EnemySubType.Fighter}".ToLower());
+                    prefabItem = this.prefabSettings.RandomPrefabItem($"{EnemyType.Droid}_{EnemySubType.Fighter}".ToLower());
                 }
-                while (cs.id == "Target");
+                while (prefabItem.id == "Target");
                 
-                creatureToSpawn = cs.prefab.transform;
+                creatureToSpawn = prefabItem.prefab.transform;
             }
             else
             {
@@ -582,11 +582,11 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
 
     void SpawnTurretGun(TFEGPObjectTurret turret, EnemyTurretType turretType, TFEGPShip ship)
     {
-        // Flying turrets cannot carry shields. The type is rerolled among enum values from index 2
+        // Flying turrets cannot carry shields. The type is rerolled among enum values from Cannon
         // upward, because the int Random.Range excludes its upper bound.
         if (ship.shipSubType == EnemySubType.FlyingTurret && turretType == EnemyTurretType.Shield)
         {
-            this.SpawnTurretGun(turret, (EnemyTurretType)Random.Range(2, System.Enum.GetNames(typeof(EnemyTurretType)).Length), ship);
+            this.SpawnTurretGun(turret, (EnemyTurretType)Random.Range((int)EnemyTurretType.Cannon, System.Enum.GetNames(typeof(EnemyTurretType)).Length), ship);
             return;
         }
         
@@ -667,9 +667,8 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         switch (turretType)
         {
             case EnemyTurretType.Random:
-                // Random picks among enum values from index 2 upward, skipping the first two
-                // members.
-                return this.TurretToSpawnDroid(turret,(EnemyTurretType)Random.Range(2, System.Enum.GetNames(typeof(EnemyTurretType)).Length),ship);
+                // Random picks among enum values from Cannon upward, skipping Random and Shield.
+                return this.TurretToSpawnDroid(turret,(EnemyTurretType)Random.Range((int)EnemyTurretType.Cannon, System.Enum.GetNames(typeof(EnemyTurretType)).Length),ship);
             case EnemyTurretType.Shield:
                 // The shield strength prefab depends on difficulty: Easy, Medium and Hard map to
                 // "shield_0", "shield_2" and "shield_4".
@@ -701,8 +700,8 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         switch (turretType)
         {
             case EnemyTurretType.Random:
-                // UFOs only have the types at enum values 2 and 3, chosen 50/50.
-                return this.TurretToSpawnUFO(turret,(EnemyTurretType)(Random.value > 0.5f ? 2:3) ,ship);
+                // UFOs only have the Cannon and Launcher types, chosen 50/50.
+                return this.TurretToSpawnUFO(turret,(Random.value > 0.5f ? EnemyTurretType.Cannon : EnemyTurretType.Launcher) ,ship);
             case EnemyTurretType.Cannon:
                 rand = Random.value;
                 // The three UFO cannon variants each get roughly a third.
@@ -733,8 +732,8 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         }
         
         // Any other requested type, such as a shield, is replaced by a random choice between
-        // values 2 and 3.
-        return this.TurretToSpawnUFO(turret,(EnemyTurretType)(Random.value > 0.5f ? 2:3) ,ship);
+        // Cannon and Launcher.
+        return this.TurretToSpawnUFO(turret,(Random.value > 0.5f ? EnemyTurretType.Cannon : EnemyTurretType.Launcher) ,ship);
     }
     
     public Transform TurretToSpawn(string id, bool isSuper)
@@ -846,7 +845,7 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
     {
         Transform objectToSpawn = null;
         
-        objectToSpawn =  this.prefabSettings.FindPrefabItem($"{"tutorialAsteroid"}", "collectables").prefab.transform;
+        objectToSpawn =  this.prefabSettings.FindPrefabItem("tutorialAsteroid", "collectables").prefab.transform;
         
         Transform creature = PoolManager.Pools[ "Ships" ].Spawn( objectToSpawn );
         
@@ -978,8 +977,6 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
 
         if (destroyableObject.GetType() == typeof(TFEGPShip))
         {
-            var shipType = ((TFEGPShip) destroyableObject).shipSubType;
-
             // The rocket already sitting in the chosen launcher is aimed and fired. SpawnBSRocket
             // then reloads that launcher with a new one. On the third shot (shotCount 3), the
             // super variant is requested.
@@ -1071,8 +1068,8 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
     {
         Transform creatureToSpawn = null;
 
-        // Universe 0 uses the plain asteroid, and any other universe uses the UFO variant.
-        creatureToSpawn =  this.prefabSettings.FindPrefabItem($"{((int)player.Universe == 0? "asteroid": "asteroidUFO")}", "collectables").prefab.transform;
+        // The Droids universe uses the plain asteroid, and any other universe uses the UFO variant.
+        creatureToSpawn =  this.prefabSettings.FindPrefabItem(player.Universe == Universe.Droids ? "asteroid" : "asteroidUFO", "collectables").prefab.transform;
         
         Transform creature = PoolManager.Pools[ "Collectables" ].Spawn( creatureToSpawn );
         
@@ -1082,10 +1079,10 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         
         creature.rotation = creatureToSpawn.rotation;
 
-        TFEGPAsteroid tfEAsteroid = creature.GetComponent<TFEGPAsteroid>();
+        TFEGPAsteroid tfeAsteroid = creature.GetComponent<TFEGPAsteroid>();
         // Passes x as a fraction from -1 to 1 of the half width.
-        tfEAsteroid.Init(rand/halfHorizontalSizeRef);
-        tfEAsteroid.spawnCrystal = spawnCrystal;
+        tfeAsteroid.Init(rand/halfHorizontalSizeRef);
+        tfeAsteroid.spawnCrystal = spawnCrystal;
     }
     
     public void SpawnCrystal(Vector3 spawnPosition, bool fromAsteroid)
@@ -1106,16 +1103,16 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
 
     public void SpawnGPText(string text, Color color, Vector3 position, float directionAngle = 90, float strength = 0.5f,float scale = 1)
     {
-        Transform crystalToSpawn = this.prefabSettings.FindPrefabItem( "gp_text", "collectables").prefab.transform;
-        Transform crystal = PoolManager.Pools[ "Collectables" ].Spawn( crystalToSpawn );
+        Transform gpTextPrefab = this.prefabSettings.FindPrefabItem( "gp_text", "collectables").prefab.transform;
+        Transform gpTextT = PoolManager.Pools[ "Collectables" ].Spawn( gpTextPrefab );
         // Text is lifted to y 5 to draw above gameplay objects.
-        crystal.position = new Vector3(position.x, 5, position.z);
+        gpTextT.position = new Vector3(position.x, 5, position.z);
 
-        crystal.rotation = crystalToSpawn.rotation;
+        gpTextT.rotation = gpTextPrefab.rotation;
         
-        crystal.localScale = Vector3.one * scale;
+        gpTextT.localScale = Vector3.one * scale;
         
-        var fsm = crystal.GetComponent<PlayMakerFSM>();
+        var fsm = gpTextT.GetComponent<PlayMakerFSM>();
 
         // The FSM moves the text strength units in directionAngle degrees on the x–z plane. With
         // the defaults (90°, 0.5), it moves 0.5 along +z and x stays the same.
@@ -1129,7 +1126,7 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         fsm.SendEvent("INIT");
         
         // Returned to the pool after one second, whatever the FSM is doing.
-        StartCoroutine(DespawnGPText(crystal, 1));
+        StartCoroutine(DespawnGPText(gpTextT, 1));
     }
 
     IEnumerator DespawnGPText(Transform gpTextT, float time)
@@ -1150,11 +1147,11 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         creature.position =new Vector3(rand, 2, zSpawningPoint);
         creature.rotation = creatureToSpawn.rotation;
 
-        TFEGPCapsule tfeShip = creature.GetComponent<TFEGPCapsule>();
-        tfeShip.Init();
+        TFEGPCapsule tfeCapsule = creature.GetComponent<TFEGPCapsule>();
+        tfeCapsule.Init();
         
         // Only this overload registers the capsule in activeCapsules.
-        SRSingleton<TFEGP>.Instance.activeCapsules.Add(tfeShip);
+        SRSingleton<TFEGP>.Instance.activeCapsules.Add(tfeCapsule);
     }
     
     public void SpawnCapsule(TFEGPCapsule.CapsuleType capsuleType)
@@ -1167,8 +1164,8 @@ public class TFEGPSpawningManager : SRSingleton<TFEGPSpawningManager>
         creature.position =new Vector3(rand, 2, zSpawningPoint);
         creature.rotation = creatureToSpawn.rotation;
 
-        TFEGPCapsule tfeShip = creature.GetComponent<TFEGPCapsule>();
-        tfeShip.Init(capsuleType);
+        TFEGPCapsule tfeCapsule = creature.GetComponent<TFEGPCapsule>();
+        tfeCapsule.Init(capsuleType);
     }
 
     public Transform SpawnTargetLine(Transform targetWord)

@@ -9,9 +9,7 @@ using UnityEngine;
 public class TFEGPUIMission : MonoBehaviour
 {
     /// <summary>
-    /// Each enum member name is sent verbatim as a PlayMaker event. The wave manager casts mission
-    /// types to MissionState (Timer 1, else 0) and MissionTextState (Boss 0, Counter 1, Timer 2),
-    /// so the first members keep this order.
+    /// Each enum member name is sent verbatim as a PlayMaker event.
     /// </summary>
     public enum MainState { SHOW, HIDE, HIT }
     public enum MissionState { SHOW_SHIP, SHOW_TIMER, HIDE, HIT }

@@ -281,16 +281,16 @@ public class TFEGPWaveManager : SRF.Components.SRSingleton<TFEGPWaveManager>
             case TFEGPMission.MissionType.Timer:
                 reachedTimer = false;
                 
-                float accumulatedTime2 = 0;
+                float totalWaitTime = 0;
                 // Items are added until their summed waits reach allShipsSpawnDuration. At least
                 // one item is always added.
                 do
                 {
                     SpawnItem item = CreateRandomItemUsingListChances();
-                    accumulatedTime2 += item.timeToWait;
+                    totalWaitTime += item.timeToWait;
                         
                     spawnItems.Add(item);
-                } while (accumulatedTime2 < mission.allShipsSpawnDuration);
+                } while (totalWaitTime < mission.allShipsSpawnDuration);
                 
                 AddBlackShips();
                 AddAsteroids();
@@ -737,10 +737,8 @@ public class TFEGPWaveManager : SRF.Components.SRSingleton<TFEGPWaveManager>
             if (i == 0)
             {
                 SRF.Components.SRSingleton<TFEGPUI>.Instance.uiMission.SetMainState(TFEGPUIMission.MainState.SHOW);
-                // The casts pick UI states by their numeric values: 1 for Timer missions, 0
-                // otherwise. The text state is 2 for Timer, 0 for Boss and 1 for Counter.
-                SRF.Components.SRSingleton<TFEGPUI>.Instance.uiMission.SetMissionState((TFEGPUIMission.MissionState)(mission.missionType == TFEGPMission.MissionType.Timer ? 1 : 0));
-                SRF.Components.SRSingleton<TFEGPUI>.Instance.uiMission.SetMissionTextState((TFEGPUIMission.MissionTextState)(mission.missionType == TFEGPMission.MissionType.Timer ? 2 : (mission.missionType == TFEGPMission.MissionType.Boss ? 0 : 1)));
+                SRF.Components.SRSingleton<TFEGPUI>.Instance.uiMission.SetMissionState(mission.missionType == TFEGPMission.MissionType.Timer ? TFEGPUIMission.MissionState.SHOW_TIMER : TFEGPUIMission.MissionState.SHOW_SHIP);
+                SRF.Components.SRSingleton<TFEGPUI>.Instance.uiMission.SetMissionTextState(mission.missionType == TFEGPMission.MissionType.Timer ? TFEGPUIMission.MissionTextState.SET_TIME_LEFT : (mission.missionType == TFEGPMission.MissionType.Boss ? TFEGPUIMission.MissionTextState.SET_BOSSES_LEFT : TFEGPUIMission.MissionTextState.SET_SHIPS_LEFT));
             }
 
             if (spawnItems[i].isAsteroid)
