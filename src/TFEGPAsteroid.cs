@@ -77,8 +77,8 @@ public class TFEGPAsteroid : TFEGPObject
     {
         speed = 1;
 
-        int matches = 0;
-        int matchesRandomRange = 0;
+        int length = 0;
+        int maxLength = 0;
 
         TFEGPWord.Mode mode = TFEGPWord.Mode.Precise;
 
@@ -86,26 +86,26 @@ public class TFEGPAsteroid : TFEGPObject
         if (size <= 3)
         {
             speed *= UnityEngine.Random.Range(3, 4);
-            matches = 1;
+            length = 1;
         }
         else if (size <= 5)
         {
             speed *= UnityEngine.Random.Range(2, 3);
             mode = TFEGPWord.Mode.Range;
-            matches = 1;
-            matchesRandomRange = 2;
+            length = 1;
+            maxLength = 2;
         }
         else
         {
-            matches = 2;
+            length = 2;
         }
 
         var words = GetComponentsInChildren<TFEGPWord>(true);
         for (int i = 0; i < words.Length; i++)
         {
             words[i].mode = mode;
-            words[i].length = matches;
-            words[i].lengthRange = new Vector2Int(matches, matchesRandomRange);
+            words[i].length = length;
+            words[i].lengthRange = new Vector2Int(length, maxLength);
         }
     }
 }

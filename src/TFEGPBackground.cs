@@ -9,7 +9,7 @@ using UnityEngine;
 public class TFEGPBackground : SRSingleton<TFEGPBackground>
 {
     public float speed;
-    float currentSpeed = 0;
+    float scrollTime = 0;
 
     string timeName = "_time";
     string currentBackgroundName = "_currentBackground";
@@ -27,8 +27,8 @@ public class TFEGPBackground : SRSingleton<TFEGPBackground>
 
     private void Update()
     {
-        currentSpeed += speed * Time.deltaTime;
-        material.SetFloat(timeId, currentSpeed);
+        scrollTime += speed * Time.deltaTime;
+        material.SetFloat(timeId, scrollTime);
     }
 
     public void SetSpeed(float multiplier, float animationDuration = 0)
@@ -40,8 +40,8 @@ public class TFEGPBackground : SRSingleton<TFEGPBackground>
         }
         else
         {
-            float _currentSpeed = speed;
-            DOTween.To(() => _currentSpeed, x => _currentSpeed = x, 0.1f * multiplier, animationDuration).OnUpdate(() => speed = _currentSpeed);
+            float currentSpeed = speed;
+            DOTween.To(() => currentSpeed, x => currentSpeed = x, 0.1f * multiplier, animationDuration).OnUpdate(() => speed = currentSpeed);
         }
     }
 

@@ -39,7 +39,7 @@ public class TFEGPCapsule : TFEGPObject
         possibleCapsuleTypes.Clear();
 
         // Weapons are offered only while total charges across the three power-ups are under 9.
-        if ((0 + TFE.gamePlay.PowerUps[TFE.PowerUpTypes.AtomBomb].count + TFE.gamePlay.PowerUps[TFE.PowerUpTypes.Laser].count + TFE.gamePlay.PowerUps[TFE.PowerUpTypes.TimeStop].count) < 9)
+        if ((TFE.gamePlay.PowerUps[TFE.PowerUpTypes.AtomBomb].count + TFE.gamePlay.PowerUps[TFE.PowerUpTypes.Laser].count + TFE.gamePlay.PowerUps[TFE.PowerUpTypes.TimeStop].count) < 9)
         {
             possibleCapsuleTypes.Add(CapsuleType.WEAPONS);
         }
