@@ -476,7 +476,7 @@ public static partial class TFE
                 
                 if (TFEDebugSettings.debug) Debug.Log("OnChar: " + words.Count);
                 
-                bool wrongCharacter = false;
+                bool correctCharacter = false;
                 bool completeWord = false;
                 bool anyRewrite = false;
 
@@ -530,7 +530,7 @@ public static partial class TFE
                         // Once a word reports more matched characters than the shared index, the
                         // key counts as correct. Words that did not advance are then dropped back
                         // to Active below.
-                        if (word.charIndex > charIndex) wrongCharacter = true;
+                        if (word.charIndex > charIndex) correctCharacter = true;
                         if (word.state == WordState.Done) completeWord = true;
                     }
                 }
@@ -548,7 +548,7 @@ public static partial class TFE
                     
                     SM.PlayFX(UnityEngine.Random.value > 0.5f ? "KEY_1" : "KEY_2");
                 }
-                else if (wrongCharacter)
+                else if (correctCharacter)
                 {
                     charIndex++;
 

@@ -230,7 +230,7 @@ public class TFEGP : SRSingleton<TFEGP>
         
         if (asteroidTutorial != null)
         {
-            asteroidTutorial.GetComponent<Rigidbody>().velocity = pause ? new Vector3(0, 0, 0) : new Vector3(0, 0, -5);
+            asteroidTutorial.GetComponent<Rigidbody>().velocity = pause ? Vector3.zero : new Vector3(0, 0, -5);
         }
 
         // timeScale is tweened to 0 or 1. pausing stays true until the tween completes, and Escape

@@ -342,7 +342,7 @@ public static partial class TFE
 
         /// <summary>
         /// Each persisted property caches its value in a nullable field on first read. The setter
-        /// writes to PlayerManager only when the value changes. Mode defaults to 1, which is ARC.
+        /// writes to PlayerManager only when the value changes. Mode defaults to ARC.
         /// </summary>
         public Mode Mode
         {
@@ -360,7 +360,7 @@ public static partial class TFE
             {
                 if (mode == null)
                 {
-                    mode = (Mode)PlayerManager.player.GetInt("MODE", 1);
+                    mode = (Mode)PlayerManager.player.GetInt("MODE", (int)Mode.ARC);
                 }
 
                 return mode.Value;
@@ -381,7 +381,7 @@ public static partial class TFE
             {
                 if (difficulty == null)
                 {
-                    difficulty = (Difficulty)PlayerManager.player.GetInt("DIFFICULTY", 0);
+                    difficulty = (Difficulty)PlayerManager.player.GetInt("DIFFICULTY", (int)Difficulty.Easy);
                 }
 
                 return difficulty.Value;
@@ -444,7 +444,7 @@ public static partial class TFE
             {
                 if (universe == null)
                 {
-                    universe = (Universe)PlayerManager.player.GetInt("UNIVERSE", 0);
+                    universe = (Universe)PlayerManager.player.GetInt("UNIVERSE", (int)Universe.Droids);
                 }
 
                 return universe.Value;
@@ -1010,8 +1010,7 @@ public static partial class TFE
         public PowerUpLevel _level;
         public int _count;
         /// <summary>
-        /// Set to false for mission copies made by Duplicate(false). The shown code never reads
-        /// this field.
+        /// Set to false for mission copies made by Duplicate(false). Nothing reads this field.
         /// </summary>
         [JsonIgnore] private readonly bool save;
         private bool _active;
