@@ -128,11 +128,11 @@ public class ArrowScript : MonoBehaviour
 
         // For example, with move 1 the target is one unit along the arrow's own forward direction.
         transform.Translate ( new Vector3 ( 0, 0, move ), Space.Self );
-        var worldPosition = transform.localPosition;
+        var targetLocalPosition = transform.localPosition;
 
         transform.localPosition = startLocalPosition;
 
-        StartCoroutine ( UnityExtensions.EasePosition ( transform, moveInTime, 0, worldPosition, Space.Self, UnityExtensions.GetEasingFunction ( easeMoveIn ), null, () => {
+        StartCoroutine ( UnityExtensions.EasePosition ( transform, moveInTime, 0, targetLocalPosition, Space.Self, UnityExtensions.GetEasingFunction ( easeMoveIn ), null, () => {
             EffectPointOut ();
         }, UnityExtensions.LoopType.None, false, "EffectPoint", "EffectPoint" ) );
     }
@@ -142,13 +142,13 @@ public class ArrowScript : MonoBehaviour
         var startLocalPosition = transform.localPosition;
 
         transform.Translate ( new Vector3 ( 0, 0, move ) * -1.0f, Space.Self );
-        var worldPosition = transform.localPosition;
+        var targetLocalPosition = transform.localPosition;
 
         transform.localPosition = startLocalPosition;
 
         // Out and In call each other on completion, so the bob repeats until the object is
         // destroyed or disabled.
-        StartCoroutine ( UnityExtensions.EasePosition ( transform, moveOutTime, 0, worldPosition, Space.Self, UnityExtensions.GetEasingFunction ( easeMoveOut ), null, () => {
+        StartCoroutine ( UnityExtensions.EasePosition ( transform, moveOutTime, 0, targetLocalPosition, Space.Self, UnityExtensions.GetEasingFunction ( easeMoveOut ), null, () => {
             EffectPointIn ();
         }, UnityExtensions.LoopType.None, false, "EffectPoint", "EffectPoint" ) );
     }

@@ -118,21 +118,21 @@ public class ArrowScript2D : MonoBehaviour
         // Translating in world space and reading back localPosition gives a local target exactly
         // `move` world units up, whatever the parent's transform; the position is then restored
         // before tweening.
-        Vector3 p1 = transform.localPosition;
+        Vector3 startLocalPosition = transform.localPosition;
         transform.Translate(new Vector3(0, (move), 0), Space.World);
-        Vector3 p2 = transform.localPosition;
-        transform.localPosition = p1;
+        Vector3 targetLocalPosition = transform.localPosition;
+        transform.localPosition = startLocalPosition;
         // In and Out call each other on completion, so the bounce never ends by itself.
-        transform.DOLocalMove(p2, moveInTime).SetEase(easeMoveIn).OnComplete(() => { EffectPointOut(); });
+        transform.DOLocalMove(targetLocalPosition, moveInTime).SetEase(easeMoveIn).OnComplete(() => { EffectPointOut(); });
     }
 
     void EffectPointOut()
     {
-        Vector3 p1 = transform.localPosition;
+        Vector3 startLocalPosition = transform.localPosition;
         transform.Translate(new Vector3(0, (move), 0) * -1, Space.World);
-        Vector3 p2 = transform.localPosition;
-        transform.localPosition = p1;
-        transform.DOLocalMove(p2, moveOutTime).SetEase(easeMoveOut).OnComplete(() => { EffectPointIn(); });
+        Vector3 targetLocalPosition = transform.localPosition;
+        transform.localPosition = startLocalPosition;
+        transform.DOLocalMove(targetLocalPosition, moveOutTime).SetEase(easeMoveOut).OnComplete(() => { EffectPointIn(); });
         // The effect spawns at the top of the bounce, on the arrow's layer.
         if (isOrthographics)
         {

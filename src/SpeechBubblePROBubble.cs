@@ -170,7 +170,7 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		}
 
 		bool finishCalled = false;
-		void DelayCallFinished()
+		void AnimationFinished()
 		{
 			if (finishCalled) return;
 			
@@ -242,8 +242,8 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 
 		// Scale and color run side by side. The first to start triggers the sound, and the first
 		// to finish reports done.
-		DoScaleIn(AnimationStarted, DelayCallFinished);
-		DoColorIn(AnimationStarted, DelayCallFinished);
+		DoScaleIn(AnimationStarted, AnimationFinished);
+		DoColorIn(AnimationStarted, AnimationFinished);
 	}
 
 	public void DoKill()
@@ -335,7 +335,7 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		}
 
 		bool finishCalled = false;
-		void DelayCallFinished()
+		void AnimationFinished()
 		{
 			if (finishCalled) return;
 			
@@ -344,7 +344,7 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 			finishCalled = true;
 		}
 
-		void DoScaleIn(Action started, Action finished)
+		void DoScaleOut(Action started, Action finished)
 		{
 			if (settings.animation.doScaleIn)
 			{
@@ -363,7 +363,7 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 			}
 		}
 
-		void DoColorIn(Action started, Action finished)
+		void DoColorOut(Action started, Action finished)
 		{
 			if (settings.animation.doColorIn)
 			{
@@ -401,8 +401,8 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 			}
 		}
 
-		DoScaleIn(AnimationStarted, DelayCallFinished);
-		DoColorIn(AnimationStarted, DelayCallFinished);
+		DoScaleOut(AnimationStarted, AnimationFinished);
+		DoColorOut(AnimationStarted, AnimationFinished);
 
         // DoKill runs 0.1 s after the longer of the two out animations, so both can end before
         // despawn. With times 0.3 and 0.5 that is 0.6 s.
@@ -429,41 +429,41 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		// offsetVector is then added. MiddleCenter and other anchors use no offset. For UpperLeft
 		// with offset 1, the x drops by 1 and the y rises by 1.
 		void ApplyOffset() {
-			float d = settings.offset;
-			Vector3 g = settings.offsetVector;
+			float offset = settings.offset;
+			Vector3 offsetVector = settings.offsetVector;
 			
 			switch (settings.placement) {
 				case TextAnchor.UpperCenter:
-					_newPos = new Vector3(_newPos.x + g.x, _newPos.y + d + g.y, _newPos.z);
+					_newPos = new Vector3(_newPos.x + offsetVector.x, _newPos.y + offset + offsetVector.y, _newPos.z);
 					break;
 				case TextAnchor.UpperLeft:
-					_newPos = new Vector3(_newPos.x - d + g.x, _newPos.y + d + g.y, _newPos.z);
+					_newPos = new Vector3(_newPos.x - offset + offsetVector.x, _newPos.y + offset + offsetVector.y, _newPos.z);
 					break;
 				case TextAnchor.UpperRight:
-					_newPos = new Vector3(_newPos.x + d + g.x, _newPos.y + d + g.y, _newPos.z);
+					_newPos = new Vector3(_newPos.x + offset + offsetVector.x, _newPos.y + offset + offsetVector.y, _newPos.z);
 					break;
 				case TextAnchor.LowerCenter:
-					_newPos = new Vector3(_newPos.x + g.x, _newPos.y - d + g.y, _newPos.z);
+					_newPos = new Vector3(_newPos.x + offsetVector.x, _newPos.y - offset + offsetVector.y, _newPos.z);
 					break;
 				case TextAnchor.LowerLeft:
-					_newPos = new Vector3(_newPos.x - d + g.x, _newPos.y - d + g.y, _newPos.z);
+					_newPos = new Vector3(_newPos.x - offset + offsetVector.x, _newPos.y - offset + offsetVector.y, _newPos.z);
 					break;
 				case TextAnchor.LowerRight:
-					_newPos = new Vector3(_newPos.x + d + g.x, _newPos.y - d + g.y, _newPos.z);
+					_newPos = new Vector3(_newPos.x + offset + offsetVector.x, _newPos.y - offset + offsetVector.y, _newPos.z);
 					break;
 				case TextAnchor.MiddleRight:
-					_newPos = new Vector3(_newPos.x + d + g.x, _newPos.y + g.y, _newPos.z);
+					_newPos = new Vector3(_newPos.x + offset + offsetVector.x, _newPos.y + offsetVector.y, _newPos.z);
 					break;
 				case TextAnchor.MiddleLeft:
-					_newPos = new Vector3(_newPos.x - d + g.x, _newPos.y + g.y, _newPos.z);
+					_newPos = new Vector3(_newPos.x - offset + offsetVector.x, _newPos.y + offsetVector.y, _newPos.z);
 					break;
 			}
 		}
 		
-		// Without follow, viewportPosition is placed through camera c, and the target is ignored.
+		// Without follow, viewportPosition is placed through the render camera, and the target is ignored.
 		if (!settings.follow || !settings.target)
 		{
-			_newPos = c.ViewportToWorldPoint(settings.viewportPosition);
+			_newPos = renderCamera.ViewportToWorldPoint(settings.viewportPosition);
 		}
 		else
 		{
@@ -474,16 +474,16 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		switch (pool.canvas.renderMode)
 		{
 			// An overlay canvas takes a null camera for the screen-to-local step. The other modes
-			// need camera c.
+			// need the render camera.
 			case RenderMode.ScreenSpaceOverlay:
-				_uiInScreenPosition = RectTransformUtility.WorldToScreenPoint(c, _newPos);
+				_uiInScreenPosition = RectTransformUtility.WorldToScreenPoint(renderCamera, _newPos);
 				RectTransformUtility.ScreenPointToLocalPointInRectangle(pool.canvas.transform as RectTransform, _uiInScreenPosition, null, out _uiInScreenPosition);
 				rt.position = pool.canvas.transform.TransformPoint(_uiInScreenPosition);
 				break;
 			case RenderMode.ScreenSpaceCamera:
 			case RenderMode.WorldSpace:
-				_uiInScreenPosition = RectTransformUtility.WorldToScreenPoint(c, _newPos);
-				RectTransformUtility.ScreenPointToLocalPointInRectangle(pool.canvas.transform as RectTransform, _uiInScreenPosition, c, out _uiInScreenPosition);
+				_uiInScreenPosition = RectTransformUtility.WorldToScreenPoint(renderCamera, _newPos);
+				RectTransformUtility.ScreenPointToLocalPointInRectangle(pool.canvas.transform as RectTransform, _uiInScreenPosition, renderCamera, out _uiInScreenPosition);
 				rt.position = pool.canvas.transform.TransformPoint(_uiInScreenPosition);
 				break;
 		}
@@ -508,46 +508,46 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 	/// </summary>
 	private class BubbleQueue
 	{
-		private Dictionary<string, List<SpeechBubblePROBubble>> q = new Dictionary<string, List<SpeechBubblePROBubble>>();
+		private Dictionary<string, List<SpeechBubblePROBubble>> queues = new Dictionary<string, List<SpeechBubblePROBubble>>();
 
-		public void Enqueue(string queue, SpeechBubblePROBubble bubble)
+		public void Enqueue(string queueName, SpeechBubblePROBubble bubble)
 		{
-			if(string.IsNullOrEmpty(queue)) return;
+			if(string.IsNullOrEmpty(queueName)) return;
 
-			if (!q.ContainsKey(queue)) q.Add(queue, new List<SpeechBubblePROBubble>());
-			if (!q[queue].Contains(bubble)) q[queue].Add(bubble);
+			if (!queues.ContainsKey(queueName)) queues.Add(queueName, new List<SpeechBubblePROBubble>());
+			if (!queues[queueName].Contains(bubble)) queues[queueName].Add(bubble);
 		}
 
-		public int Count(string queue)
+		public int Count(string queueName)
 		{
-			if(string.IsNullOrEmpty(queue)) return 0;
+			if(string.IsNullOrEmpty(queueName)) return 0;
 			
-			if (!q.ContainsKey(queue)) q.Add(queue, new List<SpeechBubblePROBubble>());
+			if (!queues.ContainsKey(queueName)) queues.Add(queueName, new List<SpeechBubblePROBubble>());
 
-			return q[queue].Count;
+			return queues[queueName].Count;
 		}
 
-		public SpeechBubblePROBubble FirstOrDefault(string queue)
+		public SpeechBubblePROBubble FirstOrDefault(string queueName)
 		{
-			if(string.IsNullOrEmpty(queue)) return null;
+			if(string.IsNullOrEmpty(queueName)) return null;
 			
-			if (!q.ContainsKey(queue)) q.Add(queue, new List<SpeechBubblePROBubble>());
+			if (!queues.ContainsKey(queueName)) queues.Add(queueName, new List<SpeechBubblePROBubble>());
 
-			return q[queue].FirstOrDefault();
+			return queues[queueName].FirstOrDefault();
 		}
 
-		public void Remove(string queue, SpeechBubblePROBubble bubble)
+		public void Remove(string queueName, SpeechBubblePROBubble bubble)
 		{
-			if(string.IsNullOrEmpty(queue)) return;
+			if(string.IsNullOrEmpty(queueName)) return;
 			
-			if (!q.ContainsKey(queue)) q.Add(queue, new List<SpeechBubblePROBubble>());
-			if (q[queue].Contains(bubble)) q[queue].Remove(bubble);
+			if (!queues.ContainsKey(queueName)) queues.Add(queueName, new List<SpeechBubblePROBubble>());
+			if (queues[queueName].Contains(bubble)) queues[queueName].Remove(bubble);
 		}
 	}
 
 	public SpeechBubblePROCanvasPool pool;
 
-	Camera c;
+	Camera renderCamera;
 
 	bool initialized = false;
 
@@ -585,7 +585,7 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		iBubbleControl?.SetCorner(this.settings.corner);
 		
 		// Uses the canvas's world camera if it has one, and Camera.main if not.
-		c = pool.canvas.worldCamera != null ? pool.canvas.worldCamera : Camera.main;
+		renderCamera = pool.canvas.worldCamera != null ? pool.canvas.worldCamera : Camera.main;
 
 		visibility = GetVisibility();
 
@@ -616,8 +616,8 @@ public class SpeechBubblePROBubble : MonoBehaviour, ISBProBubble
 		
 		// Must run before settings is replaced below, because it needs the old queue name.
 		queue.Remove(settings.queue, this);
-		var pp = queue.FirstOrDefault(settings.queue);
-        if (pp != null) pp.onHold = false;
+		var nextBubble = queue.FirstOrDefault(settings.queue);
+        if (nextBubble != null) nextBubble.onHold = false;
 			
 		initialized = false;
 		isAlive = false;

@@ -210,19 +210,19 @@ public class SpineBoundingBox : MonoBehaviour
 
                 // Stored on this instance, so this instance's LateUpdate applies it and refreshes
                 // the new selection's windows.
-                select = instances[i];
+                pendingSelection = instances[i];
             }
         }
     }
 
-    private SpineBoundingBox select;
+    private SpineBoundingBox pendingSelection;
     
     void LateUpdate()
     {
-        if (select)
+        if (pendingSelection)
         {
-            selected = select;
-            select = null;
+            selected = pendingSelection;
+            pendingSelection = null;
             
             selected.UpdateWindows();
         }

@@ -22,7 +22,7 @@ public class SpineFollowSlotColor : MonoBehaviour
 
     private Slot slot;
     
-    private Color c;
+    private Color slotColor;
 
     void Awake()
     {
@@ -54,26 +54,26 @@ public class SpineFollowSlotColor : MonoBehaviour
             return;
         }
         
-        c = slot.GetColor();
+        slotColor = slot.GetColor();
 
         if (tmp)
         {
-            tmp.color = onlyAlpha ? new Color(tmp.color.r, tmp.color.g, tmp.color.b, c.a) : c;
+            tmp.color = onlyAlpha ? new Color(tmp.color.r, tmp.color.g, tmp.color.b, slotColor.a) : slotColor;
         }
         
         if (tmpUI)
         {
-            tmpUI.color = onlyAlpha ? new Color(tmpUI.color.r, tmpUI.color.g, tmpUI.color.b, c.a) : c;
+            tmpUI.color = onlyAlpha ? new Color(tmpUI.color.r, tmpUI.color.g, tmpUI.color.b, slotColor.a) : slotColor;
         }
         
         if (spriteRenderer)
         {
-            spriteRenderer.color = onlyAlpha ? new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, c.a) : c;
+            spriteRenderer.color = onlyAlpha ? new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, slotColor.a) : slotColor;
         }
         
         if (image)
         {
-            image.color = onlyAlpha ? new Color(image.color.r, image.color.g, image.color.b, c.a) : c;
+            image.color = onlyAlpha ? new Color(image.color.r, image.color.g, image.color.b, slotColor.a) : slotColor;
         }
     }
 }

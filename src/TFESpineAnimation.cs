@@ -199,7 +199,7 @@ public class TFESpineAnimation : MonoBehaviour, TFEPropagator.ITFEPropagator < T
 		PlayAnimation ( prevAnimationState, command );
 	}
 
-	void PlayAnimationInternal ( string name, string nameLoop, int track, SpineCommand nameCommand = SpineCommand.Set )
+	void PlayAnimationInternal ( string name, string nameLoop, int track, SpineCommand command = SpineCommand.Set )
 	{
 		if ( debug ) Debug.Log ( "PlayAnimationInternal: " + gameObject.name );
 		
@@ -214,7 +214,7 @@ public class TFESpineAnimation : MonoBehaviour, TFEPropagator.ITFEPropagator < T
 
 		if ( animation == null )
         {
-			switch ( nameCommand )
+			switch ( command )
             {
 				case SpineCommand.Add:
 					if ( debug ) Debug.Log ( "AddAnimation: " + animationLoop.Name );
@@ -230,7 +230,7 @@ public class TFESpineAnimation : MonoBehaviour, TFEPropagator.ITFEPropagator < T
 			return;
         }
 		
-		switch ( nameCommand )
+		switch ( command )
         {
 			case SpineCommand.Add:
 				if ( debug ) Debug.Log ( "AddAnimation: " + animation.Name );
