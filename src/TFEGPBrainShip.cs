@@ -305,11 +305,11 @@ public class TFEGPBrainShip : SRSingleton<TFEGPBrainShip>
     {
         if (other.CompareTag("Destroyable"))
         {
-            TFEGPObject obj = other.GetComponent<TFEGPObject>();
-            DoDamage(obj, TFE.gamePlay.DamagePlayerShip);
+            TFEGPObject destroyable = other.GetComponent<TFEGPObject>();
+            DoDamage(destroyable, TFE.gamePlay.DamagePlayerShip);
             // Text angle 135 is used for objects on the left side (x < 0) and 45 for those on the
             // right.
-            TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.hearthIconCode + " -" + obj.GetTotalCharactersLeft(), Color.red, other.transform.position, other.transform.position.x < 0 ? 135 : 45, 1, 1.5f);
+            TFEGPSpawningManager.Instance.SpawnGPText(TFE.gamePlay.hearthIconCode + " -" + destroyable.GetTotalCharactersLeft(), Color.red, other.transform.position, other.transform.position.x < 0 ? 135 : 45, 1, 1.5f);
         }
     }
 

@@ -21,8 +21,8 @@ public class TFEGPBrainShipProjectile : MonoBehaviour, TFE.IPowerUp
     [ReadOnlyAttribute] public Transform originT;
     [ReadOnlyAttribute] public Transform targetT;
     Vector3[] path;
-    float position;
-    float pathLenght;
+    float distanceTravelled;
+    float pathLength;
     float normalizedPosition;
     public Action onCollision;
     bool active;
@@ -35,11 +35,11 @@ public class TFEGPBrainShipProjectile : MonoBehaviour, TFE.IPowerUp
     /// <summary>
     /// Must be called before the projectile moves; Update does nothing until active is set here.
     /// </summary>
-    public void SetTarget(Transform o, Transform t, bool isFourthShoot)
+    public void SetTarget(Transform origin, Transform target, bool isFourthShoot)
     {
         active = true;
-        originT = o;
-        targetT = t;
+        originT = origin;
+        targetT = target;
 
         switch (projectileType)
         {
@@ -63,7 +63,7 @@ public class TFEGPBrainShipProjectile : MonoBehaviour, TFE.IPowerUp
                 break;
         }
 
-        position = 0;
+        distanceTravelled = 0;
         normalizedPosition = 0;
 
         if (isFourthShoot)
@@ -130,16 +130,16 @@ public class TFEGPBrainShipProjectile : MonoBehaviour, TFE.IPowerUp
         switch (projectileType)
         {
             case ProjectileType.Laser:
-                position += baseSpeed * multiplier * Time.deltaTime;
+                distanceTravelled += baseSpeed * multiplier * Time.deltaTime;
                 path[1] = targetT.position;
-                pathLenght = iTween.PathLength(path);
+                pathLength = iTween.PathLength(path);
                 // Progress is distance travelled over current path length, clamped to 0–1, so a
                 // moving target changes the remaining fraction.
-                normalizedPosition = Mathf.Clamp01(position / pathLenght);
+                normalizedPosition = Mathf.Clamp01(distanceTravelled / pathLength);
                 iTween.PutOnPath(transform, path, normalizedPosition);
                 break;
             case ProjectileType.Rocket:
-                position += baseSpeed * multiplier * Time.deltaTime * speedCurve.Evaluate(normalizedPosition);
+                distanceTravelled += baseSpeed * multiplier * Time.deltaTime * speedCurve.Evaluate(normalizedPosition);
                 path[3] = targetT.position;
                 var distanceX = path[3].x - path[0].x;
                 var distanceZ = path[3].z - path[0].z;
@@ -152,12 +152,12 @@ public class TFEGPBrainShipProjectile : MonoBehaviour, TFE.IPowerUp
                     path[i].y = 0.5f;
                 }
 
-                pathLenght = iTween.PathLength(path);
-                normalizedPosition = Mathf.Clamp01(position / pathLenght);
+                pathLength = iTween.PathLength(path);
+                normalizedPosition = Mathf.Clamp01(distanceTravelled / pathLength);
                 iTween.PutOnPath(transform, path, normalizedPosition);
                 // Looks one frame ahead along the path so the rocket faces its direction of
                 // travel.
-                transform.LookAt(iTween.PointOnPath(path, (position + baseSpeed * multiplier * Time.deltaTime) / pathLenght));
+                transform.LookAt(iTween.PointOnPath(path, (distanceTravelled + baseSpeed * multiplier * Time.deltaTime) / pathLength));
                 break;
         }
 

@@ -28,13 +28,13 @@ public class TFEGPObject : MonoBehaviour {
     {
         get
         {
-            int score = 0;
+            int totalLength = 0;
             var words = GetComponentsInChildren<TFEGPWord>(true);
             for (int i = 0; i < words.Length; i++)
             {
-                score += words[i].wordLength;
+                totalLength += words[i].wordLength;
             }
-            return score;
+            return totalLength;
         }
     }
     [ReadOnlyAttribute]
@@ -159,7 +159,7 @@ public class TFEGPObject : MonoBehaviour {
 
         layers.Initialize(true, OnPartDestroyed);
         TFEPropagator.Propagate<TFESpineAnimation>(gameObject, TFEPropagator.PropagationType.Children, TFEPropagator.Events.A, 1);
-        TFEPropagator.Propagate<TFEGPObjectPart>(gameObject, TFEPropagator.PropagationType.Children, TFEPropagator.Events.A, 1);
+        TFEPropagator.Propagate<TFEGPObjectPart>(gameObject, TFEPropagator.PropagationType.Children, TFEPropagator.Events.A, (int)TFE.EnemyState.Active);
 
         // A root with no parts counts as fully destroyed, so its part-blocked layers start enabled
         // at once instead of waiting for a destroy that can never happen.

@@ -106,14 +106,14 @@ public class TFEGPObjectPart : MonoBehaviour, TFEPropagator.ITFEPropagator<TFEGP
         // The exact runtime type is compared, so a subclass of these types falls through to the
         // plain explosion.
         if (parentObject.GetType() == typeof(TFEGPProjectile)) {
-            TFEGPProjectile p = (TFEGPProjectile)parentObject;
-            TFEGPVfx.Instance.SpawnExplosionAt(word.partPositionT.position, p.previousPosition, transform.position);
+            TFEGPProjectile projectile = (TFEGPProjectile)parentObject;
+            TFEGPVfx.Instance.SpawnExplosionAt(word.partPositionT.position, projectile.previousPosition, transform.position);
         } else if (parentObject.GetType() == typeof(TFEGPShip)) {
-            TFEGPShip s = (TFEGPShip)parentObject;
-            TFEGPVfx.Instance.SpawnExplosionAt(word.partPositionT.position, s.navMeshAgent.velocity / 3f);
+            TFEGPShip ship = (TFEGPShip)parentObject;
+            TFEGPVfx.Instance.SpawnExplosionAt(word.partPositionT.position, ship.navMeshAgent.velocity / 3f);
         } else if (parentObject.GetType() == typeof(TFEGPAsteroid)) {
-            TFEGPAsteroid s = (TFEGPAsteroid)parentObject;
-            TFEGPVfx.Instance.SpawnExplosionAt(transform.position, s.rb.velocity / 3f);
+            TFEGPAsteroid asteroid = (TFEGPAsteroid)parentObject;
+            TFEGPVfx.Instance.SpawnExplosionAt(transform.position, asteroid.rb.velocity / 3f);
         } else {
             TFEGPVfx.Instance.SpawnExplosionAt(transform.position);
         }

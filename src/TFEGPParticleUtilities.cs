@@ -17,9 +17,9 @@ public class TFEGPParticleUtilities : MonoBehaviour
 			Color.RGBToHSV(color, out h, out s, out v);
 
 			var main = particles[i].main;
-			float t1, t2, t3;
-			Color.RGBToHSV(main.startColor.color, out t1, out t2, out t3);
-			main.startColor = Color.HSVToRGB(h, t2, t3);
+			float startH, startS, startV;
+			Color.RGBToHSV(main.startColor.color, out startH, out startS, out startV);
+			main.startColor = Color.HSVToRGB(h, startS, startV);
 			
 			var col = particles[i].colorOverLifetime;
 			if (col.enabled)

@@ -190,7 +190,7 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
 
     private float laserExplosionFeedbackLeftValue;
     private float laserExplosionFeedbackRightValue;
-    private int animatingLaserExplosionFeedback;
+    private int runningLaserExplosionFeedbacks;
 
     private float timeStopFeedbackValue;
     private bool animatingTimeStopFeedback;
@@ -255,7 +255,7 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
     }
 
     void UpdateLaserExplosionFeedback() {
-        if (animatingLaserExplosionFeedback == 0) return;
+        if (runningLaserExplosionFeedbacks == 0) return;
         laserExplosionFeedbackMat.SetFloat(feedbackLeftId, laserExplosionFeedbackLeftValue);
         laserExplosionFeedbackMat.SetFloat(feedbackRightId, laserExplosionFeedbackRightValue);
     }
@@ -264,7 +264,7 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
         
         // Each flash is counted while it runs, so the material updates until the last one, of
         // either side, has finished.
-        animatingLaserExplosionFeedback++;
+        runningLaserExplosionFeedbacks++;
 
         if (left) {
 
@@ -276,7 +276,7 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
                     DOTween.To(()=> laserExplosionFeedbackLeftValue, x=> laserExplosionFeedbackLeftValue = x, 0f, 4f)
                         .SetDelay(.5f)
                         .SetEase(Ease.OutCubic)
-                        .OnComplete(()=> animatingLaserExplosionFeedback--);
+                        .OnComplete(()=> runningLaserExplosionFeedbacks--);
                 });
             
         } else {
@@ -289,7 +289,7 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
                     DOTween.To(()=> laserExplosionFeedbackRightValue, x=> laserExplosionFeedbackRightValue = x, 0f, 4f)
                         .SetDelay(.5f)
                         .SetEase(Ease.OutCubic)
-                        .OnComplete(()=> animatingLaserExplosionFeedback--);
+                        .OnComplete(()=> runningLaserExplosionFeedbacks--);
                 });
 
             
@@ -347,15 +347,15 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
         }
 
         Transform explosionPrefab = prefabSettings.RandomPrefabItem("vfx_explosions").prefab.transform;
-        Transform go = PoolManager.Pools["VFX"].Spawn(explosionPrefab, targetPosition, Quaternion.identity);
-        go.localScale = Vector3.one * scale;
+        Transform explosionT = PoolManager.Pools["VFX"].Spawn(explosionPrefab, targetPosition, Quaternion.identity);
+        explosionT.localScale = Vector3.one * scale;
 		
 		// Drift is horizontal only, with Y dropped, along origin to target at a fixed 0.6 units
 		// per second; if the points coincide in XZ, normalized gives zero and there is no drift.
-		Vector3 d = (new Vector3(targetP.x, 0f, targetP.z) - new Vector3(originP.x, 0f, originP.z)).normalized;
+		Vector3 driftDirection = (new Vector3(targetP.x, 0f, targetP.z) - new Vector3(originP.x, 0f, originP.z)).normalized;
         // This overload, like the speed overload, assumes the pooled prefab has a Rigidbody.
-        go.GetComponent<Rigidbody>().velocity = 0.6f * d;
-        StartCoroutine(DespawnVFXCO(go, 3));
+        explosionT.GetComponent<Rigidbody>().velocity = 0.6f * driftDirection;
+        StartCoroutine(DespawnVFXCO(explosionT, 3));
     }
 
     public void SpawnExplosionAt(Vector3 targetPosition, Vector3 speed, float scale = 1f) {
@@ -365,10 +365,10 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
         }
 
         Transform explosionPrefab = prefabSettings.RandomPrefabItem("vfx_explosions").prefab.transform;
-        Transform go = PoolManager.Pools["VFX"].Spawn(explosionPrefab, targetPosition, Quaternion.identity);
-        go.localScale = Vector3.one * scale;
-        go.GetComponent<Rigidbody>().velocity = 2f * speed;
-        StartCoroutine(DespawnVFXCO(go, 3));
+        Transform explosionT = PoolManager.Pools["VFX"].Spawn(explosionPrefab, targetPosition, Quaternion.identity);
+        explosionT.localScale = Vector3.one * scale;
+        explosionT.GetComponent<Rigidbody>().velocity = 2f * speed;
+        StartCoroutine(DespawnVFXCO(explosionT, 3));
     }
 
     public void SpawnExplosionAt(Vector3 targetPosition, float scale = 1f) {
@@ -378,9 +378,9 @@ public class TFEGPVfx : SRSingleton<TFEGPVfx> {
         }
 
         Transform explosionPrefab = prefabSettings.RandomPrefabItem("vfx_explosions").prefab.transform;
-		Transform go = PoolManager.Pools["VFX"].Spawn(explosionPrefab, targetPosition, Quaternion.identity);
-		go.localScale = Vector3.one * scale;
-        StartCoroutine(DespawnVFXCO(go, 3));
+		Transform explosionT = PoolManager.Pools["VFX"].Spawn(explosionPrefab, targetPosition, Quaternion.identity);
+		explosionT.localScale = Vector3.one * scale;
+        StartCoroutine(DespawnVFXCO(explosionT, 3));
     }
 
     IEnumerator DespawnVFXCO(Transform vfxT, float delay) {

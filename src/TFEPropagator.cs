@@ -34,16 +34,16 @@ public class TFEPropagator
         switch (propagationType)
         {
             case PropagationType.Children:
-                var ITFEPropagatorsChildren = originGO.GetComponentsInChildren<ITFEPropagator<T>>();
-                for (int i1 = 0; i1 < ITFEPropagatorsChildren.Length; i1++)
+                var propagators = originGO.GetComponentsInChildren<ITFEPropagator<T>>();
+                for (int i = 0; i < propagators.Length; i++)
                 {
                     switch (ev)
                     {
                         case Events.A:
-                            ITFEPropagatorsChildren[i1].EventA();
+                            propagators[i].EventA();
                             break;
                         case Events.B:
-                            ITFEPropagatorsChildren[i1].EventB();
+                            propagators[i].EventB();
                             break;
                     }
                 }
@@ -59,16 +59,16 @@ public class TFEPropagator
         switch (propagationType)
         {
             case PropagationType.Children:
-                var ITFEPropagatorsChildren = originGO.GetComponentsInChildren<ITFEPropagator<T>>();
-                for (int i1 = 0; i1 < ITFEPropagatorsChildren.Length; i1++)
+                var propagators = originGO.GetComponentsInChildren<ITFEPropagator<T>>();
+                for (int i = 0; i < propagators.Length; i++)
                 {
                     switch (ev)
                     {
                         case Events.A:
-                            ITFEPropagatorsChildren[i1].EventA(arg);
+                            propagators[i].EventA(arg);
                             break;
                         case Events.B:
-                            ITFEPropagatorsChildren[i1].EventB(arg);
+                            propagators[i].EventB(arg);
                             break;
                     }
                 }
