@@ -88,10 +88,10 @@ public class ForieroEditorHelper : MonoBehaviour
 				if (Physics.Raycast(Camera.main.ScreenPointToRay(new Vector2(e.mousePosition.x, Screen.height - e.mousePosition.y)), out hit, 100))
 				{
 					pickedObject = hit.transform;
-					Vector3 camp = Camera.main.WorldToScreenPoint(pickedObject.position);
+					Vector3 objectScreenPos = Camera.main.WorldToScreenPoint(pickedObject.position);
 					// Offset between the click and the object's screen position keeps the object
 					// from jumping to the cursor while dragging.
-					mouseOffset = new Vector2(e.mousePosition.x, Screen.height - e.mousePosition.y) - new Vector2(camp.x, camp.y);
+					mouseOffset = new Vector2(e.mousePosition.x, Screen.height - e.mousePosition.y) - new Vector2(objectScreenPos.x, objectScreenPos.y);
 				}
 				else
 				{
@@ -114,7 +114,7 @@ public class ForieroEditorHelper : MonoBehaviour
 
 		if (mouseDown && pickedObject && !keyUp && !keyDown)
 		{
-			float zz = pickedObject.position.z;
+			float originalZ = pickedObject.position.z;
 			Vector3 localPixelPos = Vector3.zero;
 			snapPosition = new Vector2(Mathf.RoundToInt(e.mousePosition.x - mouseOffset.x), Mathf.RoundToInt(Screen.height - e.mousePosition.y - mouseOffset.y));
 			
@@ -144,7 +144,7 @@ public class ForieroEditorHelper : MonoBehaviour
 			{
 				// The screen-to-world conversion can change z, so the original depth is restored
 				// to keep layer order.
-				pickedObject.position = new Vector3(pickedObject.position.x, pickedObject.position.y, zz);
+				pickedObject.position = new Vector3(pickedObject.position.x, pickedObject.position.y, originalZ);
 			}
 
 			pickedObject.CorrectPixelPosition();

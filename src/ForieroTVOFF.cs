@@ -84,7 +84,7 @@ public class ForieroTVOFF : MonoBehaviour {
 		Application.Quit();
 	}
 
-	bool doEffect = false;
+	bool effectStarted = false;
 	void DoEffect()
 	{
 		// The picture first shrinks vertically to a line of lineHeight over 70% of effectTime,
@@ -108,7 +108,7 @@ public class ForieroTVOFF : MonoBehaviour {
 
 		colorTween = DOVirtual.Float(0, 1, effectTime, a =>
 		{
-			doEffect = true;
+			effectStarted = true;
 			clr = clr.Alfa(a);
 		}).OnComplete(() =>
 		{
@@ -134,7 +134,7 @@ public class ForieroTVOFF : MonoBehaviour {
 	
 	void OnGUI()
 	{
-		if (!doEffect) return;
+		if (!effectStarted) return;
 		
 		if (!drawForiero)
 		{

@@ -22,7 +22,7 @@ public class KeyCodeLog : MonoBehaviour
     public bool logAPPLanguage = true;
 
     private string logText = "";
-    string text = "";
+    string history = "";
 
     void OnGUI()
     {
@@ -59,11 +59,11 @@ public class KeyCodeLog : MonoBehaviour
             {
                 // Newest entry goes first, and the text keeps growing for as long as the component
                 // runs.
-                text = logText + System.Environment.NewLine + text;
+                history = logText + System.Environment.NewLine + history;
             }
 
             // Leaves the bottom 100 pixels of the screen uncovered.
-            GUI.TextArea(new Rect(0, 0, Screen.width, Screen.height-100), text);
+            GUI.TextArea(new Rect(0, 0, Screen.width, Screen.height-100), history);
         }
     }
 }

@@ -40,9 +40,9 @@ public class WPServerSettings : WelraNo.Settings.Settings<WPServerSettings>, ISe
 
 		// Creates the prefs object on demand so the fetch flags below always have a target.
 		if ( !WULoginPrefs.Instance ) {
-			var GO = new GameObject ( "WULoginPrefs" );
-			GO.AddComponent<WULoginPrefs> ();
-			GameObject.DontDestroyOnLoad ( GO );
+			var prefsObject = new GameObject ( "WULoginPrefs" );
+			prefsObject.AddComponent<WULoginPrefs> ();
+			GameObject.DontDestroyOnLoad ( prefsObject );
 		}
 
 		WULoginPrefs.Instance.fetch_username = instance.fetch_username;

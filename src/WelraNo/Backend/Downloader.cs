@@ -40,7 +40,7 @@ namespace WelraNo.Backend
         /// </summary>
         public System.IDisposable LoadBytesFromDiscOrDownload( string fileId, string url, Action<byte[]> result, Action<float> progress = null, string serverSideHash = null, bool cacheFile = true, bool forceDownload = false, bool saveToDisc=true,Action<string> saved=null )
         {
-            System.IDisposable cust = null;
+            System.IDisposable subscription = null;
 
             if ( string.IsNullOrEmpty( fileId ) || string.IsNullOrEmpty( url ) )
             {
@@ -53,14 +53,14 @@ namespace WelraNo.Backend
                 // and returns null.
                 progress?.Invoke( 1.0f );
                 result?.Invoke( null );
-                return cust;
+                return subscription;
             }
 
             if ( bytesCache.ContainsKey( fileId ) )
             {
                 byte[] bytes = bytesCache[ fileId ];
 
-                cust = UniRx.Observable.Start( () => {
+                subscription = UniRx.Observable.Start( () => {
                     // An empty hash accepts any cached copy. MD5 returns lowercase hex and the
                     // match is exact, so the server hash must be lowercase too.
                     return string.IsNullOrEmpty( serverSideHash ) || serverSideHash == MD5(bytes);
@@ -82,7 +82,7 @@ namespace WelraNo.Backend
             }
             else if( UnifiedIO.File.Exists( id + "_" + fileId ) && ( !forceDownload ) )
             {
-                cust = UniRx.Observable.Start( () =>
+                subscription = UniRx.Observable.Start( () =>
                 {
                     // Observable.Start may run off the calling thread, so every access to this set
                     // is locked.
@@ -130,7 +130,7 @@ namespace WelraNo.Backend
             else
             {
                 var notifier = new UniRx.ScheduledNotifier<float>(); notifier.Subscribe( x => progress?.Invoke( x ) );
-                cust = UniRx.ObservableWWW.GetAndGetBytes( url, null, notifier ).Subscribe(downloadedBytes => 
+                subscription = UniRx.ObservableWWW.GetAndGetBytes( url, null, notifier ).Subscribe(downloadedBytes => 
                 {
                     if ( cacheFile ) { bytesCache[ fileId ] = downloadedBytes; }
 
@@ -161,7 +161,7 @@ namespace WelraNo.Backend
                 }, ex => { Debug.LogException( ex ); result?.Invoke( null ); } );
             }
 
-            return cust;
+            return subscription;
         }
 
         public string MD5( byte[] inputBytes )

@@ -108,20 +108,20 @@ namespace WelraNo.Spine
         /// </summary>
         public static TrackEntry ApplySpineAnimationItem(this AnimationState state, SpineAnimationItem item)
         {
-            TrackEntry lastAnimEntry = null;
+            TrackEntry firstEntry = null;
 
-            if (item == null) return lastAnimEntry;
+            if (item == null) return firstEntry;
 
-            // loop counts the extra plays after the first one. Single with loopCount 3 gives 2
+            // extraPlays counts the plays after the first one. Single with loopCount 3 gives 2
             // extras. Infinite gives none because the first entry already loops.
-            var loop = 1;
+            var extraPlays = 1;
             switch (item.loopType)
             {
-                case SpineAnimationItem.LoopEnum.Single: loop = item.loopCount - 1; break;
+                case SpineAnimationItem.LoopEnum.Single: extraPlays = item.loopCount - 1; break;
                 // Random.Range with ints excludes the max, so this plays from loopCountMIN up to
                 // loopCountMAX - 1 times.
-                case SpineAnimationItem.LoopEnum.Range: loop = UnityEngine.Random.Range(item.loopCountMIN, item.loopCountMAX) - 1; break;
-                case SpineAnimationItem.LoopEnum.Infinite: loop = 0; break;
+                case SpineAnimationItem.LoopEnum.Range: extraPlays = UnityEngine.Random.Range(item.loopCountMIN, item.loopCountMAX) - 1; break;
+                case SpineAnimationItem.LoopEnum.Infinite: extraPlays = 0; break;
             }
 
             switch (item.command)
@@ -129,24 +129,24 @@ namespace WelraNo.Spine
                 case SpineAnimationItem.CommandEnum.Add:
                     if (string.IsNullOrEmpty(item.animation))
                     {
-                        lastAnimEntry = state.AddEmptyAnimation(item.track, state.Data.DefaultMix, 0);
+                        firstEntry = state.AddEmptyAnimation(item.track, state.Data.DefaultMix, 0);
                     }
                     else
                     {
                         // An instance method wins over an extension method, so this calls Spine's
                         // own AddAnimation. Its delay counts from the last queued entry, not from
                         // now.
-                        lastAnimEntry = state.AddAnimation(item.track, item.animation, item.loopType == SpineAnimationItem.LoopEnum.Infinite, 0);
+                        firstEntry = state.AddAnimation(item.track, item.animation, item.loopType == SpineAnimationItem.LoopEnum.Infinite, 0);
                     }
                     break;
                 case SpineAnimationItem.CommandEnum.Set:
                     if (string.IsNullOrEmpty(item.animation))
                     {
-                        lastAnimEntry = state.SetEmptyAnimation(item.track, state.Data.DefaultMix);
+                        firstEntry = state.SetEmptyAnimation(item.track, state.Data.DefaultMix);
                     }
                     else
                     {
-                        lastAnimEntry = state.SetAnimation(item.track, item.animation, item.loopType == SpineAnimationItem.LoopEnum.Infinite);
+                        firstEntry = state.SetAnimation(item.track, item.animation, item.loopType == SpineAnimationItem.LoopEnum.Infinite);
                     }
                     break;
                 default: break;
@@ -156,8 +156,8 @@ namespace WelraNo.Spine
             {
                 // A loopCount of 0 gives -1, which clamps to no extras. The cap keeps a bad count
                 // from queueing more than 255 entries.
-                loop = Mathf.Clamp(loop, 0, 255);
-                for (var i = 0; i < loop; i++)
+                extraPlays = Mathf.Clamp(extraPlays, 0, 255);
+                for (var i = 0; i < extraPlays; i++)
                 {
                     state.AddAnimation(item.track, item.animation, false, 0);
                 }
@@ -165,10 +165,10 @@ namespace WelraNo.Spine
 
             // Only the first entry gets the item's timeScale and alpha. The repeats queued above
             // keep Spine's defaults.
-            lastAnimEntry.TimeScale = item.timeScale;
-            lastAnimEntry.Alpha = item.alpha;
+            firstEntry.TimeScale = item.timeScale;
+            firstEntry.Alpha = item.alpha;
 
-            return lastAnimEntry;
+            return firstEntry;
         }
 
         /// <summary>
@@ -218,10 +218,10 @@ namespace WelraNo.Spine
                 // Chooses at random among the least-used items and bumps the chosen one. Every
                 // item is used once before any item repeats.
                 case PickupItemEnum.CycleRandom:
-                    var firstAvailable1 = items
+                    var leastUsedItems = items
                         .Where(i => i.pickupCounter == minPickupCounter);
 
-                    newAnimItem = firstAvailable1.ElementAt(UnityEngine.Random.Range(0, firstAvailable1.Count()));
+                    newAnimItem = leastUsedItems.ElementAt(UnityEngine.Random.Range(0, leastUsedItems.Count()));
 
                     newAnimItem.pickupCounter++;
                     break;
@@ -229,10 +229,10 @@ namespace WelraNo.Spine
                 // count. Example: counters [1,1,0] pick the third item, then [1,1,1] pick the
                 // first.
                 case PickupItemEnum.Cycle:
-                    var firstAvaible2 = items
+                    var fromFirstLeastUsed = items
                         .SkipWhile(i => i.pickupCounter > minPickupCounter);
 
-                    newAnimItem = firstAvaible2.FirstOrDefault() ?? items.First();
+                    newAnimItem = fromFirstLeastUsed.FirstOrDefault() ?? items.First();
 
                     newAnimItem.pickupCounter++;
                     break;
@@ -282,18 +282,18 @@ namespace WelraNo.Spine
 
                     break;
                 case PickupItemEnum.CycleRandom:
-                    var firstAvailable1 = items
+                    var leastUsedItems = items
                         .Where(i => i.pickupCounter == minPickupCounter);
 
-                    newAnimItem = firstAvailable1.ElementAt(UnityEngine.Random.Range(0, firstAvailable1.Count()));
+                    newAnimItem = leastUsedItems.ElementAt(UnityEngine.Random.Range(0, leastUsedItems.Count()));
 
                     newAnimItem.pickupCounter++;
                     break;
                 case PickupItemEnum.Cycle:
-                    var firstAvaible2 = items
+                    var fromFirstLeastUsed = items
                         .SkipWhile(i => i.pickupCounter > minPickupCounter);
 
-                    newAnimItem = firstAvaible2.FirstOrDefault() ?? items.First();
+                    newAnimItem = fromFirstLeastUsed.FirstOrDefault() ?? items.First();
 
                     newAnimItem.pickupCounter++;
                     break;
@@ -452,14 +452,14 @@ namespace WelraNo.Spine
                 // If no skin is set, this falls back to the data asset's default skin.
                 if (skin == null) skin = skeletonAnimation.SkeletonDataAsset.GetSkeletonData(true).DefaultSkin;
 
-                var items = new List<Skin.SkinEntry>();
-                var slot = skeletonAnimation.Skeleton.FindSlotIndex(slotName);
-                skin.GetAttachments(slot, items);
-                foreach (var i in items)
+                var entries = new List<Skin.SkinEntry>();
+                var slotIndex = skeletonAnimation.Skeleton.FindSlotIndex(slotName);
+                skin.GetAttachments(slotIndex, entries);
+                foreach (var entry in entries)
                 {
                     // The first attachment whose name contains the search text wins
                     // (case-sensitive). With no match, the input comes back unchanged.
-                    if (i.Name.Contains(partialAttachmentName)) return i.Name;
+                    if (entry.Name.Contains(partialAttachmentName)) return entry.Name;
                 }
 
                 return partialAttachmentName;

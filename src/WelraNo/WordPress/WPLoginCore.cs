@@ -283,11 +283,11 @@ namespace WelraNo.WordPress
 
         static void OnLoggedOut(CML data)
         {
-            var logOut = wpDisplayUserName;
+            var loggedOutName = wpDisplayUserName;
             WULogin.display_name = WULogin.nickname = String.Empty;
             autoLogin = false;
             password = "";
-            UIStatusMessage.ShowMessage("\"" + logOut + "\" logged OUT successfully!", 5f, UIStatusMessage.MessageEnum.Success);
+            UIStatusMessage.ShowMessage("\"" + loggedOutName + "\" logged OUT successfully!", 5f, UIStatusMessage.MessageEnum.Success);
         }
 
         static void OnLoggedIn(CML data)

@@ -48,10 +48,10 @@ namespace WelraNo.xNode.SceneManager {
 
         public override void OnCreateConnection(NodePort from, NodePort to) {
             var output = from.IsInput ? to : from;
-            var iNode = output.node as SceneNode;
+            var outputNode = output.node as SceneNode;
 
             //since this is for Action Graph we are looking for reference items belonging to some item and output pins are labeled according to scene names
-            var inNode = (from.IsInput ? from : to).node as SceneNode;
+            var inputNode = (from.IsInput ? from : to).node as SceneNode;
 
             // Only output or dynamic ports map to an exit.
             if (!output.IsOutput && !output.IsDynamic) return;
@@ -63,18 +63,18 @@ namespace WelraNo.xNode.SceneManager {
             // Each exit keeps one link. Adding a second link drops the oldest.
             if (output.ConnectionCount > 1) output.Disconnect(output.GetConnections()[0]);
 
-            iNode.exits[index].internalGUID = inNode.sceneItem.internalGUID;
+            outputNode.exits[index].internalGUID = inputNode.sceneItem.internalGUID;
         }
 
         public override void OnRemoveConnection(NodePort port) {
             var output = port;
-            var iNode = port.node as SceneNode;
+            var outputNode = port.node as SceneNode;
 
             if (!output.IsOutput && !output.IsDynamic) return;
             var index = int.Parse(output.fieldName.GetLast(2).Trim());
 
             // An empty GUID marks the exit as unlinked.
-            iNode.exits[index].internalGUID = "";
+            outputNode.exits[index].internalGUID = "";
         }
 
         public string NodeName() {
