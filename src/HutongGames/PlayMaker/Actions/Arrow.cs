@@ -185,7 +185,7 @@ namespace HutongGames.PlayMaker.Actions
 				cachedArrow = Resources.Load("Arrow/arrow", typeof(GameObject)) as GameObject;
 			}
 			
-			arrow = GameObject.Instantiate(cachedArrow) as GameObject;
+			arrow = GameObject.Instantiate(cachedArrow);
 		
 			arrowScript = arrow.GetComponent (typeof(ArrowScript)) as ArrowScript;
 
@@ -264,16 +264,16 @@ namespace HutongGames.PlayMaker.Actions
 					// This is the world length of one pixel at the target's depth from the camera
 					// plane. Scaling the pixel size by it keeps the arrow at a fixed on-screen
 					// size for a perspective camera.
-					float wprld = Vector3.Distance(cam.ScreenToWorldPoint(new Vector3(1,0,distance)),cam.ScreenToWorldPoint(new Vector3(0,0,distance)));
+					float worldPerPixel = Vector3.Distance(cam.ScreenToWorldPoint(new Vector3(1,0,distance)),cam.ScreenToWorldPoint(new Vector3(0,0,distance)));
 					
-					Vector3 vec3 = new Vector3(scaler.x*wprld,scaler.y*wprld,scaler.z*wprld);
+					Vector3 worldSize = new Vector3(scaler.x*worldPerPixel,scaler.y*worldPerPixel,scaler.z*worldPerPixel);
 					
 					// calibrated with base prefab
 					float calibrationX = 0.341f;
 					float calibrationY = 0.341f;
 					float calibrationZ = 0.87f;
 					
-					arrowScript.scale = new Vector3(vec3.x/calibrationX, vec3.y/calibrationY, vec3.z/calibrationZ);
+					arrowScript.scale = new Vector3(worldSize.x/calibrationX, worldSize.y/calibrationY, worldSize.z/calibrationZ);
 				}
 			}
 		else

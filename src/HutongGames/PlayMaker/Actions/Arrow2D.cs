@@ -282,15 +282,14 @@ namespace HutongGames.PlayMaker.Actions
 				{
 					Vector3 scaler = scale.IsNone ? Vector3.one : scale.Value;
 					
-					Camera realCam = cam;
-					Plane plane = new Plane(realCam.transform.forward,realCam.transform.position);
+					Plane plane = new Plane(cam.transform.forward,cam.transform.position);
 					float distance = plane.GetDistanceToPoint(go.transform.position);
 					
 					// This is the world length of one pixel at the target's distance from the
 					// camera plane.
-					float wprld = Vector3.Distance(realCam.ScreenToWorldPoint(new Vector3(1,0,distance)),realCam.ScreenToWorldPoint(new Vector3(0,0,distance)));
+					float worldPerPixel = Vector3.Distance(cam.ScreenToWorldPoint(new Vector3(1,0,distance)),cam.ScreenToWorldPoint(new Vector3(0,0,distance)));
 					
-					Vector3 vec3 = new Vector3(scaler.x*wprld,scaler.y*wprld,scaler.z*wprld);
+					Vector3 worldSize = new Vector3(scaler.x*worldPerPixel,scaler.y*worldPerPixel,scaler.z*worldPerPixel);
 					
 					// calibrated with base prefab
 					float calibrationX = 0.341f;
@@ -299,7 +298,7 @@ namespace HutongGames.PlayMaker.Actions
 					
 					// The 0.341 and 0.87 divisors match the base prefab's size, so a scale of 1
 					// gives one pixel per unit.
-					arrowScript.scale = new Vector3(vec3.x/calibrationX, vec3.y/calibrationY, vec3.z/calibrationZ);
+					arrowScript.scale = new Vector3(worldSize.x/calibrationX, worldSize.y/calibrationY, worldSize.z/calibrationZ);
 				}
 			}
 			else
@@ -414,11 +413,11 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				// If several cameras share the tag, the last one found wins. If none match,
 				// Camera.main is used.
-				foreach(Camera all in Camera.allCameras)
+				foreach(Camera sceneCamera in Camera.allCameras)
 				{
-					if(all.CompareTag(cameraTag.Value))
+					if(sceneCamera.CompareTag(cameraTag.Value))
 					{
-						cam = all;
+						cam = sceneCamera;
 					}
 				}
 				

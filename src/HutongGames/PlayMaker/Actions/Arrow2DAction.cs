@@ -81,7 +81,7 @@ namespace HutongGames.PlayMaker.Actions
         private GameObject go;
         private GameObject arrow;
         bool delayCalled;
-        float delayElapsed;
+        float delayRemaining;
 
         float degree;
 
@@ -191,16 +191,16 @@ namespace HutongGames.PlayMaker.Actions
             delayCalled = false;
             // Without a delay value, OnUpdate never creates an arrow because DoArrow has already
             // run.
-            delayElapsed = delay.Value;
+            delayRemaining = delay.Value;
         }
 
         public override void OnUpdate()
         {
             if(!delayCalled)
             {
-                delayElapsed -= Time.deltaTime;
+                delayRemaining -= Time.deltaTime;
 
-                if(delayElapsed <= 0)
+                if(delayRemaining <= 0)
                 {
                     delayCalled = true;
                     DoArrow();

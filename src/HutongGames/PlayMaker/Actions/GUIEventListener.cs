@@ -35,7 +35,7 @@ namespace HutongGames.PlayMaker.Actions
         [Tooltip("Timeout Event")]
         public FsmEvent timeoutEvent;
 
-        private float timeoutprivate;
+        private float timeoutRemaining;
 
         public static void CallEvent(string anID)
         {
@@ -104,7 +104,7 @@ namespace HutongGames.PlayMaker.Actions
             // state. A re-entry without an exit would subscribe twice.
             OnGUIEvent += OnGUIEventListener;
 
-            timeoutprivate = timeout.IsNone ? 0.0f : timeout.Value;
+            timeoutRemaining = timeout.IsNone ? 0.0f : timeout.Value;
         }
 
         public override void OnExit()
@@ -116,11 +116,11 @@ namespace HutongGames.PlayMaker.Actions
         {
             if(!timeout.IsNone)
             {
-                timeoutprivate -= Time.deltaTime;
+                timeoutRemaining -= Time.deltaTime;
 
                 // After the timeout is reached, timeoutEvent is sent again on every frame until
                 // the state leaves.
-                if(timeoutprivate <= 0.0f)
+                if(timeoutRemaining <= 0.0f)
                 {
                     if(timeoutEvent != null)
                     {

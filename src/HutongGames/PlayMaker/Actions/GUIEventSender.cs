@@ -37,7 +37,7 @@ namespace HutongGames.PlayMaker.Actions
         [UIHint(UIHint.Variable)]
         public FsmFloat storeFloat;
 
-        private float delayprivate;
+        private float delayRemaining;
 
         public override void Reset()
         {
@@ -64,7 +64,7 @@ namespace HutongGames.PlayMaker.Actions
             }
             else
             {
-                delayprivate = delay.Value;
+                delayRemaining = delay.Value;
             }
         }
 
@@ -73,9 +73,9 @@ namespace HutongGames.PlayMaker.Actions
             if(!delay.IsNone)
             {
                 // Finish stops OnUpdate, so the event is sent only once after the delay.
-                delayprivate -= Time.deltaTime;
+                delayRemaining -= Time.deltaTime;
 
-                if(delayprivate <= 0.0f)
+                if(delayRemaining <= 0.0f)
                 {
                     CallEventSent();
                     GUIEventListener.CallEvent(id.Value);

@@ -24,12 +24,12 @@ namespace HutongGames.PlayMaker.Actions
             GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
             // id is a Resources path with no extension. A missing asset is only logged, and the
             // old clip stays.
-            AudioClip go1 = Resources.Load(id.Value, typeof(AudioClip)) as AudioClip;
+            AudioClip clip = Resources.Load(id.Value, typeof(AudioClip)) as AudioClip;
 
-            if(go1 != null)
+            if(clip != null)
             {
                 // A missing AudioSource throws here.
-                go.GetComponent<AudioSource>().clip = go1;
+                go.GetComponent<AudioSource>().clip = clip;
             }
             else
             {

@@ -364,26 +364,26 @@ namespace HutongGames.PlayMaker.Actions
                 }
                 if(keys.Count>0)
                 {
-                    RepeatObject x = null;
+                    RepeatObject lastPick = null;
                     // One entry per dictionary and id pair remembers the last pick, so consecutive
                     // calls do not repeat a line when more than one exists.
                     foreach(var ro in randomRepeatCheck)
                     {
                         if(ro.dictionaryString==dictionary.Value && ro.repeatString==id.Value)
                         {
-                            x = ro;
+                            lastPick = ro;
                         }
                     }
 
-                    if(x!=null)
+                    if(lastPick!=null)
                     {
-                        randomRepeatCheck.Remove(x);
+                        randomRepeatCheck.Remove(lastPick);
                     }
 
                     if(keys.Count>1)
                     {
 
-                        if(x==null)
+                        if(lastPick==null)
                         {
                             sb_randomId = keys[Random.Range(0,keys.Count)];
                             randomRepeatCheck.Add(new RepeatObject{ dictionaryString = dictionary.Value, repeatString = id.Value, lastString = sb_randomId});
@@ -396,7 +396,7 @@ namespace HutongGames.PlayMaker.Actions
                             {
                                 sb_randomId = keys[Random.Range(0,keys.Count)];
                             }
-                            while(sb_randomId==x.lastString);
+                            while(sb_randomId==lastPick.lastString);
 
                             randomRepeatCheck.Add(new RepeatObject{ dictionaryString = dictionary.Value, repeatString = id.Value, lastString = sb_randomId});
                         }
@@ -649,15 +649,13 @@ namespace HutongGames.PlayMaker.Actions
                 }
                 else
                 {
-                    string blah = sourceText;
-
-                    if (blah.Length > maxLineLength)
+                    if (sourceText.Length > maxLineLength)
                     {
-                        maxLineLength = blah.Length;
+                        maxLineLength = sourceText.Length;
                     }
 
                     done = true;
-                    resultText += blah;
+                    resultText += sourceText;
                 }
 
             }

@@ -25,32 +25,32 @@ namespace HutongGames.PlayMaker.Actions
         /// </summary>
         public override void OnEnter()
         {
-            SpeechBubblePROCanvasPool p = (pool.IsNone || pool.Value == null)?null:pool.Value as  SpeechBubblePROCanvasPool;
+            SpeechBubblePROCanvasPool selectedPool = (pool.IsNone || pool.Value == null)?null:pool.Value as  SpeechBubblePROCanvasPool;
             if(bubbleId.IsNone)
             {
-                if(p)
+                if(selectedPool)
                 {
-                    p.Kill();
+                    selectedPool.Kill();
                 }
                 else
                 {
-                    foreach(SpeechBubblePROCanvasPool pool in SpeechBubblePROCanvasPool.pools)
+                    foreach(SpeechBubblePROCanvasPool registeredPool in SpeechBubblePROCanvasPool.pools)
                     {
-                        pool.Kill();
+                        registeredPool.Kill();
                     }
                 }
             }
             else
             {
-                if(p)
+                if(selectedPool)
                 {
-                    p.KillBubble(bubbleId.Value);
+                    selectedPool.KillBubble(bubbleId.Value);
                 }
                 else
                 {
-                    foreach(SpeechBubblePROCanvasPool pool in SpeechBubblePROCanvasPool.pools)
+                    foreach(SpeechBubblePROCanvasPool registeredPool in SpeechBubblePROCanvasPool.pools)
                     {
-                        pool.KillBubble(bubbleId.Value);
+                        registeredPool.KillBubble(bubbleId.Value);
                     }
                 }
             }

@@ -29,32 +29,32 @@ namespace HutongGames.PlayMaker.Actions
         /// </summary>
         public override void OnEnter()
         {
-            SpeechBubblePROCanvasPool p = (pool.IsNone || pool.Value == null)?null:pool.Value as SpeechBubblePROCanvasPool;
+            SpeechBubblePROCanvasPool selectedPool = (pool.IsNone || pool.Value == null)?null:pool.Value as SpeechBubblePROCanvasPool;
             if(bubbleId.IsNone)
             {
-                if(p)
+                if(selectedPool)
                 {
-                    p.Pause(paused.Value);
+                    selectedPool.Pause(paused.Value);
                 }
                 else
                 {
-                    foreach(SpeechBubblePROCanvasPool pool in SpeechBubblePROCanvasPool.pools)
+                    foreach(SpeechBubblePROCanvasPool registeredPool in SpeechBubblePROCanvasPool.pools)
                     {
-                        pool.Pause(paused.Value);
+                        registeredPool.Pause(paused.Value);
                     }
                 }
             }
             else
             {
-                if(p)
+                if(selectedPool)
                 {
-                    p.PauseBubble(bubbleId.Value,paused.Value);
+                    selectedPool.PauseBubble(bubbleId.Value,paused.Value);
                 }
                 else
                 {
-                    foreach(SpeechBubblePROCanvasPool pool in SpeechBubblePROCanvasPool.pools)
+                    foreach(SpeechBubblePROCanvasPool registeredPool in SpeechBubblePROCanvasPool.pools)
                     {
-                        pool.PauseBubble(bubbleId.Value,paused.Value);
+                        registeredPool.PauseBubble(bubbleId.Value,paused.Value);
                     }
                 }
             }

@@ -84,11 +84,11 @@ namespace HutongGames.PlayMaker.Actions {
             // already reaches HandleStart.
             yield return iAnimationState.SubscribeEvents(HandleStart, null, HandleComplete, HandleEnd);
 
-            TrackEntry te = iAnimationState.AnimationState.GetCurrent(0);
+            TrackEntry currentEntry = iAnimationState.AnimationState.GetCurrent(0);
 
             // With no idle list and nothing playing on track 0 there is nothing to loop, so
             // initialized stays false and no random extra is ever scheduled.
-            if (te == null && idleAnimationItems.Count == 0) {
+            if (currentEntry == null && idleAnimationItems.Count == 0) {
                 yield break;
             }
 
@@ -97,11 +97,11 @@ namespace HutongGames.PlayMaker.Actions {
             if (idleAnimationItems.Count == 0) {
                 idleAnimationItems = new List<SpineAnimationItem> {
                     new SpineAnimationItem {
-                        animation = te.Animation.Name,
+                        animation = currentEntry.Animation.Name,
                         alpha = 1,
                         track = 0,
                         timeScale = 1,
-                        loopType = te.Loop ? SpineAnimationItem.LoopEnum.Loop : SpineAnimationItem.LoopEnum.Once,
+                        loopType = currentEntry.Loop ? SpineAnimationItem.LoopEnum.Loop : SpineAnimationItem.LoopEnum.Once,
                         loopCount = 1,
                         loopCountMIN = 1,
                         loopCountMAX = 1
@@ -242,20 +242,20 @@ namespace HutongGames.PlayMaker.Actions {
                 InitRandomTime();
             }
 
-            var first = lastIdleAnimation = idleAnimationItems.GetRandomItem(idlePickupItem);
+            var nextIdle = lastIdleAnimation = idleAnimationItems.GetRandomItem(idlePickupItem);
 
-            if (first!=null) {
-                TrackEntry current = iAnimationState.AnimationState.GetCurrent(first.track);
+            if (nextIdle!=null) {
+                TrackEntry current = iAnimationState.AnimationState.GetCurrent(nextIdle.track);
                 if (current == null) {
-                    iAnimationState.AnimationState.ApplySpineAnimationItem(first);
+                    iAnimationState.AnimationState.ApplySpineAnimationItem(nextIdle);
                     return;
                 }
 
                 // Reapplies only when the current entry is not looping or plays a different
                 // animation, so an idle that is already looping is not restarted on every start
                 // event.
-                if (current != null && (!current.Loop || current.Animation.Name != first.animation)) {
-                    iAnimationState.AnimationState.ApplySpineAnimationItem(first);
+                if (current != null && (!current.Loop || current.Animation.Name != nextIdle.animation)) {
+                    iAnimationState.AnimationState.ApplySpineAnimationItem(nextIdle);
                 }
             }
         }

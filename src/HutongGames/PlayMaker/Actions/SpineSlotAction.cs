@@ -41,7 +41,7 @@ namespace HutongGames.PlayMaker.Actions {
         /// <summary>
         /// Counts down from the delay; reaching zero or below runs the command once.
         /// </summary>
-        float ellapsedDelay;
+        float remainingDelay;
         GameObject go;
 
         GameObject lastGo;
@@ -67,7 +67,7 @@ namespace HutongGames.PlayMaker.Actions {
             enabled = new FsmBool { UseVariable = true };
 
             called = false;
-            ellapsedDelay = 0;
+            remainingDelay = 0;
         }
 
         public override void OnEnter() {
@@ -88,14 +88,14 @@ namespace HutongGames.PlayMaker.Actions {
             if (delay.IsNone) {
                 Do();
             } else {
-                ellapsedDelay = delay.Value;
+                remainingDelay = delay.Value;
             }
         }
 
         public override void OnUpdate() {
             if (!delay.IsNone && !called) {
-                ellapsedDelay -= Time.deltaTime;
-                if (ellapsedDelay <= 0) {
+                remainingDelay -= Time.deltaTime;
+                if (remainingDelay <= 0) {
                     Do();
                 }
             }
