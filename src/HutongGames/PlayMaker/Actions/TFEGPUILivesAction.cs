@@ -25,11 +25,11 @@ namespace HutongGames.PlayMaker.Actions {
 
         public override void OnUpdate() {
 
-            int result = global::TFE.gamePlay.lives;
+            int lives = global::TFE.gamePlay.lives;
 
-            if (result != currentLives) {
+            if (lives != currentLives) {
 
-                livesDifferenceAmount = result - currentLives;
+                livesDifferenceAmount = lives - currentLives;
 
                 if (livesDifferenceAmount < 0) {
                     livesDifferenceAmount = Mathf.Abs(livesDifferenceAmount);
@@ -46,7 +46,7 @@ namespace HutongGames.PlayMaker.Actions {
             }
 
             // The baseline is updated every frame, so each change is sent only once.
-            currentLives = result;
+            currentLives = lives;
 
         }
 

@@ -27,11 +27,11 @@ namespace HutongGames.PlayMaker.Actions {
 
         public override void OnUpdate() {
 
-            int result = global::TFE.gamePlay.shields;
+            int shields = global::TFE.gamePlay.shields;
 
-            if (result != currentShields) {
+            if (shields != currentShields) {
 
-                shieldsDifferenceAmount = result - currentShields;
+                shieldsDifferenceAmount = shields - currentShields;
 
                 if (shieldsDifferenceAmount < 0) {
                     shieldsDifferenceAmount = Mathf.Abs(shieldsDifferenceAmount);
@@ -53,7 +53,7 @@ namespace HutongGames.PlayMaker.Actions {
             }
 
             // The baseline is updated every frame, so each change is sent only once.
-            currentShields = result;
+            currentShields = shields;
 
         }
 

@@ -18,7 +18,7 @@ namespace HutongGames.PlayMaker.Actions {
 		private GameObject go;
 		private TFEGPProjectile projectile;
 		private Vector3[] path;
-		private float pathLenght;
+		private float pathLength;
 		private float pathPosition;
 		public FsmAnimationCurve accelerationCurve;
 		public float preaccelerationTime;
@@ -92,7 +92,7 @@ namespace HutongGames.PlayMaker.Actions {
 			default:
 				break;
 			}
-			pathLenght = iTween.PathLength(path);
+			pathLength = iTween.PathLength(path);
 		}
 
 		/// <summary>
@@ -122,10 +122,10 @@ namespace HutongGames.PlayMaker.Actions {
 			case EnemyProjectile.Bullet:
 				
 				pathPosition += projectile.speed * Time.deltaTime * timeMultiplier;
-				iTween.PutOnPath(projectile.transform, path, (pathPosition / pathLenght));
+				iTween.PutOnPath(projectile.transform, path, (pathPosition / pathLength));
 				// Aims at the point one frame's travel further along the path, so the projectile
 				// faces its direction of motion.
-				projectile.transform.LookAt(iTween.PointOnPath(path, (pathPosition + projectile.speed * Time.deltaTime * timeMultiplier) / pathLenght));
+				projectile.transform.LookAt(iTween.PointOnPath(path, (pathPosition + projectile.speed * Time.deltaTime * timeMultiplier) / pathLength));
 				break;
 			case EnemyProjectile.Rocket:
 				accelerationCurrentTime += Time.deltaTime * timeMultiplier;
@@ -134,7 +134,7 @@ namespace HutongGames.PlayMaker.Actions {
 				// times curve(0.5).
 				float realSpeed = projectile.speed * accelerationCurve.curve.Evaluate(Mathf.Min(accelerationCurrentTime / accelerationTime, 1f));
 				pathPosition += realSpeed * Time.deltaTime * timeMultiplier;
-				float tParam = (pathPosition / pathLenght);
+				float tParam = (pathPosition / pathLength);
 				// During the first half of the flight the first two points follow the shooter, so
 				// the rocket bends with a moving launcher. The length is then recomputed to keep
 				// the fraction consistent.
@@ -145,8 +145,8 @@ namespace HutongGames.PlayMaker.Actions {
 							0f,
 							Mathf.Sin(GetRealAngle(projectile.firingAnimationData.shooterT.eulerAngles.y) * Mathf.Deg2Rad) * projectile.firingAnimationData.startingFiringDistance);
 				}
-				pathLenght = iTween.PathLength(path);
-				tParam = (pathPosition / pathLenght);
+				pathLength = iTween.PathLength(path);
+				tParam = (pathPosition / pathLength);
 				// The scale grows from startingScale to 1 over the fraction
 				// normalizedPointToNormalScale, where 0 is treated as 1. For example,
 				// startingScale 0.2, point 0.4 and tParam 0.2 give a scale of 0.6.
@@ -154,7 +154,7 @@ namespace HutongGames.PlayMaker.Actions {
 					Mathf.Clamp01(tParam / (projectile.firingAnimationData.normalizedPointToNormalScale == 0f ? 1f : projectile.firingAnimationData.normalizedPointToNormalScale)));
 				// Clamped so the rocket rests at the path's end instead of overshooting.
 				iTween.PutOnPath(projectile.transform, path, Mathf.Min(tParam, 1f));
-				projectile.transform.LookAt(iTween.PointOnPath(path, (pathPosition + realSpeed * Time.deltaTime * timeMultiplier) / pathLenght));
+				projectile.transform.LookAt(iTween.PointOnPath(path, (pathPosition + realSpeed * Time.deltaTime * timeMultiplier) / pathLength));
 				break;
 			case EnemyProjectile.Mine:
                 if (projectile.affectedByAntiradar) {
@@ -165,7 +165,7 @@ namespace HutongGames.PlayMaker.Actions {
                         path = new Vector3[2];
                         path[0] = go.transform.position;
                         path[1] = go.transform.position.x > 0f ? SRSingleton<WalkableAreaHandler>.Instance.rightAntiradarT.position : SRSingleton<WalkableAreaHandler>.Instance.leftAntiradarT.position;
-                        pathLenght = iTween.PathLength(path);
+                        pathLength = iTween.PathLength(path);
                         affectedByAntiradar = true;
                     }
                 } else if (currentZone != 3) {
@@ -177,26 +177,26 @@ namespace HutongGames.PlayMaker.Actions {
 						path = new Vector3[2];
 						path[0] = go.transform.position;
 						path[1] = SRSingleton<TFEGP>.Instance.BS.transform.position;
-						pathLenght = iTween.PathLength(path);
+						pathLength = iTween.PathLength(path);
 						onZone3 = true;
 						lastZone = currentZone;
 					}
 				}
-				float initialSpeed = 0f;
+				float currentSpeed = 0f;
 				if (onZone3) {
 					accelerationCurrentTime += Time.deltaTime * timeMultiplier;
 					// Lerp clamps t, so the speed rises linearly from 25% to full over
 					// accelerationTime and then stays at full.
-					initialSpeed = Mathf.Lerp(projectile.speed * .25f, projectile.speed, (accelerationCurrentTime / accelerationTime));
+					currentSpeed = Mathf.Lerp(projectile.speed * .25f, projectile.speed, (accelerationCurrentTime / accelerationTime));
 				} else {
 					preaccelerationCurrentTime += Time.deltaTime * timeMultiplier;
 					// Before zone 3 the curve shapes the ramp from 25% to full speed across
 					// preaccelerationTime.
-					initialSpeed = Mathf.Lerp(projectile.speed * .25f, projectile.speed, 
+					currentSpeed = Mathf.Lerp(projectile.speed * .25f, projectile.speed, 
 						accelerationCurve.curve.Evaluate(Mathf.Clamp01(preaccelerationCurrentTime / preaccelerationTime)));
 				}
-				pathPosition += initialSpeed * Time.deltaTime * timeMultiplier;
-				iTween.PutOnPath(projectile.transform, path, (pathPosition / pathLenght));
+				pathPosition += currentSpeed * Time.deltaTime * timeMultiplier;
+				iTween.PutOnPath(projectile.transform, path, (pathPosition / pathLength));
 				break;
 			default:
 				break;

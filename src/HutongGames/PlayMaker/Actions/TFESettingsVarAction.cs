@@ -21,8 +21,7 @@ namespace HutongGames.PlayMaker.Actions
             {
                 // Random.Range with int bounds excludes the upper bound, so every index is valid;
                 // an empty list throws.
-                Color col = TFESettings.instance.asteroidsColors[Random.Range(0, TFESettings.instance.asteroidsColors.Count)];
-                randomAsteroidColor.Value = col;
+                randomAsteroidColor.Value = TFESettings.instance.asteroidsColors[Random.Range(0, TFESettings.instance.asteroidsColors.Count)];
             }
             Finish();
         }

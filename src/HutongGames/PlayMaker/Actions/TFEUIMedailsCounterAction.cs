@@ -28,8 +28,8 @@ namespace HutongGames.PlayMaker.Actions
         public FsmEvent finished;
 
         int countDiff;
-        float t;
-        int v;
+        float timeToNextStep;
+        int currentValue;
         public override void Reset()
         {
             tmp = null;
@@ -43,13 +43,13 @@ namespace HutongGames.PlayMaker.Actions
             storeValue = new FsmInt { UseVariable = true };
             finished = null;
             countDiff = 0;
-            t = 0f;
-            v = 0;
+            timeToNextStep = 0f;
+            currentValue = 0;
         }
         public override void OnEnter()
         {
-            v = fromInt.Value;
-            t = countTimeSteps.Value;
+            currentValue = fromInt.Value;
+            timeToNextStep = countTimeSteps.Value;
             // Number of ticks over the whole count, e.g. countTime 2 and countTimeSteps 0.1 gives
             // 20.
             float counts = countTime.Value / countTimeSteps.Value;
@@ -59,21 +59,21 @@ namespace HutongGames.PlayMaker.Actions
         }
         public override void OnUpdate()
         {
-            t -= Time.deltaTime;
+            timeToNextStep -= Time.deltaTime;
             // Loops so a long frame still applies every tick it covered.
-            while (t <= 0f)
+            while (timeToNextStep <= 0f)
             {
-                v += countDiff;
+                currentValue += countDiff;
                 // Caps the value at fromInt plus addInt times multiplier.
-                v = Mathf.Clamp(v, fromInt.Value, fromInt.Value + (addInt.Value * multiplier.Value));
-                t += countTimeSteps.Value;
-                tmp.text = v.ToString();
+                currentValue = Mathf.Clamp(currentValue, fromInt.Value, fromInt.Value + (addInt.Value * multiplier.Value));
+                timeToNextStep += countTimeSteps.Value;
+                tmp.text = currentValue.ToString();
                 // Finishes once the value reaches that cap.
-                if (v >= fromInt.Value + (addInt.Value * multiplier.Value))
+                if (currentValue >= fromInt.Value + (addInt.Value * multiplier.Value))
                 {
                     if (!storeValue.IsNone)
                     {
-                        storeValue.Value = v;
+                        storeValue.Value = currentValue;
                     }
                     Fsm.Event(finished);
                     Finish();

@@ -40,8 +40,7 @@ namespace HutongGames.PlayMaker.Actions
             medails = player.Medails.Skip(1).ToList();
 
             // currentMission must be between 1 and medails.Count, or this indexing throws.
-            var medail = medails[currentMission - 1];
-            switch (medail)
+            switch (medails[currentMission - 1])
             {
                 case Medail.Gold:
                     goldMedalFSM.FsmVariables.GetFsmInt("missionNumber").Value = currentMission;
@@ -69,8 +68,7 @@ namespace HutongGames.PlayMaker.Actions
                 // onEvent.
                 if (i != currentMission - 1)
                 {
-                    medail = medails[i];
-                    switch (medail)
+                    switch (medails[i])
                     {
                         case Medail.Gold:
                             // Stores the one-based mission number, so mission 1 sits at index 0.

@@ -30,16 +30,16 @@ namespace HutongGames.PlayMaker.Actions
             }
         }
 
-        IEnumerator WaitForFrames(int f)
+        IEnumerator WaitForFrames(int framesLeft)
         {
             // A do-while always waits at least one frame. With frames 3, it yields 3 times and
             // then finishes.
             do
             {
-                f--;
+                framesLeft--;
                 yield return null;
             }
-            while(f > 0);
+            while(framesLeft > 0);
 
             Finish();
         }
