@@ -29,17 +29,17 @@ public class ParticleSystemAutoDestroy : MonoBehaviour
     {
         // True means no system is still alive. With no systems found, the object is destroyed on
         // its first Update.
-        var alive = true;
+        var allDead = true;
 
         foreach (var ps in particleSystems)
         {
             if (ps.IsAlive())
             {
-                alive = false;
+                allDead = false;
             }
         }
 
-        if (alive)
+        if (allDead)
         {
             Destroy(gameObject);
         }

@@ -22,11 +22,11 @@ public class Path2D : MonoBehaviour
         float pathLength = 0;
         for (int i = 0; i < points.Count - 1; i++)
         {
-            float tmp = Vector3.Distance(points[i], points[i + 1]);
-            pathLength += tmp;
-            if (tmp < minLength)
+            float segmentLength = Vector3.Distance(points[i], points[i + 1]);
+            pathLength += segmentLength;
+            if (segmentLength < minLength)
             {
-                minLength = tmp;
+                minLength = segmentLength;
             }
         }
         // The path again with a point every minLength along it, from its first point.

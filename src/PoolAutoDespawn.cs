@@ -52,23 +52,23 @@ public class PoolAutoDespawn : MonoBehaviour
 
         // With no particle systems found, the loop is skipped and the object despawns on its first
         // Update.
-        bool isDeath = true;
+        bool allDead = true;
 
         foreach (ParticleSystem ps in particleSystems)
         {
             if (ps.IsAlive())
             {
-                isDeath = false;
+                allDead = false;
             }
         }
 
-        if (isDeath)
+        if (allDead)
         {
             // Cleared first so that only one despawn is issued per spawn.
             spawned = false;
             PoolManager.Pools[poolName].Despawn(transform);
-            PoolSaverChild ps = GetComponent<PoolSaverChild>();
-            if (ps) ps.OnParentAboutToBeDestroyed();
+            PoolSaverChild saver = GetComponent<PoolSaverChild>();
+            if (saver) saver.OnParentAboutToBeDestroyed();
         }
     }
 }

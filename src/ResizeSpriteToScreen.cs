@@ -22,7 +22,7 @@ public class ResizeSpriteToScreen : MonoBehaviour
             return;
         }
 
-        transform.localScale = new Vector3(1, 1, 1);
+        transform.localScale = Vector3.one;
 
         float width = sr.sprite.bounds.size.x;
         float height = sr.sprite.bounds.size.y;

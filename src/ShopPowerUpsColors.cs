@@ -39,7 +39,7 @@ public class ShopPowerUpsColors : MonoBehaviour
     public PowerUpSlots[] powerUpsSlots;
 
     ISkeletonAnimation iSkeletonAnimation;
-    private Color c;
+    private Color color;
 
     private void Awake()
     {
@@ -81,12 +81,12 @@ public class ShopPowerUpsColors : MonoBehaviour
         powerUpsSlots.ForEach(
             (s) =>
             {
-                c = player.PowerUps[s.powerUp].color;
+                color = player.PowerUps[s.powerUp].color;
                 // Only RGB comes from the power-up colour; alpha is kept so slot fades or hidden
                 // parts are not overwritten.
-                s.slot1?.SetColor(c.SetAlpha(s.slot1.GetColor().a));
-                s.slot2?.SetColor(c.SetAlpha(s.slot2.GetColor().a));
-                s.slot3?.SetColor(c.SetAlpha(s.slot3.GetColor().a));
+                s.slot1?.SetColor(color.SetAlpha(s.slot1.GetColor().a));
+                s.slot2?.SetColor(color.SetAlpha(s.slot2.GetColor().a));
+                s.slot3?.SetColor(color.SetAlpha(s.slot3.GetColor().a));
             }
         );
     }

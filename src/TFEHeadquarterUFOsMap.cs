@@ -92,17 +92,17 @@ public class TFEHeadquarterUFOsMap : MonoBehaviour
             iMapASC.AnimationState.SetAnimation(waysTrack + m, $"way/{m:00}/loop", true);
         }
 
-        var m1 = lastMission - 12;
-        iMapASC.AnimationState.SetAnimation(waysTrack + m1, $"way/{m1:00}/start", false);
+        var newestWay = lastMission - 12;
+        iMapASC.AnimationState.SetAnimation(waysTrack + newestWay, $"way/{newestWay:00}/start", false);
         // The loop is queued after start on the same track.
-        iMapASC.AnimationState.AddAnimation(waysTrack + m1, $"way/{m1:00}/loop", true, 0, SpineDelayType.FromNow);
+        iMapASC.AnimationState.AddAnimation(waysTrack + newestWay, $"way/{newestWay:00}/loop", true, 0, SpineDelayType.FromNow);
     }
 
     void SetupShip()
     {
         if (mission <= 12) return;
-        var m1 = mission - 12;
-        iMapASC.AnimationState.SetAnimation(shipTrack, $"ship/{m1:00}/start_loop", true);
+        var mapMission = mission - 12;
+        iMapASC.AnimationState.SetAnimation(shipTrack, $"ship/{mapMission:00}/start_loop", true);
     }
 
     void SetupPlanets()

@@ -75,55 +75,55 @@ public class TFEUIMedailsMissions : MonoBehaviour
     /// Mission index doubles as the track index, so ships for different missions play side by side
     /// without replacing each other.
     /// </summary>
-    void SetupMissionShip(int i, bool start = false)
+    void SetupMissionShip(int mission, bool start = false)
     {
         // Medails is indexed 1 to 24; out-of-range input is pulled to the nearest end instead of
         // throwing.
-        i = Mathf.Clamp(i, 1, 24);
+        mission = Mathf.Clamp(mission, 1, 24);
 
-        IAnimationStateComponent sc = null;
+        IAnimationStateComponent medalASC = null;
 
-        switch (player.Medails[i])
+        switch (player.Medails[mission])
         {
             case Medails.Medail.Bronze:
-                sc = iBronzeASC;
+                medalASC = iBronzeASC;
                 break;
             case Medails.Medail.Silver:
-                sc = iSilverASC;
+                medalASC = iSilverASC;
                 break;
             case Medails.Medail.Gold:
-                sc = iGoldASC;
+                medalASC = iGoldASC;
                 break;
             case Medails.Medail.Undefined:
                 break;
         }
         
         // Missions with no medal (Undefined or any unlisted value) show no ship.
-        if (sc == null)
+        if (medalASC == null)
         {
             return;
         }
 
         // Missions 13 to 24 are the UFO campaign, renumbered 1 to 12 for the animation path; e.g.
         // mission 15 plays "missions/ufos/03/loop".
-        var t = i > 12 ? "ufos" : "droids";
-        var mi = i > 12 ? i - 12 : i;
+        var campaign = mission > 12 ? "ufos" : "droids";
+        var campaignMission = mission > 12 ? mission - 12 : mission;
 
         if (start)
         {
-            sc.AnimationState.SetAnimation(i, $"missions/{t}/{mi:00}/loop_start", false);
-            sc.AnimationState.AddAnimation(i, $"missions/{t}/{mi:00}/loop", true, 0, SpineDelayType.FromNow);
+            medalASC.AnimationState.SetAnimation(mission, $"missions/{campaign}/{campaignMission:00}/loop_start", false);
+            medalASC.AnimationState.AddAnimation(mission, $"missions/{campaign}/{campaignMission:00}/loop", true, 0, SpineDelayType.FromNow);
         }
         else
         {
-            sc.AnimationState.SetAnimation(i, $"missions/{t}/{mi:00}/loop", true);
+            medalASC.AnimationState.SetAnimation(mission, $"missions/{campaign}/{campaignMission:00}/loop", true);
         }
 
         // Clears the same track on the other two medal skeletons so a mission never shows two
         // medal ships at once.
-        if (sc != iBronzeASC) iBronzeASC.AnimationState.SetEmptyAnimation(i, 1);
-        if (sc != iSilverASC) iSilverASC.AnimationState.SetEmptyAnimation(i, 1);
-        if (sc != iGoldASC) iGoldASC.AnimationState.SetEmptyAnimation(i, 1);
+        if (medalASC != iBronzeASC) iBronzeASC.AnimationState.SetEmptyAnimation(mission, 1);
+        if (medalASC != iSilverASC) iSilverASC.AnimationState.SetEmptyAnimation(mission, 1);
+        if (medalASC != iGoldASC) iGoldASC.AnimationState.SetEmptyAnimation(mission, 1);
     }
 
     public void GiveMissionShip()
@@ -142,14 +142,14 @@ public class TFEUIMedailsMissions : MonoBehaviour
         
         Debug.LogError(currentMission);
         
-        var t = currentMission > 12 ? "ufos" : "droids";
-        var mi = currentMission > 12 ? currentMission - 12 : currentMission;
+        var campaign = currentMission > 12 ? "ufos" : "droids";
+        var campaignMission = currentMission > 12 ? currentMission - 12 : currentMission;
     
         // Skin name is built from the medal enum name, e.g. Gold gives "gold_skin"; the skeleton
         // needs a skin of that name for each medal.
         giveSkeleton.Skeleton.SetSkin($"{gamePlay.medail.ToString().ToLower()}_skin");
 
-        var te = iGiveASC.AnimationState.SetAnimation(0, $"missions/{t}/{mi:00}/start", false);
+        var te = iGiveASC.AnimationState.SetAnimation(0, $"missions/{campaign}/{campaignMission:00}/start", false);
         yield return new WaitForSpineAnimationComplete(te);
         // The give skeleton is hidden only after its start animation completes, so the reveal is
         // not cut short.
